@@ -1,0 +1,9 @@
+namespace MidaLia
+{
+    class CCRM
+    {
+        public CCRM()
+        {
+        }
+    }
+}
