@@ -1,0 +1,80 @@
+-- MidaLia's local database (SQL Server Compact on Windows; here an SQLite file made by the build as Blank.sdf).
+-- Every table and column that the code in the build uses, in the plainest types.
+-- Types keep their SQL Server names: the SqlServerCe stand-in reads int/smallint/bit/money/datetime back as SQL Server would.
+
+CREATE TABLE Params (iItemId smallint NOT NULL DEFAULT 0, sParam nvarchar(100) COLLATE NOCASE NOT NULL, sValue ntext, PRIMARY KEY (iItemId, sParam));
+CREATE TABLE ParamsLong (iItemId smallint NOT NULL DEFAULT 0, sParam nvarchar(100) COLLATE NOCASE NOT NULL, sValue ntext, PRIMARY KEY (iItemId, sParam));
+CREATE TABLE Msgs (iMsgId int NOT NULL, iLang smallint NOT NULL, sMsg ntext, PRIMARY KEY (iMsgId, iLang));
+CREATE TABLE Dictionary (sKey nvarchar(100) COLLATE NOCASE NOT NULL, iLang smallint NOT NULL, sValue ntext, PRIMARY KEY (sKey, iLang));
+CREATE TABLE tblStatus (iStatusId int, sTblName nvarchar(100) COLLATE NOCASE, sDesc nvarchar(200));
+CREATE TABLE Months (iMonth smallint, iLang smallint, sDesc nvarchar(50), iDays smallint);
+CREATE TABLE Continents (iContinentId smallint, iLang smallint, sDesc nvarchar(100));
+CREATE TABLE Countries (iCountryId smallint, iItemId smallint DEFAULT 0, iLang smallint, iContinentId smallint, sDesc nvarchar(100));
+
+CREATE TABLE Items (iItemId smallint PRIMARY KEY, iParentItemId smallint DEFAULT 0, sName nvarchar(100) COLLATE NOCASE);
+CREATE TABLE ItemsLang (iItemId smallint, iLang smallint, sName nvarchar(100));
+CREATE TABLE SubItems (iItemId smallint, iSubItemId int, sDesc nvarchar(100), iQty int DEFAULT 0, iStandardPersons int DEFAULT 0);
+CREATE TABLE SubItemsLang (iItemId smallint, iSubItemId int, iLang smallint, sDesc nvarchar(100));
+CREATE TABLE tblSIRoomsNames (iItemId smallint, iSubItemId int, iRoomId smallint, sRoomName nvarchar(50));
+CREATE TABLE RoomInfo (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, iLineType smallint, sValue ntext);
+CREATE TABLE RoomInfo_Bills (iItemId smallint, iLineId int, iRoomId smallint);
+CREATE TABLE RoomMaintenance (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, dtStart datetime, dtEnd datetime, sDesc nvarchar(200));
+CREATE TABLE RoomsCleanTime (iItemId smallint, iRoomId smallint, iCleanId smallint);
+CREATE TABLE RoomStatus (iItemId smallint, iRoomId smallint, iStatus smallint);
+CREATE TABLE ItemPrice (iItemId smallint, iSubItemId int, iPriceLevel smallint, cPrice money);
+CREATE TABLE ItemExtrasPriceList (iItemId smallint, iExtraId smallint, cPrice money);
+CREATE TABLE PriceLevels (iItemId smallint, iPriceLevel smallint, sDesc nvarchar(100), bActive bit DEFAULT 1, dtRepl datetime);
+CREATE TABLE TaxSettings (iItemId smallint, iLineId int, cVatPercent money);
+CREATE TABLE tblBarcodes (iItemId smallint, sCode nvarchar(50));
+CREATE TABLE tblCalendar (iItemId smallint, dtDate datetime);
+CREATE TABLE Users (iUserId INTEGER PRIMARY KEY AUTOINCREMENT, iItemId smallint, sUserName nvarchar(50) COLLATE NOCASE, sFullName nvarchar(100));
+CREATE TABLE Agents (iItemId smallint, iAgentId int, sDesc nvarchar(100));
+
+CREATE TABLE Clients (iItemId smallint, iClientId INTEGER PRIMARY KEY AUTOINCREMENT, sFullName nvarchar(100) COLLATE NOCASE, sTel1 nvarchar(50), sEmailAdd nvarchar(100), dtBirth datetime);
+CREATE TABLE ClientOpeningCredits (iItemId smallint, iClientId int, cCredit money);
+CREATE TABLE Orders (iItemId smallint, iOrderId INTEGER PRIMARY KEY AUTOINCREMENT, iLineType smallint DEFAULT 0, iClientId int, iStatus smallint DEFAULT 1, dtCreated datetime, dtUpdate datetime, dtStart datetime, iCurrency smallint DEFAULT 1, cExchangeRate money DEFAULT 1, cPrice money DEFAULT 0, cVat money DEFAULT 0, cDiscount money DEFAULT 0, bCoupon bit DEFAULT 0, bTurist bit DEFAULT 0, bPaid bit DEFAULT 0);
+CREATE TABLE Reservations (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, iLineType smallint DEFAULT 0, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, iStatus smallint DEFAULT 1, iLineStatus smallint DEFAULT 0, iAdults smallint DEFAULT 0, iChilds smallint DEFAULT 0, iInfants smallint DEFAULT 0, cPrice money DEFAULT 0, bPaid bit DEFAULT 0, iClientId int, sRemark ntext, dtCreated datetime, dtUpdate datetime);
+CREATE TABLE ResHistory (iItemId smallint, iOrderId int, dtUpdate datetime);
+CREATE TABLE ResLinesHistory (iItemId smallint, iLineId int, dtUpdate datetime);
+CREATE TABLE ResLinesLines (iItemId smallint, iReservationLineId int, iCouponInvoiceId int);
+CREATE TABLE ResNightPrice (iItemId smallint, iReservationsLineId int, dtDate datetime, cPrice money);
+CREATE TABLE tblResLines_Paid (iItemId smallint, iReservationLineId int, cPaid money);
+CREATE TABLE Adds (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, iReservationLineId int, iExtraId smallint, iQty smallint, cPrice money, iLineStatus smallint DEFAULT 0);
+CREATE TABLE AddsMealsTiming (iItemId smallint, iAddsLineId int, dtDate datetime);
+CREATE TABLE Activities (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iAddsLineId int, dtStart datetime, bSMS bit DEFAULT 0);
+CREATE TABLE ActivitiesJoinExtras (iItemId smallint, iActivityTypeId smallint, iExtraId smallint);
+CREATE TABLE ActivitiesTypes (iItemId smallint, iActivityTypeId smallint, sDesc nvarchar(100));
+CREATE TABLE ActvTreatTypes (iItemId smallint, iTreatTypeId smallint, sDesc nvarchar(100));
+CREATE TABLE Cleanings (iItemId smallint, iCleaningId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, dtDate datetime);
+CREATE TABLE CleaningsManual (iItemId smallint, iRoomId smallint, dtDate datetime);
+CREATE TABLE CleanTypes (iCleanId smallint, sDesc nvarchar(100));
+CREATE TABLE Notices (iItemId smallint, iNoticeId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, sNotice ntext);
+CREATE TABLE OrderBills (iItemId smallint, iOrderId int, iBillId int);
+CREATE TABLE BillsTypes (iItemId smallint, iBillTypeId smallint, sDesc nvarchar(100));
+CREATE TABLE ExtrasDepartments (iItemId smallint, iDeptId smallint, sDesc nvarchar(100));
+CREATE TABLE ExpensesTypes (iItemId smallint, iExpenseId smallint, iExpenseType smallint, sDesc nvarchar(100), cDepreciation money, cPartiality money, cVatPartiality money);
+CREATE TABLE tblExpenses (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iExpenseId smallint, dtDate datetime, cAmount money);
+CREATE TABLE tblStatistics (iItemId smallint, dtDate datetime, iRooms int, cPrice money);
+
+CREATE TABLE InvoiceHeader (iItemId smallint, iInvoiceInternalKey INTEGER PRIMARY KEY AUTOINCREMENT, iInvoiceId int, iOrderId int, iClientId int, dtDate datetime, cTotal money, bHasTenderLines bit DEFAULT 0);
+CREATE TABLE InvoiceLines (iItemId smallint, iInvoiceInternalKey int, iRefId int, iBaseDocId int, cPrice money);
+CREATE TABLE InvoiceTender (iItemId smallint, iInvoiceInternalKey int, cAmount money);
+CREATE TABLE InvoiceJoin (iItemId smallint, iInvInternalKey int, iBaseInvInternalKey int, iLineStatus smallint);
+CREATE TABLE Deposits (iItemId smallint, iDepositId int, dtDate datetime);
+CREATE TABLE CouponTypes (iItemId smallint, iCouponTypeId smallint, sDesc nvarchar(100));
+CREATE TABLE CouponHeader (iItemId smallint, iCouponId int, iSeriesId int, iQty int, cValue money, dtValidStart datetime, dtValidEnd datetime, dtUpdate datetime, iUpdateBy int, bDynamicSeries bit, sCouponSerialNoStart nvarchar(50));
+CREATE TABLE CouponLines (iItemId smallint, iCouponInternalKey INTEGER PRIMARY KEY AUTOINCREMENT, iCouponId int, iSeriesId int, sCouponNo nvarchar(50), cValue money, iStatus smallint, iClientId int, iGuestClientId int, dtCreated datetime, dtValidEnd datetime, iCreatedBy int);
+CREATE TABLE MailsLog (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, sEmailTo nvarchar(200), dtSend datetime);
+
+CREATE TABLE tmpOpenArgs (sArg ntext);
+CREATE TABLE tmpPeriodVacancyList (iItemId smallint, iSubItemId int, dtDate datetime, iQty int);
+CREATE TABLE tmpLineKeys (iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iItemId smallint, iKeyType smallint, iOldVal int, iNewVal int, iStatus smallint);
+CREATE TABLE OffLineToOnLineLog (iTransId smallint, iItemId smallint, dtUpdate datetime, iEntityType smallint, iOldKey int, iNewKey int, iLineType smallint);
+
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'iDBVer', '30');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'iLang', '0');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'dtLastSysTblsRepl', '01/01/2000');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_0', '8001');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_1', '9001');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_2', '7001');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6001');
