@@ -4,4 +4,12 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/MidaLia.Tests.csproj -nologo -v q
 RUNNER="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -1)"
-xvfb-run -a env MONO_IOMAP=all mono "$RUNNER" tests/bin/Debug/net48/MidaLia.Tests.dll -noshadow "$@"
+LOG="$(mktemp)"
+set +e
+xvfb-run -a env MONO_IOMAP=all mono "$RUNNER" tests/bin/Debug/net48/MidaLia.Tests.dll -noshadow "$@" | tee "$LOG"
+RC=${PIPESTATUS[0]}
+set -e
+# the plain closing line: N passed, N failed
+grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$LOG" | tail -1 \
+    | awk -F'[:,] *' '{ printf "tests: %d passed, %d failed, %d skipped\n", $2-$4-$6-$8, $4+$6, $8 }'
+exit $RC

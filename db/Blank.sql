@@ -78,3 +78,15 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_0', '8
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_1', '9001');
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_2', '7001');
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6001');
+
+-- 3: local database procedures
+
+-- 4: reports
+
+-- 5: boards
+
+-- 6: reservations
+
+-- 7: online service
+
+-- 8: import, cash register, tax documents, coupons
