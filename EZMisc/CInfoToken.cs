@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using EZCommon;
 
 namespace EZMisc
@@ -17,5 +18,22 @@ namespace EZMisc
 
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
+
+        // the station's mode, licence and user; the properties it serves; the program's events
+        public AppMode eAppMode = AppMode.Server;
+        public int iLicenseType;
+        public bool bSafeMode;
+        public DateTime dtLastRepl_LocalTime = CMisc.dt20000101();
+        public eUserPermission_t eUserPermission = eUserPermission_t.NoCancel;
+        public int iUserId;
+        public int iCurrUserId;
+        public List<CItem> lstItems = new List<CItem>();
+        public CGeneralEvent GeneralEvent = new CGeneralEvent();
+
+        /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
+        public CItem GetItem(short iItemId)
+        {
+            return lstItems.Find(x => x.iItemId == iItemId);
+        }
     }
 }

@@ -86,6 +86,45 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6
 -- 5: boards
 
 -- 6: reservations
+CREATE TABLE tblRemarks (iItemId smallint, iRefType smallint, iRefId int, sRemark ntext, dtRepl datetime);
+CREATE TABLE OrderCreditCards (iItemId smallint, iOrderId int, iLineType smallint, sCCard nvarchar(200));
+ALTER TABLE Orders ADD COLUMN iFlag int DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN sCCard nvarchar(200);
+ALTER TABLE Orders ADD COLUMN iAgentId int DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iCallCntr_ClientId int DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN cCommission money DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iPayClientId int DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN bPriceWithNoVat bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iPriceLevel smallint DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN sCheckOutTime nvarchar(10);
+ALTER TABLE Reservations ADD COLUMN iResLineId smallint DEFAULT 0;
+ALTER TABLE Reservations ADD COLUMN iRoomStatus smallint DEFAULT 0;
+ALTER TABLE Reservations ADD COLUMN sCheckInTime nvarchar(10);
+ALTER TABLE Reservations ADD COLUMN sCheckOutTime nvarchar(10);
+ALTER TABLE Reservations ADD COLUMN bCoupon bit DEFAULT 0;
+ALTER TABLE Reservations ADD COLUMN bCouponRecieved bit DEFAULT 0;
+ALTER TABLE Adds ADD COLUMN iLineType smallint DEFAULT 0;
+ALTER TABLE Adds ADD COLUMN dtValue datetime;
+ALTER TABLE Adds ADD COLUMN bCoupon bit DEFAULT 0;
+ALTER TABLE Adds ADD COLUMN bCouponRecieved bit DEFAULT 0;
+ALTER TABLE InvoiceHeader ADD COLUMN iInvoiceType smallint;
+ALTER TABLE InvoiceHeader ADD COLUMN iResItemId smallint;
+ALTER TABLE InvoiceLines ADD COLUMN iResItemId smallint;
+ALTER TABLE InvoiceLines ADD COLUMN iBaseDocType smallint;
+ALTER TABLE Agents ADD COLUMN iAgentType smallint DEFAULT 0;
+ALTER TABLE Clients ADD COLUMN sID nvarchar(50);
+ALTER TABLE Clients ADD COLUMN sAddress nvarchar(200);
+ALTER TABLE Clients ADD COLUMN bNoVat bit DEFAULT 0;
+ALTER TABLE Cleanings ADD COLUMN iCleanId smallint;
+ALTER TABLE Cleanings ADD COLUMN iOrderId int;
+ALTER TABLE Cleanings ADD COLUMN iReservationsLineId int;
+ALTER TABLE Cleanings ADD COLUMN iLineStatus smallint DEFAULT 0;
+ALTER TABLE CleanTypes ADD COLUMN bCheckIn bit DEFAULT 0;
+ALTER TABLE CleanTypes ADD COLUMN bDaily bit DEFAULT 0;
+ALTER TABLE CleanTypes ADD COLUMN bCheckOut bit DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN iPriceLevel smallint DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN sDesc nvarchar(100);
+ALTER TABLE PriceLevels ADD COLUMN iPriceLevel_Extras smallint;
 
 -- 7: online service
 

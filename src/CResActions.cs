@@ -527,7 +527,7 @@ namespace MidaLia
                     {
                         WS = new CWebService(_Token);
                     }
-                    bRetVal = CMisc.Upd_Paid_Marks(_mdb, WS, _Token.GetItem(iItemId).iInvoiceItemId, iItemId, iOrderId, 
+                    bRetVal = EZResMgr.CMisc.Upd_Paid_Marks(_mdb, WS, _Token.GetItem(iItemId).iInvoiceItemId, iItemId, iOrderId, 
                         (iReservationsLineId > 0) ? EZBrain.eResPaidMark_WhatChanged_t.ResAddTrx : EZBrain.eResPaidMark_WhatChanged_t.OrderAddTrx, iReservationsLineId);
 
                     // 3b. Add new lines and update totals in invoice header

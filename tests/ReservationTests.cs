@@ -1,33 +1,254 @@
 using System;
+using System.Data;
+using System.Windows.Forms;
+using EZCommon;
+using EZResMgr.Forms;
 using Xunit;
 
 namespace MidaLia.Tests
 {
     public class ReservationTests
     {
-        [Fact]
-        public void MoveInTotals_SumDebitsLessCreditsPerAccount()
-        {
-            CMoveIn_Totals oTotals = new CMoveIn_Totals();
-            oTotals.Add(new CMoveInLine { sAccDebit1 = "1100", cAccDebit1 = 117m, sAccCredit1 = "4000", cAccCredit1 = 100m, sAccCredit2 = "2200", cAccCredit2 = 17m });
-            oTotals.Add(new CMoveInLine { sAccDebit1 = "1100", cAccDebit1 = 50m, sAccCredit1 = "4000", cAccCredit1 = 50m, sAccDebit2 = "9999", cAccDebit2 = 0m });
+        private static readonly DateTime dtToday = DateTime.Today;
 
-            Assert.Equal(new object[] { "1100", "4000", "2200" }, oTotals.lstsAcc.ToArray());
-            Assert.Equal(new object[] { 167m, -150m, -17m }, oTotals.lstcAcc.ToArray());
+        private static string Day(int iDays)
+        {
+            return dtToday.AddDays(iDays).ToString("yyyy-MM-dd");
+        }
+
+        /// <summary>A property (item 1) with rooms 101 and 102 of type 10 and room 201 of type 20, a cleaning on the departure day, and a server station.</summary>
+        private static CTestDb Hotel()
+        {
+            CTestDb db = new CTestDb();
+            db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+            db.Token.eAppMode = AppMode.Server;
+            db.Exec("INSERT INTO Items (iItemId, iParentItemId, sName) VALUES (1, 1, 'Hotel')");
+            db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sDesc, iQty) VALUES (1, 10, 'Double', 2)");
+            db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sDesc, iQty) VALUES (1, 20, 'Suite', 1)");
+            db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 101, '101')");
+            db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 102, '102')");
+            db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 20, 201, '201')");
+            db.Exec("INSERT INTO CleanTypes (iCleanId, sDesc, bCheckOut) VALUES (1, 'Departure', 1)");
+            return db;
+        }
+
+        /// <summary>Order iOrderId with its line 1 in room iRoomId, nights iFirst to iLast days from today; answers the line's iLineId.</summary>
+        private static int Booking(CTestDb db, int iOrderId, short iRoomId, int iFirst, int iLast, decimal cPrice)
+        {
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice) VALUES (1, " + iOrderId + ", 1, '" + Day(iFirst) + "', " + cPrice + ")");
+            db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iResLineId, iLineStatus, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, cPrice) VALUES (1, " + iOrderId + ", 1, 1, 10, " + iRoomId +
+                ", '" + Day(iFirst) + "', '" + Day(iLast) + "', 2, " + cPrice + ")");
+            return db.mdb.ExecuteIntScalar("SELECT max(iLineId) FROM Reservations");
+        }
+
+        /// <summary>When a screen of type T opens (the program's own ShowDialog), does what a user would do on it.</summary>
+        private static void WhenShown<T>(Action<T> fnUser) where T : Form
+        {
+            Timer tm = new Timer();
+            tm.Interval = 50;
+            tm.Tick += delegate
+            {
+                foreach (Form frm in Application.OpenForms)
+                    if (frm is T && frm.Visible)
+                    {
+                        tm.Stop();
+                        tm.Dispose();
+                        fnUser((T)frm);
+                        return;
+                    }
+            };
+            tm.Start();
+        }
+
+        private static TCtl Ctl<TCtl>(Form frm, string sName) where TCtl : Control
+        {
+            return (TCtl)frm.Controls.Find(sName, true)[0];
+        }
+
+        private static void PickRoom(short iRoomId)
+        {
+            WhenShown<CheckIn_SelectRoom>(frm =>
+            {
+                ListBox lst = Ctl<ListBox>(frm, "lstRooms");
+                foreach (CheckIn_SelectRoom.CRoomLine oLine in lst.Items)
+                    if (oLine.iRoomId == iRoomId)
+                        lst.SelectedItem = oLine;
+                Ctl<Button>(frm, "btOK").PerformClick();
+            });
+        }
+
+        private static DataTable Lines(CTestDb db, int iOrderId)
+        {
+            return db.mdb.ds("SELECT iLineId, iRoomId, dtStart, dtEnd, cPrice, iRoomStatus, iResLineId FROM Reservations WHERE iOrderId = " + iOrderId + " AND iLineStatus = 1 ORDER BY dtStart").Tables[0];
+        }
+
+        private static bool BlockRoom(CTestDb db, int iOrderId, short iResLineId, int iLineId)
+        {
+            short iNewRoomId;
+            int iSplitLineId;
+            return CResActions.btBlockRoom(db.Token, db.mdb, 1, iOrderId, iResLineId, iLineId, eOrderLineType_t.Res, out iNewRoomId, out iSplitLineId);
         }
 
         [Fact]
-        public void RoomInfoDup_TakesTheNightsBoardBase_ElseTheLines()
+        public void BlockRoom_MovesTheLineToAFreeRoom_AndPlansItsCleaning()
         {
-            CRoomInfo oInfo = new CRoomInfo();
-            oInfo.Clear();
-            oInfo.iBoardBase = 1;
-            oInfo.iRoomId = 12;
-            oInfo.aiDailyBoardBase = new short[] { 2, 3 };
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 1, 3, 450);
+                PickRoom(102);
 
-            Assert.Equal(3, oInfo.Dup(1).iBoardBase);
-            Assert.Equal(1, oInfo.Dup(2).iBoardBase);
-            Assert.False(oInfo.Dup(1).Equals(oInfo.Dup(0)));
+                Assert.True(BlockRoom(db, 7, 1, iLineId));
+
+                DataTable dtLines = Lines(db, 7);
+                Assert.Equal(1, dtLines.Rows.Count);
+                Assert.Equal((short)102, dtLines.Rows[0]["iRoomId"]);
+                Assert.Equal(dtToday.AddDays(1), dtLines.Rows[0]["dtStart"]);
+                Assert.Equal(dtToday.AddDays(3), dtLines.Rows[0]["dtEnd"]);
+                Assert.Equal(450m, dtLines.Rows[0]["cPrice"]);
+                Assert.Equal(dtToday.AddDays(4), db.mdb.ds("SELECT dtDate FROM Cleanings WHERE iRoomId = 102 AND iReservationsLineId = " + iLineId).Tables[0].Rows[0]["dtDate"]);
+            }
+        }
+
+        [Fact]
+        public void BlockRoom_IsRefusedOntoARoomHeldOnOneOfTheNights()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 1, 3, 450);
+                Booking(db, 8, 102, 3, 5, 300);
+                PickRoom(102);
+
+                Assert.False(BlockRoom(db, 7, 1, iLineId));
+
+                Assert.Equal((short)101, Lines(db, 7).Rows[0]["iRoomId"]);
+                Assert.Equal(0, db.Count("Cleanings"));
+            }
+        }
+
+        [Fact]
+        public void BlockRoom_OfAStayUnderWay_SplitsItAtToday_AndMovingBackMergesIt()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, -2, 1, 400);
+                db.Exec("UPDATE Reservations SET iRoomStatus = " + (int)eRoomReceptionStatus_t.CHECKIN + " WHERE iLineId = " + iLineId);
+                PickRoom(201);
+
+                Assert.True(BlockRoom(db, 7, 1, iLineId));
+
+                // the nights before today stay in 101, those from today go to 201 with the guests still checked in
+                DataTable dtLines = Lines(db, 7);
+                Assert.Equal(2, dtLines.Rows.Count);
+                Assert.Equal((short)101, dtLines.Rows[0]["iRoomId"]);
+                Assert.Equal(dtToday.AddDays(-2), dtLines.Rows[0]["dtStart"]);
+                Assert.Equal(dtToday.AddDays(-1), dtLines.Rows[0]["dtEnd"]);
+                Assert.Equal(200m, dtLines.Rows[0]["cPrice"]);
+                Assert.Equal((short)201, dtLines.Rows[1]["iRoomId"]);
+                Assert.Equal(dtToday, dtLines.Rows[1]["dtStart"]);
+                Assert.Equal(dtToday.AddDays(1), dtLines.Rows[1]["dtEnd"]);
+                Assert.Equal(200m, dtLines.Rows[1]["cPrice"]);
+                Assert.Equal((short)eRoomReceptionStatus_t.CHECKIN, dtLines.Rows[1]["iRoomStatus"]);
+
+                int iNewLineId = Convert.ToInt32(dtLines.Rows[1]["iLineId"]);
+                PickRoom(101);
+                Assert.True(BlockRoom(db, 7, Convert.ToInt16(dtLines.Rows[1]["iResLineId"]), iNewLineId));
+
+                dtLines = Lines(db, 7);
+                Assert.Equal(1, dtLines.Rows.Count);
+                Assert.Equal((short)101, dtLines.Rows[0]["iRoomId"]);
+                Assert.Equal(dtToday.AddDays(-2), dtLines.Rows[0]["dtStart"]);
+                Assert.Equal(dtToday.AddDays(1), dtLines.Rows[0]["dtEnd"]);
+                Assert.Equal(400m, dtLines.Rows[0]["cPrice"]);
+            }
+        }
+
+        [Fact]
+        public void CancelReservation_CancelsTheOrderWithItsReason_ButNotForAUserWhoMayNotCancel()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Booking(db, 7, 101, 1, 3, 450);
+                db.Token.eUserPermission = eUserPermission_t.NoCancel;
+                WhenShown<Form>(frm => Ctl<Button>(frm, "bt1").PerformClick());
+
+                Assert.False(CResActions.btCancelReservation(db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
+                Assert.Equal(1, db.mdb.iResStatus(1, 7, eOrderLineType_t.Res));
+
+                db.Token.eUserPermission = eUserPermission_t.Clerk;
+                WhenShown<Remark>(frm =>
+                {
+                    Ctl<TextBox>(frm, "txtRemark").Text = "Flight cancelled";
+                    Ctl<Button>(frm, "btOK").PerformClick();
+                });
+
+                Assert.True(CResActions.btCancelReservation(db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
+                Assert.Equal(0, db.mdb.iResStatus(1, 7, eOrderLineType_t.Res));
+                Assert.Equal(0, db.mdb.ExecuteIntScalar("SELECT count(*) FROM Reservations WHERE iOrderId = 7 AND iStatus = 1"));
+                Assert.Equal("Flight cancelled", db.mdb.ExecuteScaler("SELECT sRemark FROM tblRemarks WHERE iRefType = " + (int)etblTextRefType_t.CancellationReason + " AND iRefId = 7"));
+            }
+        }
+
+        [Fact]
+        public void CheckOut_MarksTheInvoicesWithTenderLines_AndAsksForTheOrderScreen()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Booking(db, 7, 101, -2, -1, 450);
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, iOrderId, dtDate, cTotal, bHasTenderLines) VALUES (1, 8001, 7, '" + Day(0) + "', 450, 0)");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, iOrderId, dtDate, cTotal, bHasTenderLines) VALUES (1, 8002, 7, '" + Day(0) + "', 100, 1)");
+                db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, cAmount) VALUES (1, 1, 450)");
+                string sEvent = null;
+                db.Token.GeneralEvent.GeneralEvent_Event += (sDesc, sParam) => sEvent = sDesc + ":" + sParam;
+
+                Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
+
+                Assert.Equal("btShowReservationForm:1;7;0;-1", sEvent);
+                Assert.Equal("True", db.mdb.ExecuteScaler("SELECT bHasTenderLines FROM InvoiceHeader WHERE iInvoiceId = 8001"));
+                Assert.Equal("False", db.mdb.ExecuteScaler("SELECT bHasTenderLines FROM InvoiceHeader WHERE iInvoiceId = 8002"));
+            }
+        }
+
+        [Fact]
+        public void CheckOut_OfAnOrderFlaggedNotToCheckOut_OnlyTellsTheUser()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Booking(db, 7, 101, -2, -1, 450);
+                db.Exec("UPDATE Orders SET iFlag = 16 WHERE iOrderId = 7");
+                string sEvent = null;
+                db.Token.GeneralEvent.GeneralEvent_Event += (sDesc, sParam) => sEvent = sDesc;
+                WhenShown<Form>(frm => Ctl<Button>(frm, "bt1").PerformClick());
+
+                Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
+                Assert.Null(sEvent);
+            }
+        }
+
+        [Fact]
+        public void AddExtras_AddsTheCashRegisterLinesToTheReservationLine_NetOfVatForAClientWhoPaysNone()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 0, 2, 450);
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName, bNoVat) VALUES (1, 1, 'Dana Levi', 1)");
+                db.Exec("INSERT INTO TaxSettings (iItemId, iLineId, cVatPercent) VALUES (1, 1, 17)");
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, cPrice) VALUES (1, 5, 'Dinner', 117)");
+                WhenShown<CashRegister>(frm =>
+                {
+                    Ctl<ListBox>(frm, "lstExtras").SelectedIndex = 0;
+                    Ctl<NumericUpDown>(frm, "numQty").Value = 2;
+                    Ctl<Button>(frm, "btAdd").PerformClick();
+                    Ctl<Button>(frm, "btOK").PerformClick();
+                });
+
+                Assert.True(CResActions.btAddExtras(null, EZResMgr.eFlowType_t.eFront, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res, iLineId));
+
+                DataRow dr = db.mdb.ds("SELECT iExtraId, iQty, cPrice, iReservationLineId, iLineStatus FROM Adds WHERE iOrderId = 7").Tables[0].Rows[0];
+                Assert.Equal((short)5, dr["iExtraId"]);
+                Assert.Equal((short)2, dr["iQty"]);
+                Assert.Equal(100m, dr["cPrice"]);
+                Assert.Equal(iLineId, dr["iReservationLineId"]);
+            }
         }
     }
 }

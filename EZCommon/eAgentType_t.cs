@@ -1,0 +1,9 @@
+namespace EZCommon
+{
+    /// <summary>The kind of agent of an order (Agents.iAgentType).</summary>
+    public enum eAgentType_t
+    {
+        Other = 0,
+        Corporate = 1
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Globalization;
+using EZBrain;
+using EZdb;
+using EZMisc;
+
+namespace EZResMgr
+{
+    public static class CMisc
+    {
+        /// <summary>
+        /// Works out again the paid marks of the order after a change: a line (Reservations.bPaid) is paid where what was paid on it
+        /// (tblResLines_Paid) covers its price and its extras; the order (Orders.bPaid) where its invoices (iInvoiceItemId) cover
+        /// the price of its active lines and extras.
+        /// </summary>
+        public static bool Upd_Paid_Marks(CMdb _mdb, CWebService _Service, short iInvoiceItemId, short iItemId, int iOrderId, eResPaidMark_WhatChanged_t eWhatChanged, int iReservationsLineId = 0)
+        {
+            try
+            {
+                string sItem = iItemId.ToString(), sOrder = iOrderId.ToString();
+                bool bOk = true;
+                if (eWhatChanged == eResPaidMark_WhatChanged_t.ResAddTrx && iReservationsLineId > 0)
+                {
+                    string sLine = iReservationsLineId.ToString();
+                    decimal cDue = EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT cPrice FROM Reservations WHERE iItemId = " + sItem + " AND iLineId = " + sLine))
+                        + EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cPrice * iQty) FROM Adds WHERE iItemId = " + sItem + " AND iReservationLineId = " + sLine + " AND iLineStatus = 1"));
+                    decimal cPaid = EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cPaid) FROM tblResLines_Paid WHERE iItemId = " + sItem + " AND iReservationLineId = " + sLine));
+                    bOk = _mdb.ExecuteSQL("UPDATE Reservations SET bPaid = " + (cPaid >= cDue ? "1" : "0") + " WHERE iItemId = " + sItem + " AND iLineId = " + sLine);
+                }
+                decimal cOrderDue = EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cPrice) FROM Reservations WHERE iItemId = " + sItem + " AND iOrderId = " + sOrder + " AND iLineType = 0 AND iLineStatus = 1"))
+                    + EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cPrice * iQty) FROM Adds WHERE iItemId = " + sItem + " AND iOrderId = " + sOrder + " AND iLineType = 0 AND iLineStatus = 1"));
+                decimal cInvoiced = EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cTotal) FROM InvoiceHeader WHERE iItemId = " + iInvoiceItemId.ToString() + " AND iResItemId = " + sItem + " AND iOrderId = " + sOrder));
+                return bOk && _mdb.ExecuteSQL("UPDATE Orders SET bPaid = " + (cInvoiced >= cOrderDue ? "1" : "0") + " WHERE iItemId = " + sItem + " AND iOrderId = " + sOrder + " AND iLineType = 0");
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("EZResMgr.CMisc.Upd_Paid_Marks", ex);
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using EZCommon;
+using EZdb;
+using EZMisc;
+
+namespace EZResMgr.Forms
+{
+    /// <summary>
+    /// The cash register: the extras of the property's price list (ItemExtrasPriceList, price level iPriceLevel) are taken with
+    /// a quantity; OK gives the lines in RetVal_ItemsList. A client who pays no VAT, or an order priced without VAT, is charged
+    /// the price less the VAT of the property (TaxSettings).
+    /// </summary>
+    public class CashRegister : Form
+    {
+        public bool bAddNewExtrasToExistingReservation_ClientNoVat;
+        public bool bAddNewExtrasToExistingReservation_PriceWithNoVat;
+        public eItemsType_t eItemsType;
+        public short iPriceLevel;
+        public List<CCashRegItem> RetVal_ItemsList = new List<CCashRegItem>();
+
+        private CMdb _mdb;
+        private short _iItemId;
+        private ListBox lstExtras = new ListBox();
+        private NumericUpDown numQty = new NumericUpDown();
+        private Button btAdd = new Button();
+        private ListBox lstTaken = new ListBox();
+        private Button btOK = new Button();
+
+        public CashRegister(CInfoToken _Token, short iItemId, CMdb a_mdb, eCashRegisterForm_t eForm)
+        {
+            _mdb = a_mdb;
+            _iItemId = iItemId;
+            Text = _Token.Dictionary.Translate("Extras");
+            ClientSize = new Size(520, 330);
+            lstExtras.Name = "lstExtras";
+            lstExtras.SetBounds(5, 5, 250, 285);
+            numQty.Name = "numQty";
+            numQty.SetBounds(260, 5, 60, 24);
+            numQty.Minimum = 1;
+            numQty.Maximum = 999;
+            btAdd.Name = "btAdd";
+            btAdd.Text = _Token.Dictionary.Translate("Add");
+            btAdd.SetBounds(325, 5, 80, 26);
+            btAdd.Click += btAdd_Click;
+            lstTaken.Name = "lstTaken";
+            lstTaken.SetBounds(260, 35, 255, 255);
+            btOK.Name = "btOK";
+            btOK.Text = _Token.Dictionary.Translate("OK");
+            btOK.SetBounds(5, 295, 100, 28);
+            btOK.Click += delegate { DialogResult = DialogResult.OK; };
+            Controls.AddRange(new Control[] { lstExtras, numQty, btAdd, lstTaken, btOK });
+            Load += delegate { FillExtras(); };
+        }
+
+        private void FillExtras()
+        {
+            decimal cVatPercent = (bAddNewExtrasToExistingReservation_ClientNoVat || bAddNewExtrasToExistingReservation_PriceWithNoVat)
+                ? EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT cVatPercent FROM TaxSettings WHERE iItemId = " + _iItemId.ToString() + " ORDER BY iLineId DESC")) : 0;
+            DataSet ds = _mdb.ds("SELECT iExtraId, sDesc, cPrice FROM ItemExtrasPriceList WHERE iItemId = " + _iItemId.ToString() +
+                " AND isnull(iPriceLevel, 0) = " + iPriceLevel.ToString() + " ORDER BY iExtraId");
+            for (int i = 0; ds != null && i < ds.Tables[0].Rows.Count; i++)
+            {
+                DataRow dr = ds.Tables[0].Rows[i];
+                CCashRegItem oItem = new CCashRegItem();
+                oItem.iExtraId = Convert.ToInt16(dr["iExtraId"]);
+                oItem.sDesc = dr["sDesc"].ToString();
+                oItem.cPrice = Math.Round(EZMisc.CMisc.ToDecimal(dr["cPrice"]) * 100 / (100 + cVatPercent), 2);
+                lstExtras.Items.Add(oItem);
+            }
+        }
+
+        private void btAdd_Click(object sender, EventArgs e)
+        {
+            CCashRegItem oExtra = lstExtras.SelectedItem as CCashRegItem;
+            if (oExtra == null)
+                return;
+            CCashRegItem oItem = new CCashRegItem();
+            oItem.iExtraId = oExtra.iExtraId;
+            oItem.sDesc = oExtra.sDesc;
+            oItem.cPrice = oExtra.cPrice;
+            oItem.iQty = (short)numQty.Value;
+            RetVal_ItemsList.Add(oItem);
+            lstTaken.Items.Add(oItem);
+        }
+    }
+}
