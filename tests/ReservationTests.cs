@@ -250,5 +250,27 @@ namespace MidaLia.Tests
                 Assert.Equal(iLineId, dr["iReservationLineId"]);
             }
         }
+        [Fact]
+        public void Balagan_InnerHTML_TranslatesATemplate_ButNotOneWrittenInTheLanguage()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO Dictionary (sKey, iLang, sValue) VALUES ('Arrivals', 1, 'Check-ins of the day')");
+                string sDir = db.sDataDir;
+                System.IO.File.WriteAllText(sDir + "Board.htm", "<h1>[[Arrivals]]</h1>");
+                System.IO.File.WriteAllText(sDir + "Board_1.htm", "<h1>[[Arrivals]]</h1>");
+
+                Assert.Equal("<h1>Check-ins of the day</h1>", CBalagan.InnerHTML(db.mdb, db.Token, "Board.htm", eLang_t.English, sDir));
+                Assert.Equal("<h1>[[Arrivals]]</h1>", CBalagan.InnerHTML(db.mdb, db.Token, "Board_1.htm", eLang_t.English, sDir));
+            }
+        }
+
+        [Fact]
+        public void Balagan_TranslateButtons_GivesTheButtonsCaptionsInHebrew()
+        {
+            string sHtml = "<input type='button' value='OK' id='btOK'><input type=\"text\" value=\"OK\">";
+            Assert.Equal("<input type='button' value=\"אישור\" id='btOK'><input type=\"text\" value=\"OK\">", CBalagan.TranslateButtons(sHtml, eLang_t.Heb));
+            Assert.Equal(sHtml, CBalagan.TranslateButtons(sHtml, eLang_t.English));
+        }
     }
 }
