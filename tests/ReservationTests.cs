@@ -42,14 +42,14 @@ namespace MidaLia.Tests
         }
 
         /// <summary>When a screen of type T opens (the program's own ShowDialog), does what a user would do on it.</summary>
-        private static void WhenShown<T>(Action<T> fnUser) where T : Form
+        private static void WhenShown<T>(Action<T> fnUser, string sName = null) where T : Form
         {
             Timer tm = new Timer();
             tm.Interval = 50;
             tm.Tick += delegate
             {
                 foreach (Form frm in Application.OpenForms)
-                    if (frm is T && frm.Visible)
+                    if (frm is T && frm.Visible && (sName == null || frm.Name == sName))
                     {
                         tm.Stop();
                         tm.Dispose();
@@ -75,6 +75,12 @@ namespace MidaLia.Tests
                         lst.SelectedItem = oLine;
                 Ctl<Button>(frm, "btOK").PerformClick();
             });
+        }
+
+        /// <summary>Takes the first button of the next message box (OK, Yes).</summary>
+        private static void AnswerFirst()
+        {
+            WhenShown<Form>(frm => Ctl<Button>(frm, "bt1").PerformClick(), "frmMsg");
         }
 
         private static DataTable Lines(CTestDb db, int iOrderId)
@@ -163,13 +169,51 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void BlockRoom_ToNoRoom_TakesTheLineOutOfItsRoom_WithItsCleanings()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 1, 3, 450);
+                new EZResMgr.CSchedCleaningLines(db.mdb).SchedAutoRoomCleanings(1, iLineId);
+                Assert.Equal(1, db.Count("Cleanings"));
+                PickRoom(0);
+                AnswerFirst();
+
+                Assert.True(BlockRoom(db, 7, 1, iLineId));
+
+                Assert.Equal((short)0, Lines(db, 7).Rows[0]["iRoomId"]);
+                Assert.Equal(0, db.Count("Cleanings"));
+            }
+        }
+
+        [Fact]
+        public void BlockRoom_OfADayUse_MovesItOnlyToARoomFreeThatDay()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 0, -1, 90);
+                Booking(db, 8, 102, -1, 0, 300);
+                PickRoom(102);
+                Assert.False(BlockRoom(db, 7, 1, iLineId));
+                Assert.Equal((short)101, Lines(db, 7).Rows[0]["iRoomId"]);
+
+                PickRoom(201);
+                Assert.True(BlockRoom(db, 7, 1, iLineId));
+                DataRow dr = Lines(db, 7).Rows[0];
+                Assert.Equal((short)201, dr["iRoomId"]);
+                Assert.Equal(dtToday, dr["dtStart"]);
+                Assert.Equal(dtToday.AddDays(-1), dr["dtEnd"]);
+            }
+        }
+
+        [Fact]
         public void CancelReservation_CancelsTheOrderWithItsReason_ButNotForAUserWhoMayNotCancel()
         {
             using (CTestDb db = Hotel())
             {
                 Booking(db, 7, 101, 1, 3, 450);
                 db.Token.eUserPermission = eUserPermission_t.NoCancel;
-                WhenShown<Form>(frm => Ctl<Button>(frm, "bt1").PerformClick());
+                AnswerFirst();
 
                 Assert.False(CResActions.btCancelReservation(db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
                 Assert.Equal(1, db.mdb.iResStatus(1, 7, eOrderLineType_t.Res));
@@ -217,7 +261,7 @@ namespace MidaLia.Tests
                 db.Exec("UPDATE Orders SET iFlag = 16 WHERE iOrderId = 7");
                 string sEvent = null;
                 db.Token.GeneralEvent.GeneralEvent_Event += (sDesc, sParam) => sEvent = sDesc;
-                WhenShown<Form>(frm => Ctl<Button>(frm, "bt1").PerformClick());
+                AnswerFirst();
 
                 Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
                 Assert.Null(sEvent);
