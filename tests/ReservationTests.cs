@@ -269,6 +269,33 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void CheckOut_WithAnOpenCoupon_TakesTheCouponIn_ThenOpensTheInvoiceOfTheOrder()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, -2, -1, 450);
+                Booking(db, 8, 102, -2, -1, 300);
+                db.Exec("UPDATE Reservations SET bCoupon = 1 WHERE iOrderId IN (7, 8)");
+                db.Token.iLicenseType = (int)eLicenseType_t.Bronze;
+                int iInvoiceOrderLine = 0;
+                WhenShown<CouponRecieving>(frm =>
+                {
+                    CheckedListBox lst = Ctl<CheckedListBox>(frm, "lstLines");
+                    Assert.Equal(1, lst.Items.Count);
+                    lst.SetItemChecked(0, true);
+                    Ctl<Button>(frm, "btOK").PerformClick();
+                    WhenShown<EZInvoice.frmInvoice>(frmInv => { iInvoiceOrderLine = frmInv.iReservationsLineId; frmInv.Close(); });
+                });
+
+                Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
+
+                Assert.Equal(-1, iInvoiceOrderLine);
+                Assert.Equal("True", db.mdb.ExecuteScaler("SELECT bCouponRecieved FROM Reservations WHERE iLineId = " + iLineId));
+                Assert.Equal("False", db.mdb.ExecuteScaler("SELECT bCouponRecieved FROM Reservations WHERE iOrderId = 8"));
+            }
+        }
+
+        [Fact]
         public void AddExtras_AddsTheCashRegisterLinesToTheReservationLine_NetOfVatForAClientWhoPaysNone()
         {
             using (CTestDb db = Hotel())

@@ -13,6 +13,7 @@ namespace EZResMgr.Forms
     {
         private CMdb _mdb;
         private string _sKey;
+        private string _sInsert;
         private TextBox txtRemark = new TextBox();
         private Button btOK = new Button();
 
@@ -34,8 +35,6 @@ namespace EZResMgr.Forms
             Load += delegate { Text = Name; };
             _sInsert = "INSERT INTO tblRemarks (iItemId, iRefType, iRefId, sRemark, dtRepl) VALUES (" + iItemId.ToString() + ", " + ((int)eRefType).ToString() + ", " + iRefId.ToString() + ", @sRemark, getdate())";
         }
-
-        private string _sInsert;
 
         private void btOK_Click(object sender, EventArgs e)
         {
