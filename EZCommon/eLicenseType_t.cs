@@ -4,7 +4,7 @@ namespace EZCommon
     [System.Flags]
     public enum eLicenseType_t
     {
-        Bronze = 0,
+        Bronze = 8192,
         Station1 = 1,
         Station2 = 2,
         vInvoice = 4, bInvoice = 4, Invoices = 4, eLicenseInvoice = 4,
