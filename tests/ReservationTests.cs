@@ -207,6 +207,29 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void BlockRoom_OnAClientStation_MovesTheLineThroughTheService_AndRefusesAHeldRoom()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 1, 3, 450);
+                Booking(db, 8, 201, 1, 3, 300);
+                db.Exec("UPDATE Reservations SET dtUpdate = getdate()");
+                EZdb.CWebService.lstResLines.Clear();
+                new EZdb.CReplicator(db.Token).Replicate();
+                db.Token.eAppMode = AppMode.Client;
+
+                PickRoom(102);
+                Assert.True(BlockRoom(db, 7, 1, iLineId));
+                Assert.Equal((short)102, Lines(db, 7).Rows[0]["iRoomId"]);
+
+                PickRoom(201);
+                AnswerFirst();
+                Assert.False(BlockRoom(db, 7, 1, iLineId));
+                Assert.Equal((short)102, Lines(db, 7).Rows[0]["iRoomId"]);
+            }
+        }
+
+        [Fact]
         public void CancelReservation_CancelsTheOrderWithItsReason_ButNotForAUserWhoMayNotCancel()
         {
             using (CTestDb db = Hotel())
