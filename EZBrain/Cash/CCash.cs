@@ -1,0 +1,36 @@
+using System;
+using EZCommon;
+using EZCommon.Cash_Interface;
+using EZdb;
+
+namespace EZBrain.Cash
+{
+    /// <summary>The cache of the tables (Token.Cash), read from the station's local database.</summary>
+    public class CCash : BCCash
+    {
+        private const string DAY_SPAN = "dtStart < '@dtEnd' AND dtEnd > '@dtStart'";
+
+        public CCash(CDBInterface DBInterface)
+        {
+            CMdb mdb = DBInterface.mdb;
+            Orders = Add(new CCash_Orders(mdb, "Orders", "dtStart < '@dtEnd' AND dateadd(d, iNights, dtStart) > '@dtStart'"));
+            Clients = Add(new CCash_Table<bxClientLight>(mdb, "Clients", "iClientId", "1 = 1"));
+            ResLines = Add(new CCash_Table<bxReservations>(mdb, "Reservations", "iLineId", "dtStart < '@dtEnd' AND dtEnd >= '@dtStart'"));
+            Adds = Add(new CCash_Table<bxAdds>(mdb, "Adds", "iLineId", "iLineId IN (SELECT iAddsLineId FROM Activities WHERE " + DAY_SPAN + ")"));
+            Activities = Add(new CCash_Table<bxActivities>(mdb, "Activities", "iLineId", DAY_SPAN));
+            ActivitiesTypes = Add(new CCash_Table<bxActivitiesTypes>(mdb, "ActivitiesTypes", "iActivityId", "1 = 1"));
+            ActvTreatTypes = Add(new CCash_Table<bxActvTreatTypes>(mdb, "ActvTreatTypes", "iTreatId", "1 = 1"));
+            ItemExtrasPriceList = Add(new CCash_Table<bxItemExtrasPriceList>(mdb, "ItemExtrasPriceList", "iExtraId", "1 = 1"));
+            ServiceWorkers = Add(new CCash_Table<bxServiceWorkers>(mdb, "ServiceWorkers", "iWorkerId", "1 = 1"));
+            SubItems = Add(new CCash_Table<bxSubItems>(mdb, "(SELECT iItemId, iSubItemId, sDesc AS sName FROM SubItems) SI", "iSubItemId", "1 = 1"));
+            tblSIRoomsNames = Add(new CCash_Table<bxtblSIRoomsNames>(mdb, "tblSIRoomsNames", "iRoomId", "1 = 1"));
+            WorkersScheduler = Add(new CCash_Table<bxWorkersScheduler>(mdb, "WorkersScheduler", "iLineId", DAY_SPAN));
+        }
+
+        private T Add<T>(T tbl) where T : BCCash_Table
+        {
+            lstCashTables.Add(tbl);
+            return tbl;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using EZCommon.Cash_Interface;
+
+namespace EZCommon
+{
+    /// <summary>
+    /// The cache of the tables that the boards read row by row (Token.Cash); EZBrain.Cash.CCash fills it from the local database.
+    /// </summary>
+    public class BCCash
+    {
+        public List<BCCash_Table> lstCashTables = new List<BCCash_Table>();
+
+        public CCash_Orders Orders;
+        public CCash_Table<bxClientLight> Clients;
+        public CCash_Table<bxReservations> ResLines;
+        public CCash_Table<bxAdds> Adds;
+        public CCash_Table<bxActivities> Activities;
+        public CCash_Table<bxActivitiesTypes> ActivitiesTypes;
+        public CCash_Table<bxActvTreatTypes> ActvTreatTypes;
+        public CCash_Table<bxItemExtrasPriceList> ItemExtrasPriceList;
+        public CCash_Table<bxServiceWorkers> ServiceWorkers;
+        public CCash_Table<bxSubItems> SubItems;
+        public CCash_Table<bxtblSIRoomsNames> tblSIRoomsNames;
+        public CCash_Table<bxWorkersScheduler> WorkersScheduler;
+    }
+}

@@ -1,0 +1,8 @@
+namespace EZCommon
+{
+    /// <summary>A table of the cache: where bTrustCash, the rows once read are kept and answered again; else each call reads the database.</summary>
+    public abstract class BCCash_Table
+    {
+        public bool bTrustCash;
+    }
+}
