@@ -1,11 +1,10 @@
 namespace EZCommon
 {
-    /// <summary>How the station works with the online service; the other names are those that parts of the program give to the same modes.</summary>
+    /// <summary>How this station works: on its own local database (Server) or as a client of the online service (Client).</summary>
     public enum AppMode
     {
-        OnLine = 1, Client = 1, eClientOnLine = 1,
-        OffLine = 2, eClientOffLine = 2,
-        Kiosk = 3,
-        WebApp = 4
+        Server = 0,
+        Client = 1,
+        WebApp = 2
     }
 }

@@ -19,16 +19,25 @@ namespace EZMisc
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
 
-        // the boards: the station's mode and properties, the head office (all properties at once), the language's direction, the tables' cache
-        public AppMode eAppMode = AppMode.OffLine;
+        // the station's mode, licence and user; the properties it serves; the program's events
+        public AppMode eAppMode = AppMode.Server;
+        public int iLicenseType;
+        public bool bSafeMode;
+        public DateTime dtLastRepl_LocalTime = CMisc.dt20000101();
+        public eUserPermission_t eUserPermission = eUserPermission_t.NoCancel;
+        public int iUserId;
+        public int iCurrUserId;
+        public List<CItem> lstItems = new List<CItem>();
+        public CGeneralEvent GeneralEvent = new CGeneralEvent();
+
+        // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
         public bool bHeadOffice;
         public bool bHeadOfficeStation;
         public short iLoginItemId;
         public eDir_t eLangDir = eDir_t.HR;
-        public List<CItem> lstItems = new List<CItem>();
         public BCCash Cash;
 
-        /// <summary>The station's property (item) of that number; null where the station has none.</summary>
+        /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
         public CItem GetItem(short iItemId)
         {
             return lstItems.Find(x => x.iItemId == iItemId);
