@@ -30,6 +30,13 @@ namespace EZMisc
         public List<CItem> lstItems = new List<CItem>();
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
 
+        // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
+        public bool bHeadOffice;
+        public bool bHeadOfficeStation;
+        public short iLoginItemId;
+        public eDir_t eLangDir = eDir_t.HR;
+        public BCCash Cash;
+
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
         public CItem GetItem(short iItemId)
         {
