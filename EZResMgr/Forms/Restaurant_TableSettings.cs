@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+using EZdb;
+using EZMisc;
+
+namespace EZResMgr.Forms
+{
+    /// <summary>The screen of the restaurant's tables; the caller opens it and reads nothing back.</summary>
+    public class Restaurant_TableSettings : Form
+    {
+        private CInfoToken _Token;
+        private CMdb _mdb;
+
+        public Restaurant_TableSettings(CInfoToken a_Token, CMdb a_mdb)
+        {
+            _Token = a_Token;
+            _mdb = a_mdb;
+            Text = _Token.Dictionary.Translate("Restaurant");
+        }
+    }
+}
