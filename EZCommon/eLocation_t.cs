@@ -1,0 +1,8 @@
+namespace EZCommon
+{
+    /// <summary>Where a station stands: the front desk.</summary>
+    public enum eLocation_t
+    {
+        eFront = 0
+    }
+}
