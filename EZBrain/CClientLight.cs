@@ -1,13 +1,56 @@
+using System;
+using System.Data;
+using EZdb;
+
 namespace EZBrain
 {
-    /// <summary>The few details of a client that lists and slips show.</summary>
+    /// <summary>The few details of a client that lists and slips show. Made with a property and its database,
+    /// setting iClientId reads that client's details from Clients.</summary>
     public class CClientLight
     {
-        public int iClientId;
+        private short _iParentItemId;
+        private CDBInterface _dbi;
+        private int _iClientId;
         public string sFullName = "";
         public string sID = "";
         public string sTel1 = "";
         public string sAddress = "";
         public bool bClientNoVat;
+
+        public CClientLight()
+        {
+        }
+
+        public CClientLight(short iParentItemId, CDBInterface dbi)
+        {
+            _iParentItemId = iParentItemId;
+            _dbi = dbi;
+        }
+
+        public int iClientId
+        {
+            get { return _iClientId; }
+            set
+            {
+                _iClientId = value;
+                if (_dbi != null)
+                    Load();
+            }
+        }
+
+        private void Load()
+        {
+            sFullName = sID = sTel1 = sAddress = "";
+            bClientNoVat = false;
+            DataSet ds = _dbi.mdb.ds("SELECT sFullName, sID, sTel1, sAddress, bNoVat FROM Clients WHERE iItemId = " + _iParentItemId.ToString() + " AND iClientId = " + _iClientId.ToString());
+            if (ds == null || ds.Tables[0].Rows.Count == 0)
+                return;
+            DataRow dr = ds.Tables[0].Rows[0];
+            sFullName = dr["sFullName"].ToString();
+            sID = dr["sID"].ToString();
+            sTel1 = dr["sTel1"].ToString();
+            sAddress = dr["sAddress"].ToString();
+            bClientNoVat = dr["bNoVat"] != DBNull.Value && Convert.ToBoolean(dr["bNoVat"]);
+        }
     }
 }

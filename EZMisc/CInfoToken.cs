@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using EZCommon;
 
 namespace EZMisc
@@ -17,5 +19,54 @@ namespace EZMisc
 
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
+
+        // the station and the properties it serves
+        public AppMode eAppMode = AppMode.Standalone;
+        public bool bHeadOffice;
+        public bool bHeadOfficeStation;
+        public short iItemBranchId;
+        public short iRealParentItemId;
+        public List<CItem> lstItems = new List<CItem>();
+        public EZdb.CCashRipo CashRipo;
+
+        /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
+        public CItem GetItem(short iItemId)
+        {
+            return lstItems.Find(x => x.iItemId == iItemId);
+        }
+
+        /// <summary>The station's own property.</summary>
+        public CItem Item
+        {
+            get { return GetItem(iItemId); }
+        }
+
+        public int iLang
+        {
+            get { return (int)eLang; }
+        }
+
+        // currencies: the country's, the rates of the others (by iCurrencyId), and Currencies (iCurrencyId, sShortDesc, sCurrencySymbol)
+        public short iCountryCurrency = 1;
+        public Array aExchangeRates = new decimal[] { 1, 1, 1, 1 };
+        public DataSet dsCurrency;
+
+        public string GetCurrencyShortDesc(short iCurrencyId)
+        {
+            return CurrencyField(iCurrencyId, "sShortDesc");
+        }
+
+        public string GetCurrencySymbol(short iCurrencyId)
+        {
+            return CurrencyField(iCurrencyId, "sCurrencySymbol");
+        }
+
+        private string CurrencyField(short iCurrencyId, string sCol)
+        {
+            if (dsCurrency == null || dsCurrency.Tables.Count == 0)
+                return "";
+            DataRow[] adr = dsCurrency.Tables[0].Select("iCurrencyId = " + iCurrencyId.ToString());
+            return adr.Length > 0 ? adr[0][sCol].ToString() : "";
+        }
     }
 }

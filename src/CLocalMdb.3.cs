@@ -5,7 +5,7 @@ using System.IO;
 using System.Collections.Generic;
 using EZCommon;
 using EZdb;
-using MidaLiaMessages;
+//using MidaLiaMessages;   // nothing of it is used
 using EZBrain;
 using EZMisc;
 using EZResMgr;
@@ -14,7 +14,7 @@ using MidaLia.MyClasses;
 
 namespace MidaLia
 {
-    static public class CLocalMdb
+    static public partial class CLocalMdb
     {
         static public bool LogExec(string sFileName, string sLine)
         {

@@ -15,7 +15,7 @@ using System.Xml;
 
 namespace MidaLia
 {
-    public static class CLocalMdb
+    public static partial class CLocalMdb
     {
 
 

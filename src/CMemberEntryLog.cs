@@ -4,7 +4,7 @@ using EZdb;
 using System.Windows.Forms;
 using System.Drawing.Printing;
 using EZInvoice;
-using EZdb.dsRoomRatesTableAdapters;
+//using EZdb.dsRoomRatesTableAdapters;   // nothing of it is used
 using EZMisc;
 using EZCommon;
 

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using EZCommon;
+using EZdb;
+using EZMisc;
+
+namespace EZBrain
+{
+    /// <summary>The extras of a property's price list (ItemExtrasPriceList), read from the database.</summary>
+    public class CExtrasList
+    {
+        private CDBInterface _dbi;
+        private short _iItemId;
+        public List<CExtra> lstExtras = new List<CExtra>();
+
+        public CExtrasList(CDBInterface a_dbi, short iItemId, short iParentItemId, eLang_t eLang)
+        {
+            _dbi = a_dbi;
+            _iItemId = iItemId;
+            LoadFromDB();
+        }
+
+        public bool LoadFromDB()
+        {
+            lstExtras.Clear();
+            DataSet ds = _dbi.mdb.ds("SELECT * FROM ItemExtrasPriceList WHERE iItemId = " + _iItemId.ToString() + " ORDER BY iExtraId");
+            if (ds == null)
+                return false;
+            foreach (DataRow dr in ds.Tables[0].Rows)
+                lstExtras.Add(new CExtra(_dbi, dr));
+            return true;
+        }
+
+        /// <summary>Reads the list again (the price list may have changed).</summary>
+        public void Refresh()
+        {
+            LoadFromDB();
+        }
+
+        /// <summary>The extra iExtraId; null where the list lacks it.</summary>
+        public CExtra GetExtraBy_iExtraId(int iExtraId)
+        {
+            return lstExtras.Find(x => x.iExtraId == iExtraId);
+        }
+    }
+}

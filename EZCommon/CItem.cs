@@ -1,0 +1,25 @@
+using System;
+using EZdb;
+
+namespace EZCommon
+{
+    /// <summary>A property (a line of Items) as CInfoToken.lstItems holds it.</summary>
+    public class CItem
+    {
+        public short iItemId;
+        public short iParentItemId;
+        public short iRealParentItemId;
+        public short iInvoiceItemId;
+        public short iCallCntrItemId;
+        public short iMailItemId;
+        public bool bForeignItem;
+        public bool bHeadOffice;
+        public string sName = "";
+
+        /// <summary>The number that the property's SMS show as the sender (Items.sSMSCallBack); "" where none is set.</summary>
+        public static string sGetCallBack(CDBInterface dbIO, short iItemId)
+        {
+            return dbIO.mdb.ExecuteScaler("SELECT sSMSCallBack FROM Items WHERE iItemId = " + iItemId.ToString()) ?? "";
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace EZInvoice
+{
+    public static class CData
+    {
+    }
+}

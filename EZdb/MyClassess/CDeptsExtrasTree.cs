@@ -1,0 +1,6 @@
+namespace EZdb.MyClassess
+{
+    public class CDeptsExtrasTree
+    {
+    }
+}

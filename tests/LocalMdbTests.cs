@@ -1,0 +1,53 @@
+using System;
+using System.Data;
+using EZCommon;
+using Xunit;
+
+namespace MidaLia.Tests
+{
+    public class LocalMdbTests
+    {
+        /// <summary>A property (1) with its own clients: the test's database.</summary>
+        private static CTestDb NewDb()
+        {
+            CTestDb db = new CTestDb();
+            db.Exec("INSERT INTO Items (iItemId, iParentItemId, sName) VALUES (1, 1, 'Hotel')");
+            db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iRealParentItemId = 1, iInvoiceItemId = 1, iMailItemId = 1 });
+            return db;
+        }
+
+        /// <summary>The ClientSMSList part that CGreetings sends for eMailType, with its placeholders filled as it fills them.</summary>
+        private static string GreetingQuery(CTestDb db, eMailType_t eMailType, DateTime dtDate, bool bMail, bool bSMS)
+        {
+            string sSQL = db.mdb.SQLQuery("ClientSMSList").Replace("@bHeadOffice", "0").Replace("@dtDate", dtDate.ToString("yyyy-MM-dd"))
+                .Replace("@iItemId", "1").Replace("@dtStartAct", dtDate.ToString("yyyy-MM-dd HH:mm"));
+            return sSQL.Split('~')[(int)eMailType + 1].Replace("@bUseMail", bMail ? "1" : "0").Replace("@bUseSMS", bSMS ? "1" : "0");
+        }
+
+        [Fact]
+        public void BirthdaySMSList_HoldsExactlyTodaysBirthdays_WithAMobileNumber_AndNotAgainOnceSent()
+        {
+            using (CTestDb db = NewDb())
+            {
+                DateTime dtToday = new DateTime(2026, 3, 5);
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, dtBirth, sTel1, sTel2) VALUES (1, 'Dana Levi', '1980-03-05', '03-5551234', '052-1234567')");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, dtBirth, sTel1) VALUES (1, 'Avi Cohen', '1975-03-06', '0541234567')");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, dtBirth, sTel1, bBlackList) VALUES (1, 'Rina Blocked', '1990-03-05', '0501234567', 1)");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, dtBirth, sTel1) VALUES (1, 'Moshe Land', '2000-03-05', '03-5550000')");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, dtBirth, sTel1) VALUES (2, 'Other Hotel', '1980-03-05', '0501111111')");
+
+                DataSet ds = CLocalMdb.dsGetClientsForGreetings(db.mdb, 1, eMailType_t.Birthday, GreetingQuery(db, eMailType_t.Birthday, dtToday, false, true), false, true);
+
+                DataRow[] adrSMS = ds.Tables[0].Select("bShowSMS = 1");
+                Assert.Equal(2, ds.Tables[0].Rows.Count);
+                Assert.Single(adrSMS);
+                Assert.Equal("Dana Levi", adrSMS[0]["sFullName"]);
+                Assert.Equal("052-1234567", adrSMS[0]["sTel"]);
+
+                Assert.True(CLocalMdb.bUpdateSMSSent(db.mdb, 1, ds.Tables[0].DefaultView, eMailType_t.Birthday));
+                ds = CLocalMdb.dsGetClientsForGreetings(db.mdb, 1, eMailType_t.Birthday, GreetingQuery(db, eMailType_t.Birthday, dtToday, false, true), false, true);
+                Assert.Equal(0, ds.Tables[0].Rows.Count);
+            }
+        }
+    }
+}
