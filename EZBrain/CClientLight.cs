@@ -4,12 +4,11 @@ using EZdb;
 
 namespace EZBrain
 {
-    /// <summary>The few details of a client that lists and slips show. Made with a property and its database,
-    /// setting iClientId reads that client's details from Clients.</summary>
+    /// <summary>The few details of a client that lists and slips show; setting iClientId reads them from Clients of the parent property.</summary>
     public class CClientLight
     {
         private short _iParentItemId;
-        private CDBInterface _dbi;
+        private CDBInterface _DB;
         private int _iClientId;
         public string sFullName = "";
         public string sID = "";
@@ -21,10 +20,10 @@ namespace EZBrain
         {
         }
 
-        public CClientLight(short iParentItemId, CDBInterface dbi)
+        public CClientLight(short iParentItemId, EZCommon.BCDBInterface DB)
         {
             _iParentItemId = iParentItemId;
-            _dbi = dbi;
+            _DB = DB as CDBInterface;
         }
 
         public int iClientId
@@ -33,7 +32,7 @@ namespace EZBrain
             set
             {
                 _iClientId = value;
-                if (_dbi != null)
+                if (_DB != null)
                     Load();
             }
         }
@@ -42,15 +41,22 @@ namespace EZBrain
         {
             sFullName = sID = sTel1 = sAddress = "";
             bClientNoVat = false;
-            DataSet ds = _dbi.mdb.ds("SELECT sFullName, sID, sTel1, sAddress, bNoVat FROM Clients WHERE iItemId = " + _iParentItemId.ToString() + " AND iClientId = " + _iClientId.ToString());
-            if (ds == null || ds.Tables[0].Rows.Count == 0)
-                return;
-            DataRow dr = ds.Tables[0].Rows[0];
-            sFullName = dr["sFullName"].ToString();
-            sID = dr["sID"].ToString();
-            sTel1 = dr["sTel1"].ToString();
-            sAddress = dr["sAddress"].ToString();
-            bClientNoVat = dr["bNoVat"] != DBNull.Value && Convert.ToBoolean(dr["bNoVat"]);
+            try
+            {
+                DataSet ds = _DB.mdb.ds("SELECT sFullName, sID, sTel1, sAddress, bNoVat FROM Clients WHERE iItemId = " + _iParentItemId.ToString() + " AND iClientId = " + _iClientId.ToString());
+                if (ds == null || ds.Tables[0].Rows.Count == 0)
+                    return;
+                DataRow dr = ds.Tables[0].Rows[0];
+                sFullName = dr["sFullName"].ToString();
+                sID = dr["sID"].ToString();
+                sTel1 = dr["sTel1"].ToString();
+                sAddress = dr["sAddress"].ToString();
+                bClientNoVat = dr["bNoVat"] != DBNull.Value && Convert.ToBoolean(dr["bNoVat"]);
+            }
+            catch (Exception ex)
+            {
+                EZMisc.CLogger.LogErr("CClientLight.Load", ex);
+            }
         }
     }
 }

@@ -1,9 +1,11 @@
 namespace EZCommon
 {
-    /// <summary>How this station works: on its own local database (Standalone/Local), or as a client (Kiosk) of the online service.</summary>
+    /// <summary>How this station works: on its own local database (Server, also named Standalone/Local) or as a client of the online service (Client, Web, Kiosk).</summary>
     public enum AppMode
     {
-        Standalone = 0, Local = 0,
-        Kiosk = 1
+        Server = 0, Standalone = 0, Local = 0,
+        Client = 1,
+        Web = 2,
+        Kiosk = 3
     }
 }

@@ -20,13 +20,20 @@ namespace EZMisc
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
 
-        // the station and the properties it serves
-        public AppMode eAppMode = AppMode.Standalone;
+        // the station's mode, licence and user; the properties it serves; the program's events
+        public AppMode eAppMode = AppMode.Server;
+        public int iLicenseType;
+        public bool bSafeMode;
+        public DateTime dtLastRepl_LocalTime = CMisc.dt20000101();
+        public eUserPermission_t eUserPermission = eUserPermission_t.NoCancel;
+        public int iUserId;
+        public int iCurrUserId;
+        public List<CItem> lstItems = new List<CItem>();
+        public CGeneralEvent GeneralEvent = new CGeneralEvent();
         public bool bHeadOffice;
         public bool bHeadOfficeStation;
         public short iItemBranchId;
         public short iRealParentItemId;
-        public List<CItem> lstItems = new List<CItem>();
         public EZdb.CCashRipo CashRipo;
 
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>

@@ -449,7 +449,7 @@ namespace MidaLia
             DataSet dsRptRevenueByInv = null;
             if (iAgentId == 0)
             {
-                dsRptRevenueByInv = CData.dsRptRevenueByInv(_Token, _mdb, _Token.bHeadOffice, _Token.Item.iInvoiceItemId, sRptName, dtStart, dtEnd, eIncludeCouponsAndMimushim_t.Or, bWithOrderInfo, _Token.iItemId);
+                dsRptRevenueByInv = EZInvoice.CData.dsRptRevenueByInv(_Token, _mdb, _Token.bHeadOffice, _Token.Item.iInvoiceItemId, sRptName, dtStart, dtEnd, eIncludeCouponsAndMimushim_t.Or, bWithOrderInfo, _Token.iItemId);
             }
 
             try
