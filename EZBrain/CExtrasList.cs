@@ -32,6 +32,17 @@ namespace EZBrain
             return true;
         }
 
+        /// <summary>Reads the one extra iExtraId of property iItemId into the list (the list of a property that lacked it).</summary>
+        public bool LoadFromDB(short iItemId, short iExtraId, eLang_t eLang)
+        {
+            DataSet ds = _dbi.mdb.ds("SELECT * FROM ItemExtrasPriceList WHERE iItemId = " + iItemId.ToString() + " AND iExtraId = " + iExtraId.ToString());
+            if (ds == null || ds.Tables[0].Rows.Count == 0)
+                return false;
+            lstExtras.RemoveAll(x => x.iExtraId == iExtraId);
+            lstExtras.Add(new CExtra(_dbi, ds.Tables[0].Rows[0]));
+            return true;
+        }
+
         /// <summary>Reads the list again (the price list may have changed).</summary>
         public void Refresh()
         {

@@ -39,5 +39,14 @@ namespace EZCommon
             }
             return true;
         }
+
+        /// <summary>The department iDeptId; an empty one where the list lacks it.</summary>
+        public CDept GetDept_ByDeptId(short iDeptId)
+        {
+            foreach (CDept oDept in lstDepts)
+                if (oDept.iDeptId == iDeptId)
+                    return oDept;
+            return new CDept();
+        }
     }
 }

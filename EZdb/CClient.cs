@@ -12,7 +12,8 @@ namespace EZdb
         public int iClientId;
         public string sFullName = "", sTitle = "", sID = "", sTel1 = "", sTel2 = "", sFax = "", sEmailAdd = "";
         public string sAddress = "", sAddress2 = "", sZipCode = "", sCarPlateNo = "", sRemark = "", sRemark2 = "", sHashClientId = "";
-        public short iLang, iStatus, iCountryId;
+        public short iLang, iCountryId;
+        public int iStatus;
         public int iFlag;
         public bool bActive = true, bBlackList, bNoNewsLetter, bNoVat, bVIP;
         public DateTime dtBirth, dtBirth2, dtMarriage, dtNoNewsLetter;
@@ -23,9 +24,9 @@ namespace EZdb
         }
 
         /// <summary>Reads client iClientId of property iItemId (or of its parent property, which keeps the clients); false where there is none.</summary>
-        public bool Fill(CDBInterface dbi, short a_iItemId, int a_iClientId)
+        public bool Fill(EZCommon.BCDBInterface dbi, short a_iItemId, int a_iClientId)
         {
-            DataSet ds = dbi.mdb.ds("SELECT * FROM Clients WHERE iClientId = " + a_iClientId.ToString() +
+            DataSet ds = ((CDBInterface)dbi).mdb.ds("SELECT * FROM Clients WHERE iClientId = " + a_iClientId.ToString() +
                 " AND iItemId IN (" + a_iItemId.ToString() + ", (SELECT iParentItemId FROM Items WHERE iItemId = " + a_iItemId.ToString() + "))");
             if (ds == null || ds.Tables[0].Rows.Count == 0)
                 return false;
@@ -36,7 +37,7 @@ namespace EZdb
             sTel1 = Str(dr, "sTel1"); sTel2 = Str(dr, "sTel2"); sFax = Str(dr, "sFax"); sEmailAdd = Str(dr, "sEmailAdd");
             sAddress = Str(dr, "sAddress"); sAddress2 = Str(dr, "sAddress2"); sZipCode = Str(dr, "sZipCode");
             sCarPlateNo = Str(dr, "sCarPlateNo"); sRemark = Str(dr, "sRemark"); sRemark2 = Str(dr, "sRemark2"); sHashClientId = Str(dr, "sHashClientId");
-            iLang = (short)Num(dr, "iLang"); iStatus = (short)Num(dr, "iStatus"); iCountryId = (short)Num(dr, "iCountryId"); iFlag = Num(dr, "iFlag");
+            iLang = (short)Num(dr, "iLang"); iStatus = Num(dr, "iStatus"); iCountryId = (short)Num(dr, "iCountryId"); iFlag = Num(dr, "iFlag");
             bActive = Num(dr, "bActive") != 0; bBlackList = Num(dr, "bBlackList") != 0; bNoNewsLetter = Num(dr, "bNoNewsLetter") != 0;
             bNoVat = Num(dr, "bNoVat") != 0; bVIP = Num(dr, "bVIP") != 0;
             dtBirth = Date(dr, "dtBirth"); dtBirth2 = Date(dr, "dtBirth2"); dtMarriage = Date(dr, "dtMarriage"); dtNoNewsLetter = Date(dr, "dtNoNewsLetter");

@@ -240,7 +240,7 @@ namespace MidaLia
 
                 xmlDeptRecordElement = xmlDoc.CreateElement("Dept");
                 xmlDataSet.AppendChild(xmlDeptRecordElement);
-                foreach(CStatLine sl in stat2.lstDataAsIs)
+                foreach(EZBrain.CStatLine sl in stat2.lstDataAsIs)
                 {
                     xmlRowElement = xmlDoc.CreateElement("Table");
                     xmlDeptRecordElement.AppendChild(xmlRowElement);

@@ -7,6 +7,7 @@ namespace MidaLia
             ALL = 0,
             Reservations = 1,
             CashRegistry = 2,
+            Both = ALL,
         };
 
         public enum eSendSmsEMailType_t

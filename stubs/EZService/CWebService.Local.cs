@@ -38,5 +38,65 @@ namespace EZdb
                 return iPK;
             }
         }
+    
+        /// <summary>The rows that the stations sent, by table: each an array of the call's values.</summary>
+        public static readonly Dictionary<string, List<object[]>> lstRows = new Dictionary<string, List<object[]>>();
+
+        private static int Store(string sTable, short iItemId, int iKey, params object[] aValues)
+        {
+            lock (_oStoreLock)
+            {
+                if (iKey <= 0)
+                    iKey = NextKey(sTable, iItemId);
+                if (!lstRows.ContainsKey(sTable))
+                    lstRows[sTable] = new List<object[]>();
+                List<object> lst = new List<object> { iItemId, iKey };
+                lst.AddRange(aValues);
+                lstRows[sTable].Add(lst.ToArray());
+                return iKey;
+            }
+        }
+
+        /// <summary>The address of the service; here the stand-in's own name.</summary>
+        public string HelloWorldServerPath()
+        {
+            return "EZService stand-in";
+        }
+
+        public int InsUpdClientStatusType(short iItemId, int iStatusId, string sDesc)
+        {
+            return Store("ClientStatusTypes", iItemId, iStatusId, sDesc);
+        }
+
+        /// <summary>Stores the client; its key (a new one where iClientId is 0).</summary>
+        public int InsUpdClientDetails(short iItemId, CClient oClient)
+        {
+            oClient.iClientId = Store("Clients", iItemId, oClient.iClientId, oClient);
+            return oClient.iClientId;
+        }
+
+        public bool InsUpdClientDetails(short iItemId, CClient[] aClients)
+        {
+            foreach (CClient oClient in aClients)
+                InsUpdClientDetails(iItemId, oClient);
+            return true;
+        }
+
+        public int InsUpdAgents(short iItemId, short iAgentId, short iAgentType, int iClientId, decimal cCommission, short iStatus)
+        {
+            return Store("Agents", iItemId, iAgentId, iAgentType, iClientId, cCommission, iStatus);
+        }
+
+        public int InsUpdCouponLines(short iItemId, int iCouponId, int iSeriesId, int iCouponInternalKey, string sCouponNo, short iStatus, int iClientId, int iGuestClientId,
+            DateTime dtValidEnd, DateTime dtCreated, int iCreatedBy)
+        {
+            return Store("CouponLines", iItemId, iCouponInternalKey, iCouponId, iSeriesId, sCouponNo, iStatus, iClientId, iGuestClientId, dtValidEnd, dtCreated, iCreatedBy);
+        }
+
+        /// <summary>Marks the line's paid state (sWhat says which mark); the line's id.</summary>
+        public int Res_Mark_Paid(short iItemId, string sWhat, int iOrderId, int iLineId, int[] aIds)
+        {
+            return Store("Res_Mark_Paid", iItemId, iLineId, sWhat, iOrderId, aIds);
+        }
     }
 }
