@@ -62,5 +62,172 @@ namespace EZdb
                 "ORDER BY R.iRoomId");
         }
         #endregion
+    
+        #region Clients and orders
+        /// <summary>The active clients of the parent property whose name, phone, ID or e-mail holds sLikeExpr (iClientId, sFullName, sTel1), by name.</summary>
+        public DataSet dsClientList(short iParentItemId, string sLikeExpr)
+        {
+            string sLike = "'%" + (sLikeExpr ?? "").Trim().Replace("'", "''").Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]") + "%'";
+            return ds("SELECT iClientId, sFullName, sTel1 FROM Clients WHERE iItemId = " + iParentItemId.ToString() + " AND isnull(bActive, 1) = 1 AND " +
+                "(sFullName LIKE " + sLike + " OR sTel1 LIKE " + sLike + " OR sTel2 LIKE " + sLike + " OR sID LIKE " + sLike + " OR sEmailAdd LIKE " + sLike + ") ORDER BY sFullName");
+        }
+
+        /// <summary>The client's language (Clients.iLang); 0 (Hebrew) where there is none.</summary>
+        public short iClientLang(short iItemId, int iClientId)
+        {
+            return (short)ExecuteIntScalar("SELECT iLang FROM Clients WHERE iClientId = " + iClientId.ToString() + " AND iItemId IN " + ClientsOf(iItemId));
+        }
+
+        /// <summary>The client's e-mail address; "" where there is none.</summary>
+        public string sEmailAdd(short iItemId, int iClientId)
+        {
+            return (ExecuteScaler("SELECT sEmailAdd FROM Clients WHERE iClientId = " + iClientId.ToString() + " AND iItemId IN " + ClientsOf(iItemId)) ?? "").Trim();
+        }
+
+        /// <summary>The property's own e-mail address (Items.sEmailAdd); "" where there is none.</summary>
+        public string sEmailAdd(short iItemId)
+        {
+            return (ExecuteScaler("SELECT sEmailAdd FROM Items WHERE iItemId = " + iItemId.ToString()) ?? "").Trim();
+        }
+
+        /// <summary>The e-mail address of the order's client.</summary>
+        public string sEmailAddByOrderId(short iItemId, int iOrderId, eOrderLineType_t eLineType)
+        {
+            return sEmailAdd(iItemId, ExecuteIntScalar("SELECT iClientId FROM Orders WHERE iItemId = " + iItemId.ToString() + " AND iOrderId = " + iOrderId.ToString() +
+                " AND iLineType = " + ((int)eLineType).ToString()));
+        }
+
+        /// <summary>The orders report: the orders (with their client's name, nights and rooms) of the property by their first night (or, ByCreationDate, their creation)
+        /// from dtStart to dtEnd, of one line type and status where those are not 0.</summary>
+        public DataSet dsOrdersRpt(bool bHeadOffice, short iItemId, short iItemBranchId, string sRptName, string sRptTitle, int iDateType, DateTime dtStart, DateTime dtEnd,
+            int iStatus, int iAgentId, int iClientId, RptOrders_ByWhat_e eByWhat, eOrderLineType_t eLineType, string sFilter, string sSort)
+        {
+            string sDate = eByWhat == RptOrders_ByWhat_e.ByCreationDate ? "O.dtCreated" : "O.dtStart";
+            return ds("SELECT O.iItemId, O.iOrderId, O.iLineType, O.iStatus, O.iClientId, isnull(C.sFullName, '') AS sFullName, O.dtCreated, O.dtStart, " +
+                "min(R.dtStart) AS dtArrival, dateadd(d, 1, max(R.dtEnd)) AS dtCheckOut, count(R.iLineId) AS iRooms, O.iCurrency, O.cPrice, O.bPaid " +
+                "FROM Orders O LEFT JOIN Reservations R ON R.iItemId = O.iItemId AND R.iOrderId = O.iOrderId AND R.iStatus = 1 " +
+                "LEFT JOIN SubItems SI ON SI.iItemId = R.iItemId AND SI.iSubItemId = R.iSubItemId " +
+                "LEFT JOIN Clients C ON C.iClientId = O.iClientId AND C.iItemId IN " + ClientsOf(iItemId) + " " +
+                "WHERE O.iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND " + sDate + " >= '" + dtStart.ToString("yyyy-MM-dd") + "' AND " + sDate + " < '" + dtEnd.Date.AddDays(1).ToString("yyyy-MM-dd") + "'" +
+                (eLineType != eOrderLineType_t.All ? " AND O.iLineType = " + ((int)eLineType).ToString() : "") +
+                (iStatus != 0 ? " AND O.iStatus = " + iStatus.ToString() : "") + (iAgentId != 0 ? " AND O.iAgentId = " + iAgentId.ToString() : "") +
+                (iClientId != 0 ? " AND O.iClientId = " + iClientId.ToString() : "") + (iItemBranchId > 0 ? " AND (SI.iItemBranchId IS NULL OR SI.iItemBranchId = " + iItemBranchId.ToString() + ")" : "") +
+                " GROUP BY O.iItemId, O.iOrderId, O.iLineType, O.iStatus, O.iClientId, C.sFullName, O.dtCreated, O.dtStart, O.iCurrency, O.cPrice, O.bPaid ORDER BY " + sDate + ", O.iOrderId");
+        }
+
+        /// <summary>How many reservation lines start after dtDate (those still to come, that a new database must receive).</summary>
+        public int FutureLocalReservationsCount(DateTime dtDate)
+        {
+            return ExecuteIntScalar("SELECT count(*) FROM Reservations WHERE iStatus = 1 AND dtStart > '" + dtDate.ToString("yyyy-MM-dd") + "'");
+        }
+        #endregion
+
+        #region Property
+        /// <summary>The property's city in that language (Items.iCityId, Cities); "" where there is none.</summary>
+        public string CityName(short iItemId, eLang_t eLang)
+        {
+            return ExecuteScaler("SELECT C.sDesc FROM Items I INNER JOIN Cities C ON C.iCityId = I.iCityId WHERE I.iItemId = " + iItemId.ToString() + " AND C.iLang = " + ((int)eLang).ToString()) ?? "";
+        }
+
+        public string ItemTels(short iItemId)
+        {
+            return ExecuteScaler("SELECT sTels FROM Items WHERE iItemId = " + iItemId.ToString()) ?? "";
+        }
+
+        public string sWebSite(short iItemId)
+        {
+            return ExecuteScaler("SELECT sWebSite FROM Items WHERE iItemId = " + iItemId.ToString()) ?? "";
+        }
+
+        /// <summary>The property's flags (Items.iFlag, bits).</summary>
+        public int iItemFlag(short iItemId)
+        {
+            return ExecuteIntScalar("SELECT iFlag FROM Items WHERE iItemId = " + iItemId.ToString());
+        }
+
+        /// <summary>The room type of the room; 0 where the room is unknown.</summary>
+        public int iSubItemId(short iItemId, short iRoomId)
+        {
+            return ExecuteIntScalar("SELECT iSubItemId FROM tblSIRoomsNames WHERE iItemId = " + iItemId.ToString() + " AND iRoomId = " + iRoomId.ToString());
+        }
+
+        /// <summary>The station's proxy, as its settings hold it (Params).</summary>
+        public void FillUpProxyDetails(ref CProxyDetails ProxyDetails)
+        {
+            ProxyDetails.sProxyAddress = GetParam("sProxyAddress") ?? "";
+            int iPort;
+            ProxyDetails.iProxyPort = int.TryParse(GetParam("iProxyPort"), out iPort) ? iPort : 0;
+            ProxyDetails.sProxyUsrName = GetParam("sProxyUsrName") ?? "";
+            ProxyDetails.sProxyPwd = GetParam("sProxyPwd") ?? "";
+        }
+        #endregion
+
+        #region Mails and system messages
+        /// <summary>Logs a mail that was sent (or failed) in MailsLog.</summary>
+        public bool LogMailSend(CInfoToken Token, short iItemId, int iOrderId, string sEmailTo, eMailType_t eMailType, int iClientId, eSendMailStatus_t eStatus, bool bCCOnly = false)
+        {
+            return ExecuteNonQuery("INSERT INTO MailsLog (iItemId, iOrderId, sEmailTo, iMailType, iClientId, iStatus, bCCOnly, iUserId, dtSend) VALUES (@iItemId, @iOrderId, @sEmailTo, @iMailType, @iClientId, @iStatus, @bCCOnly, @iUserId, @dtSend)",
+                new EzSqlParam(SqlDbType.SmallInt, iItemId, "@iItemId"), new EzSqlParam(SqlDbType.Int, iOrderId, "@iOrderId"),
+                new EzSqlParam(SqlDbType.NVarChar, sEmailTo ?? "", "@sEmailTo"), new EzSqlParam(SqlDbType.SmallInt, (int)eMailType, "@iMailType"),
+                new EzSqlParam(SqlDbType.Int, iClientId, "@iClientId"), new EzSqlParam(SqlDbType.SmallInt, (int)eStatus, "@iStatus"),
+                new EzSqlParam(SqlDbType.Bit, bCCOnly, "@bCCOnly"), new EzSqlParam(SqlDbType.Int, Token.iUserId, "@iUserId"),
+                new EzSqlParam(SqlDbType.DateTime, EZCommon.dt.Now(), "@dtSend"));
+        }
+
+        /// <summary>The first unread system message after iAfterId; 0 where there is none.</summary>
+        public int MinSysMessagesId(int iAfterId)
+        {
+            return ExecuteIntScalar("SELECT min(iSysMsgId) FROM SysMessages WHERE isnull(bRead, 0) = 0 AND iSysMsgId > " + iAfterId.ToString());
+        }
+
+        public string SysMsg(int iSysMsgId)
+        {
+            return ExecuteScaler("SELECT sMsg FROM SysMessages WHERE iSysMsgId = " + iSysMsgId.ToString()) ?? "";
+        }
+
+        public bool SetSysMsgRead(int iSysMsgId)
+        {
+            return ExecuteSQL("UPDATE SysMessages SET bRead = 1 WHERE iSysMsgId = " + iSysMsgId.ToString());
+        }
+
+        public bool SetSysMsg_dtLastShow(int iSysMsgId)
+        {
+            return ExecuteNonQuery("UPDATE SysMessages SET dtLastShow = @dt WHERE iSysMsgId = " + iSysMsgId.ToString(), new EzSqlParam(SqlDbType.DateTime, EZCommon.dt.Now(), "@dt"));
+        }
+        #endregion
+
+        #region Maintenance
+        /// <summary>True where the database file is sound.</summary>
+        public bool Verify()
+        {
+            try
+            {
+                return ExecuteScaler("PRAGMA integrity_check", true) == "ok";
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CMdb.Verify", ex);
+                return false;
+            }
+        }
+
+        /// <summary>Rebuilds the indexes, then verifies the file again.</summary>
+        public bool Repair()
+        {
+            return ExecuteSQL("REINDEX") && Verify();
+        }
+
+        /// <summary>Gives the free pages of the file back.</summary>
+        public bool Shrink()
+        {
+            return ExecuteSQL("VACUUM");
+        }
+
+        /// <summary>The periodic maintenance: empties the work tables and shrinks the file.</summary>
+        public bool RunMaint()
+        {
+            return ExecuteSQL("DELETE FROM tmpOpenArgs") && ExecuteSQL("DELETE FROM tmpPeriodVacancyList") && Shrink();
+        }
+        #endregion
     }
 }

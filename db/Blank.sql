@@ -155,6 +155,20 @@ ALTER TABLE InvoiceLines ADD COLUMN iQty int DEFAULT 1;
 ALTER TABLE InvoiceLines ADD COLUMN cVat money DEFAULT 0;
 ALTER TABLE InvoiceLines ADD COLUMN bCoupon bit DEFAULT 0;
 CREATE TABLE MemberEntriesLog (iItemId smallint, iPK int, iAddsLineId int, dtEntry datetime, bActive bit DEFAULT 1);
+ALTER TABLE Items ADD COLUMN sEmailAdd nvarchar(100);
+ALTER TABLE Items ADD COLUMN sTels nvarchar(100);
+ALTER TABLE Items ADD COLUMN sWebSite nvarchar(200);
+ALTER TABLE Items ADD COLUMN iFlag int DEFAULT 0;
+ALTER TABLE Items ADD COLUMN iCityId smallint DEFAULT 0;
+ALTER TABLE MailsLog ADD COLUMN iOrderId int DEFAULT 0;
+ALTER TABLE MailsLog ADD COLUMN iMailType smallint;
+ALTER TABLE MailsLog ADD COLUMN iClientId int DEFAULT 0;
+ALTER TABLE MailsLog ADD COLUMN iStatus smallint;
+ALTER TABLE MailsLog ADD COLUMN bCCOnly bit DEFAULT 0;
+ALTER TABLE MailsLog ADD COLUMN iUserId int DEFAULT 0;
+CREATE TABLE Cities (iCityId smallint, iLang smallint, sDesc nvarchar(100));
+CREATE TABLE SysMessages (iSysMsgId INTEGER PRIMARY KEY AUTOINCREMENT, sMsg ntext, bRead bit DEFAULT 0, dtCreated datetime, dtLastShow datetime);
+CREATE TABLE MarketingLines (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iClientId int, iStatus smallint DEFAULT 0, iNextStatus smallint DEFAULT 0, dtStatus datetime, sSummary ntext, iClerkId int DEFAULT 0, bClosed bit DEFAULT 0);
 CREATE TABLE Advertisers (iItemId smallint, iAdvertiserId int, sDesc nvarchar(100));
 
 -- 4: reports

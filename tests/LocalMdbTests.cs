@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Linq;
+using System.Xml;
 using EZCommon;
 using Xunit;
 
@@ -47,6 +49,64 @@ namespace MidaLia.Tests
                 Assert.True(CLocalMdb.bUpdateSMSSent(db.mdb, 1, ds.Tables[0].DefaultView, eMailType_t.Birthday));
                 ds = CLocalMdb.dsGetClientsForGreetings(db.mdb, 1, eMailType_t.Birthday, GreetingQuery(db, eMailType_t.Birthday, dtToday, false, true), false, true);
                 Assert.Equal(0, ds.Tables[0].Rows.Count);
+            }
+        }
+    
+        [Fact]
+        public void ClientList_ByPartOfAName_FindsThoseClientsOfTheProperty_ByName()
+        {
+            using (CTestDb db = NewDb())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, sTel1) VALUES (1, 'Dana Levinson', '050-1')");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, sTel1) VALUES (1, 'Avi Levi', '050-2')");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, sTel1) VALUES (1, 'Moshe Cohen', '050-3')");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, sTel1, bActive) VALUES (1, 'Old Levi', '050-4', 0)");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, sTel1) VALUES (2, 'Other Levi', '050-5')");
+
+                DataSet ds = db.mdb.dsClientList(1, "levi");
+
+                Assert.Equal(new[] { "Avi Levi", "Dana Levinson" }, ds.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sFullName"].ToString()).ToArray());
+                Assert.Equal(0, db.mdb.dsClientList(1, "50%").Tables[0].Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void VacancyMap_CountsTheBookedRoomsOfEachNightOfThePeriod()
+        {
+            using (CTestDb db = NewDb())
+            {
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 10, 'Double', 3)");
+                db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 101, '101'), (1, 10, 102, '102'), (1, 10, 103, '103')");
+                // dtEnd is the last night of a line
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd) VALUES (1, 1, 10, 101, '2026-03-01', '2026-03-03')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd) VALUES (1, 2, 10, 102, '2026-03-02', '2026-03-02')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iStatus) VALUES (1, 3, 10, 103, '2026-03-01', '2026-03-04', 2)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd) VALUES (1, 4, 10, 0, '2026-03-03', '2026-03-03')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd) VALUES (1, 5, 10, 103, '2026-02-20', '2026-02-28')");
+
+                CVacancyMap oMap = new CVacancyMap();
+                oMap.Init(db.mdb, 1, 0);
+                Assert.True(oMap.Fill(new DateTime(2026, 3, 1), new DateTime(2026, 3, 5)));
+                XmlDocument xml = new XmlDocument();
+                xml.LoadXml(oMap.sXML("Vacancy"));
+
+                Assert.Equal(new[] { "2", "1", "1", "3" }, xml.SelectNodes("//SubItem/Month/Day/iVacancy").Cast<XmlNode>().Select(x => x.InnerText).ToArray());
+            }
+        }
+
+        [Fact]
+        public void UnknownClient_GivesAnEmptyNameAndTheDefaultLanguage_AsTheReportsExpect()
+        {
+            using (CTestDb db = NewDb())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, iLang) VALUES (1, 'Dana Levi', 1)");
+                Assert.Equal("Dana Levi", db.mdb.sClientName(1, 1));
+                Assert.Equal((short)1, db.mdb.iClientLang(1, 1));
+
+                Assert.Equal("", db.mdb.sClientName(1, 999));
+                Assert.Equal("", db.mdb.sClientName(db.Token.GetItem(1), 999));
+                Assert.Equal((short)0, db.mdb.iClientLang(1, 999));
+                Assert.Equal("", db.mdb.sEmailAdd(1, 999));
             }
         }
     }
