@@ -37,7 +37,7 @@ namespace EZBrain
                 "isnull(O.iSalesSegment, 0) AS iSalesSegment, isnull(O.iAdvertiserId, 0) AS iAdvertiserId, isnull(O.iSelfCustFld_0, 0) AS iSelfCustFld_0, " +
                 "isnull(O.iSelfCustFld_1, 0) AS iSelfCustFld_1, isnull(O.iSelfCustFld_2, 0) AS iSelfCustFld_2";
             string sSQL = "SELECT " + sOrderCols + ", D.iExtraId, isnull(R.iSubItemId, 0) AS iSubItemId, isnull(R.iRoomId, 0) AS iRoomId, isnull(R.iRoomStatus, 0) AS iRoomStatus, " +
-                "D.iQty, isnull(D.iQty_Childs, 0) AS iQty_Childs, D.iQty * D.cPrice AS cExtras, isnull(X.cCost, 0) AS cCost, isnull(X.iDeptId, 0) AS iDeptId, isnull(X.iSubDeptId, 0) AS iSubDeptId, " +
+                "D.iQty, isnull(D.iQty_Child, 0) AS iQty_Childs, D.iQty * D.cPrice AS cExtras, isnull(X.cCost, 0) AS cCost, isnull(X.iDeptId, 0) AS iDeptId, isnull(X.iSubDeptId, 0) AS iSubDeptId, " +
                 "isnull(DP.sDesc, '') AS sDeptDesc, isnull(D.sRemark, '') AS sAddsRemark, isnull(D.dtValue, O.dtStart) AS dtValue, isnull(D.dtValue, O.dtStart) AS dtStart " +
                 "FROM Adds D INNER JOIN Orders O ON O.iItemId = D.iItemId AND O.iOrderId = D.iOrderId " +
                 "LEFT JOIN Reservations R ON R.iItemId = D.iItemId AND R.iLineId = D.iReservationLineId " +
