@@ -229,5 +229,100 @@ namespace EZdb
             return ExecuteSQL("DELETE FROM tmpOpenArgs") && ExecuteSQL("DELETE FROM tmpPeriodVacancyList") && Shrink();
         }
         #endregion
+    
+        #region Station
+        /// <summary>Reads the properties (Items) into Token.lstItems: each with its parent (itself where it has none), which also keeps its invoices and mails.</summary>
+        public bool RefreshTokenItemsList(CInfoToken Token)
+        {
+            DataSet dsItems = ds("SELECT iItemId, iParentItemId, sName FROM Items ORDER BY iItemId");
+            if (dsItems == null)
+                return false;
+            Token.lstItems.Clear();
+            foreach (DataRow dr in dsItems.Tables[0].Rows)
+            {
+                CItem oItem = new CItem();
+                oItem.iItemId = Convert.ToInt16(dr["iItemId"]);
+                oItem.iParentItemId = dr["iParentItemId"] == DBNull.Value || Convert.ToInt16(dr["iParentItemId"]) == 0 ? oItem.iItemId : Convert.ToInt16(dr["iParentItemId"]);
+                oItem.iRealParentItemId = oItem.iParentItemId;
+                oItem.iInvoiceItemId = oItem.iParentItemId;
+                oItem.iMailItemId = oItem.iParentItemId;
+                oItem.sName = dr["sName"].ToString();
+                oItem.bHeadOffice = oItem.iParentItemId == oItem.iItemId;
+                Token.lstItems.Add(oItem);
+            }
+            return true;
+        }
+
+        /// <summary>True where the database holds no orphan: every reservation line and extra belongs to an order.</summary>
+        public bool CheckIntegrity_Fast(CInfoToken Token)
+        {
+            return ExecuteIntScalar("SELECT count(*) FROM Reservations R WHERE NOT EXISTS (SELECT 1 FROM Orders O WHERE O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId)") +
+                ExecuteIntScalar("SELECT count(*) FROM Adds A WHERE NOT EXISTS (SELECT 1 FROM Orders O WHERE O.iItemId = A.iItemId AND O.iOrderId = A.iOrderId)") == 0;
+        }
+
+        /// <summary>0 where the data are sound; 2 where there is an orphan line or two active lines hold the same room on the same night.</summary>
+        public int CheckIntegrity(CInfoToken Token)
+        {
+            if (!CheckIntegrity_Fast(Token))
+                return 2;
+            int iOverlaps = ExecuteIntScalar("SELECT count(*) FROM Reservations R1 INNER JOIN Reservations R2 ON R2.iItemId = R1.iItemId AND R2.iRoomId = R1.iRoomId AND R2.iLineId > R1.iLineId " +
+                "WHERE R1.iRoomId > 0 AND R1.iStatus = 1 AND R2.iStatus = 1 AND R1.iLineType = 0 AND R2.iLineType = 0 AND R2.dtStart <= R1.dtEnd AND R2.dtEnd >= R1.dtStart");
+            return iOverlaps > 0 ? 2 : 0;
+        }
+        #endregion
+
+        #region Greetings and notices
+        /// <summary>True where the property sends some greeting (Items.bGreet_n / bGreetSMS_n).</summary>
+        public bool HasGreetings(bool bHeadOffice, short iItemId, DateTime dtDate)
+        {
+            string sFlags = "";
+            for (int i = 0; i < 8; i++)
+                sFlags += (i > 0 ? " + " : "") + "isnull(bGreet_" + i.ToString() + ", 0) + isnull(bGreetSMS_" + i.ToString() + ", 0)";
+            return ExecuteIntScalar("SELECT count(*) FROM Items WHERE iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND " + sFlags + " > 0") > 0;
+        }
+
+        /// <summary>True where some greeting of some property is off.</summary>
+        public bool IsSomeGreetingFlagsOf()
+        {
+            string sOff = "";
+            for (int i = 0; i < 8; i++)
+                sOff += (i > 0 ? " OR " : "") + "isnull(bGreet_" + i.ToString() + ", 0) = 0";
+            return ExecuteIntScalar("SELECT count(*) FROM Items WHERE " + sOff) > 0;
+        }
+
+        /// <summary>Marks the free text mail as handled (sent or cancelled), so that it is not offered again.</summary>
+        public bool UpdFreeTextMailFlag(bool bDone)
+        {
+            return SetParam("bFreeTextMailDone", bDone.ToString());
+        }
+
+        /// <summary>The property's free text mail (ParamsLong): its subject, text, attached file and picture.</summary>
+        public void FreeTextMail(short iItemId, ref string sSubject, ref string sText, ref string sAttachFile, ref string sPicFile)
+        {
+            sSubject = GetParamLong(iItemId, "sFreeTextMail_Subject");
+            sText = GetParamLong(iItemId, "sFreeTextMail_Text");
+            sAttachFile = GetParamLong(iItemId, "sFreeTextMail_AttachFile");
+            sPicFile = GetParamLong(iItemId, "sFreeTextMail_PicFile");
+        }
+
+        private string JumpingNotices(bool bHeadOffice, short iItemId, DateTime dtNow)
+        {
+            return "FROM Notices N WHERE N.iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND isnull(N.bJumping, 0) = 1 AND datediff(d, N.dtDate, '" + dtNow.ToString("yyyy-MM-dd") +
+                "') = 0 AND N.sTime = '" + dtNow.ToString("HH:mm") + "'";
+        }
+
+        /// <summary>True where a notice pops up at dtNow's minute.</summary>
+        public bool bHasJumpingNotice(bool bHeadOffice, short iItemId, DateTime dtNow)
+        {
+            return ExecuteIntScalar("SELECT count(*) " + JumpingNotices(bHeadOffice, iItemId, dtNow)) > 0;
+        }
+
+        /// <summary>The notices that pop up at dtNow's minute (iItemId, iNoticeId, sTime, sText, iOrderId, iOrderType, iClientId).</summary>
+        public DataSet dsJumpingNotice(bool bHeadOffice, short iItemId, DateTime dtNow)
+        {
+            return ds("SELECT N.iItemId, N.iNoticeId, N.sTime, isnull(N.sNotice, '') AS sText, isnull(N.iOrderId, 0) AS iOrderId, isnull(N.iOrderType, 0) AS iOrderType, isnull(N.iClientId, 0) AS iClientId " +
+                JumpingNotices(bHeadOffice, iItemId, dtNow) + " ORDER BY N.iNoticeId");
+        }
+        #endregion
     }
 }

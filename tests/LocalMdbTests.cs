@@ -134,6 +134,27 @@ namespace MidaLia.Tests
             }
         }
 
+        [Fact]
+        public void CheckIntegrity_FindsARoomHeldTwiceOnANight_AndALineWithoutItsOrder()
+        {
+            using (CTestDb db = NewDb())
+            {
+                db.Exec("INSERT INTO Orders (iItemId, iClientId, dtStart) VALUES (1, 1, '2026-03-01'), (1, 2, '2026-03-03')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iRoomId, dtStart, dtEnd) VALUES (1, 1, 101, '2026-03-01', '2026-03-02')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iRoomId, dtStart, dtEnd) VALUES (1, 2, 101, '2026-03-03', '2026-03-04')");
+                Assert.Equal(0, db.mdb.CheckIntegrity(db.Token));
+
+                db.Exec("UPDATE Reservations SET dtStart = '2026-03-02' WHERE iOrderId = 2");
+                Assert.Equal(2, db.mdb.CheckIntegrity(db.Token));
+                Assert.True(db.mdb.CheckIntegrity_Fast(db.Token));
+
+                db.Exec("UPDATE Reservations SET iRoomId = 102 WHERE iOrderId = 2");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iRoomId, dtStart, dtEnd) VALUES (1, 9, 103, '2026-03-01', '2026-03-02')");
+                Assert.False(db.mdb.CheckIntegrity_Fast(db.Token));
+                Assert.Equal(2, db.mdb.CheckIntegrity(db.Token));
+            }
+        }
+
         private static string[] Texts(XmlDocument xml, string sPath)
         {
             return xml.SelectNodes(sPath).Cast<XmlNode>().Select(x => x.InnerText).ToArray();
