@@ -155,6 +155,31 @@ namespace MidaLia.Tests
             }
         }
 
+        [Fact]
+        public void ExtrasList_SumsTheOrdersExtrasAndTheCashRegistersSales_WithTheirNames()
+        {
+            using (CTestDb db = NewDb())
+            {
+                db.Token.CashRipo = new EZdb.CCashRipo(db.Token, db.mdb, db.Token.eLang);
+                db.Exec("INSERT INTO ExtrasDepartments (iItemId, iDeptId, sDesc) VALUES (1, 1, 'Food')");
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, cPrice, sDesc, iDeptId, cCost) VALUES (1, 5, 30, 'Breakfast', 1, 10)");
+                db.Exec("INSERT INTO Orders (iItemId, iClientId, dtStart) VALUES (1, 1, '2026-03-05'), (1, 1, '2026-03-06')");
+                db.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty, cPrice, dtValue) VALUES (1, 1, 5, 2, 30, '2026-03-06'), (1, 2, 5, 1, 30, '2026-03-07'), (1, 2, 5, 4, 30, '2026-04-02')");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, dtDate, bCashReg) VALUES (1, 1, '2026-03-06', 1)");
+                db.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, cPrice, iRefType, iItemInternalKey, iQty) VALUES (1, 1, 90, 2, 5, 3)");
+
+                DataSet ds = CLocalMdb.dsRptExtrasList_AllColumns(db.Token, db.mdb, CLocalMdb.eDataSource_t.Both, false, 1, "", "Extras", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1));
+
+                DataRow drOrders = ds.Tables[0].Select("Orders1_CashRegister2 = 1")[0], drCash = ds.Tables[0].Select("Orders1_CashRegister2 = 2")[0];
+                Assert.Equal(3, Convert.ToInt32(drOrders["iQty"]));
+                Assert.Equal(90m, Convert.ToDecimal(drOrders["cPrice"]));
+                Assert.Equal("Breakfast", drOrders["ExtraId"]);
+                Assert.Equal("Food", drOrders["DeptId"]);
+                Assert.Equal(3, Convert.ToInt32(drCash["iQty"]));
+                Assert.Equal("Breakfast", drCash["ExtraId"]);
+            }
+        }
+
         private static string[] Texts(XmlDocument xml, string sPath)
         {
             return xml.SelectNodes(sPath).Cast<XmlNode>().Select(x => x.InnerText).ToArray();

@@ -82,7 +82,7 @@ namespace MidaLia.Forms
                         "R;iSubItemId;80;1;Room type", "R;iRoomId;40;1;Room", "R;iBoardBase;30;1;Board", "R;sRemark;120;0;Remark" };
                     break;
                 case "RptExtrasList_Edt":
-                    asCols = new string[] { "A;dtValue;60;0;Date", "A;iExtraId;120;1;Extra", "A;iQty;30;0;Qty", "A;iQty_Childs;30;0;Children", "A;cPrice;60;0;Price", "A;cCost;60;0;Cost" };
+                    asCols = new string[] { "T;iExtraId;120;1;Extra", "T;iDeptId;80;1;Department", "T;iQty;30;0;Qty", "T;iQty_Childs;30;0;Children", "T;cPrice;60;0;Price", "T;cCost;60;0;Cost" };
                     break;
                 default:
                     asCols = new string[0];

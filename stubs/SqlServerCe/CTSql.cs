@@ -44,6 +44,7 @@ namespace System.Data.SqlServerCe
             string s = sb.ToString();
             s = Regex.Replace(s, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bisnull\s*\(", "ifnull(", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\blen\s*\(", "length(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\b(datediff|dateadd)\s*\(\s*(\w+)\s*,", "$1('$2',", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = RewriteConvert(s);
