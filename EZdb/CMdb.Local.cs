@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using EZCommon;
 using EZMisc;
 
@@ -322,6 +323,101 @@ namespace EZdb
         {
             return ds("SELECT N.iItemId, N.iNoticeId, N.sTime, isnull(N.sNotice, '') AS sText, isnull(N.iOrderId, 0) AS iOrderId, isnull(N.iOrderType, 0) AS iOrderType, isnull(N.iClientId, 0) AS iClientId " +
                 JumpingNotices(bHeadOffice, iItemId, dtNow) + " ORDER BY N.iNoticeId");
+        }
+        #endregion
+    
+        #region Orders found
+        /// <summary>The orders that a WHERE filter on Orders O finds, as the XML of the orders report (sRptName, sRptTitle, then a Table a line).</summary>
+        private string xmlOrders(string sRptName, string sRptTitle, string sWhere)
+        {
+            DataSet dsOrders = ds("SELECT O.iItemId, O.iOrderId, O.iLineType, O.iStatus, O.iClientId, isnull(C.sFullName, '') AS sFullName, O.dtCreated, " +
+                "min(R.dtStart) AS dtStart, dateadd(d, 1, max(R.dtEnd)) AS dtCheckOut, count(R.iLineId) AS iRooms, O.iCurrency, O.cPrice, isnull(O.sAgentOrderId, '') AS sAgentOrderId " +
+                "FROM Orders O LEFT JOIN Reservations R ON R.iItemId = O.iItemId AND R.iOrderId = O.iOrderId AND R.iLineType = O.iLineType AND R.iStatus = 1 " +
+                "LEFT JOIN Items I ON I.iItemId = O.iItemId " +
+                "LEFT JOIN Clients C ON C.iClientId = O.iClientId AND C.iItemId = CASE WHEN isnull(I.iParentItemId, 0) > 0 THEN I.iParentItemId ELSE O.iItemId END " +
+                "WHERE " + sWhere + " GROUP BY O.iItemId, O.iOrderId, O.iLineType, O.iStatus, O.iClientId, C.sFullName, O.dtCreated, O.iCurrency, O.cPrice, O.sAgentOrderId ORDER BY O.iItemId, O.iOrderId");
+            if (dsOrders == null)
+                return "";
+            return dsOrders.GetXml().Replace("<NewDataSet>", "<NewDataSet><sRptName>" + CStr.ParseXmlCompitible(sRptName) + "</sRptName><sRptTitle>" +
+                CStr.ParseXmlCompitible(sRptTitle) + "</sRptTitle>");
+        }
+
+        /// <summary>The order iOrderId of the property (of the properties under it at the head office), of one line type unless All.</summary>
+        public string xmlOrdersRpt(bool bHeadOffice, short iItemId, short iInvoiceItemId, string sRptName, string sRptTitle, int iOrderId, int iStatus, eOrderLineType_t eLineType)
+        {
+            return xmlOrders(sRptName, sRptTitle, "O.iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND O.iOrderId = " + iOrderId.ToString() +
+                (eLineType != eOrderLineType_t.All ? " AND O.iLineType = " + ((int)eLineType).ToString() : ""));
+        }
+
+        /// <summary>The orders whose lines a coupon with serial number sSerialNum paid (of coupon type iCouponType where it is not 0).</summary>
+        public string xmlOrdersRpt(bool bHeadOffice, short iItemId, string sRptName, string sRptTitle, short iCouponItemId, short iCouponType, string sSerialNum)
+        {
+            return xmlOrders(sRptName, sRptTitle, "O.iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND EXISTS (SELECT 1 FROM Reservations R2 INNER JOIN ResLinesLines RL ON RL.iItemId = R2.iItemId AND RL.iReservationLineId = R2.iLineId " +
+                "INNER JOIN CouponLines CL ON CL.iCouponInternalKey = RL.iCouponInvoiceId WHERE R2.iItemId = O.iItemId AND R2.iOrderId = O.iOrderId AND CL.sCouponNo = '" + (sSerialNum ?? "").Replace("'", "''") + "'" +
+                (iCouponType != 0 ? " AND CL.iSeriesId = " + iCouponType.ToString() : "") + ")");
+        }
+
+        /// <summary>The orders of the property whose price is cPrice.</summary>
+        public string xmlOrdersRpt(bool bHeadOffice, short iItemId, string sRptName, string sRptTitle, decimal cPrice)
+        {
+            return xmlOrders(sRptName, sRptTitle, "O.iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND O.cPrice = " + cPrice.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The orders that an agent (a booking channel) booked under its own order number sAgentOrderId.</summary>
+        public string xmlOrdersRpt_BysAgentOrderId(bool bHeadOffice, short iItemId, string sRptName, string sRptTitle, string sAgentOrderId)
+        {
+            return xmlOrders(sRptName, sRptTitle, "O.iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND O.sAgentOrderId = '" + (sAgentOrderId ?? "").Trim().Replace("'", "''") + "'");
+        }
+        #endregion
+
+        #region Mailing queue, screens, station
+        /// <summary>Takes the next mails of the property out of the queue (tmpMailingList): those of the first kind still waiting, at most 50
+        /// (sEmailAdd, sFullName, iEmailType, iLang, iEntityId); null where none waits.</summary>
+        public DataSet GetNextEmailDetailsBulk(short iItemId)
+        {
+            int iEmailType = ExecuteIntScalar("SELECT isnull(min(iEmailType), -1) FROM tmpMailingList WHERE iItemId = " + iItemId.ToString() + " AND isnull(bSend, 0) = 0");
+            if (iEmailType < 0)
+                return null;
+            string sWhere = "iItemId = " + iItemId.ToString() + " AND iEmailType = " + iEmailType.ToString() + " AND isnull(bSend, 0) = 0 AND iLineId IN " +
+                "(SELECT TOP 50 iLineId FROM tmpMailingList WHERE iItemId = " + iItemId.ToString() + " AND iEmailType = " + iEmailType.ToString() + " AND isnull(bSend, 0) = 0 ORDER BY iLineId)";
+            DataSet dsMails = ds("SELECT iLineId, sEmailAdd, sFullName, iEmailType, isnull(iLang, 0) AS iLang, iId AS iEntityId FROM tmpMailingList WHERE " + sWhere);
+            if (dsMails != null)
+                ExecuteSQL("UPDATE tmpMailingList SET bSend = 1 WHERE " + sWhere);
+            return dsMails;
+        }
+
+        /// <summary>The captions of the page's buttons (value="..." of an input of type button or submit) translated (Dictionary) in eLang, each looked up as sPrefix + caption.</summary>
+        public string TranslateSpecialButtons(string sPrefix, string sHtml, eLang_t eLang)
+        {
+            return Regex.Replace(sHtml ?? "", @"(<input\b[^>]*\btype\s*=\s*[""']?(?:button|submit)[^>]*\bvalue\s*=\s*"")([^""]*)("")", m =>
+                m.Groups[1].Value + Translate(sPrefix + m.Groups[2].Value, eLang) + m.Groups[3].Value, RegexOptions.IgnoreCase);
+        }
+
+        /// <summary>What the station tells the maker of its use: its property, database version, and how many clients, orders and lines it holds, with its last order.</summary>
+        public string Spy(short iItemId)
+        {
+            return "iItemId=" + iItemId.ToString() + ";iDBVer=" + (GetParam("iDBVer") ?? "") + ";iClients=" + ExecuteIntScalar("SELECT count(*) FROM Clients").ToString() +
+                ";iOrders=" + ExecuteIntScalar("SELECT count(*) FROM Orders").ToString() + ";iReservations=" + ExecuteIntScalar("SELECT count(*) FROM Reservations").ToString() +
+                ";dtLastOrder=" + (ExecuteScaler("SELECT max(dtCreated) FROM Orders") ?? "");
+        }
+
+        /// <summary>Copies the rooms' names (tblSIRoomsNames) into the room calendar's work table.</summary>
+        public bool Refresh_tmpTblSIRoomsNames()
+        {
+            return ExecuteSQL("DELETE FROM tmpTblSIRoomsNames") &&
+                ExecuteSQL("INSERT INTO tmpTblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) SELECT iItemId, iSubItemId, iRoomId, sRoomName FROM tblSIRoomsNames");
+        }
+
+        /// <summary>Puts back the settings that a blank database holds (after EmptyDB): the station's language, database version and the first invoice numbers.</summary>
+        public bool FillBlank()
+        {
+            bool bRes = true;
+            string[,] aDefaults = new string[,] { { "iDBVer", "30" }, { "iLang", "0" }, { "dtLastSysTblsRepl", "01/01/2000" },
+                { "FirstInvoiceType_0", "8001" }, { "FirstInvoiceType_1", "9001" }, { "FirstInvoiceType_2", "7001" }, { "FirstInvoiceType_3", "6001" } };
+            for (int i = 0; i < aDefaults.GetLength(0); i++)
+                if (string.IsNullOrEmpty(GetParam(aDefaults[i, 0])))
+                    bRes &= SetParam(aDefaults[i, 0], aDefaults[i, 1]);
+            return bRes;
         }
         #endregion
     }
