@@ -92,6 +92,33 @@ CREATE TABLE Holidays (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREME
 ALTER TABLE Orders ADD COLUMN iNights smallint DEFAULT 1;
 ALTER TABLE Orders ADD COLUMN iRoomStatus smallint DEFAULT 0;
 ALTER TABLE Clients ADD COLUMN bVIP bit DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN iIndex smallint DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN iActivityItemId smallint DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN iActivityId smallint DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN dtEnd datetime;
+ALTER TABLE Activities ADD COLUMN iQty smallint DEFAULT 1;
+ALTER TABLE Activities ADD COLUMN iRoomStatus smallint DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN iStatus smallint DEFAULT 1;
+ALTER TABLE Activities ADD COLUMN iTreatId int DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN iWorkerId smallint DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN sRemark ntext;
+ALTER TABLE Activities ADD COLUMN dtRepl datetime;
+ALTER TABLE ActivitiesTypes ADD COLUMN iActivityId smallint;
+ALTER TABLE ActivitiesTypes ADD COLUMN iDeptId smallint DEFAULT 0;
+ALTER TABLE ActivitiesTypes ADD COLUMN bActive bit DEFAULT 1;
+ALTER TABLE ActivitiesTypes ADD COLUMN iType smallint DEFAULT 0;
+ALTER TABLE ActivitiesTypes ADD COLUMN iQty smallint DEFAULT 1;
+ALTER TABLE ActivitiesTypes ADD COLUMN iSort smallint DEFAULT 0;
+ALTER TABLE ActivitiesJoinExtras ADD COLUMN iActivityItemId smallint;
+ALTER TABLE ActivitiesJoinExtras ADD COLUMN iActivityId smallint;
+ALTER TABLE ActivitiesJoinExtras ADD COLUMN iExtraItemId smallint;
+ALTER TABLE ActivitiesJoinExtras ADD COLUMN bStatus bit DEFAULT 1;
+ALTER TABLE ActvTreatTypes ADD COLUMN iTreatId int;
+ALTER TABLE ActvTreatTypes ADD COLUMN sColor nvarchar(20);
+ALTER TABLE Adds ADD COLUMN bPaid bit DEFAULT 0;
+ALTER TABLE Adds ADD COLUMN sRemark ntext;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN iExtraType smallint DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN iDeptId smallint DEFAULT 0;
 
 -- 6: reservations
 CREATE TABLE tblRemarks (iItemId smallint, iRefType smallint, iRefId int, sRemark ntext, dtRepl datetime);

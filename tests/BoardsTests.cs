@@ -15,6 +15,76 @@ namespace MidaLia.Tests
             return Row.Descendants("Hour").Where(h => (string)h.Element("bIsEmpty") == "0").ToArray();
         }
 
+        /// <summary>The station as CSettings sets it up: its property in lstItems and the tables' cache on its database.</summary>
+        private static void Station(CTestDb db)
+        {
+            db.Token.lstItems.Add(new EZCommon.CItem { iItemId = 1, iParentItemId = 1 });
+            db.Token.iLoginItemId = 1;
+            db.Token.Cash = new EZBrain.Cash.CCash(new EZdb.CDBInterface(db.mdb));
+        }
+
+        /// <summary>Two activities (massage: 2 places, with a worker; jacuzzi: 1 place), a worker, and Dana's order of a massage 12:00-14:00
+        /// with Rina and a jacuzzi 16:00-17:00 on D; a cancelled order's massage at 12:00.</summary>
+        private static void Activities(CTestDb db)
+        {
+            Station(db);
+            db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iSort, iType, iDeptId) VALUES (1, 1, 'Massage', 2, 1, 4, 3), (1, 2, 'Jacuzzi', 1, 2, 0, 3)");
+            db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName, sColor) VALUES (1, 5, 'Rina', 'blue'), (1, 6, 'Tal', 'green')");
+            db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, iNights) VALUES (1, 1, 1, 1, '2026-03-10', 1), (1, 2, 2, 0, '2026-03-10', 1)");
+            db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc) VALUES (1, 30, 'Spa')");
+            db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iExtraId, iQty, iLineStatus) VALUES (1, 1, 1, 30, 1, 1), (1, 2, 1, 30, 1, 1), (1, 3, 2, 30, 1, 1)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 0, 1, 1, '2026-03-10 12:00:00', '2026-03-10 14:00:00', 1, 5)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 2, 0, 1, 2, '2026-03-10 16:00:00', '2026-03-10 17:00:00', 1, 6)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 3, 0, 1, 1, '2026-03-10 12:00:00', '2026-03-10 13:00:00', 1, 6)");
+        }
+
+        private static XElement ActivitiesBoardXml(CTestDb db, DateTime dtDate)
+        {
+            CActivitiesBoard oBoard = new CActivitiesBoard(db.Token, db.mdb);
+            oBoard.dtDate = dtDate;
+            return XDocument.Parse(oBoard.sXml(-1, true, 27, false, 0, EZCommon.eActvBoardDisplay_t.Draft, false)).Root;
+        }
+
+        [Fact]
+        public void ActivitiesBoard_PlacesEachBookedActivityInItsRowAndHours_WithItsWorker()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Activities(db);
+                XElement[] aRows = ActivitiesBoardXml(db, D).Elements("Table").ToArray();
+
+                Assert.Equal(new[] { "Massage", "Jacuzzi" }, aRows.Select(r => (string)r.Element("sDesc")).ToArray());
+                XElement[] aMassage = aRows[0].Elements("QtyLine").ToArray();
+                Assert.Equal(2, aMassage.Length);
+                XElement[] aBooked = Booked(aMassage[0]);
+                Assert.Single(aBooked);
+                Assert.Equal("12", (string)aBooked[0].Element("iHour"));
+                Assert.Equal("2", (string)aBooked[0].Element("iColspan"));
+                Assert.Equal("1", (string)aBooked[0].Element("iOrderId"));
+                Assert.Equal("Dana Levi", (string)aBooked[0].Element("sClientName"));
+                Assert.Equal("blue", (string)aBooked[0].Element("sWorkerColor"));
+                Assert.Contains("Rina", (string)aBooked[0].Element("sTitle"));
+                Assert.Empty(Booked(aMassage[1]));
+                XElement[] aJacuzzi = Booked(aRows[1]);
+                Assert.Single(aJacuzzi);
+                Assert.Equal("16", (string)aJacuzzi[0].Element("iHour"));
+                Assert.Equal("1", (string)aJacuzzi[0].Element("iColspan"));
+            }
+        }
+
+        [Fact]
+        public void ActivitiesBoard_ForADayWithNoBookings_IsEmpty()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Activities(db);
+                XElement xRoot = ActivitiesBoardXml(db, D.AddDays(1));
+                Assert.Equal(2, xRoot.Elements("Table").Count());
+                Assert.Empty(xRoot.Elements("Table").SelectMany(Booked));
+            }
+        }
+
         private static void Rooms(CTestDb db)
         {
             db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sDesc) VALUES (1, 10, 'Suite')");
