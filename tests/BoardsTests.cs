@@ -29,7 +29,7 @@ namespace MidaLia.Tests
         {
             Station(db);
             db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iSort, iType, iDeptId) VALUES (1, 1, 'Massage', 2, 1, 4, 3), (1, 2, 'Jacuzzi', 1, 2, 0, 3)");
-            db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName, sColor) VALUES (1, 5, 'Rina', 'blue'), (1, 6, 'Tal', 'green')");
+            db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName, sColor, iWorkerType) VALUES (1, 5, 'Rina', 'blue', 1), (1, 6, 'Tal', 'green', 1)");
             db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen')");
             db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, iNights) VALUES (1, 1, 1, 1, '2026-03-10', 1), (1, 2, 2, 0, '2026-03-10', 1)");
             db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc) VALUES (1, 30, 'Spa')");
@@ -70,6 +70,35 @@ namespace MidaLia.Tests
                 Assert.Single(aJacuzzi);
                 Assert.Equal("16", (string)aJacuzzi[0].Element("iHour"));
                 Assert.Equal("1", (string)aJacuzzi[0].Element("iColspan"));
+            }
+        }
+
+        [Fact]
+        public void WorkersBoard_PlacesEachBookedActivityInItsWorkersRowAndHours_WithinTheirShifts()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Activities(db);
+                db.mdb.SetParam(1, "bUseWorkersScheduler", true.ToString());
+                db.Exec("INSERT INTO WorkersScheduler (iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd) VALUES (1, 1, 5, 1, '2026-03-10 10:00:00', '2026-03-10 15:00:00')");
+
+                CWorkersBoard oBoard = new CWorkersBoard(db.Token, db.mdb);
+                oBoard.dtDate = D;
+                XElement[] aRows = XDocument.Parse(oBoard.sXml(-1, false, 27, false)).Root.Elements("Table").ToArray();
+
+                Assert.Equal(new[] { "Rina", "Tal" }, aRows.Select(r => (string)r.Element("sName")).ToArray());
+                XElement[] aRina = aRows[0].Elements("Hour").Where(h => (string)h.Element("iItemId") != "0").ToArray();
+                Assert.Single(aRina);
+                Assert.Equal("12", (string)aRina[0].Element("iHour"));
+                Assert.Equal("2", (string)aRina[0].Element("iColspan"));
+                Assert.Equal("1", (string)aRina[0].Element("iOrderId"));
+                Assert.Equal("Massage", (string)aRina[0].Element("sActivityDesc"));
+                XElement[] aTal = aRows[1].Elements("Hour").Where(h => (string)h.Element("iItemId") != "0").ToArray();
+                Assert.Single(aTal);
+                Assert.Equal("16", (string)aTal[0].Element("iHour"));
+                // Rina works 10:00-15:00 (5 hours, the massage's 2 in one cell); Tal has no shift
+                Assert.Equal(new[] { "10", "11", "12", "14" }, aRows[0].Elements("Hour").Where(h => (string)h.Element("bNotInUse") == "0").Select(h => (string)h.Element("iHour")).ToArray());
+                Assert.Empty(aRows[1].Elements("Hour").Where(h => (string)h.Element("bNotInUse") == "0"));
             }
         }
 
@@ -160,7 +189,7 @@ namespace MidaLia.Tests
                 Assert.Equal(8, oLine.iLineId);
                 oLine.bActive = false;
                 Assert.True(oLine.InsUpd());
-                Assert.Equal(0, db.mdb.ExecuteIntScalar("SELECT bActive FROM WorkersScheduler WHERE iLineId = 8"));
+                Assert.Equal(1, db.mdb.ExecuteIntScalar("SELECT count(*) FROM WorkersScheduler WHERE iLineId = 8 AND bActive = 0"));
                 Assert.Equal(13, db.mdb.ExecuteIntScalar("SELECT datediff(hh, '2026-03-10', dtEnd) FROM WorkersScheduler WHERE iLineId = 8"));
             }
         }
