@@ -5,6 +5,7 @@ namespace EZCommon
     {
         Server = 0, Standalone = 0,
         Client = 1,
-        WebApp = 2
+        WebApp = 2,
+        MOBILE = 3
     }
 }

@@ -19,5 +19,10 @@ namespace EZdb
                 sName += (sName.Length > 0 ? "/" : "") + dsRes.Tables[0].Rows[i]["sDesc"].ToString();
             return sName;
         }
+        /// <summary>The client's full name (Clients of the parent property); "" where there is no such client.</summary>
+        public string sClientName(short iParentItemId, int iClientId)
+        {
+            return ExecuteScaler("SELECT sFullName FROM Clients WHERE iItemId = " + iParentItemId.ToString() + " AND iClientId = " + iClientId.ToString()) ?? "";
+        }
     }
 }

@@ -85,11 +85,14 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6
 
 -- 5: boards
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
-CREATE TABLE ServiceWorkers (iItemId smallint, iWorkerId smallint, sName nvarchar(100), sColor nvarchar(20), iWorkerType smallint DEFAULT 0, bActive bit DEFAULT 1, iSort smallint DEFAULT 0);
+CREATE TABLE ServiceWorkers (iItemId smallint, iWorkerId smallint, sName nvarchar(100), sColor nvarchar(20), iWorkerType smallint DEFAULT 0, iTreats int DEFAULT 0, bActive bit DEFAULT 1, iSort smallint DEFAULT 0);
 CREATE TABLE Currencies (iItemId smallint, iCurrencyId smallint, sShortDesc nvarchar(20), sCountryName nvarchar(100), sCurrencySymbol nvarchar(10), dtRepl datetime);
 CREATE TABLE PriceLevels_BetweenDates (iItemId smallint, iLineId int, iPriceLevel smallint, dtStart datetime, dtEnd datetime, bActive bit DEFAULT 1, dtRepl datetime);
 CREATE TABLE Holidays (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, sDesc nvarchar(100), dtStart datetime, dtEnd datetime, bHoliday bit DEFAULT 1, iPriceLevel smallint DEFAULT 0);
+CREATE TABLE tblTexts (iItemId smallint, iRefType smallint, iRefId int, sText ntext, dtRepl datetime);
 ALTER TABLE Orders ADD COLUMN iNights smallint DEFAULT 1;
+ALTER TABLE Orders ADD COLUMN sRemark ntext;
+ALTER TABLE Orders ADD COLUMN sPrivateRemark ntext;
 ALTER TABLE Orders ADD COLUMN iRoomStatus smallint DEFAULT 0;
 ALTER TABLE Clients ADD COLUMN bVIP bit DEFAULT 0;
 ALTER TABLE Activities ADD COLUMN iIndex smallint DEFAULT 0;
@@ -109,6 +112,7 @@ ALTER TABLE ActivitiesTypes ADD COLUMN bActive bit DEFAULT 1;
 ALTER TABLE ActivitiesTypes ADD COLUMN iType smallint DEFAULT 0;
 ALTER TABLE ActivitiesTypes ADD COLUMN iQty smallint DEFAULT 1;
 ALTER TABLE ActivitiesTypes ADD COLUMN iSort smallint DEFAULT 0;
+ALTER TABLE ActivitiesTypes ADD COLUMN iDuration smallint DEFAULT 0;
 ALTER TABLE ActivitiesJoinExtras ADD COLUMN iActivityItemId smallint;
 ALTER TABLE ActivitiesJoinExtras ADD COLUMN iActivityId smallint;
 ALTER TABLE ActivitiesJoinExtras ADD COLUMN iExtraItemId smallint;

@@ -98,7 +98,52 @@ namespace MidaLia.Tests
                 Assert.Equal("16", (string)aTal[0].Element("iHour"));
                 // Rina works 10:00-15:00 (5 hours, the massage's 2 in one cell); Tal has no shift
                 Assert.Equal(new[] { "10", "11", "12", "14" }, aRows[0].Elements("Hour").Where(h => (string)h.Element("bNotInUse") == "0").Select(h => (string)h.Element("iHour")).ToArray());
-                Assert.Empty(aRows[1].Elements("Hour").Where(h => (string)h.Element("bNotInUse") == "0"));
+                Assert.DoesNotContain(aRows[1].Elements("Hour"), h => (string)h.Element("bNotInUse") == "0");
+            }
+        }
+
+        private static string SqlTime(DateTime dtWhen)
+        {
+            return dtWhen.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void AirPortBoard_ListsTheActivitiesWaitingToStart_InUse_AndLateToReturn()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Station(db);
+                DateTime dtNow = DateTime.Now;
+                // jet skis 11, 12 and 13 of the pool activity 3; 11 and 12 were sent out (manual status in use) on lines 1 and 2
+                db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iType, iDuration) VALUES (1, 3, 'Jet ski', 3, 8, 30)");
+                db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName, iWorkerType, iTreats) VALUES (1, 11, 'Ski 1', 9, 3), (1, 12, 'Ski 2', 9, 3), (1, 13, 'Ski 3', 9, 3)");
+                db.mdb.SetParamLong(1, "sResourcesPool", "3#11;1;0;2;1;0~12;1;1;2;2;0~13;1;2;0;0;0");
+                db.Exec("INSERT INTO ActivitiesJoinExtras (iExtraItemId, iExtraId, iActivityItemId, iActivityId, bStatus) VALUES (1, 40, 1, 3, 1)");
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen'), (1, 3, 'Noa Bar')");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, iNights) VALUES (1, 1, 1, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1), (1, 2, 2, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1), (1, 3, 3, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1)");
+                db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iExtraId, iQty, iLineStatus) VALUES (1, 1, 1, 40, 1, 1), (1, 2, 2, 40, 1, 1), (1, 3, 3, 40, 2, 1)");
+                // Dana's ski runs till in 30 minutes; Avi's was due back a minute ago; Noa waits for 2
+                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 0, 1, 3, '" + SqlTime(dtNow.AddMinutes(-30)) + "', '" + SqlTime(dtNow.AddMinutes(30)) + "', 1, 11)");
+                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 2, 0, 1, 3, '" + SqlTime(dtNow.AddMinutes(-10)) + "', '" + SqlTime(dtNow.AddMinutes(-1)) + "', 1, 12)");
+
+                CActvAirPortBoard oBoard = new CActvAirPortBoard();
+                Assert.True(oBoard.Init(db.Token, db.mdb, 0));
+                Assert.True(oBoard.Fill(0, dtNow, 15, true));
+                XElement xActivity = XDocument.Parse(oBoard.GetXml(EZCommon.eDisplayMode_t.Normal, EZCommon.eActvBoard_List_Mode_t.BOTH)).Root.Element("Activity");
+
+                Assert.Equal("Jet ski", (string)xActivity.Element("sActivityDesc"));
+                XElement[] aWaiting = xActivity.Elements("TableNode").ToArray();
+                Assert.Equal(new[] { "3", "3" }, aWaiting.Select(x => (string)x.Element("iOrderId")).ToArray());
+                Assert.Equal("Noa Bar", (string)aWaiting[0].Element("sClientName"));
+                XElement[] aLate = xActivity.Element("LateToReturn").Elements("TableNode").ToArray();
+                Assert.Single(aLate);
+                Assert.Equal("2", (string)aLate[0].Element("iOrderId"));
+                Assert.Equal("Ski 2", (string)aLate[0].Element("sResourceDesc"));
+                Assert.Equal("Avi Cohen", (string)aLate[0].Element("sClientName"));
+                XElement[] aInUse = xActivity.Element("CurrInUse").Elements("TableNode").ToArray();
+                Assert.Equal(new[] { "Ski 2", "Ski 1" }, aInUse.Select(x => (string)x.Element("sResourceDesc")).ToArray());
+                Assert.Equal(new[] { "1", "0" }, aInUse.Select(x => (string)x.Element("bLate")).ToArray());
+                Assert.Equal(dtNow.AddMinutes(30).ToString("HH:mm"), (string)aInUse[1].Element("dtEstimateStart"));
             }
         }
 

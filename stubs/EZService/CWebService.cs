@@ -219,6 +219,34 @@ namespace EZdb
                 iLineId = Max("WorkersScheduler", "iLineId", iItemId) + 1;
             return Put("WorkersScheduler", 2, "iItemId,iLineId,iWorkerId,bActive,dtStart,dtEnd", iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd);
         }
+
+        /// <summary>A text of an entity (tblTexts), kept by iItemId, iRefType and iRefId.</summary>
+        public int InsUpdTblText(short iItemId, short iRefType, int iRefId, string sText)
+        {
+            return Put("tblTexts", 3, "iItemId,iRefType,iRefId,sText", iItemId, iRefType, iRefId, sText) > 0 ? 1 : 0;
+        }
+
+        /// <summary>The rows of sTblName that the store holds, changed since sdtStart; no table where it holds none.</summary>
+        public DataSet dstblRepl(string sTblName, string sdtStart, int iClientVer)
+        {
+            DataSet dsRes = new DataSet();
+            DateTime dtSince;
+            if (!DateTime.TryParse(sdtStart, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtSince))
+                dtSince = DateTime.MinValue;
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables[sTblName];
+                if (tbl != null)
+                {
+                    DataTable tblRes = tbl.Clone();
+                    foreach (DataRow dr in tbl.Rows)
+                        if ((DateTime)dr["dtRepl"] >= dtSince)
+                            tblRes.ImportRow(dr);
+                    dsRes.Tables.Add(tblRes);
+                }
+            }
+            return dsRes;
+        }
         #endregion
     }
 }

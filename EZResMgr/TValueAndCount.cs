@@ -1,9 +1,0 @@
-namespace EZResMgr
-{
-    /// <summary>A value and how many times it was met.</summary>
-    public class TValueAndCount
-    {
-        public int iValue;
-        public int iCount;
-    }
-}
