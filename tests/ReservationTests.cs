@@ -207,6 +207,29 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void BlockRoom_OnAClientStation_MovesTheLineThroughTheService_AndRefusesAHeldRoom()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 1, 3, 450);
+                Booking(db, 8, 201, 1, 3, 300);
+                db.Exec("UPDATE Reservations SET dtUpdate = getdate()");
+                EZdb.CWebService.lstResLines.Clear();
+                new EZdb.CReplicator(db.Token).Replicate();
+                db.Token.eAppMode = AppMode.Client;
+
+                PickRoom(102);
+                Assert.True(BlockRoom(db, 7, 1, iLineId));
+                Assert.Equal((short)102, Lines(db, 7).Rows[0]["iRoomId"]);
+
+                PickRoom(201);
+                AnswerFirst();
+                Assert.False(BlockRoom(db, 7, 1, iLineId));
+                Assert.Equal((short)102, Lines(db, 7).Rows[0]["iRoomId"]);
+            }
+        }
+
+        [Fact]
         public void CancelReservation_CancelsTheOrderWithItsReason_ButNotForAUserWhoMayNotCancel()
         {
             using (CTestDb db = Hotel())
@@ -265,6 +288,33 @@ namespace MidaLia.Tests
 
                 Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
                 Assert.Null(sEvent);
+            }
+        }
+
+        [Fact]
+        public void CheckOut_WithAnOpenCoupon_TakesTheCouponIn_ThenOpensTheInvoiceOfTheOrder()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, -2, -1, 450);
+                Booking(db, 8, 102, -2, -1, 300);
+                db.Exec("UPDATE Reservations SET bCoupon = 1 WHERE iOrderId IN (7, 8)");
+                db.Token.iLicenseType = (int)eLicenseType_t.Bronze;
+                int iInvoiceOrderLine = 0;
+                WhenShown<CouponRecieving>(frm =>
+                {
+                    CheckedListBox lst = Ctl<CheckedListBox>(frm, "lstLines");
+                    Assert.Equal(1, lst.Items.Count);
+                    lst.SetItemChecked(0, true);
+                    Ctl<Button>(frm, "btOK").PerformClick();
+                    WhenShown<EZInvoice.frmInvoice>(frmInv => { iInvoiceOrderLine = frmInv.iReservationsLineId; frmInv.Close(); });
+                });
+
+                Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
+
+                Assert.Equal(-1, iInvoiceOrderLine);
+                Assert.Equal("True", db.mdb.ExecuteScaler("SELECT bCouponRecieved FROM Reservations WHERE iLineId = " + iLineId));
+                Assert.Equal("False", db.mdb.ExecuteScaler("SELECT bCouponRecieved FROM Reservations WHERE iOrderId = 8"));
             }
         }
 
