@@ -14,6 +14,8 @@ namespace EZCommon
         public CCash_Table<bxClientLight> Clients;
         public CCash_Table<bxReservations> ResLines;
         public CCash_Table<bxAdds> Adds;
+        public CCash_AddsMnged AddsMnged;
+        public CCash_tblJoins tblJoins;
         public CCash_Table<bxActivities> Activities;
         public CCash_Table<bxActivitiesTypes> ActivitiesTypes;
         public CCash_Table<bxActvTreatTypes> ActvTreatTypes;

@@ -90,6 +90,7 @@ CREATE TABLE Currencies (iItemId smallint, iCurrencyId smallint, sShortDesc nvar
 CREATE TABLE PriceLevels_BetweenDates (iItemId smallint, iLineId int, iPriceLevel smallint, dtStart datetime, dtEnd datetime, bActive bit DEFAULT 1, dtRepl datetime);
 CREATE TABLE Holidays (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, sDesc nvarchar(100), dtStart datetime, dtEnd datetime, bHoliday bit DEFAULT 1, iPriceLevel smallint DEFAULT 0);
 CREATE TABLE tblTexts (iItemId smallint, iRefType smallint, iRefId int, sText ntext, dtRepl datetime);
+CREATE TABLE tblJoins (iItemId smallint, iJoinType smallint, iLeftId int, iRightId int, bActive bit DEFAULT 1, sText ntext, dtRepl datetime);
 ALTER TABLE Orders ADD COLUMN iNights smallint DEFAULT 1;
 ALTER TABLE Orders ADD COLUMN sRemark ntext;
 ALTER TABLE Orders ADD COLUMN sPrivateRemark ntext;
@@ -121,8 +122,11 @@ ALTER TABLE ActvTreatTypes ADD COLUMN iTreatId int;
 ALTER TABLE ActvTreatTypes ADD COLUMN sColor nvarchar(20);
 ALTER TABLE Adds ADD COLUMN bPaid bit DEFAULT 0;
 ALTER TABLE Adds ADD COLUMN sRemark ntext;
+ALTER TABLE Adds ADD COLUMN sTiming nvarchar(50);
 ALTER TABLE ItemExtrasPriceList ADD COLUMN iExtraType smallint DEFAULT 0;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN iDeptId smallint DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN iSubDeptId smallint DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN bTiming bit DEFAULT 0;
 
 -- 6: reservations
 CREATE TABLE tblRemarks (iItemId smallint, iRefType smallint, iRefId int, sRemark ntext, dtRepl datetime);

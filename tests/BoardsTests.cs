@@ -147,6 +147,54 @@ namespace MidaLia.Tests
             }
         }
 
+        /// <summary>Tickets of D: Dana's order has 2 pool entries and 3 sauna entries (both of department 1, at 10:00) and a massage for 2
+        /// in two sessions; a cancelled order has 4 pool entries.</summary>
+        private static void Attractions(CTestDb db)
+        {
+            Station(db);
+            db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, iExtraType, bTiming) VALUES (1, 50, 'Pool', 1, 1), (1, 51, 'Sauna', 1, 1), (1, 52, 'Massage', 3, 0)");
+            db.Exec("INSERT INTO ActivitiesJoinExtras (iExtraItemId, iExtraId, iActivityItemId, iActivityId, bStatus) VALUES (1, 52, 1, 1, 1)");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart) VALUES (1, 1, 1, 1, '2026-03-10'), (1, 2, 2, 0, '2026-03-10')");
+            db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iExtraId, iQty, iLineStatus, dtValue, sTiming) VALUES (1, 1, 1, 50, 2, 1, '2026-03-10', '10:00'), " +
+                "(1, 2, 1, 51, 3, 1, '2026-03-10', '10:00'), (1, 3, 2, 50, 4, 1, '2026-03-10', '10:00'), (1, 4, 1, 52, 2, 1, '2026-03-10', '')");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty) VALUES " +
+                "(1, 4, 0, 1, 1, '2026-03-10 10:00:00', '2026-03-10 11:00:00', 1), (1, 4, 1, 1, 1, '2026-03-10 11:00:00', '2026-03-10 12:00:00', 1)");
+        }
+
+        [Fact]
+        public void AttractionsBoard_CountsTheDaysPersonsOfEachOrder_ByDepartmentOrByItsLargestLine()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Attractions(db);
+                MidaLia.MyClasses.CAttravtionsBoard_InMemoryList oList = new MidaLia.MyClasses.CAttravtionsBoard_InMemoryList(db.Token, db.mdb, D);
+
+                System.Data.DataView dvCount = oList.dvOneDay(false, 1, D, 1, "", "", EZCommon.eAttrBoard_CalcPersonsToOrderBy_t.Count);
+                Assert.Equal(new[] { 1 }, dvCount.Cast<System.Data.DataRowView>().Select(r => (int)r["iOrderId"]).ToArray());
+                Assert.Equal((short)5, dvCount[0]["iQty"]);
+                System.Data.DataView dvMax = oList.dvOneDay(false, 1, D, 1, "", "", EZCommon.eAttrBoard_CalcPersonsToOrderBy_t.Max);
+                Assert.Equal((short)3, dvMax[0]["iQty"]);
+            }
+        }
+
+        [Fact]
+        public void AttractionsBoard_ListsTheDaysTicketsAndActivitySessions()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Attractions(db);
+                MidaLia.MyClasses.CAttravtionsBoard_InMemoryList oList = new MidaLia.MyClasses.CAttravtionsBoard_InMemoryList(db.Token, db.mdb, D);
+
+                System.Data.DataView dvExtras = oList.dvOneDay_ExtrasView(false, 1, D, -1, new System.Collections.Generic.Dictionary<short, short>());
+                Assert.Equal(new[] { "50:2", "51:3", "52:1:10", "52:1:11" }, dvExtras.Cast<System.Data.DataRowView>()
+                    .Select(r => r["iExtraId"] + ":" + r["iQty"] + ((int)r["iExtraId"] == 52 ? ":" + ((DateTime)r["dtStart"]).Hour : "")).ToArray());
+
+                Assert.True(oList.Fill(true));
+                System.Data.DataView dv = oList.dv(false, 1, D, D.AddDays(1), -1, "", "");
+                Assert.Equal(new[] { "1:0", "2:0", "4:0", "4:1" }, dv.Cast<System.Data.DataRowView>().Select(r => r["iAddsLineId"] + ":" + r["iIndex"]).OrderBy(x => x).ToArray());
+            }
+        }
+
         [Fact]
         public void ActivitiesBoard_ForADayWithNoBookings_IsEmpty()
         {

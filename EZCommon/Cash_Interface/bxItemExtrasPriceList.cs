@@ -10,5 +10,8 @@ namespace EZCommon.Cash_Interface
         public string sDesc = "";
         public short iExtraType;
         public short iDeptId;
+        public short iSubDeptId;
+        public bool bTiming;
+        public bool bIsJoinActivity;
     }
 }
