@@ -107,24 +107,29 @@ namespace MidaLia.Tests
             return dtWhen.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The pool activity 3 (jet skis 11, 12, 13; 11 and 12 sent out on lines 1 and 2): Dana's ski runs till in 30 minutes,
+        /// Avi's was due back a minute ago, Noa waits for 2.</summary>
+        private static void AirPort(CTestDb db, DateTime dtNow)
+        {
+            Station(db);
+            db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iType, iDuration) VALUES (1, 3, 'Jet ski', 3, 8, 30)");
+            db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName, iWorkerType, iTreats) VALUES (1, 11, 'Ski 1', 9, 3), (1, 12, 'Ski 2', 9, 3), (1, 13, 'Ski 3', 9, 3)");
+            db.mdb.SetParamLong(1, "sResourcesPool", "3#11;1;0;2;1;0~12;1;1;2;2;0~13;1;2;0;0;0");
+            db.Exec("INSERT INTO ActivitiesJoinExtras (iExtraItemId, iExtraId, iActivityItemId, iActivityId, bStatus) VALUES (1, 40, 1, 3, 1)");
+            db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen'), (1, 3, 'Noa Bar')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, iNights) VALUES (1, 1, 1, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1), (1, 2, 2, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1), (1, 3, 3, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1)");
+            db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iExtraId, iQty, iLineStatus) VALUES (1, 1, 1, 40, 1, 1), (1, 2, 2, 40, 1, 1), (1, 3, 3, 40, 2, 1)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 0, 1, 3, '" + SqlTime(dtNow.AddMinutes(-30)) + "', '" + SqlTime(dtNow.AddMinutes(30)) + "', 1, 11)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 2, 0, 1, 3, '" + SqlTime(dtNow.AddMinutes(-10)) + "', '" + SqlTime(dtNow.AddMinutes(-1)) + "', 1, 12)");
+        }
+
         [Fact]
         public void AirPortBoard_ListsTheActivitiesWaitingToStart_InUse_AndLateToReturn()
         {
             using (CTestDb db = new CTestDb())
             {
-                Station(db);
                 DateTime dtNow = DateTime.Now;
-                // jet skis 11, 12 and 13 of the pool activity 3; 11 and 12 were sent out (manual status in use) on lines 1 and 2
-                db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iType, iDuration) VALUES (1, 3, 'Jet ski', 3, 8, 30)");
-                db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName, iWorkerType, iTreats) VALUES (1, 11, 'Ski 1', 9, 3), (1, 12, 'Ski 2', 9, 3), (1, 13, 'Ski 3', 9, 3)");
-                db.mdb.SetParamLong(1, "sResourcesPool", "3#11;1;0;2;1;0~12;1;1;2;2;0~13;1;2;0;0;0");
-                db.Exec("INSERT INTO ActivitiesJoinExtras (iExtraItemId, iExtraId, iActivityItemId, iActivityId, bStatus) VALUES (1, 40, 1, 3, 1)");
-                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen'), (1, 3, 'Noa Bar')");
-                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, iNights) VALUES (1, 1, 1, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1), (1, 2, 2, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1), (1, 3, 3, 1, '" + dtNow.ToString("yyyy-MM-dd") + "', 1)");
-                db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iExtraId, iQty, iLineStatus) VALUES (1, 1, 1, 40, 1, 1), (1, 2, 2, 40, 1, 1), (1, 3, 3, 40, 2, 1)");
-                // Dana's ski runs till in 30 minutes; Avi's was due back a minute ago; Noa waits for 2
-                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 0, 1, 3, '" + SqlTime(dtNow.AddMinutes(-30)) + "', '" + SqlTime(dtNow.AddMinutes(30)) + "', 1, 11)");
-                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 2, 0, 1, 3, '" + SqlTime(dtNow.AddMinutes(-10)) + "', '" + SqlTime(dtNow.AddMinutes(-1)) + "', 1, 12)");
+                AirPort(db, dtNow);
 
                 CActvAirPortBoard oBoard = new CActvAirPortBoard();
                 Assert.True(oBoard.Init(db.Token, db.mdb, 0));
@@ -192,6 +197,27 @@ namespace MidaLia.Tests
                 Assert.True(oList.Fill(true));
                 System.Data.DataView dv = oList.dv(false, 1, D, D.AddDays(1), -1, "", "");
                 Assert.Equal(new[] { "1:0", "2:0", "4:0", "4:1" }, dv.Cast<System.Data.DataRowView>().Select(r => r["iAddsLineId"] + ":" + r["iIndex"]).OrderBy(x => x).ToArray());
+            }
+        }
+
+        [Fact]
+        public void AirPortBoardScreen_ShowsTheBoardThroughItsSheet_AndAReturnedResourceLeavesIt()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                AirPort(db, DateTime.Now);
+                using (MidaLia.Forms.ActvAirPortBoard frm = new MidaLia.Forms.ActvAirPortBoard(db.Token, db.mdb))
+                {
+                    XElement xBody = XDocument.Parse(frm.sHtml()).Root.Element("body");
+                    Assert.Equal(2, xBody.Descendants("tr").Count(tr => ((string)tr.Attribute("id") ?? "").StartsWith("Waiting_1_3_")));
+                    Assert.Contains("Avi Cohen", (string)xBody.Descendants("tr").Single(tr => (string)tr.Attribute("id") == "Late_12"));
+                    Assert.Equal("window.external.ReturnResource(3, 12)", (string)xBody.Descendants("tr").Single(tr => (string)tr.Attribute("id") == "InUse_12").Attribute("onclick"));
+
+                    frm.ReturnResource(3, 12);
+                    Assert.Contains("12;1;1;3;0;0", db.mdb.GetParamLong(1, "sResourcesPool"));
+                    xBody = XDocument.Parse(frm.sHtml()).Root.Element("body");
+                    Assert.DoesNotContain(xBody.Descendants("tr"), tr => (string)tr.Attribute("id") == "Late_12" || (string)tr.Attribute("id") == "InUse_12");
+                }
             }
         }
 
