@@ -222,6 +222,29 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ActivitiesBoard_ForAMonth_CountsEachDaysOrdersAndPersons_AndTheQuotations()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Activities(db);
+                db.Exec("INSERT INTO ActivitiesJoinExtras (iExtraItemId, iExtraId, iActivityItemId, iActivityId, bStatus) VALUES (1, 30, 1, 1, 1)");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iLineType, iClientId, iStatus, dtStart, iNights) VALUES (1, 7, 1, 2, 1, '2026-03-12', 1)");
+                db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iLineType, iExtraId, iQty, iLineStatus) VALUES (1, 9, 7, 1, 30, 3, 1)");
+
+                CActivitiesBoard oBoard = new CActivitiesBoard(db.Token, db.mdb);
+                oBoard.ePeriod = EZCommon.ePeriod_t.Month;
+                oBoard.dtDate = D;
+                XElement[] aDays = XDocument.Parse(oBoard.sXml(-1, true, 27, false, 0, EZCommon.eActvBoardDisplay_t.Draft, false)).Root
+                    .Elements("Week").Elements("Day").Where(d => (string)d.Element("bThisMonth") == "1").ToArray();
+
+                Assert.Equal(31, aDays.Length);
+                Func<int, string, string> Value = (iDay, sName) => (string)aDays[iDay - 1].Element(sName);
+                Assert.Equal(new[] { "1", "1", "0" }, new[] { Value(10, "iOrdersCount"), Value(10, "iPersons"), Value(10, "iOrdersCount_Q") });
+                Assert.Equal(new[] { "0", "1", "3" }, new[] { Value(12, "iOrdersCount"), Value(12, "iOrdersCount_Q"), Value(12, "iPersons_Q") });
+            }
+        }
+
+        [Fact]
         public void ActivitiesBoard_ForADayWithNoBookings_IsEmpty()
         {
             using (CTestDb db = new CTestDb())
