@@ -25,18 +25,18 @@ namespace MidaLia.Tests
 
         /// <summary>Two activities (massage: 2 places, with a worker; jacuzzi: 1 place), a worker, and Dana's order of a massage 12:00-14:00
         /// with Rina and a jacuzzi 16:00-17:00 on D; a cancelled order's massage at 12:00.</summary>
-        private static void Activities(CTestDb db)
+        private static void Activities(CTestDb db, DateTime dtDay)
         {
             Station(db);
             db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iSort, iType, iDeptId) VALUES (1, 1, 'Massage', 2, 1, 4, 3), (1, 2, 'Jacuzzi', 1, 2, 0, 3)");
             db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName, sColor, iWorkerType) VALUES (1, 5, 'Rina', 'blue', 1), (1, 6, 'Tal', 'green', 1)");
             db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen')");
-            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, iNights) VALUES (1, 1, 1, 1, '2026-03-10', 1), (1, 2, 2, 0, '2026-03-10', 1)");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, iNights) VALUES (1, 1, 1, 1, '" + dtDay.ToString("yyyy-MM-dd") + "', 1), (1, 2, 2, 0, '" + dtDay.ToString("yyyy-MM-dd") + "', 1)");
             db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc) VALUES (1, 30, 'Spa')");
             db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iExtraId, iQty, iLineStatus) VALUES (1, 1, 1, 30, 1, 1), (1, 2, 1, 30, 1, 1), (1, 3, 2, 30, 1, 1)");
-            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 0, 1, 1, '2026-03-10 12:00:00', '2026-03-10 14:00:00', 1, 5)");
-            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 2, 0, 1, 2, '2026-03-10 16:00:00', '2026-03-10 17:00:00', 1, 6)");
-            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 3, 0, 1, 1, '2026-03-10 12:00:00', '2026-03-10 13:00:00', 1, 6)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 0, 1, 1, '" + dtDay.ToString("yyyy-MM-dd") + " 12:00:00', '" + dtDay.ToString("yyyy-MM-dd") + " 14:00:00', 1, 5)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 2, 0, 1, 2, '" + dtDay.ToString("yyyy-MM-dd") + " 16:00:00', '" + dtDay.ToString("yyyy-MM-dd") + " 17:00:00', 1, 6)");
+            db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 3, 0, 1, 1, '" + dtDay.ToString("yyyy-MM-dd") + " 12:00:00', '" + dtDay.ToString("yyyy-MM-dd") + " 13:00:00', 1, 6)");
         }
 
         private static XElement ActivitiesBoardXml(CTestDb db, DateTime dtDate)
@@ -51,7 +51,7 @@ namespace MidaLia.Tests
         {
             using (CTestDb db = new CTestDb())
             {
-                Activities(db);
+                Activities(db, D);
                 XElement[] aRows = ActivitiesBoardXml(db, D).Elements("Table").ToArray();
 
                 Assert.Equal(new[] { "Massage", "Jacuzzi" }, aRows.Select(r => (string)r.Element("sDesc")).ToArray());
@@ -78,7 +78,7 @@ namespace MidaLia.Tests
         {
             using (CTestDb db = new CTestDb())
             {
-                Activities(db);
+                Activities(db, D);
                 db.mdb.SetParam(1, "bUseWorkersScheduler", true.ToString());
                 db.Exec("INSERT INTO WorkersScheduler (iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd) VALUES (1, 1, 5, 1, '2026-03-10 10:00:00', '2026-03-10 15:00:00')");
 
@@ -226,7 +226,7 @@ namespace MidaLia.Tests
         {
             using (CTestDb db = new CTestDb())
             {
-                Activities(db);
+                Activities(db, D);
                 db.Exec("INSERT INTO ActivitiesJoinExtras (iExtraItemId, iExtraId, iActivityItemId, iActivityId, bStatus) VALUES (1, 30, 1, 1, 1)");
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId, iLineType, iClientId, iStatus, dtStart, iNights) VALUES (1, 7, 1, 2, 1, '2026-03-12', 1)");
                 db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iLineType, iExtraId, iQty, iLineStatus) VALUES (1, 9, 7, 1, 30, 3, 1)");
@@ -245,11 +245,27 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ActivitiesBoard_OfAWebAppStation_ReadsTheDayFromTheCache()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                DateTime dtDay = DateTime.Today.AddDays(1);
+                Activities(db, dtDay);
+                db.Token.eAppMode = EZCommon.AppMode.WebApp;
+                db.mdb.SetParam(1, "dtLastRepl", DateTime.Now);
+                XElement[] aRows = ActivitiesBoardXml(db, dtDay).Elements("Table").ToArray();
+
+                Assert.Equal(new[] { "Massage 12 2 1 blue", "Jacuzzi 16 1 1 green" }, aRows.SelectMany(r => Booked(r).Select(h => (string)r.Element("sDesc") + " " +
+                    (string)h.Element("iHour") + " " + (string)h.Element("iColspan") + " " + (string)h.Element("iOrderId") + " " + (string)h.Element("sWorkerColor"))).ToArray());
+            }
+        }
+
+        [Fact]
         public void ActivitiesBoard_ForADayWithNoBookings_IsEmpty()
         {
             using (CTestDb db = new CTestDb())
             {
-                Activities(db);
+                Activities(db, D);
                 XElement xRoot = ActivitiesBoardXml(db, D.AddDays(1));
                 Assert.Equal(2, xRoot.Elements("Table").Count());
                 Assert.Empty(xRoot.Elements("Table").SelectMany(Booked));

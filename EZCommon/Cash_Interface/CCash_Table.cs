@@ -9,7 +9,8 @@ namespace EZCommon.Cash_Interface
 {
     /// <summary>
     /// A table of the cache: its rows (from sFrom, a table or a SELECT) as T, whose fields take the columns of their names.
-    /// Get(iItemId, iKey) is the row of that key (sKey), or null; Get(iItemId, dtDate) the rows of that day (sDayFilter, with @dtStart and @dtEnd).
+    /// Get(iItemId, iKey) is the row of that key (sKey), or an empty row (all zero) where there is none; Get(iItemId, dtDate) the rows of that day
+    /// (sDayFilter, with @dtStart and @dtEnd).
     /// </summary>
     public class CCash_Table<T> : BCCash_Table where T : new()
     {
@@ -35,7 +36,7 @@ namespace EZCommon.Cash_Interface
         public T Get(short iItemId, int iKey)
         {
             List<T> lst = Rows("iItemId = " + iItemId.ToString() + " AND " + _sKey + " = " + iKey.ToString());
-            return lst.Count > 0 ? lst[0] : default(T);
+            return lst.Count > 0 ? lst[0] : new T();
         }
 
         public List<T> Get(short iItemId, DateTime dtDate)
