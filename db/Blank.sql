@@ -127,6 +127,7 @@ ALTER TABLE ItemExtrasPriceList ADD COLUMN iExtraType smallint DEFAULT 0;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN iDeptId smallint DEFAULT 0;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN iSubDeptId smallint DEFAULT 0;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN bTiming bit DEFAULT 0;
+ALTER TABLE ExtrasDepartments ADD COLUMN iParentDeptId smallint DEFAULT -1;
 
 -- 6: reservations
 CREATE TABLE tblRemarks (iItemId smallint, iRefType smallint, iRefId int, sRemark ntext, dtRepl datetime);

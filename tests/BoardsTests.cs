@@ -261,6 +261,27 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ActivitiesBoard_DayHeader_NamesTheHoliday_TheTopDepartments_AndTheDaysRemark()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Station(db);
+                db.Exec("INSERT INTO Holidays (iItemId, sDesc, dtStart, dtEnd, bHoliday) VALUES (1, 'Purim', '2026-03-09', '2026-03-10', 1), (1, 'Pesach', '2026-04-01', '2026-04-08', 1)");
+                db.Exec("INSERT INTO ExtrasDepartments (iItemId, iDeptId, sDesc, iParentDeptId) VALUES (1, 3, 'Spa', -1), (1, 4, 'Massages', 3)");
+                db.Exec("INSERT INTO tblRemarks (iItemId, iRefType, iRefId, sRemark) VALUES (1, 5, 20260310, 'Pool closed' || char(10) || 'Bring towels')");
+
+                CActivitiesBoard oBoard = new CActivitiesBoard(db.Token, db.mdb);
+                oBoard.dtDate = D;
+                XElement xRoot = XDocument.Parse(oBoard.sXmlHeader(EZCommon.ePeriod_t.Day)).Root;
+
+                Assert.Equal("Purim", (string)xRoot.Element("sHoliday"));
+                Assert.Equal(new[] { "Spa" }, xRoot.Elements("Department").Select(d => (string)d.Element("sDesc")).ToArray());
+                Assert.Equal(new[] { "Pool closed", "Bring towels" }, xRoot.Elements("DayRemark").Select(d => (string)d.Element("Line")).ToArray());
+                Assert.Equal(10, xRoot.Elements("Hour").Count());
+            }
+        }
+
+        [Fact]
         public void ActivitiesBoard_ForADayWithNoBookings_IsEmpty()
         {
             using (CTestDb db = new CTestDb())
