@@ -94,6 +94,9 @@ CREATE TABLE tblJoins (iItemId smallint, iJoinType smallint, iLeftId int, iRight
 ALTER TABLE Orders ADD COLUMN iNights smallint DEFAULT 1;
 ALTER TABLE Orders ADD COLUMN sRemark ntext;
 ALTER TABLE Orders ADD COLUMN sPrivateRemark ntext;
+ALTER TABLE Orders ADD COLUMN iOTH_HU smallint DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iResMode smallint DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN dtRepl datetime;
 ALTER TABLE Orders ADD COLUMN iRoomStatus smallint DEFAULT 0;
 ALTER TABLE Clients ADD COLUMN bVIP bit DEFAULT 0;
 ALTER TABLE Activities ADD COLUMN iIndex smallint DEFAULT 0;

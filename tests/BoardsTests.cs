@@ -282,6 +282,27 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ActivitiesInMemoryList_LoadsTheActiveActivities_ThenTakesTheChangedOnes()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                DateTime dtDay = DateTime.Today;
+                Activities(db, dtDay);
+                db.Exec("UPDATE Activities SET dtRepl = '" + SqlTime(dtDay.AddDays(-1)) + "'");
+                CActivitiesBoard_InMemoryList oList = new CActivitiesBoard_InMemoryList(db.Token, db.mdb);
+                Func<string[]> Lines = () => oList.dv(false, 1, dtDay, dtDay.AddDays(1), -1, 0).Cast<System.Data.DataRowView>()
+                    .Select(r => r["sActivityDesc"] + " " + ((DateTime)r["dtStart"]).Hour + " " + r["sWorkerName"]).OrderBy(x => x).ToArray();
+
+                Assert.True(oList.Fill(true));
+                Assert.Equal(new[] { "Jacuzzi 16 Tal", "Massage 12 Rina" }, Lines());
+
+                db.Exec("UPDATE Activities SET dtStart = '" + SqlTime(dtDay.AddHours(17)) + "', dtEnd = '" + SqlTime(dtDay.AddHours(18)) + "', dtRepl = '" + SqlTime(DateTime.Now.AddMinutes(1)) + "' WHERE iAddsLineId = 2");
+                Assert.True(oList.Fill(true));
+                Assert.Equal(new[] { "Jacuzzi 17 Tal", "Massage 12 Rina" }, Lines());
+            }
+        }
+
+        [Fact]
         public void ActivitiesBoard_ForADayWithNoBookings_IsEmpty()
         {
             using (CTestDb db = new CTestDb())
