@@ -3,9 +3,11 @@ namespace EZCommon
     /// <summary>How this station works: on its own local database (Server) or as a client of the online service (Client).</summary>
     public enum AppMode
     {
-        Server = 0, Standalone = 0, Desktop = 0,
+        Server = 0,
         Client = 1,
         WebApp = 2,
-        MOBILE = 3
+        MOBILE = 3,
+        Standalone = 4,
+        Desktop = 5
     }
 }
