@@ -303,6 +303,23 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ActivitiesBoard_ListsTheOrderedActivitiesNotBookedYet()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                Activities(db, D);
+                db.Exec("INSERT INTO ActivitiesJoinExtras (iExtraItemId, iExtraId, iActivityItemId, iActivityId, bStatus) VALUES (1, 30, 1, 1, 1)");
+                db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iExtraId, iQty, iLineStatus) VALUES (1, 5, 1, 30, 2, 1), (1, 6, 2, 30, 1, 1)");
+                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty) VALUES (1, 5, 0, 1, 1, '2026-03-10 18:00:00', '2026-03-10 19:00:00', 1)");
+
+                XElement[] aNotBooked = ActivitiesBoardXml(db, D).Element("NewDataSet").Elements("Table").ToArray();
+
+                Assert.Equal(new[] { "5 2 1 Dana Levi Spa" }, aNotBooked.Select(t => (string)t.Element("iAddsLineId") + " " + (string)t.Element("iQty") + " " +
+                    (string)t.Element("iActivitiesQty") + " " + (string)t.Element("sClientName") + " " + (string)t.Element("sExtraDesc")).ToArray());
+            }
+        }
+
+        [Fact]
         public void ActivitiesBoard_ForADayWithNoBookings_IsEmpty()
         {
             using (CTestDb db = new CTestDb())
