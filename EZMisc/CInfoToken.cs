@@ -41,16 +41,16 @@ namespace EZMisc
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
 
+        /// <summary>The station's own property (iItemId) of lstItems.</summary>
+        public CItem Item
+        {
+            get { return GetItem(iItemId); }
+        }
+
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
         public CItem GetItem(short iItemId)
         {
             return lstItems.Find(x => x.iItemId == iItemId);
-        }
-
-        /// <summary>The station's own property.</summary>
-        public CItem Item
-        {
-            get { return GetItem(iItemId); }
         }
 
         public int iLang
