@@ -30,8 +30,8 @@ namespace EZCommon
             return _lstNames.TryGetValue(iDeptId, out sName) ? sName : "";
         }
 
-        /// <summary>True where iDeptId lies under iAncestorDeptId (at any depth).</summary>
-        public bool IsSonOf(int iDeptId, int iAncestorDeptId)
+        /// <summary>True where iDeptId lies under iAncestorDeptId (at any depth): the extras list keeps a department and those under it.</summary>
+        public bool IsSonOf(int iAncestorDeptId, int iDeptId)
         {
             int iParent;
             for (int i = 0; i < 100 && _lstParents.TryGetValue(iDeptId, out iParent) && iParent > 0; i++)
