@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlServerCe;
 using System.Text.RegularExpressions;
 using EZCommon;
 using EZMisc;
@@ -198,12 +199,19 @@ namespace EZdb
         #endregion
 
         #region Maintenance
+        /// <summary>The database file's maintenance (SQL Server Compact's engine).</summary>
+        private SqlCeEngine Engine()
+        {
+            return new SqlCeEngine("Data Source=" + LocalPath(_Token.sMdbPath));
+        }
+
         /// <summary>True where the database file is sound.</summary>
         public bool Verify()
         {
             try
             {
-                return ExecuteScaler("PRAGMA integrity_check", true) == "ok";
+                using (SqlCeEngine oEngine = Engine())
+                    return oEngine.Verify();
             }
             catch (Exception ex)
             {
@@ -212,16 +220,37 @@ namespace EZdb
             }
         }
 
-        /// <summary>Rebuilds the indexes, then verifies the file again.</summary>
+        /// <summary>Repairs the file, then verifies it again.</summary>
         public bool Repair()
         {
-            return ExecuteSQL("REINDEX") && Verify();
+            try
+            {
+                using (SqlCeEngine oEngine = Engine())
+                    oEngine.Repair(null, RepairOption.RecoverCorruptedRows);
+                return Verify();
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CMdb.Repair", ex);
+                return false;
+            }
         }
 
-        /// <summary>Gives the free pages of the file back.</summary>
+        /// <summary>Gives the file's free pages back.</summary>
         public bool Shrink()
         {
-            return ExecuteSQL("VACUUM");
+            try
+            {
+                Close();
+                using (SqlCeEngine oEngine = Engine())
+                    oEngine.Shrink();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CMdb.Shrink", ex);
+                return false;
+            }
         }
 
         /// <summary>The periodic maintenance: empties the work tables and shrinks the file.</summary>
