@@ -236,6 +236,23 @@ namespace EZdb
             }
         }
 
+        /// <summary>Brings a database file of an older SQL Server Compact version (one the program can't read, or the blank copied in) to version 4.</summary>
+        public bool Upgrade4()
+        {
+            try
+            {
+                Close();
+                using (SqlCeEngine oEngine = Engine())
+                    oEngine.Upgrade();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CMdb.Upgrade4", ex);
+                return false;
+            }
+        }
+
         /// <summary>Gives the file's free pages back.</summary>
         public bool Shrink()
         {

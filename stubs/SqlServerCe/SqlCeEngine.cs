@@ -1,5 +1,5 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeEngine (SQL Server Compact's file maintenance), which can't run here:
-// verifies, repairs and shrinks the SQLite file that stands in for the database. Only what EZdb.CMdb uses.
+// verifies, repairs, shrinks and upgrades the SQLite file that stands in for the database. Only what EZdb.CMdb uses.
 using System;
 using Mono.Data.Sqlite;
 
@@ -47,6 +47,13 @@ namespace System.Data.SqlServerCe
         public void Shrink()
         {
             Execute("VACUUM");
+        }
+
+        /// <summary>Brings a file of an older SQL Server Compact version to the current one. An SQLite file has one format:
+        /// this only opens it and reads its schema, and fails where the file is no database.</summary>
+        public void Upgrade()
+        {
+            Execute("PRAGMA schema_version");
         }
 
         public void Dispose()
