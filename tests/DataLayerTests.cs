@@ -72,6 +72,8 @@ namespace MidaLia.Tests
         [InlineData("SELECT TOP 1 sParam FROM Params ORDER BY sParam DESC", "iLang")]
         [InlineData("SELECT (SELECT TOP 1 sParam FROM Params ORDER BY sParam)", "dtLastSysTblsRepl")]
         [InlineData("SELECT count(*) FROM Params WHERE sValue = 'it''s TOP 5'", "0")]
+        [InlineData("SELECT P.sParam + ': ' + sValue FROM Params P WHERE P.sParam = 'iDBVer'", "iDBVer: 30")]
+        [InlineData("SELECT iItemId + 2 FROM Params WHERE sParam = 'iDBVer'", "2")]
         public void TSqlForms_GiveWhatSqlServerGives(string sSQL, string sExpected)
         {
             using (CTestDb db = new CTestDb())

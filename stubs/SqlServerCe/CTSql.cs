@@ -48,6 +48,7 @@ namespace System.Data.SqlServerCe
             s = Regex.Replace(s, @"\b(datediff|dateadd)\s*\(\s*(\w+)\s*,", "$1('$2',", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = RewriteConvert(s);
+            s = RewriteStringPlus(s);
             s = RewriteTop(s);
             return Regex.Replace(s, "\u0001(\\d+)\u0001", m => lstStrings[int.Parse(m.Groups[1].Value)]);
         }
@@ -88,6 +89,23 @@ namespace System.Data.SqlServerCe
                 else sNew = "CAST(" + lstArgs[1] + " AS TEXT)";
                 s = s.Substring(0, m.Index) + sNew + s.Substring(iEnd + 1);
             }
+            return s;
+        }
+
+        /// <summary>
+        /// T-SQL joins strings with +, SQLite with ||: a + beside a string literal or a text column (named s..., as the
+        /// program names them) joins strings.
+        /// </summary>
+        private static string RewriteStringPlus(string s)
+        {
+            const string sText = @"(?:\u0001\d+\u0001|\b(?:\w+\.)?s[A-Z]\w*\b(?!\s*\())";
+            string sPrev;
+            do
+            {
+                sPrev = s;
+                s = Regex.Replace(s, "(" + sText + @")\s*\+", "$1 ||");
+                s = Regex.Replace(s, @"\+(\s*" + sText + ")", "||$1");
+            } while (s != sPrev);
             return s;
         }
 
