@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using EZCommon;
 
 namespace EZMisc
@@ -17,5 +18,33 @@ namespace EZMisc
 
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
+
+        // the properties (items) that the station serves
+        public short iRealParentItemId;
+        public short iInvoiceItemId;
+        public short iLang;
+        public eDir_t eLangDir = eDir_t.eRight;
+        public List<CItem> lstItems = new List<CItem>();
+
+        /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
+        public CItem GetItem(short iItemId)
+        {
+            return lstItems.Find(x => x.iItemId == iItemId);
+        }
+
+        // the currencies (0 NIS, 1 USD, 2 EURO, 3 GBP): the country's own, the exchange rate of each to it, their symbols
+        public short iCountryCurrency = 0;
+        public Array aExchangeRates = new decimal[] { 1, 1, 1, 1 };
+        private string[] _asCurrencySymbol = new string[] { "\u20aa", "$", "\u20ac", "\u00a3" };
+
+        public string sCurrencySymbol
+        {
+            get { return GetCurrencySymbol(iCountryCurrency); }
+        }
+
+        public string GetCurrencySymbol(short iCurrency)
+        {
+            return iCurrency >= 0 && iCurrency < _asCurrencySymbol.Length ? _asCurrencySymbol[iCurrency] : "";
+        }
     }
 }

@@ -9,7 +9,7 @@ using EZBrain;
 
 namespace MidaLia
 {
-    public static class CStatRpts
+    public static partial class CStatRpts
     {
 
         public static string RptCheckInOutStay(bool bHeadOffice, CMdb mdb, Int16 iItemId, Int16 iItemBranchId, string sRptName, DateTime dtDate, eLang_t eLang)

@@ -8,7 +8,7 @@ using EZMisc;
 
 namespace MidaLia
 {
-    public static class CStatRpts
+    public static partial class CStatRpts
 	{
 		public static string RptOccStatus(bool bHeadOffice, CMdb mdb, short iItemId, string sRptName, DateTime a_dtStart, DateTime a_dtEnd, eLang_t eLang)
 		{

@@ -288,7 +288,7 @@ namespace MidaLia
             return "";
         }
 
-        public enum eGroupBy_t { PerRoom = 1, PerOrder };
+        public enum eGroupBy_t { PerRoom = 1, PerOrder, SubItem, eBySubItemId, Week, Month, WeekDay };
 
         public static void UpdOrdes_CalcColumns(
 CInfoToken _Token,

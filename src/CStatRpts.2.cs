@@ -265,7 +265,7 @@ namespace MidaLia
 
         //
         // This report shows for every sub item, the Lina and Adds for each one of the months of the year.
-        public static String xmlIncomeRptGroupBy(bool bHeadOffice, EZdb.CMdb mdb, Int16 iItemId, EZCommon.eGroupBy_t eGroupBy, String sRptName, DateTime dtStart, DateTime dtEnd, eLang_t eLang)
+        public static String xmlIncomeRptGroupBy(bool bHeadOffice, EZdb.CMdb mdb, Int16 iItemId, eGroupBy_t eGroupBy, String sRptName, DateTime dtStart, DateTime dtEnd, eLang_t eLang)
         {
             String s, sCommand;
             StringBuilder sb = new StringBuilder();

@@ -9,7 +9,7 @@ using EZInvoice;
 
 namespace MidaLia
 {
-    public static class CStatRpts
+    public static partial class CStatRpts
     {
         public static string xmlRptActivitiesByLines(bool bHeadOffice, CInfoToken _Token, CMdb mdb, short iItemId, string sRptName, DateTime dtStart, DateTime dtEnd, eLang_t eLang, int iClientId)
         {

@@ -1,0 +1,8 @@
+namespace EZCommon
+{
+    /// <summary>The kinds of tax document (InvoiceHeader.iInvoiceType).</summary>
+    public enum eInvoiceType_t
+    {
+        ServiceInvoice = 5
+    }
+}
