@@ -11,7 +11,7 @@ namespace EZResMgr
         /// <summary>
         /// Fills tmpIncomeDetailed, which the Income_Detailed queries read (T), with the income of each reservation line of the
         /// property in the period [dtStart, dtEnd): its room price (Lina) and its extras (Adds of the line), split into coupon orders
-        /// and the others, with and without VAT (a tourist's order has none), and in the order's currency where it is a foreign one.
+        /// and the others, with and without VAT (a tourist's order has none), in the country's currency and (ForiegnCurrency) in the order's.
         /// By the charge date (the default) a line counts for its nights in the period, pro rata; by the first night (ByDtStart,
         /// GroupByReservation, GroupByOrder_By_FirstNight_Date) a line counts wholly where its first night is in the period.
         /// </summary>
@@ -61,7 +61,7 @@ namespace EZResMgr
                     "cLina_CouponsOnly = CASE WHEN bCoupon = 1 THEN " + sLina.Replace("T.", "") + " ELSE 0 END, " +
                     "cExtras_NoCoupons = CASE WHEN bCoupon = 1 THEN 0 ELSE " + sExtras.Replace("T.", "") + " END, " +
                     "cExtras_CouponsOnly = CASE WHEN bCoupon = 1 THEN " + sExtras.Replace("T.", "") + " ELSE 0 END, " +
-                    "cLina_NoCoupons_ForiegnCurrency = CASE WHEN bCoupon = 1 OR iCurrency = " + _Token.iCountryCurrency.ToString() + " THEN 0 ELSE cLinePrice * " + sShare.Replace("T.", "") + " END")) return false;
+                    "cLina_NoCoupons_ForiegnCurrency = CASE WHEN bCoupon = 1 THEN 0 ELSE cLinePrice * " + sShare.Replace("T.", "") + " END")) return false;
                 if (!mdb.ExecuteSQL("UPDATE tmpIncomeDetailed SET cLina_NoCoupons_NoVat = cLina_NoCoupons / cVatFactor, cLina_CouponsOnly_NoVat = cLina_CouponsOnly / cVatFactor, " +
                     "cExtras_NoCoupons_NoVat = cExtras_NoCoupons / cVatFactor, cExtras_CouponsOnly_NoVat = cExtras_CouponsOnly / cVatFactor, " +
                     "cLina_NoCoupons_ForiegnCurrency_NoVat = cLina_NoCoupons_ForiegnCurrency / cVatFactor")) return false;

@@ -85,6 +85,9 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6
 CREATE TABLE tmpIncomeDetailed (iItemId smallint, iOrderId int, iReservationLineId int, iClientId int, iSalesSegment smallint, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, dtCreated datetime, iCurrency smallint, bCoupon bit, bTurist bit, cVatFactor money, cLocalRate money, iTotalNights int, iNightsInRange int, cLinePrice money, cExtrasPrice money, cLina_NoCoupons money, cLina_CouponsOnly money, cExtras_NoCoupons money, cExtras_CouponsOnly money, cLina_NoCoupons_NoVat money, cLina_CouponsOnly_NoVat money, cExtras_NoCoupons_NoVat money, cExtras_CouponsOnly_NoVat money, cLina_NoCoupons_ForiegnCurrency money, cLina_NoCoupons_ForiegnCurrency_NoVat money);
 CREATE TABLE ExtrasDepartmentsLang (iItemId smallint, iDeptId smallint, iLang smallint, sDesc nvarchar(100));
 ALTER TABLE Orders ADD COLUMN iSalesSegment smallint DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iAgentId int DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN cAgentCommission money DEFAULT 0;
+ALTER TABLE Agents ADD COLUMN iClientId int;
 ALTER TABLE ExtrasDepartments ADD COLUMN iParentDeptId smallint DEFAULT -1;
 ALTER TABLE ExtrasDepartments ADD COLUMN bActive bit DEFAULT 1;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN iDeptId smallint DEFAULT 0;

@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Xml;
+using EZCommon;
+using Xunit;
+
+namespace MidaLia.Tests
+{
+    public class ReportsTests
+    {
+        private static XmlDocument Xml(string sXml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(sXml);
+            return doc;
+        }
+
+        private static decimal Dec(XmlNode node, string sPath)
+        {
+            return Convert.ToDecimal(node.SelectSingleNode(sPath).InnerText, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Two orders of property 1: order 1 (Dana) a line of 4 nights from 30/3 at 400 with 2 extras of 50 on it,
+        /// order 2 (Eli, a coupon order) a line of 2 nights from 10/4 at 300, and a cancelled line in April.</summary>
+        private static void FillIncome(CTestDb db)
+        {
+            db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+            db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 2, 'Eli')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, dtCreated) VALUES (1, 1, 1, 0, '2026-02-01')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, bCoupon, dtCreated) VALUES (1, 2, 2, 0, 1, '2026-02-02')");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 1, 1, 1, 101, '2026-03-30', '2026-04-03', 400)");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 2, 2, 1, 102, '2026-04-10', '2026-04-12', 300)");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd, cPrice) VALUES (1, 3, 1, 1, 103, 0, '2026-04-05', '2026-04-06', 999)");
+            db.Exec("INSERT INTO Adds (iItemId, iOrderId, iReservationLineId, iExtraId, iQty, cPrice) VALUES (1, 1, 1, 7, 2, 50)");
+        }
+
+        [Fact]
+        public void IncomeDetailed_ChargesEachOrderForItsNightsInThePeriod()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillIncome(db);
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_GroupByOrder(db.Token, false, db.mdb, 1, "Income", new DateTime(2026, 4, 1), new DateTime(2026, 5, 1), eLang_t.English));
+
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                Assert.Equal(2, lst.Count);
+                // order 1: 2 of its 4 nights fall in April - half its room price and half its extras
+                Assert.Equal("1", lst[0].SelectSingleNode("iOrderId").InnerText);
+                Assert.Equal(200m, Dec(lst[0], "cLina_NoCoupons"));
+                Assert.Equal(50m, Dec(lst[0], "cExtras_NoCoupons"));
+                Assert.Equal(2m, Dec(lst[0], "iNights"));
+                // order 2, a coupon order: all of it, as coupons
+                Assert.Equal(300m, Dec(lst[1], "cLina_CouponsOnly"));
+                Assert.Equal(0m, Dec(lst[1], "cLina_NoCoupons"));
+            }
+        }
+
+        [Fact]
+        public void IncomeDetailed_ByFirstNight_TotalsEachOrderThatStartsInThePeriod()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillIncome(db);
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_GroupByOrder_By(db.Token, RptIncomeDetailed_ByWhat_e.GroupByReservation, false, db.mdb, 1,
+                    "Income", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English));
+
+                // only order 1 starts in March; it counts whole: 400 + 2 x 50
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                Assert.Single(lst);
+                Assert.Equal("1", lst[0].SelectSingleNode("iOrderId").InnerText);
+                Assert.Equal(500m, Dec(lst[0], "cTotalIncome_LocalCurrency"));
+            }
+        }
+
+        [Fact]
+        public void IncomeDetailed_OfAnEmptyPeriod_HasNoLines()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillIncome(db);
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed(db.Token, false, db.mdb, 1, "Income", new DateTime(2026, 1, 1), new DateTime(2026, 2, 1), eLang_t.English));
+                Assert.Equal("Income", doc.SelectSingleNode("/NewDataSet/sRptName").InnerText);
+                Assert.Empty(doc.SelectNodes("/NewDataSet/Table").Cast<XmlNode>());
+            }
+        }
+    }
+}
