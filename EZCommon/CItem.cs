@@ -1,6 +1,6 @@
 namespace EZCommon
 {
-    /// <summary>A property (item) that the station works for: a row of Items.</summary>
+    /// <summary>A property (a line of Items) as CInfoToken.lstItems holds it.</summary>
     public class CItem
     {
         public short iItemId;
@@ -10,6 +10,7 @@ namespace EZCommon
         public short iCallCntrItemId;
         public bool bHeadOffice;
         public bool bSlave;
+        public bool bForeignItem;
         public string sName = "";
     }
 }

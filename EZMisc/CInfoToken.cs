@@ -19,12 +19,22 @@ namespace EZMisc
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
 
-        // the properties (items) that the station serves
+        // the station's mode, licence and user; the properties it serves; the program's events
+        public AppMode eAppMode = AppMode.Server;
+        public int iLicenseType;
+        public bool bSafeMode;
+        public DateTime dtLastRepl_LocalTime = CMisc.dt20000101();
+        public eUserPermission_t eUserPermission = eUserPermission_t.NoCancel;
+        public int iUserId;
+        public int iCurrUserId;
+        public List<CItem> lstItems = new List<CItem>();
+        public CGeneralEvent GeneralEvent = new CGeneralEvent();
+
+        // the language of the station and its writing direction; the property that issues its invoices
         public short iRealParentItemId;
         public short iInvoiceItemId;
         public short iLang;
         public eDir_t eLangDir = eDir_t.eRight;
-        public List<CItem> lstItems = new List<CItem>();
 
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
         public CItem GetItem(short iItemId)

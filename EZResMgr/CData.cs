@@ -43,7 +43,7 @@ namespace EZResMgr
                     : "datediff(d, CASE WHEN R.dtStart > '" + sStart + "' THEN R.dtStart ELSE '" + sStart + "' END, CASE WHEN R.dtEnd < '" + sEnd + "' THEN R.dtEnd ELSE '" + sEnd + "' END)";
                 string sWhere = sItem + " AND R.iStatus <> 0 AND O.iStatus <> 0 AND " +
                     (bByFirstNight ? "R.dtStart >= '" + sStart + "' AND R.dtStart < '" + sEnd + "'" : "R.dtStart < '" + sEnd + "' AND R.dtEnd > '" + sStart + "'");
-                decimal cVat = CMisc.ToDecimal(mdb.ExecuteScaler("SELECT max(cVatPercent) FROM TaxSettings WHERE iItemId = " + iItemId.ToString()));
+                decimal cVat = EZMisc.CMisc.ToDecimal(mdb.ExecuteScaler("SELECT max(cVatPercent) FROM TaxSettings WHERE iItemId = " + iItemId.ToString()));
                 string sVat = "(CASE WHEN O.bTurist = 1 THEN 1.0 ELSE " + (1 + cVat / 100).ToString(System.Globalization.CultureInfo.InvariantCulture) + " END)";
                 string sLocal = "(CASE WHEN O.iCurrency = " + _Token.iCountryCurrency.ToString() + " THEN 1.0 ELSE O.cExchangeRate END)";
                 string sShare = "(1.0 * T.iNightsInRange / (CASE WHEN T.iTotalNights = 0 THEN 1 ELSE T.iTotalNights END))";
@@ -95,6 +95,18 @@ namespace EZResMgr
                 CLogger.LogErr("CData.Fill_tmpIncomeDetailed", ex);
                 return false;
             }
+        }
+
+        /// <summary>A day use line takes its check-in time (CHECKIN) or its check-out time (CHECKOUT) from the moment the guest does it.</summary>
+        public static bool DynamicCheckInOut_DayUse_Handle(CInfoToken _Token, CMdb _mdb, CWebService WS, short iItemId, int iLineId, eRoomReceptionStatus_t eStatus)
+        {
+            string sKey = " WHERE iItemId = " + iItemId.ToString() + " AND iLineId = " + iLineId.ToString() + " AND dtEnd < dtStart";
+            string sNow = EZCommon.dt.Now().ToString("HH:mm");
+            if (eStatus == eRoomReceptionStatus_t.CHECKIN)
+                return _mdb.ExecuteSQL("UPDATE Reservations SET sCheckInTime = '" + sNow + "'" + sKey);
+            if (eStatus == eRoomReceptionStatus_t.CHECKOUT)
+                return _mdb.ExecuteSQL("UPDATE Reservations SET sCheckOutTime = '" + sNow + "'" + sKey);
+            return true;
         }
     }
 }
