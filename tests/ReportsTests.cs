@@ -83,5 +83,33 @@ namespace MidaLia.Tests
                 Assert.Empty(doc.SelectNodes("/NewDataSet/Table").Cast<XmlNode>());
             }
         }
+    
+        [Fact]
+        public void WorkersSchedule_GroupsTheShiftsByWorkerOrByDay_WithTheirHours()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName) VALUES (1, 1, 'Avi'), (1, 2, 'Bella')");
+                db.Exec("INSERT INTO WorkersScheduler (iItemId, iLineId, iWorkerId, dtStart, dtEnd) VALUES " +
+                    "(1, 1, 1, '2026-03-02 08:00:00', '2026-03-02 16:30:00'), (1, 2, 1, '2026-03-03 08:00:00', '2026-03-03 12:00:00'), " +
+                    "(1, 3, 2, '2026-03-02 14:00:00', '2026-03-02 22:00:00'), (1, 4, 2, '2026-03-09 08:00:00', '2026-03-09 12:00:00')");
+                db.Exec("INSERT INTO WorkersScheduler (iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd) VALUES (1, 5, 2, 0, '2026-03-03 08:00:00', '2026-03-03 12:00:00')");
+
+                XmlDocument doc = Xml(CStatRpts.xmlRptWorkersScheduler(false, db.mdb, 1, "Shifts", new DateTime(2026, 3, 2), new DateTime(2026, 3, 8), eLang_t.English, true));
+                XmlNodeList lst = doc.SelectNodes("/root/Attendant");
+                Assert.Equal(2, lst.Count);
+                Assert.Equal("Avi", lst[0].SelectSingleNode("sAttendantName").InnerText);
+                Assert.Equal(new[] { 8.5m, 4m }, lst[0].SelectNodes("Table/iDuration").Cast<XmlNode>().Select(x => Dec(x, ".")).ToArray());
+                // Bella's shift of the 9th is after the week, and her cancelled one is not shown
+                Assert.Equal(new[] { 8m }, lst[1].SelectNodes("Table/iDuration").Cast<XmlNode>().Select(x => Dec(x, ".")).ToArray());
+
+                doc = Xml(CStatRpts.xmlRptWorkersScheduler(false, db.mdb, 1, "Shifts", new DateTime(2026, 3, 2), new DateTime(2026, 3, 8), eLang_t.English, false));
+                lst = doc.SelectNodes("/root/dtDateNode");
+                Assert.Equal(2, lst.Count);
+                Assert.Equal(2, lst[0].SelectNodes("Table").Count);
+                Assert.Equal("Avi", lst[0].SelectSingleNode("Table/sAttendantName").InnerText);
+                Assert.Single(lst[1].SelectNodes("Table").Cast<XmlNode>());
+            }
+        }
     }
 }
