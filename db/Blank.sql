@@ -89,6 +89,10 @@ ALTER TABLE Agents ADD COLUMN iClientId int;
 ALTER TABLE ExtrasDepartments ADD COLUMN iParentDeptId smallint DEFAULT -1;
 ALTER TABLE ExtrasDepartments ADD COLUMN bActive bit DEFAULT 1;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN iDeptId smallint DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN sName nvarchar(100) COLLATE NOCASE;
+ALTER TABLE SubItems ADD COLUMN bDorm bit DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN iSort smallint DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iSort smallint DEFAULT 0;
 -- (as issue 5 has them: drop these two at the merge)
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
 CREATE TABLE ServiceWorkers (iItemId smallint, iWorkerId smallint, sName nvarchar(100), sColor nvarchar(20), iWorkerType smallint DEFAULT 0, bActive bit DEFAULT 1, iSort smallint DEFAULT 0);

@@ -111,5 +111,38 @@ namespace MidaLia.Tests
                 Assert.Single(lst[1].SelectNodes("Table").Cast<XmlNode>());
             }
         }
+    
+        [Fact]
+        public void Statistics_CountTheRoomNightsAndOutOfOrderNightsOfEachMonth()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 1, 'Double', 2), (1, 2, 'Suite', 1)");
+                db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 1, 101, '101'), (1, 1, 102, '102'), (1, 2, 201, '201')");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1), (1, 2)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults) VALUES " +
+                    "(1, 1, 1, 101, '2026-01-30', '2026-02-02', 2), (1, 2, 1, 102, '2026-02-10', '2026-02-13', 3), (1, 2, 2, 201, '2026-02-01', '2026-02-02', 2)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd) VALUES (1, 2, 2, 201, 0, '2026-03-01', '2026-03-09')");
+                db.Exec("INSERT INTO RoomMaintenance (iItemId, iRoomId, dtStart, dtEnd) VALUES (1, 101, '2026-02-20', '2026-02-21')");
+
+                XmlDocument doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
+                    new DateTime(2026, 1, 1), new DateTime(2027, 1, 1), eLang_t.English));
+                Func<string, int, string, decimal> Value = (sPath, iMonth, sCol) =>
+                    Dec(doc.SelectSingleNode("/NewDataSet/Occupancy/" + sPath + "/Table[iMonth=" + iMonth.ToString() + "]"), sCol);
+
+                Assert.Equal("3", doc.SelectSingleNode("/NewDataSet/iRoomsQty").InnerText);
+                // the doubles: 2 nights of January, 1 + 3 of February, and 2 days out of order in February
+                Assert.Equal(2m, Value("SubItem[iSubItemId=1]", 1, "iOccupation"));
+                Assert.Equal(4m, Value("SubItem[iSubItemId=1]", 2, "iOccupation"));
+                Assert.Equal(2m, Value("SubItem[iSubItemId=1]", 2, "iOOO"));
+                // the suite's cancelled March line is not counted
+                Assert.Equal(0m, Value("SubItem[iSubItemId=2]", 3, "iOccupation"));
+                Assert.Equal(5m, Value("Total", 2, "iOccupation"));
+
+                doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
+                    new DateTime(2025, 1, 1), new DateTime(2026, 1, 1), eLang_t.English));
+                Assert.All(doc.SelectNodes("/NewDataSet/Occupancy/Total/Table/iOccupation").Cast<XmlNode>(), x => Assert.Equal("0", x.InnerText));
+            }
+        }
     }
 }
