@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Xml;
+using System.Data;
 using EZCommon;
+using MidaLia.MyClasses;
 using Xunit;
 
 namespace MidaLia.Tests
@@ -142,6 +144,66 @@ namespace MidaLia.Tests
                 doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
                     new DateTime(2025, 1, 1), new DateTime(2026, 1, 1), eLang_t.English));
                 Assert.All(doc.SelectNodes("/NewDataSet/Occupancy/Total/Table/iOccupation").Cast<XmlNode>(), x => Assert.Equal("0", x.InnerText));
+            }
+        }
+    
+        private static string[] Values(XmlNode line)
+        {
+            return line.SelectNodes("Col/sValue").Cast<XmlNode>().Select(x => x.InnerText).ToArray();
+        }
+
+        [Fact]
+        public void RoomingList_ShowsTheChosenColumns_StrikesCancelledLines_AndKeepsOnlyRecentUpdates()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.mdb.SetParamLong(1, "RptRoomingList_Edt", "C;sFullName;20;0;~R;iRoomId;5;0;");
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 2, 'Eli'), (1, 3, 'Gal')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iClientId, iRoomId, iStatus, dtStart, dtEnd, dtUpdate) VALUES " +
+                    "(1, 1, 2, 102, 1, '2026-03-12', '2026-03-14', '2026-03-09'), (1, 1, 1, 101, 1, '2026-03-11', '2026-03-14', '2026-03-08'), " +
+                    "(1, 2, 3, 103, 0, '2026-03-13', '2026-03-14', '2026-03-09'), (1, 3, 3, 104, 1, '2026-03-10', '2026-03-14', '2026-02-01')");
+                DataSet ds = db.mdb.ds("SELECT datediff(d, R.dtUpdate, '2026-03-10') AS idtUpdate, R.iItemId, R.iStatus, R.dtStart, C.sFullName, R.iRoomId " +
+                    "FROM Reservations R LEFT JOIN Clients C ON C.iClientId = R.iClientId");
+
+                CXmlRptRoomingList_AllColumns rpt = new CXmlRptRoomingList_AllColumns();
+                rpt.mdb = db.mdb;
+                DataView dv = null;
+                string sFilter = "", sSort = "";
+                XmlDocument doc = Xml(rpt.sXml(db.Token, "RoomingList", "Rooming list", ds, null, ref dv, ref sFilter, ref sSort,
+                    new bool[] { true }, new string[] { "idtUpdate" }, new string[] { "5" }, new bool[] { false }, false));
+
+                // the line updated 37 days ago is left out; the others by their first night
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Section/Line");
+                Assert.Equal(3, lst.Count);
+                Assert.Equal(new[] { "Dana", "101", "2" }, Values(lst[0]));
+                Assert.Equal(new[] { "Eli", "102", "1" }, Values(lst[1]));
+                Assert.Null(lst[1].SelectSingleNode("Style"));
+                Assert.Equal("text-decoration: line-through", lst[2].SelectSingleNode("Style").InnerText);
+                Assert.Equal(2, doc.SelectNodes("/NewDataSet/Section/Header/Col").Count);
+            }
+        }
+
+        [Fact]
+        public void ExtrasList_KeepsTheDepartmentAndItsSubDepartments_AndTotalsThem()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.iParentItemId = 1;
+                db.mdb.SetParamLong(1, "RptExtrasList_Edt", "E;sDesc;20;0;~A;iQty;5;0;~A;cPrice;10;0;");
+                db.Exec("INSERT INTO ExtrasDepartments (iItemId, iDeptId, iParentDeptId, sDesc) VALUES (1, 2, -1, 'Spa'), (1, 3, 2, 'Massage'), (1, 4, -1, 'Bar')");
+                DataSet ds = db.mdb.ds("SELECT 1 AS iItemId, 1 AS iStatus, 'Sauna' AS sDesc, 2 AS iDeptId, 0 AS iSubDeptId, 3 AS iQty, 90.0 AS cPrice " +
+                    "UNION ALL SELECT 1, 1, 'Shiatsu', 2, 3, 1, 250.5 UNION ALL SELECT 1, 1, 'Beer', 4, 0, 6, 120.0 ORDER BY 3");
+
+                CXmlRptExtrasList_AllColumns rpt = new CXmlRptExtrasList_AllColumns();
+                rpt.mdb = db.mdb;
+                DataView dv = null;
+                string sFilter = "", sSort = "";
+                XmlDocument doc = Xml(rpt.sXml(db.Token, "ExtrasList", "Extras", ds, null, ref dv, ref sFilter, ref sSort,
+                    new bool[] { true }, new string[] { "iDeptId" }, new string[] { "2" }, new bool[] { false }, false));
+
+                XmlNodeList lst = doc.SelectNodes("//Line[not(parent::Totals)]");
+                Assert.Equal(new[] { "Sauna", "Shiatsu" }, lst.Cast<XmlNode>().Select(x => Values(x)[0]).ToArray());
+                Assert.Equal(new[] { "", "4", (340.5m).ToString("N2") }, Values(doc.SelectSingleNode("//Totals/Line")));
             }
         }
     }
