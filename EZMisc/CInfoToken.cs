@@ -36,6 +36,12 @@ namespace EZMisc
         public short iLang;
         public eDir_t eLangDir = eDir_t.eRight;
 
+        /// <summary>The station's own property (iItemId) of lstItems.</summary>
+        public CItem Item
+        {
+            get { return GetItem(iItemId); }
+        }
+
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
         public CItem GetItem(short iItemId)
         {

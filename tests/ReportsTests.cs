@@ -2,7 +2,10 @@ using System;
 using System.Linq;
 using System.Xml;
 using System.Data;
+using System.IO;
+using System.Windows.Forms;
 using EZCommon;
+using EZResMgr;
 using MidaLia.MyClasses;
 using Xunit;
 
@@ -204,6 +207,48 @@ namespace MidaLia.Tests
                 XmlNodeList lst = doc.SelectNodes("//Line[not(parent::Totals)]");
                 Assert.Equal(new[] { "Sauna", "Shiatsu" }, lst.Cast<XmlNode>().Select(x => Values(x)[0]).ToArray());
                 Assert.Equal(new[] { "", "4", (340.5m).ToString("N2") }, Values(doc.SelectSingleNode("//Totals/Line")));
+            }
+        }
+    
+        [Fact]
+        public void MoveIn_ReadsTheExportedFile_AndTotalsEachAccount()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+                string sDir = Path.Combine(db.sDataDir, "Hash");
+                Directory.CreateDirectory(sDir);
+                db.mdb.SetParam(1, "sHashExportDir", sDir);
+                // the fields' places, as the bookkeeping export writes them (amounts are "9.2")
+                File.WriteAllLines(Path.Combine(sDir, "movein.prm"), new[] { "movein",
+                    "1 3;code", "4 8;ref1", "9 13;ref2", "14 19;date", "20 21;x", "22 23;y", "24 26;currency", "27 36;details",
+                    "37 44;debit1", "45 52;debit2", "53 60;credit1", "61 68;credit2",
+                    "69 80;debit1 9.2", "81 92;debit2 9.2", "93 104;credit1 9.2", "105 116;credit2 9.2" });
+                Func<string, string, string, string, decimal, string> Line = (sRef, sDate, sDebit, sCredit, cAmount) =>
+                    "SH1" + sRef.PadLeft(5, '0') + "00000" + sDate + "    " + "NIS" + "Room".PadRight(10) + sDebit.PadRight(8) + "".PadRight(8) + sCredit.PadRight(8) + "".PadRight(8)
+                    + cAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture).PadLeft(12) + "0".PadLeft(12)
+                    + cAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture).PadLeft(12) + "0".PadLeft(12);
+                File.WriteAllLines(Path.Combine(sDir, "movein.doc"), new[] {
+                    Line("123", "020326", "4000", "1100", 250m), Line("124", "030326", "4000", "1200", 180.5m) });
+
+                new CShowMoveIn(db.Token, db.mdb).Run();
+
+                frmSimpleHtml frm = Application.OpenForms.OfType<frmSimpleHtml>().Last();
+                try
+                {
+                    XmlDocument doc = Xml(frm.sXML);
+                    XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                    Assert.Equal(2, lst.Count);
+                    Assert.Equal("123", lst[0].SelectSingleNode("sRef1").InnerText);
+                    Assert.Equal(new DateTime(2026, 3, 2).ToShortDateString(), lst[0].SelectSingleNode("dtRef").InnerText);
+                    // each account's total: debits less credits
+                    Assert.Equal(new[] { "4000", "1100", "1200" }, doc.SelectNodes("/NewDataSet/Totals/Table/sAcc").Cast<XmlNode>().Select(x => x.InnerText.Trim()).ToArray());
+                    Assert.Equal(new[] { 430.5m, -250m, -180.5m }, doc.SelectNodes("/NewDataSet/Totals/Table").Cast<XmlNode>().Select(x => Dec(x, "cAcc")).ToArray());
+                    // its sheet shows the lines and the totals
+                    Assert.Contains("<td>4000</td>", frm.sHtml);
+                    Assert.Equal(2, frm.sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
+                }
+                finally { frm.Dispose(); }
             }
         }
     }
