@@ -93,7 +93,24 @@ ALTER TABLE SubItems ADD COLUMN sName nvarchar(100) COLLATE NOCASE;
 ALTER TABLE SubItems ADD COLUMN bDorm bit DEFAULT 0;
 ALTER TABLE SubItems ADD COLUMN iSort smallint DEFAULT 0;
 ALTER TABLE tblSIRoomsNames ADD COLUMN iSort smallint DEFAULT 0;
--- (as issue 5 has them: drop these two at the merge)
+ALTER TABLE Orders ADD COLUMN bMonthly bit DEFAULT 0;
+ALTER TABLE Reservations ADD COLUMN cPropertyOwnerFixed money DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN cPropertyOwnerPercent money DEFAULT 100;
+ALTER TABLE tblSIRoomsNames ADD COLUMN cManagementFee money DEFAULT 0;
+ALTER TABLE Agents ADD COLUMN cCommissionPercent money DEFAULT 0;
+ALTER TABLE RoomMaintenance ADD COLUMN cAmount money DEFAULT 0;
+ALTER TABLE RoomMaintenance ADD COLUMN bPaid bit DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN iSubItemId int DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN iRoomId smallint DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN iParentLineId int DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN dtValue datetime;
+ALTER TABLE tblExpenses ADD COLUMN bPaid bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iRooms smallint DEFAULT 1;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN cPropertyOwnerPercent money;
+-- (as issues 5 and 7 have them: drop these at the merge)
+CREATE TABLE tblJoins (iItemId smallint, iJoinType smallint, iLeftId int, iRightId int, bActive bit DEFAULT 1, sText nvarchar(200), dtRepl datetime);
+ALTER TABLE Orders ADD COLUMN iNights smallint DEFAULT 1;
+ALTER TABLE Adds ADD COLUMN bPaid bit DEFAULT 0;
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
 CREATE TABLE ServiceWorkers (iItemId smallint, iWorkerId smallint, sName nvarchar(100), sColor nvarchar(20), iWorkerType smallint DEFAULT 0, bActive bit DEFAULT 1, iSort smallint DEFAULT 0);
 

@@ -9,6 +9,9 @@ using EZResMgr;
 using MidaLia.MyClasses;
 using Xunit;
 
+// The move-in report opens its window: WinForms (libgdiplus) must not draw on two test threads at once
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MidaLia.Tests
 {
     public class ReportsTests
@@ -249,6 +252,36 @@ namespace MidaLia.Tests
                     Assert.Equal(2, frm.sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
                 }
                 finally { frm.Dispose(); }
+            }
+        }
+    
+        [Fact]
+        public void PropertyOwner_GetsHisPercentOfHisRoomsLines_AndSeesTheirExpenses()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 5, 'Oren the owner')");
+                db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName, cPropertyOwnerPercent) VALUES (1, 1, 101, 'Sea view', 70), (1, 1, 102, 'Garden', 100)");
+                db.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId) VALUES (1, 8, 5, 101)");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency) VALUES (1, 1, 1, 0), (1, 2, 1, 0), (1, 3, 1, 0)");
+                db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES " +
+                    "(1, 1, 1, 1, 101, '2026-03-05', '2026-03-08', 1000), (1, 2, 2, 1, 102, '2026-03-05', '2026-03-08', 500), (1, 3, 3, 1, 101, '2026-04-02', '2026-04-04', 800)");
+                db.Exec("INSERT INTO tblExpenses (iItemId, iExpenseId, iSubItemId, iRoomId, dtDate, cAmount) VALUES (1, 1, 1, 101, '2026-03-10', 120)");
+
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, 5, 0));
+
+                // only his room's March line: 70% of 1000 to him, the rest is the management fee
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                Assert.Single(lst);
+                Assert.Equal("1", lst[0].SelectSingleNode("iOrderId").InnerText);
+                Assert.Equal(1000m, Dec(lst[0], "cLocalAmount"));
+                Assert.Equal(700m, Dec(lst[0], "cPropertyOwner"));
+                Assert.Equal(300m, Dec(lst[0], "cManagementFee_ForRpt"));
+                Assert.Equal(120m, Dec(doc.SelectSingleNode("/NewDataSet/TableExpenses"), "cAmount"));
+
+                doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 5, 1), new DateTime(2026, 6, 1), eLang_t.English, 5, 0));
+                Assert.Empty(doc.SelectNodes("/NewDataSet/Table").Cast<XmlNode>());
             }
         }
     }
