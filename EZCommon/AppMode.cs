@@ -4,6 +4,7 @@ namespace EZCommon
     public enum AppMode
     {
         Server = 0,
-        Client = 1
+        Client = 1,
+        WebApp = 2
     }
 }

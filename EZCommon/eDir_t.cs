@@ -1,9 +1,9 @@
 namespace EZCommon
 {
-    /// <summary>The writing direction of the user's language.</summary>
+    /// <summary>The direction of the user's language: HR (Hebrew) right to left, LTR left to right.</summary>
     public enum eDir_t
     {
-        eLeft = 0, eDirLeft = 0, eDir_left2right = 0, LTR = 0, ltr = 0, eLeft2Right = 0,
-        eRight = 1, eDirRight = 1, eDir_right2left = 1, RTL = 1, RightToLeft = 1, HR = 1
+        HR = 0, RTL = 0, eRight = 0, eDirRight = 0, eDir_right2left = 0, RightToLeft = 0,
+        LTR = 1, ltr = 1, eLeft = 1, eDirLeft = 1, eDir_left2right = 1
     }
 }

@@ -30,11 +30,17 @@ namespace EZMisc
         public List<CItem> lstItems = new List<CItem>();
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
 
-        // the language of the station and its writing direction; the property that issues its invoices
+        // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
+        public bool bHeadOffice;
+        public bool bHeadOfficeStation;
+        public short iLoginItemId;
+        public eDir_t eLangDir = eDir_t.HR;
+        public BCCash Cash;
+
+        // the language of the station; the property that issues its invoices
         public short iRealParentItemId;
         public short iInvoiceItemId;
         public short iLang;
-        public eDir_t eLangDir = eDir_t.eRight;
 
         /// <summary>The station's own property (iItemId) of lstItems.</summary>
         public CItem Item
