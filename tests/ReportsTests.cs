@@ -284,5 +284,28 @@ namespace MidaLia.Tests
                 Assert.Empty(doc.SelectNodes("/NewDataSet/Table").Cast<XmlNode>());
             }
         }
+    
+        [Fact]
+        public void Occupancy_ByMonthAndByWeekDay_CountsTheRoomsTakenOfTheRoomsThereAre()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 1, 'Double', 2)");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1)");
+                // Monday and Tuesday nights, 2 guests
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, dtStart, dtEnd, iAdults) VALUES (1, 1, 1, '2026-03-02', '2026-03-04', 2)");
+
+                XmlDocument doc = Xml(CStatRpts.xmlRptOcc(db.Token, false, db.mdb, 1, 0, "Occ", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, CStatRpts.eGroupBy_t.Month));
+                XmlNode month = doc.SelectSingleNode("/NewDataSet/Table[sMonth='2026-03']");
+                Assert.Equal(62m, Dec(month, "iRooms"));
+                Assert.Equal(2m, Dec(month, "iOccupied"));
+                Assert.Equal(4m, Dec(month, "iGuests"));
+
+                doc = Xml(CStatRpts.xmlRptOcc(db.Token, false, db.mdb, 1, 0, "Occ", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, CStatRpts.eGroupBy_t.WeekDay));
+                Assert.Equal(new[] { 0m, 1m, 1m, 0m, 0m, 0m, 0m }, doc.SelectNodes("/NewDataSet/Table/iOccupied").Cast<XmlNode>().Select(x => Dec(x, ".")).ToArray());
+                // March 2026 has five Mondays: 1 of 10 rooms
+                Assert.Equal(10m, Dec(doc.SelectSingleNode("/NewDataSet/Table[iWeekDay=1]"), "cOccPercent"));
+            }
+        }
     }
 }
