@@ -107,6 +107,7 @@ ALTER TABLE tblExpenses ADD COLUMN dtValue datetime;
 ALTER TABLE tblExpenses ADD COLUMN bPaid bit DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN iRooms smallint DEFAULT 1;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN cPropertyOwnerPercent money;
+ALTER TABLE Reservations ADD COLUMN iBoardBase smallint DEFAULT 0;
 -- (as issue 7 has it: drop it at the merge)
 CREATE TABLE tblJoins (iItemId smallint, iJoinType smallint, iLeftId int, iRightId int, bActive bit DEFAULT 1, sText nvarchar(200), dtRepl datetime);
 ALTER TABLE Adds ADD COLUMN bPaid bit DEFAULT 0;
