@@ -1,10 +1,10 @@
 namespace EZCommon
 {
-    /// <summary>A department of the extras (ExtrasDepartments); a top department has iParentDeptId -1.</summary>
+    /// <summary>A department of the extras (a line of ExtrasDepartments); a sub-department names its parent.</summary>
     public class CDept
     {
         public short iDeptId;
-        public short iParentDeptId = -1;
+        public short iParentDeptId;
         public string sDesc = "";
         public bool bActive = true;
     }

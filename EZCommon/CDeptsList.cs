@@ -1,12 +1,12 @@
 using System;
 using System.Collections;
 using System.Data;
-using EZMisc;
 using EZdb;
+using EZMisc;
 
 namespace EZCommon
 {
-    /// <summary>The departments of the extras of a property (ExtrasDepartments), in their language where ExtrasDepartmentsLang has it.</summary>
+    /// <summary>The departments of the extras of a property, in their language where ExtrasDepartments has it.</summary>
     public class CDeptsList
     {
         private CInfoToken _Token;
@@ -17,41 +17,36 @@ namespace EZCommon
             _Token = a_Token;
         }
 
+        /// <summary>The departments of the property, or of its parent where the property has none of its own.</summary>
         public bool LoadFromDB(short iItemId, short iParentItemId, CMdb mdb, eLang_t eLang)
         {
             lstDepts.Clear();
-            try
-            {
-                DataSet ds = mdb.ds("SELECT D.iDeptId, isnull(D.iParentDeptId, -1) AS iParentDeptId, isnull(D.bActive, 1) AS bActive, " +
-                    "isnull(L.sDesc, D.sDesc) AS sDesc FROM ExtrasDepartments D " +
-                    "LEFT JOIN ExtrasDepartmentsLang L ON L.iItemId = D.iItemId AND L.iDeptId = D.iDeptId AND L.iLang = " + ((int)eLang).ToString() + " " +
-                    "WHERE D.iItemId IN (" + iItemId.ToString() + ", " + iParentItemId.ToString() + ") ORDER BY D.iDeptId");
-                foreach (DataRow dr in ds.Tables[0].Rows)
-                {
-                    CDept oDept = new CDept();
-                    oDept.iDeptId = Convert.ToInt16(dr["iDeptId"]);
-                    oDept.iParentDeptId = Convert.ToInt16(dr["iParentDeptId"]);
-                    oDept.bActive = Convert.ToBoolean(dr["bActive"]);
-                    oDept.sDesc = dr["sDesc"].ToString();
-                    if (GetDept_ByDeptId(oDept.iDeptId) == null)
-                        lstDepts.Add(oDept);
-                }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                CLogger.LogErr("CDeptsList.LoadFromDB", ex);
+            DataSet ds = mdb.ds("SELECT iItemId, iDeptId, iParentDeptId, sDesc, bActive FROM ExtrasDepartments WHERE iItemId IN (" + iItemId.ToString() + ", " + iParentItemId.ToString() + ") ORDER BY iDeptId");
+            if (ds == null)
                 return false;
+            DataView dv = ds.Tables[0].DefaultView;
+            dv.RowFilter = "iItemId = " + iItemId.ToString();
+            if (dv.Count == 0)
+                dv.RowFilter = "iItemId = " + iParentItemId.ToString();
+            foreach (DataRowView dr in dv)
+            {
+                CDept oDept = new CDept();
+                oDept.iDeptId = Convert.ToInt16(dr["iDeptId"]);
+                oDept.iParentDeptId = dr["iParentDeptId"] == DBNull.Value ? (short)0 : Convert.ToInt16(dr["iParentDeptId"]);
+                oDept.sDesc = dr["sDesc"].ToString();
+                oDept.bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
+                lstDepts.Add(oDept);
             }
+            return true;
         }
 
-        /// <summary>The department iDeptId; null where the list lacks it.</summary>
-        public CDept GetDept_ByDeptId(int iDeptId)
+        /// <summary>The department iDeptId; an empty one where the list lacks it.</summary>
+        public CDept GetDept_ByDeptId(short iDeptId)
         {
             foreach (CDept oDept in lstDepts)
                 if (oDept.iDeptId == iDeptId)
                     return oDept;
-            return null;
+            return new CDept();
         }
     }
 }

@@ -2,52 +2,45 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using EZdb;
-using EZMisc;
 
 namespace EZCommon
 {
-    /// <summary>The tree of the extras' departments of a property (ExtrasDepartments.iParentDeptId; -1 at the top).</summary>
+    /// <summary>The tree of the departments of the extras (ExtrasDepartments: a department names its parent): names and ancestry.</summary>
     public class CDeptsRelations
     {
-        private Dictionary<short, short> _lstParents = new Dictionary<short, short>();
-        private Dictionary<short, string> _lstNames = new Dictionary<short, string>();
+        private Dictionary<int, int> _lstParents = new Dictionary<int, int>();
+        private Dictionary<int, string> _lstNames = new Dictionary<int, string>();
 
-        public CDeptsRelations(CDBInterface DBInterface, short iParentItemId, eLang_t eLang)
+        public CDeptsRelations(BCDBInterface dbi, short iParentItemId, eLang_t eLang)
         {
-            try
+            DataSet ds = ((CDBInterface)dbi).mdb.ds("SELECT iDeptId, iParentDeptId, sDesc FROM ExtrasDepartments WHERE iItemId = " + iParentItemId.ToString());
+            if (ds == null)
+                return;
+            foreach (DataRow dr in ds.Tables[0].Rows)
             {
-                DataSet ds = DBInterface.mdb.ds("SELECT D.iDeptId, isnull(D.iParentDeptId, -1) AS iParentDeptId, isnull(L.sDesc, D.sDesc) AS sDesc FROM ExtrasDepartments D " +
-                    "LEFT JOIN ExtrasDepartmentsLang L ON L.iItemId = D.iItemId AND L.iDeptId = D.iDeptId AND L.iLang = " + ((int)eLang).ToString() + " " +
-                    "WHERE D.iItemId = " + iParentItemId.ToString());
-                foreach (DataRow dr in ds.Tables[0].Rows)
-                {
-                    short iDeptId = Convert.ToInt16(dr["iDeptId"]);
-                    _lstParents[iDeptId] = Convert.ToInt16(dr["iParentDeptId"]);
-                    _lstNames[iDeptId] = dr["sDesc"].ToString();
-                }
-            }
-            catch (Exception ex)
-            {
-                CLogger.LogErr("CDeptsRelations", ex);
+                int iDeptId = Convert.ToInt32(dr["iDeptId"]);
+                _lstParents[iDeptId] = dr["iParentDeptId"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iParentDeptId"]);
+                _lstNames[iDeptId] = dr["sDesc"].ToString();
             }
         }
 
-        /// <summary>True where iDeptId stands under iParentDeptId, at any depth.</summary>
-        public bool IsSonOf(short iParentDeptId, short iDeptId)
-        {
-            short iParent;
-            for (int iDepth = 0; iDepth < 100 && _lstParents.TryGetValue(iDeptId, out iParent) && iParent >= 0; iDepth++)
-            {
-                if (iParent == iParentDeptId) return true;
-                iDeptId = iParent;
-            }
-            return false;
-        }
-
-        public string GetDeptName(short iDeptId)
+        public string GetDeptName(int iDeptId)
         {
             string sName;
             return _lstNames.TryGetValue(iDeptId, out sName) ? sName : "";
+        }
+
+        /// <summary>True where iDeptId lies under iAncestorDeptId (at any depth): the extras list keeps a department and those under it.</summary>
+        public bool IsSonOf(int iAncestorDeptId, int iDeptId)
+        {
+            int iParent;
+            for (int i = 0; i < 100 && _lstParents.TryGetValue(iDeptId, out iParent) && iParent > 0; i++)
+            {
+                if (iParent == iAncestorDeptId)
+                    return true;
+                iDeptId = iParent;
+            }
+            return false;
         }
     }
 }

@@ -1,11 +1,10 @@
 namespace EZCommon
 {
-    /// <summary>The currencies of an order (Orders.iCurrency): as the program numbers them (0 the country's own).</summary>
+    /// <summary>The currencies of an order (Orders.iCurrency): as the program numbers them (1 the country's own, CInfoToken.iCountryCurrency).</summary>
     public enum ECurrency
     {
-        Shekel = 0,
-        USD = 1,
-        EUR = 2,
-        GBP = 3
+        Shekel = 1,
+        USD = 2,
+        EUR = 3
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using EZCommon;
 
 namespace EZMisc
@@ -29,6 +30,10 @@ namespace EZMisc
         public int iCurrUserId;
         public List<CItem> lstItems = new List<CItem>();
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
+        public short iItemBranchId;
+        public short iRealParentItemId;
+        public short iInvoiceItemId;
+        public EZdb.CCashRipo CashRipo;
 
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
         public bool bHeadOffice;
@@ -36,11 +41,6 @@ namespace EZMisc
         public short iLoginItemId;
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
-
-        // the language of the station; the property that issues its invoices
-        public short iRealParentItemId;
-        public short iInvoiceItemId;
-        public short iLang;
 
         /// <summary>The station's own property (iItemId) of lstItems.</summary>
         public CItem Item
@@ -54,19 +54,37 @@ namespace EZMisc
             return lstItems.Find(x => x.iItemId == iItemId);
         }
 
-        // the currencies (0 NIS, 1 USD, 2 EURO, 3 GBP): the country's own, the exchange rate of each to it, their symbols
-        public short iCountryCurrency = 0;
+        public int iLang
+        {
+            get { return (int)eLang; }
+        }
+
+        // currencies: the country's, the rates of the others (by iCurrencyId), and Currencies (iCurrencyId, sShortDesc, sCurrencySymbol)
+        public short iCountryCurrency = 1;
         public Array aExchangeRates = new decimal[] { 1, 1, 1, 1 };
-        private string[] _asCurrencySymbol = new string[] { "\u20aa", "$", "\u20ac", "\u00a3" };
+        public DataSet dsCurrency;
+
+        public string GetCurrencyShortDesc(short iCurrencyId)
+        {
+            return CurrencyField(iCurrencyId, "sShortDesc");
+        }
 
         public string sCurrencySymbol
         {
             get { return GetCurrencySymbol(iCountryCurrency); }
         }
 
-        public string GetCurrencySymbol(short iCurrency)
+        public string GetCurrencySymbol(short iCurrencyId)
         {
-            return iCurrency >= 0 && iCurrency < _asCurrencySymbol.Length ? _asCurrencySymbol[iCurrency] : "";
+            return CurrencyField(iCurrencyId, "sCurrencySymbol");
+        }
+
+        private string CurrencyField(short iCurrencyId, string sCol)
+        {
+            if (dsCurrency == null || dsCurrency.Tables.Count == 0)
+                return "";
+            DataRow[] adr = dsCurrency.Tables[0].Select("iCurrencyId = " + iCurrencyId.ToString());
+            return adr.Length > 0 ? adr[0][sCol].ToString() : "";
         }
     }
 }

@@ -6,16 +6,10 @@ namespace EZdb
     /// <summary>What the reports read of the local database.</summary>
     public partial class CMdb
     {
-        /// <summary>The client's full name (Clients); "" where there is none.</summary>
-        public string sClientName(short iItemId, int iClientId)
-        {
-            return ExecuteScaler("SELECT sFullName FROM Clients WHERE iClientId = " + iClientId.ToString()) ?? "";
-        }
-
         /// <summary>How many rooms the property has (the rooms of its room types).</summary>
-        public int RoomQty(short iItemId)
+        public short RoomQty(short iItemId)
         {
-            return ExecuteIntScalar("SELECT isnull(sum(iQty), 0) FROM SubItems WHERE iItemId = " + iItemId.ToString());
+            return (short)ExecuteIntScalar("SELECT isnull(sum(iQty), 0) FROM SubItems WHERE iItemId = " + iItemId.ToString());
         }
 
         /// <summary>The rooms of the property (or of its branch, iItemBranchId > 0) and the days of the period, one row: iRooms, iMonthDays;

@@ -227,7 +227,7 @@ namespace MidaLia
 
         public static string xmlRptCosts(CInfoToken _Token, bool bHeadOffice, CMdb mdb, short iItemId, string sRptName, DateTime dtStart, DateTime dtEnd, eLang_t eLang, bool bByRoomId, short iSalesSegment)
 		{
-			CData.Fill_tmpIncomeDetailed(_Token, bHeadOffice, mdb, iItemId, dtStart, dtEnd, RptIncomeDetailed_ByWhat_e.eDepartments);
+			EZResMgr.CData.Fill_tmpIncomeDetailed(_Token, bHeadOffice, mdb, iItemId, dtStart, dtEnd, RptIncomeDetailed_ByWhat_e.eDepartments);
 
 			bool bRptsWithNoVat = false;
 			try { bRptsWithNoVat = (mdb.GetParam("bRptsWithNoVat") == true.ToString()); } catch { }

@@ -34,8 +34,8 @@ namespace MidaLia.Tests
         {
             db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
             db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 2, 'Eli')");
-            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, dtCreated) VALUES (1, 1, 1, 0, '2026-02-01')");
-            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, bCoupon, dtCreated) VALUES (1, 2, 2, 0, 1, '2026-02-02')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, dtCreated) VALUES (1, 1, 1, 1, '2026-02-01')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, bCoupon, dtCreated) VALUES (1, 2, 2, 1, 1, '2026-02-02')");
             db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 1, 1, 1, 101, '2026-03-30', '2026-04-03', 400)");
             db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 2, 2, 1, 102, '2026-04-10', '2026-04-12', 300)");
             db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd, cPrice) VALUES (1, 3, 1, 1, 103, 0, '2026-04-05', '2026-04-06', 999)");
@@ -264,7 +264,7 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 5, 'Oren the owner')");
                 db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName, cPropertyOwnerPercent) VALUES (1, 1, 101, 'Sea view', 70), (1, 1, 102, 'Garden', 100)");
                 db.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId) VALUES (1, 8, 5, 101)");
-                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency) VALUES (1, 1, 1, 0), (1, 2, 1, 0), (1, 3, 1, 0)");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency) VALUES (1, 1, 1, 1), (1, 2, 1, 1), (1, 3, 1, 1)");
                 db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES " +
                     "(1, 1, 1, 1, 101, '2026-03-05', '2026-03-08', 1000), (1, 2, 2, 1, 102, '2026-03-05', '2026-03-08', 500), (1, 3, 3, 1, 101, '2026-04-02', '2026-04-04', 800)");
                 db.Exec("INSERT INTO tblExpenses (iItemId, iExpenseId, iSubItemId, iRoomId, dtDate, cAmount) VALUES (1, 1, 1, 101, '2026-03-10', 120)");
