@@ -32,6 +32,7 @@ namespace EZMisc
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
         public short iItemBranchId;
         public short iRealParentItemId;
+        public short iInvoiceItemId;
         public EZdb.CCashRipo CashRipo;
 
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
@@ -66,6 +67,11 @@ namespace EZMisc
         public string GetCurrencyShortDesc(short iCurrencyId)
         {
             return CurrencyField(iCurrencyId, "sShortDesc");
+        }
+
+        public string sCurrencySymbol
+        {
+            get { return GetCurrencySymbol(iCountryCurrency); }
         }
 
         public string GetCurrencySymbol(short iCurrencyId)

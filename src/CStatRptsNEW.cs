@@ -89,7 +89,7 @@ namespace MidaLia
             if (!bMonthly)
             {
                 UpdOrdes_CalcColumns(_Token, bHeadOffice, mdb, iItemId);
-                CData.Fill_tmpIncomeDetailed(_Token, bHeadOffice, mdb, iItemId, dtStart, dtEnd, RptIncomeDetailed_ByWhat_e.PropMng_MonthlyPayments);
+                EZResMgr.CData.Fill_tmpIncomeDetailed(_Token, bHeadOffice, mdb, iItemId, dtStart, dtEnd, RptIncomeDetailed_ByWhat_e.PropMng_MonthlyPayments);
                 sSQL = mdb.SQLQuery("Income_Detailed");
                 asSQLs = sSQL.Split(Convert.ToChar("~"));
                 sSQL = asSQLs[15];

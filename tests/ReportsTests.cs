@@ -1,0 +1,311 @@
+using System;
+using System.Linq;
+using System.Xml;
+using System.Data;
+using System.IO;
+using System.Windows.Forms;
+using EZCommon;
+using EZResMgr;
+using MidaLia.MyClasses;
+using Xunit;
+
+// The move-in report opens its window: WinForms (libgdiplus) must not draw on two test threads at once
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MidaLia.Tests
+{
+    public class ReportsTests
+    {
+        private static XmlDocument Xml(string sXml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(sXml);
+            return doc;
+        }
+
+        private static decimal Dec(XmlNode node, string sPath)
+        {
+            return Convert.ToDecimal(node.SelectSingleNode(sPath).InnerText, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Two orders of property 1: order 1 (Dana) a line of 4 nights from 30/3 at 400 with 2 extras of 50 on it,
+        /// order 2 (Eli, a coupon order) a line of 2 nights from 10/4 at 300, and a cancelled line in April.</summary>
+        private static void FillIncome(CTestDb db)
+        {
+            db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+            db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 2, 'Eli')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, dtCreated) VALUES (1, 1, 1, 1, '2026-02-01')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, bCoupon, dtCreated) VALUES (1, 2, 2, 1, 1, '2026-02-02')");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 1, 1, 1, 101, '2026-03-30', '2026-04-03', 400)");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 2, 2, 1, 102, '2026-04-10', '2026-04-12', 300)");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd, cPrice) VALUES (1, 3, 1, 1, 103, 0, '2026-04-05', '2026-04-06', 999)");
+            db.Exec("INSERT INTO Adds (iItemId, iOrderId, iReservationLineId, iExtraId, iQty, cPrice) VALUES (1, 1, 1, 7, 2, 50)");
+        }
+
+        [Fact]
+        public void IncomeDetailed_ChargesEachOrderForItsNightsInThePeriod()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillIncome(db);
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_GroupByOrder(db.Token, false, db.mdb, 1, "Income", new DateTime(2026, 4, 1), new DateTime(2026, 5, 1), eLang_t.English));
+
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                Assert.Equal(2, lst.Count);
+                // order 1: 2 of its 4 nights fall in April - half its room price and half its extras
+                Assert.Equal("1", lst[0].SelectSingleNode("iOrderId").InnerText);
+                Assert.Equal(200m, Dec(lst[0], "cLina_NoCoupons"));
+                Assert.Equal(50m, Dec(lst[0], "cExtras_NoCoupons"));
+                Assert.Equal(2m, Dec(lst[0], "iNights"));
+                // order 2, a coupon order: all of it, as coupons
+                Assert.Equal(300m, Dec(lst[1], "cLina_CouponsOnly"));
+                Assert.Equal(0m, Dec(lst[1], "cLina_NoCoupons"));
+            }
+        }
+
+        [Fact]
+        public void IncomeDetailed_ByFirstNight_TotalsEachOrderThatStartsInThePeriod()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillIncome(db);
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_GroupByOrder_By(db.Token, RptIncomeDetailed_ByWhat_e.GroupByReservation, false, db.mdb, 1,
+                    "Income", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English));
+
+                // only order 1 starts in March; it counts whole: 400 + 2 x 50
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                Assert.Single(lst);
+                Assert.Equal("1", lst[0].SelectSingleNode("iOrderId").InnerText);
+                Assert.Equal(500m, Dec(lst[0], "cTotalIncome_LocalCurrency"));
+            }
+        }
+
+        [Fact]
+        public void IncomeDetailed_OfAnEmptyPeriod_HasNoLines()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillIncome(db);
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed(db.Token, false, db.mdb, 1, "Income", new DateTime(2026, 1, 1), new DateTime(2026, 2, 1), eLang_t.English));
+                Assert.Equal("Income", doc.SelectSingleNode("/NewDataSet/sRptName").InnerText);
+                Assert.Empty(doc.SelectNodes("/NewDataSet/Table").Cast<XmlNode>());
+            }
+        }
+    
+        [Fact]
+        public void WorkersSchedule_GroupsTheShiftsByWorkerOrByDay_WithTheirHours()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO ServiceWorkers (iItemId, iWorkerId, sName) VALUES (1, 1, 'Avi'), (1, 2, 'Bella')");
+                db.Exec("INSERT INTO WorkersScheduler (iItemId, iLineId, iWorkerId, dtStart, dtEnd) VALUES " +
+                    "(1, 1, 1, '2026-03-02 08:00:00', '2026-03-02 16:30:00'), (1, 2, 1, '2026-03-03 08:00:00', '2026-03-03 12:00:00'), " +
+                    "(1, 3, 2, '2026-03-02 14:00:00', '2026-03-02 22:00:00'), (1, 4, 2, '2026-03-09 08:00:00', '2026-03-09 12:00:00')");
+                db.Exec("INSERT INTO WorkersScheduler (iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd) VALUES (1, 5, 2, 0, '2026-03-03 08:00:00', '2026-03-03 12:00:00')");
+
+                XmlDocument doc = Xml(CStatRpts.xmlRptWorkersScheduler(false, db.mdb, 1, "Shifts", new DateTime(2026, 3, 2), new DateTime(2026, 3, 8), eLang_t.English, true));
+                XmlNodeList lst = doc.SelectNodes("/root/Attendant");
+                Assert.Equal(2, lst.Count);
+                Assert.Equal("Avi", lst[0].SelectSingleNode("sAttendantName").InnerText);
+                Assert.Equal(new[] { 8.5m, 4m }, lst[0].SelectNodes("Table/iDuration").Cast<XmlNode>().Select(x => Dec(x, ".")).ToArray());
+                // Bella's shift of the 9th is after the week, and her cancelled one is not shown
+                Assert.Equal(new[] { 8m }, lst[1].SelectNodes("Table/iDuration").Cast<XmlNode>().Select(x => Dec(x, ".")).ToArray());
+
+                doc = Xml(CStatRpts.xmlRptWorkersScheduler(false, db.mdb, 1, "Shifts", new DateTime(2026, 3, 2), new DateTime(2026, 3, 8), eLang_t.English, false));
+                lst = doc.SelectNodes("/root/dtDateNode");
+                Assert.Equal(2, lst.Count);
+                Assert.Equal(2, lst[0].SelectNodes("Table").Count);
+                Assert.Equal("Avi", lst[0].SelectSingleNode("Table/sAttendantName").InnerText);
+                Assert.Single(lst[1].SelectNodes("Table").Cast<XmlNode>());
+            }
+        }
+    
+        [Fact]
+        public void Statistics_CountTheRoomNightsAndOutOfOrderNightsOfEachMonth()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 1, 'Double', 2), (1, 2, 'Suite', 1)");
+                db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 1, 101, '101'), (1, 1, 102, '102'), (1, 2, 201, '201')");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1), (1, 2)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults) VALUES " +
+                    "(1, 1, 1, 101, '2026-01-30', '2026-02-02', 2), (1, 2, 1, 102, '2026-02-10', '2026-02-13', 3), (1, 2, 2, 201, '2026-02-01', '2026-02-02', 2)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd) VALUES (1, 2, 2, 201, 0, '2026-03-01', '2026-03-09')");
+                db.Exec("INSERT INTO RoomMaintenance (iItemId, iRoomId, dtStart, dtEnd) VALUES (1, 101, '2026-02-20', '2026-02-21')");
+
+                XmlDocument doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
+                    new DateTime(2026, 1, 1), new DateTime(2027, 1, 1), eLang_t.English));
+                Func<string, int, string, decimal> Value = (sPath, iMonth, sCol) =>
+                    Dec(doc.SelectSingleNode("/NewDataSet/Occupancy/" + sPath + "/Table[iMonth=" + iMonth.ToString() + "]"), sCol);
+
+                Assert.Equal("3", doc.SelectSingleNode("/NewDataSet/iRoomsQty").InnerText);
+                // the doubles: 2 nights of January, 1 + 3 of February, and 2 days out of order in February
+                Assert.Equal(2m, Value("SubItem[iSubItemId=1]", 1, "iOccupation"));
+                Assert.Equal(4m, Value("SubItem[iSubItemId=1]", 2, "iOccupation"));
+                Assert.Equal(2m, Value("SubItem[iSubItemId=1]", 2, "iOOO"));
+                // the suite's cancelled March line is not counted
+                Assert.Equal(0m, Value("SubItem[iSubItemId=2]", 3, "iOccupation"));
+                Assert.Equal(5m, Value("Total", 2, "iOccupation"));
+
+                doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
+                    new DateTime(2025, 1, 1), new DateTime(2026, 1, 1), eLang_t.English));
+                Assert.All(doc.SelectNodes("/NewDataSet/Occupancy/Total/Table/iOccupation").Cast<XmlNode>(), x => Assert.Equal("0", x.InnerText));
+            }
+        }
+    
+        private static string[] Values(XmlNode line)
+        {
+            return line.SelectNodes("Col/sValue").Cast<XmlNode>().Select(x => x.InnerText).ToArray();
+        }
+
+        [Fact]
+        public void RoomingList_ShowsTheChosenColumns_StrikesCancelledLines_AndKeepsOnlyRecentUpdates()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.mdb.SetParamLong(1, "RptRoomingList_Edt", "C;sFullName;20;0;~R;iRoomId;5;0;");
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 2, 'Eli'), (1, 3, 'Gal')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iClientId, iRoomId, iStatus, dtStart, dtEnd, dtUpdate) VALUES " +
+                    "(1, 1, 2, 102, 1, '2026-03-12', '2026-03-14', '2026-03-09'), (1, 1, 1, 101, 1, '2026-03-11', '2026-03-14', '2026-03-08'), " +
+                    "(1, 2, 3, 103, 0, '2026-03-13', '2026-03-14', '2026-03-09'), (1, 3, 3, 104, 1, '2026-03-10', '2026-03-14', '2026-02-01')");
+                DataSet ds = db.mdb.ds("SELECT datediff(d, R.dtUpdate, '2026-03-10') AS idtUpdate, R.iItemId, R.iStatus, R.dtStart, C.sFullName, R.iRoomId " +
+                    "FROM Reservations R LEFT JOIN Clients C ON C.iClientId = R.iClientId");
+
+                CXmlRptRoomingList_AllColumns rpt = new CXmlRptRoomingList_AllColumns();
+                rpt.mdb = db.mdb;
+                DataView dv = null;
+                string sFilter = "", sSort = "";
+                XmlDocument doc = Xml(rpt.sXml(db.Token, "RoomingList", "Rooming list", ds, null, ref dv, ref sFilter, ref sSort,
+                    new bool[] { true }, new string[] { "idtUpdate" }, new string[] { "5" }, new bool[] { false }, false));
+
+                // the line updated 37 days ago is left out; the others by their first night
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Section/Line");
+                Assert.Equal(3, lst.Count);
+                Assert.Equal(new[] { "Dana", "101", "2" }, Values(lst[0]));
+                Assert.Equal(new[] { "Eli", "102", "1" }, Values(lst[1]));
+                Assert.Null(lst[1].SelectSingleNode("Style"));
+                Assert.Equal("text-decoration: line-through", lst[2].SelectSingleNode("Style").InnerText);
+                Assert.Equal(2, doc.SelectNodes("/NewDataSet/Section/Header/Col").Count);
+            }
+        }
+
+        [Fact]
+        public void ExtrasList_KeepsTheDepartmentAndItsSubDepartments_AndTotalsThem()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.iParentItemId = 1;
+                db.mdb.SetParamLong(1, "RptExtrasList_Edt", "E;sDesc;20;0;~A;iQty;5;0;~A;cPrice;10;0;");
+                db.Exec("INSERT INTO ExtrasDepartments (iItemId, iDeptId, iParentDeptId, sDesc) VALUES (1, 2, -1, 'Spa'), (1, 3, 2, 'Massage'), (1, 4, -1, 'Bar')");
+                DataSet ds = db.mdb.ds("SELECT 1 AS iItemId, 1 AS iStatus, 'Sauna' AS sDesc, 2 AS iDeptId, 0 AS iSubDeptId, 3 AS iQty, 90.0 AS cPrice " +
+                    "UNION ALL SELECT 1, 1, 'Shiatsu', 2, 3, 1, 250.5 UNION ALL SELECT 1, 1, 'Beer', 4, 0, 6, 120.0 ORDER BY 3");
+
+                CXmlRptExtrasList_AllColumns rpt = new CXmlRptExtrasList_AllColumns();
+                rpt.mdb = db.mdb;
+                DataView dv = null;
+                string sFilter = "", sSort = "";
+                XmlDocument doc = Xml(rpt.sXml(db.Token, "ExtrasList", "Extras", ds, null, ref dv, ref sFilter, ref sSort,
+                    new bool[] { true }, new string[] { "iDeptId" }, new string[] { "2" }, new bool[] { false }, false));
+
+                XmlNodeList lst = doc.SelectNodes("//Line[not(parent::Totals)]");
+                Assert.Equal(new[] { "Sauna", "Shiatsu" }, lst.Cast<XmlNode>().Select(x => Values(x)[0]).ToArray());
+                Assert.Equal(new[] { "", "4", (340.5m).ToString("N2") }, Values(doc.SelectSingleNode("//Totals/Line")));
+            }
+        }
+    
+        [Fact]
+        public void MoveIn_ReadsTheExportedFile_AndTotalsEachAccount()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+                string sDir = Path.Combine(db.sDataDir, "Hash");
+                Directory.CreateDirectory(sDir);
+                db.mdb.SetParam(1, "sHashExportDir", sDir);
+                // the fields' places, as the bookkeeping export writes them (amounts are "9.2")
+                File.WriteAllLines(Path.Combine(sDir, "movein.prm"), new[] { "movein",
+                    "1 3;code", "4 8;ref1", "9 13;ref2", "14 19;date", "20 21;x", "22 23;y", "24 26;currency", "27 36;details",
+                    "37 44;debit1", "45 52;debit2", "53 60;credit1", "61 68;credit2",
+                    "69 80;debit1 9.2", "81 92;debit2 9.2", "93 104;credit1 9.2", "105 116;credit2 9.2" });
+                Func<string, string, string, string, decimal, string> Line = (sRef, sDate, sDebit, sCredit, cAmount) =>
+                    "SH1" + sRef.PadLeft(5, '0') + "00000" + sDate + "    " + "NIS" + "Room".PadRight(10) + sDebit.PadRight(8) + "".PadRight(8) + sCredit.PadRight(8) + "".PadRight(8)
+                    + cAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture).PadLeft(12) + "0".PadLeft(12)
+                    + cAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture).PadLeft(12) + "0".PadLeft(12);
+                File.WriteAllLines(Path.Combine(sDir, "movein.doc"), new[] {
+                    Line("123", "020326", "4000", "1100", 250m), Line("124", "030326", "4000", "1200", 180.5m) });
+
+                new CShowMoveIn(db.Token, db.mdb).Run();
+
+                frmSimpleHtml frm = Application.OpenForms.OfType<frmSimpleHtml>().Last();
+                try
+                {
+                    XmlDocument doc = Xml(frm.sXML);
+                    XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                    Assert.Equal(2, lst.Count);
+                    Assert.Equal("123", lst[0].SelectSingleNode("sRef1").InnerText);
+                    Assert.Equal(new DateTime(2026, 3, 2).ToShortDateString(), lst[0].SelectSingleNode("dtRef").InnerText);
+                    // each account's total: debits less credits
+                    Assert.Equal(new[] { "4000", "1100", "1200" }, doc.SelectNodes("/NewDataSet/Totals/Table/sAcc").Cast<XmlNode>().Select(x => x.InnerText.Trim()).ToArray());
+                    Assert.Equal(new[] { 430.5m, -250m, -180.5m }, doc.SelectNodes("/NewDataSet/Totals/Table").Cast<XmlNode>().Select(x => Dec(x, "cAcc")).ToArray());
+                    // its sheet shows the lines and the totals
+                    Assert.Contains("<td>4000</td>", frm.sHtml);
+                    Assert.Equal(2, frm.sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
+                }
+                finally { frm.Dispose(); }
+            }
+        }
+    
+        [Fact]
+        public void PropertyOwner_GetsHisPercentOfHisRoomsLines_AndSeesTheirExpenses()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 5, 'Oren the owner')");
+                db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName, cPropertyOwnerPercent) VALUES (1, 1, 101, 'Sea view', 70), (1, 1, 102, 'Garden', 100)");
+                db.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId) VALUES (1, 8, 5, 101)");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency) VALUES (1, 1, 1, 1), (1, 2, 1, 1), (1, 3, 1, 1)");
+                db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES " +
+                    "(1, 1, 1, 1, 101, '2026-03-05', '2026-03-08', 1000), (1, 2, 2, 1, 102, '2026-03-05', '2026-03-08', 500), (1, 3, 3, 1, 101, '2026-04-02', '2026-04-04', 800)");
+                db.Exec("INSERT INTO tblExpenses (iItemId, iExpenseId, iSubItemId, iRoomId, dtDate, cAmount) VALUES (1, 1, 1, 101, '2026-03-10', 120)");
+
+                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, 5, 0));
+
+                // only his room's March line: 70% of 1000 to him, the rest is the management fee
+                XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
+                Assert.Single(lst);
+                Assert.Equal("1", lst[0].SelectSingleNode("iOrderId").InnerText);
+                Assert.Equal(1000m, Dec(lst[0], "cLocalAmount"));
+                Assert.Equal(700m, Dec(lst[0], "cPropertyOwner"));
+                Assert.Equal(300m, Dec(lst[0], "cManagementFee_ForRpt"));
+                Assert.Equal(120m, Dec(doc.SelectSingleNode("/NewDataSet/TableExpenses"), "cAmount"));
+
+                doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 5, 1), new DateTime(2026, 6, 1), eLang_t.English, 5, 0));
+                Assert.Empty(doc.SelectNodes("/NewDataSet/Table").Cast<XmlNode>());
+            }
+        }
+    
+        [Fact]
+        public void Occupancy_ByMonthAndByWeekDay_CountsTheRoomsTakenOfTheRoomsThereAre()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 1, 'Double', 2)");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1)");
+                // Monday and Tuesday nights, 2 guests
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, dtStart, dtEnd, iAdults) VALUES (1, 1, 1, '2026-03-02', '2026-03-04', 2)");
+
+                XmlDocument doc = Xml(CStatRpts.xmlRptOcc(db.Token, false, db.mdb, 1, 0, "Occ", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, CStatRpts.eGroupBy_t.Month));
+                XmlNode month = doc.SelectSingleNode("/NewDataSet/Table[sMonth='2026-03']");
+                Assert.Equal(62m, Dec(month, "iRooms"));
+                Assert.Equal(2m, Dec(month, "iOccupied"));
+                Assert.Equal(4m, Dec(month, "iGuests"));
+
+                doc = Xml(CStatRpts.xmlRptOcc(db.Token, false, db.mdb, 1, 0, "Occ", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, CStatRpts.eGroupBy_t.WeekDay));
+                Assert.Equal(new[] { 0m, 1m, 1m, 0m, 0m, 0m, 0m }, doc.SelectNodes("/NewDataSet/Table/iOccupied").Cast<XmlNode>().Select(x => Dec(x, ".")).ToArray());
+                // March 2026 has five Mondays: 1 of 10 rooms
+                Assert.Equal(10m, Dec(doc.SelectSingleNode("/NewDataSet/Table[iWeekDay=1]"), "cOccPercent"));
+            }
+        }
+    }
+}
