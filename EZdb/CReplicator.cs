@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Windows.Forms;
+using EZCommon;
+using EZMisc;
+
+namespace EZdb
+{
+    /// <summary>
+    /// Brings into the station's database what the online service holds of its properties: the rows of each
+    /// replicated table changed since the station's last replication (Params dtLastRepl), inserted or updated by key.
+    /// </summary>
+    public class CReplicator
+    {
+        private CInfoToken _Token;
+        private Form _Frm;
+
+        /// <summary>Whether the last replication succeeded.</summary>
+        public bool bStatus;
+        /// <summary>Whether it brought rows.</summary>
+        public bool bNeedRepl;
+
+        // the tables that stations replicate, with the columns that key a row
+        private static readonly string[,] _aTables = {
+            { "Clients", "iItemId,iClientId" }, { "Orders", "iItemId,iOrderId,iLineType" }, { "Reservations", "iItemId,iLineId" },
+            { "ResLinesLines", "iItemId,iReservationLineId,iLineType,iLineId" }, { "Adds", "iItemId,iLineId" },
+            { "AddsLinesLines", "iItemId,iAddsLineId,iLineType,iLineId" }, { "AddsMealsTiming", "iItemId,iAddsLineId,dtDate" },
+            { "Activities", "iItemId,iAddsLineId,iIndex" }, { "ActivitiesTypes", "iItemId,iActivityId" },
+            { "ActivitiesJoinExtras", "iActivityItemId,iActivityId,iExtraItemId,iExtraId" }, { "ActvTreatTypes", "iItemId,iTreatId" },
+            { "ServiceWorkers", "iItemId,iWorkerId" }, { "InvoiceHeader", "iItemId,iInvoiceInternalKey" },
+            { "InvoiceLines", "iItemId,iInvoiceInternalKey,iIndex" }, { "InvoiceTender", "iItemId,iInvoiceInternalKey,iIndex" },
+            { "InvoiceJoin", "iItemId,iLineId" } };
+        // the system tables, the same for every station
+        private static readonly string[,] _aSysTables = { { "Msgs", "iMsgId,iLang" }, { "Dictionary", "sKey,iLang" } };
+
+        public CReplicator(CInfoToken a_Token)
+            : this(a_Token, null)
+        {
+        }
+
+        public CReplicator(CInfoToken a_Token, Form a_Frm)
+        {
+            _Token = a_Token;
+            _Frm = a_Frm;
+        }
+
+        /// <summary>Every replicated table since the last replication; on success the service's time of the start becomes dtLastRepl.</summary>
+        public void Replicate()
+        {
+            Run(_aTables, null, DateTime.MinValue, true);
+        }
+
+        /// <summary>One table, the rows changed since dtStart.</summary>
+        public void ReplOneTbl(string sTblName, DateTime dtStart)
+        {
+            Run(_aTables, sTblName, dtStart, false);
+            if (!bStatus && Keys(_aSysTables, sTblName) != null)
+                Run(_aSysTables, sTblName, dtStart, false);
+        }
+
+        /// <summary>The system tables, the rows changed since dtLastSysTblsRepl.</summary>
+        public void ReplSysTbls()
+        {
+            Run(_aSysTables, null, DateTime.MinValue, true);
+        }
+
+        private static string Keys(string[,] aTables, string sTblName)
+        {
+            for (int i = 0; i < aTables.GetLength(0); i++)
+                if (string.Equals(aTables[i, 0], sTblName, StringComparison.OrdinalIgnoreCase))
+                    return aTables[i, 1];
+            return null;
+        }
+
+        private void Run(string[,] aTables, string sOneTbl, DateTime dtStart, bool bSinceLast)
+        {
+            bStatus = true;
+            bNeedRepl = false;
+            string sParam = aTables == _aSysTables ? "dtLastSysTblsRepl" : "dtLastRepl";
+            CMdb mdb = new CMdb(_Token, _Token.sDataDir + "ErrLog.txt");
+            try
+            {
+                CWebService Service = new CWebService(_Token);
+                DateTime dtServer = dt.Now();
+                bStatus = Service.Now(ref dtServer);
+                if (bSinceLast)
+                    dtStart = mdb.GetdtParam(_Token.iItemId, sParam);
+                if (sOneTbl != null && Keys(aTables, sOneTbl) == null)
+                {
+                    CLogger.LogErr("CReplicator: no such replicated table " + sOneTbl);
+                    bStatus = false;
+                }
+                for (int i = 0; bStatus && i < aTables.GetLength(0); i++)
+                    if (sOneTbl == null || string.Equals(aTables[i, 0], sOneTbl, StringComparison.OrdinalIgnoreCase))
+                    {
+                        DataSet ds = Service.dstblRepl(aTables[i, 0], dtStart.ToString("yyyy-MM-dd HH:mm:ss"), _Token.iVer);
+                        bStatus = ds != null && ds.Tables.Count == 1 && InsUpd(mdb, aTables[i, 0], aTables[i, 1].Split(','), ds.Tables[0]);
+                    }
+                if (bStatus && bSinceLast)
+                {
+                    mdb.SetParam(_Token.iItemId, sParam, dtServer);
+                    _Token.dtLastRepl_LocalTime = dt.Now();
+                }
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CReplicator", ex);
+                bStatus = false;
+            }
+            finally
+            {
+                mdb.Dispose();
+            }
+        }
+
+        /// <summary>Each row of tbl into the station's table sTable: updated where a row has its keys, else inserted. Only the columns that both have.</summary>
+        private bool InsUpd(CMdb mdb, string sTable, string[] asKeys, DataTable tbl)
+        {
+            if (tbl.Rows.Count == 0)
+                return true;
+            DataSet dsLocal = mdb.ds("SELECT * FROM " + sTable + " WHERE 1 = 0");
+            if (dsLocal == null)
+                return false;
+            List<string> lstCols = new List<string>();
+            foreach (DataColumn col in tbl.Columns)
+                if (col.ColumnName != "dtRepl" && dsLocal.Tables[0].Columns.Contains(col.ColumnName))
+                    lstCols.Add(col.ColumnName);
+            List<string> lstSet = new List<string>();
+            List<string> lstWhere = new List<string>();
+            foreach (string sCol in lstCols)
+            {
+                if (Array.IndexOf(asKeys, sCol) >= 0)
+                    lstWhere.Add(sCol + " = @" + sCol);
+                else
+                    lstSet.Add(sCol + " = @" + sCol);
+            }
+            if (lstWhere.Count != asKeys.Length)
+                return false;
+            string sWhere = " WHERE " + string.Join(" AND ", lstWhere.ToArray());
+            string sInsert = "INSERT INTO " + sTable + " (" + string.Join(", ", lstCols.ToArray()) + ") VALUES (@" + string.Join(", @", lstCols.ToArray()) + ")";
+            string sUpdate = "UPDATE " + sTable + " SET " + string.Join(", ", lstSet.ToArray()) + sWhere;
+            bool bOk = true;
+            foreach (DataRow dr in tbl.Rows)
+            {
+                List<EzSqlParam> lstParams = new List<EzSqlParam>();
+                foreach (string sCol in lstCols)
+                    lstParams.Add(new EzSqlParam(SqlDbType.Variant, dr[sCol], "@" + sCol));
+                DataSet dsFound = mdb.Fill("SELECT count(*) FROM " + sTable + sWhere, lstParams.ToArray());
+                if (dsFound == null)
+                    return false;
+                bool bExists = Convert.ToInt32(dsFound.Tables[0].Rows[0][0]) > 0;
+                bOk = (bExists && lstSet.Count == 0) || mdb.ExecuteNonQuery(bExists ? sUpdate : sInsert, lstParams.ToArray());
+                if (!bOk)
+                    return false;
+                bNeedRepl = true;
+            }
+            return bOk;
+        }
+    }
+}

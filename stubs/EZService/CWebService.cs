@@ -1,0 +1,445 @@
+// Stand-in for EZdb.CWebService, the client of the maker's online service (sign-in, licence, replication),
+// which can't be had here. In-process, no network: sign-in and every licence call always refuse; the calls
+// that store or return replicated rows keep them in the stand-in's own store, one for the whole process, so
+// that what one station uploads another downloads. Each stored row carries dtRepl, the service's time of its
+// last change, by which dstblRepl hands a station the rows changed since its last replication.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using EZCommon;
+using EZMisc;
+
+namespace EZdb
+{
+    public class CWebService
+    {
+        private static readonly object _oLock = new object();
+        private static readonly DataSet _dsStore = new DataSet("Service");
+
+        private CInfoToken _Token;
+        public AppMode AppMode;
+
+        public CWebService(CInfoToken a_Token)
+        {
+            _Token = a_Token;
+            AppMode = a_Token.eAppMode;
+        }
+
+        /// <summary>The service is in this process: it is always reachable.</summary>
+        public bool IsOnLine { get { return true; } }
+        public bool IsConnectedToInternet { get { return true; } }
+
+        #region the store
+        /// <summary>
+        /// Inserts or updates the row of sTable whose first iKeys columns (of sCols, split by ',') hold those values;
+        /// answers the last key's value where it is a number, else 1.
+        /// </summary>
+        private static int Put(string sTable, int iKeys, string sCols, params object[] aValues)
+        {
+            string[] asCols = sCols.Split(',');
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables[sTable] ?? _dsStore.Tables.Add(sTable);
+                if (!tbl.Columns.Contains("dtRepl"))
+                    tbl.Columns.Add("dtRepl", typeof(DateTime));
+                for (int i = 0; i < asCols.Length; i++)
+                    if (!tbl.Columns.Contains(asCols[i]))
+                        tbl.Columns.Add(asCols[i], aValues[i] == null || aValues[i] == DBNull.Value ? typeof(string) : aValues[i].GetType());
+                DataRow dr = Find(tbl, asCols, aValues, iKeys);
+                if (dr == null)
+                {
+                    dr = tbl.NewRow();
+                    tbl.Rows.Add(dr);
+                }
+                for (int i = 0; i < asCols.Length; i++)
+                    dr[asCols[i]] = aValues[i] ?? DBNull.Value;
+                dr["dtRepl"] = dt.Now();
+                object oKey = aValues[iKeys - 1];
+                return (oKey is int || oKey is short) ? Convert.ToInt32(oKey) : 1;
+            }
+        }
+
+        private static DataRow Find(DataTable tbl, string[] asCols, object[] aValues, int iKeys)
+        {
+            foreach (DataRow dr in tbl.Rows)
+                if (Same(dr, asCols, aValues, iKeys))
+                    return dr;
+            return null;
+        }
+
+        private static bool Same(DataRow dr, string[] asCols, object[] aValues, int iKeys)
+        {
+            for (int i = 0; i < iKeys; i++)
+                if (!dr.Table.Columns.Contains(asCols[i]) ||
+                    Convert.ToString(dr[asCols[i]], CultureInfo.InvariantCulture) != Convert.ToString(aValues[i], CultureInfo.InvariantCulture))
+                    return false;
+            return true;
+        }
+
+        /// <summary>The store's rows of sTable with those values in sCols (split by ','); none where the table is not there.</summary>
+        private static List<DataRow> Rows(string sTable, string sCols, params object[] aValues)
+        {
+            List<DataRow> lst = new List<DataRow>();
+            DataTable tbl = _dsStore.Tables[sTable];
+            string[] asCols = sCols.Split(',');
+            for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
+                if (Same(tbl.Rows[i], asCols, aValues, asCols.Length))
+                    lst.Add(tbl.Rows[i]);
+            return lst;
+        }
+
+        /// <summary>The greatest value of sCol in the rows of sTable of iItemId; 0 where there is none.</summary>
+        private static int Max(string sTable, string sCol, short iItemId)
+        {
+            int iMax = 0;
+            foreach (DataRow dr in Rows(sTable, "iItemId", iItemId))
+                if (!dr.IsNull(sCol))
+                    iMax = Math.Max(iMax, Convert.ToInt32(dr[sCol]));
+            return iMax;
+        }
+
+        /// <summary>Whether iItemId is one of this station's properties (items).</summary>
+        private bool IsMyItem(object oItemId)
+        {
+            short iItemId = Convert.ToInt16(oItemId);
+            return iItemId == _Token.iItemId || iItemId == _Token.iParentItemId || _Token.GetItem(iItemId) != null;
+        }
+
+        private static DateTime ToDate(string sDate)
+        {
+            DateTime dtDate;
+            if (DateTime.TryParse(sDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtDate))
+                return dtDate;
+            return new DateTime(2001, 1, 1);
+        }
+        #endregion
+
+        #region sign-in, licence, the service's clock
+        /// <summary>Sign-in: always refused (no details).</summary>
+        public DataSet dsClientDetails(string sAccessCode, string sUsrName, string sPwd)
+        {
+            return null;
+        }
+
+        /// <summary>The licence: always refused (no licence).</summary>
+        public DataSet dsClientLicense(string sAccessCode, string sUsrName, string sPwd)
+        {
+            return null;
+        }
+
+        public bool Now(ref DateTime dtNow)
+        {
+            dtNow = dt.Now();
+            return true;
+        }
+
+        public bool SetVer(int iVer)
+        {
+            return Put("ClientVer", 1, "iItemId,iVer", _Token.iItemId, iVer) >= 0;
+        }
+
+        public bool Spy(string sValue)
+        {
+            return Put("Spy", 1, "iItemId,sValue", _Token.iItemId, sValue) >= 0;
+        }
+
+        /// <summary>Sets the number from which the service counts the orders of iItemId.</summary>
+        public int Init_iOrderId(short iItemId, int iOrderId)
+        {
+            return Put("OrderIds", 1, "iItemId,iOrderId", iItemId, iOrderId);
+        }
+        #endregion
+
+        #region what a station downloads
+        /// <summary>
+        /// The rows of sTblName of this station's properties changed since sdtStart; null (refused) for the licence
+        /// tables. "IntegrityCheck" and "CheckDbIntegrity" are the service's totals and counts of what it holds.
+        /// </summary>
+        public DataSet dstblRepl(string sTblName, string sdtStart, int iClientVer)
+        {
+            if (sTblName == "dtLicense" || sTblName == "ItemLicense")
+                return null;
+            if (sTblName == "IntegrityCheck")
+                return dsIntegrityCheck(ToDate(sdtStart));
+            if (sTblName == "CheckDbIntegrity")
+                return dsCheckDbIntegrity();
+            return dsRows(sTblName, ToDate(sdtStart));
+        }
+
+        public DataSet dstblRepl_Params(string sTblName, int iPrevClientVer, int iClientVer)
+        {
+            return dsRows(sTblName, DateTime.MinValue);
+        }
+
+        private DataSet dsRows(string sTblName, DateTime dtStart)
+        {
+            DataSet ds = new DataSet();
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables[sTblName];
+                if (tbl == null)
+                {
+                    ds.Tables.Add(sTblName);
+                    return ds;
+                }
+                DataTable tblRes = tbl.Clone();
+                foreach (DataRow dr in tbl.Rows)
+                    if (Convert.ToDateTime(dr["dtRepl"]) >= dtStart && (!tbl.Columns.Contains("iItemId") || IsMyItem(dr["iItemId"])))
+                        tblRes.ImportRow(dr);
+                ds.Tables.Add(tblRes);
+            }
+            return ds;
+        }
+
+        /// <summary>
+        /// The totals of the month of dtDate by property: [0] the orders' prices, [1] the invoices' amounts,
+        /// [2] the prices of the reservation lines that are not cancelled; each row iItemId, dtStart (the month), the total.
+        /// </summary>
+        private DataSet dsIntegrityCheck(DateTime dtDate)
+        {
+            DateTime dtFirst = new DateTime(dtDate.Year, dtDate.Month, 1);
+            DataSet ds = new DataSet();
+            lock (_oLock)
+            {
+                ds.Tables.Add(Totals("Orders", "dtStart", "cPrice", "cRes", dtFirst, dr => Convert.ToInt16(dr["iStatus"]) == 1));
+                ds.Tables.Add(Totals("InvoiceHeader", "dtCreated", "cAmount", "cInv", dtFirst, dr => true));
+                ds.Tables.Add(Totals("Reservations", "dtStart", "cPrice", "cRes", dtFirst,
+                    dr => Convert.ToInt16(dr["iStatus"]) == 1 && Convert.ToInt16(dr["iLineStatus"]) == 1));
+            }
+            return ds;
+        }
+
+        private DataTable Totals(string sTable, string sDateCol, string sSumCol, string sResCol, DateTime dtFirst, Predicate<DataRow> bTake)
+        {
+            SortedDictionary<short, decimal> lstSums = new SortedDictionary<short, decimal>();
+            DataTable tbl = _dsStore.Tables[sTable];
+            for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
+            {
+                DataRow dr = tbl.Rows[i];
+                DateTime dtRow = Convert.ToDateTime(dr[sDateCol]);
+                if (dtRow >= dtFirst && dtRow < dtFirst.AddMonths(1) && IsMyItem(dr["iItemId"]) && bTake(dr))
+                {
+                    short iItemId = Convert.ToInt16(dr["iItemId"]);
+                    decimal cSum;
+                    lstSums.TryGetValue(iItemId, out cSum);
+                    lstSums[iItemId] = cSum + Convert.ToDecimal(dr[sSumCol]);
+                }
+            }
+            DataTable tblRes = new DataTable(sTable);
+            tblRes.Columns.Add("iItemId", typeof(short));
+            tblRes.Columns.Add("dtStart", typeof(DateTime));
+            tblRes.Columns.Add(sResCol, typeof(decimal));
+            foreach (KeyValuePair<short, decimal> kv in lstSums)
+                tblRes.Rows.Add(kv.Key, dtFirst, kv.Value);
+            return tblRes;
+        }
+
+        /// <summary>How many rows of each table the service holds for the station's property.</summary>
+        private DataSet dsCheckDbIntegrity()
+        {
+            string[] asTables = { "Orders", "Reservations", "Adds", "Clients", "InvoiceHeader", "InvoiceLines", "InvoiceTender", "InvoiceJoin" };
+            DataTable tblRes = new DataTable("CheckDbIntegrity");
+            lock (_oLock)
+            {
+                foreach (string sTable in asTables)
+                    tblRes.Columns.Add("i" + sTable, typeof(int));
+                DataRow drRes = tblRes.Rows.Add();
+                foreach (string sTable in asTables)
+                    drRes["i" + sTable] = Rows(sTable, "iItemId", _Token.iItemId).Count;
+            }
+            DataSet ds = new DataSet();
+            ds.Tables.Add(tblRes);
+            return ds;
+        }
+        #endregion
+
+        #region what a station uploads
+        /// <summary>Stores the client; a client without a number gets the next of its property. Answers the client's number.</summary>
+        public int InsUpdClientDetails(short iItemId, CClient C)
+        {
+            int iClientId = C.iClientId;
+            lock (_oLock)
+            {
+                if (iClientId <= 0)
+                    iClientId = Max("Clients", "iClientId", iItemId) + 1;
+                return Put("Clients", 2, "iItemId,iClientId,sFullName,sID,sTel1,sTel2,sEmailAdd,sAddress,sRemark,dtBirth",
+                    iItemId, iClientId, C.sFullName, C.sID, C.sTel1, C.sTel2, C.sEmailAdd, C.sAddress, C.sRemark, C.dtBirth);
+            }
+        }
+
+        /// <summary>Stores an order as the station's row holds it; answers its number.</summary>
+        public int ReplByLocal_Orders(DataRow dr)
+        {
+            List<string> lstCols = new List<string>();
+            List<object> lstValues = new List<object>();
+            foreach (string sKey in new string[] { "iItemId", "iOrderId", "iLineType" })
+            {
+                lstCols.Add(sKey);
+                lstValues.Add(dr[sKey]);
+            }
+            foreach (DataColumn col in dr.Table.Columns)
+                if (!lstCols.Contains(col.ColumnName) && col.ColumnName != "dtRepl")
+                {
+                    lstCols.Add(col.ColumnName);
+                    lstValues.Add(dr[col]);
+                }
+            Put("Orders", 3, string.Join(",", lstCols.ToArray()), lstValues.ToArray());
+            return Convert.ToInt32(dr["iOrderId"]);
+        }
+
+        public int ReplByLocal_Reservations(short iItemId, int iLineId, int iOrderId, short iLineType, short iStatus, int iSubItemId,
+            DateTime dtStart, DateTime dtEnd, short iAdults, short iChilds, short iInfants, decimal cPrice, decimal cMidaliaCommission,
+            bool bCoupon, short iResLineId, int iClientId, decimal cUnitPrice, decimal cDiscount, string sRemark, short iRoomId,
+            short iRoomStatus, short iUpdateBy, short iLineStatus, DateTime dtCreated, string sCheckInTime, string sCheckOutTime)
+        {
+            return Put("Reservations", 2, "iItemId,iLineId,iOrderId,iLineType,iStatus,iSubItemId,dtStart,dtEnd,iAdults,iChilds,iInfants,cPrice,cMidaliaCommission,bCoupon,iResLineId,iClientId,cUnitPrice,cDiscount,sRemark,iRoomId,iRoomStatus,iUpdateBy,iLineStatus,dtCreated,sCheckInTime,sCheckOutTime",
+                iItemId, iLineId, iOrderId, iLineType, iStatus, iSubItemId, dtStart, dtEnd, iAdults, iChilds, iInfants, cPrice, cMidaliaCommission,
+                bCoupon, iResLineId, iClientId, cUnitPrice, cDiscount, sRemark, iRoomId, iRoomStatus, iUpdateBy, iLineStatus, dtCreated, sCheckInTime, sCheckOutTime);
+        }
+
+        public int UpdReservationLinesExt(short iItemId, int iLineId, int iOrderId, short iLineType, short iResLineId, short iPackageId, bool bBlock, short iBoardBase)
+        {
+            return Put("Reservations", 2, "iItemId,iLineId,iPackageId,bBlock,iBoardBase", iItemId, iLineId, iPackageId, bBlock, iBoardBase);
+        }
+
+        public int ReplByLocal_ResLinesLines(short iItemId, int iReservationLineId, int iOrderId, short iLineType, short iLineId, int iValue, string sValue,
+            bool bCouponRecieved, int iCouponRecievedBy, DateTime dtCouponRecieved, int iCouponInvoiceId, string sValue2)
+        {
+            return Put("ResLinesLines", 4, "iItemId,iReservationLineId,iLineType,iLineId,iValue,sValue,bCouponRecieved,iCouponRecievedBy,dtCouponRecieved,iCouponInvoiceId,sValue2",
+                iItemId, iReservationLineId, iLineType, iLineId, iValue, sValue, bCouponRecieved, iCouponRecievedBy, dtCouponRecieved, iCouponInvoiceId, sValue2);
+        }
+
+        /// <summary>Stores an extra (a line of Adds); answers its line number.</summary>
+        public int ReplByLocal_Extras(short iItemId, int iOrderId, short iLineType, short iResLineId, int iReservationLineId, short iExtraId, int iLineId,
+            string sAdds, decimal cAdds, decimal cMidaliaCommission, short iQty, decimal cUnitPrice, decimal cDiscount, short iLineStatus,
+            short iQty_Adult, decimal cUnitPrice_Adult, short iQty_Child, decimal cUnitPrice_Child, short iDebitType, short iCurrency,
+            DateTime dtValue, string sRemark, int iUpdateBy, bool bCoupon, short iCouponId, string sCouponNo, int iCouponInvoiceId)
+        {
+            return Put("Adds", 2, "iItemId,iLineId,iOrderId,iLineType,iResLineId,iReservationLineId,iExtraId,sAdds,cAdds,cMidaliaCommission,iQty,cUnitPrice,cDiscount,iLineStatus,iQty_Adult,cUnitPrice_Adult,iQty_Child,cUnitPrice_Child,iDebitType,iCurrency,dtValue,sRemark,iUpdateBy,bCoupon,iCouponId,sCouponNo,iCouponInvoiceId",
+                iItemId, iLineId, iOrderId, iLineType, iResLineId, iReservationLineId, iExtraId, sAdds, cAdds, cMidaliaCommission, iQty, cUnitPrice, cDiscount, iLineStatus,
+                iQty_Adult, cUnitPrice_Adult, iQty_Child, cUnitPrice_Child, iDebitType, iCurrency, dtValue, sRemark, iUpdateBy, bCoupon, iCouponId, sCouponNo, iCouponInvoiceId);
+        }
+
+        public int InsUpd_AddsLinesLines(short iItemId, int iAddsLineId, short iLineType, short iLineId, int iValue, string sValue, int iInvoiceId)
+        {
+            return Put("AddsLinesLines", 4, "iItemId,iAddsLineId,iLineType,iLineId,iValue,sValue,iInvoiceId", iItemId, iAddsLineId, iLineType, iLineId, iValue, sValue, iInvoiceId);
+        }
+
+        public int InsUpdAddsMealsTiming(short iItemId, int iAddsLineId, short iIndex, DateTime dtDate, short iAdults, short iChilds)
+        {
+            return Put("AddsMealsTiming", 3, "iItemId,iAddsLineId,iIndex,dtDate,iAdults,iChilds", iItemId, iAddsLineId, iIndex, dtDate, iAdults, iChilds);
+        }
+
+        public int ReplByLocal_Activity(short iItemId, int iAddsLineId, short iIndex, short iActivityItemId, short iActivityId, DateTime dtStart, DateTime dtEnd,
+            short iQty, short iStatus, int iTreatId, short iWorkerId, short iRoomStatus)
+        {
+            return Put("Activities", 3, "iItemId,iAddsLineId,iIndex,iActivityItemId,iActivityId,dtStart,dtEnd,iQty,iStatus,iTreatId,iWorkerId,iRoomStatus",
+                iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iStatus, iTreatId, iWorkerId, iRoomStatus);
+        }
+
+        public int InsUpdActivityType(short iItemId, short iActivityId, string sDesc, short iDeptId, bool bActive, short iType, short iQty, short iSort, short iDefaultCleanId)
+        {
+            return Put("ActivitiesTypes", 2, "iItemId,iActivityId,sDesc,iDeptId,bActive,iType,iQty,iSort,iDefaultCleanId",
+                iItemId, iActivityId, sDesc, iDeptId, bActive, iType, iQty, iSort, iDefaultCleanId);
+        }
+
+        public int InsUpdActivitiesJoinExtras(short iItemId, short iActivityItemId, short iActivityId, short iExtraItemId, short iExtraId, bool bStatus)
+        {
+            return Put("ActivitiesJoinExtras", 4, "iActivityItemId,iActivityId,iExtraItemId,iExtraId,iItemId,bStatus",
+                iActivityItemId, iActivityId, iExtraItemId, iExtraId, iItemId, bStatus);
+        }
+
+        public int InsUpdActvTreatTypes(short iItemId, int iTreatId, short iDeptId, string sDesc, bool bActive, string sColor)
+        {
+            return Put("ActvTreatTypes", 2, "iItemId,iTreatId,iDeptId,sDesc,bActive,sColor", iItemId, iTreatId, iDeptId, sDesc, bActive, sColor);
+        }
+
+        public int InsUpdServiceWorkers(short iItemId, short iWorkerId, string sName, string sEMailAdd, string sTel1, short iWorkerType, int iTreats,
+            bool bActive, string sColor, string sUniqeBarcode)
+        {
+            return Put("ServiceWorkers", 2, "iItemId,iWorkerId,sName,sEMailAdd,sTel1,iWorkerType,iTreats,bActive,sColor,sUniqeBarcode",
+                iItemId, iWorkerId, sName, sEMailAdd, sTel1, iWorkerType, iTreats, bActive, sColor, sUniqeBarcode);
+        }
+
+        /// <summary>Sets the paid mark of the lines aLineIds of the order (all its lines where none are named): paid where sMark is "HasInvoices".</summary>
+        public int Res_Mark_Paid(short iItemId, string sMark, int iOrderId, int iReservationsLineId, int[] aLineIds)
+        {
+            int iCount = 0;
+            lock (_oLock)
+            {
+                foreach (DataRow dr in Rows("Reservations", "iItemId,iOrderId", iItemId, iOrderId))
+                    if ((aLineIds == null || aLineIds.Length == 0) ? (iReservationsLineId <= 0 || Convert.ToInt32(dr["iLineId"]) == iReservationsLineId)
+                        : Array.IndexOf(aLineIds, Convert.ToInt32(dr["iLineId"])) >= 0)
+                    {
+                        Put("Reservations", 2, "iItemId,iLineId,bPaid", iItemId, Convert.ToInt32(dr["iLineId"]), sMark == "HasInvoices");
+                        iCount++;
+                    }
+            }
+            return iCount + 1;
+        }
+        #endregion
+
+        #region invoices
+        /// <summary>How many invoices of iItemId the service holds.</summary>
+        public int InvoiceCount(short iItemId)
+        {
+            lock (_oLock)
+                return Rows("InvoiceHeader", "iItemId", iItemId).Count;
+        }
+
+        /// <summary>Stores the header of an invoice made off line; answers the number that the service gives it.</summary>
+        public int InsInvoiceHeader(short iItemId, short iResItemId, short iHPIndex, short iInvoiceType, int iClientId, decimal cAmount, decimal cVat,
+            decimal cDiscount, decimal cAdvance, int iOrderId, short iRoomId, string sRemark, short iCurrency, decimal cExchangeRate, short iTenderCurrency,
+            bool bClientNoVat, DateTime dtCreated, bool bPriceWithNoVat, bool bLocationHeadOffice, decimal cNikuyMasBaMakor, DateTime dtPayment,
+            DateTime dtValue, string sInvFixedDetails, int iReservationsLineId, short iCashRegistrNo, short iAttribution)
+        {
+            lock (_oLock)
+            {
+                int iInvoiceInternalKey = Max("InvoiceHeader", "iInvoiceInternalKey", iItemId) + 1;
+                return Put("InvoiceHeader", 2, "iItemId,iInvoiceInternalKey,iResItemId,iHPIndex,iInvoiceType,iClientId,cAmount,cVat,cDiscount,cAdvance,iOrderId,iRoomId,sRemark,iCurrency,cExchangeRate,iTenderCurrency,bClientNoVat,dtCreated,bPriceWithNoVat,bLocationHeadOffice,cNikuyMasBaMakor,dtPayment,dtValue,sInvFixedDetails,iReservationsLineId,iCashRegistrNo,iAttribution",
+                    iItemId, iInvoiceInternalKey, iResItemId, iHPIndex, iInvoiceType, iClientId, cAmount, cVat, cDiscount, cAdvance, iOrderId, iRoomId, sRemark,
+                    iCurrency, cExchangeRate, iTenderCurrency, bClientNoVat, dtCreated, bPriceWithNoVat, bLocationHeadOffice, cNikuyMasBaMakor, dtPayment,
+                    dtValue, sInvFixedDetails, iReservationsLineId, iCashRegistrNo, iAttribution);
+            }
+        }
+
+        public bool InsInvoiceLines(short iItemId, short iResItemId, int iInvoiceInternalKey, int iIndex, string sDesc, decimal cAmount, short iQty,
+            decimal cUnitPrice, decimal cDiscount, int iRefId, int iRefId2, short iRefType, short iBaseDocType, int iBaseDocId, short iTaxDealType,
+            short iRefRoomId, int iItemInternalKey, short iCurrency, decimal cExchangeRate, decimal cVat)
+        {
+            return Put("InvoiceLines", 3, "iItemId,iInvoiceInternalKey,iIndex,iResItemId,sDesc,cAmount,iQty,cUnitPrice,cDiscount,iRefId,iRefId2,iRefType,iBaseDocType,iBaseDocId,iTaxDealType,iRefRoomId,iItemInternalKey,iCurrency,cExchangeRate,cVat",
+                iItemId, iInvoiceInternalKey, iIndex, iResItemId, sDesc, cAmount, iQty, cUnitPrice, cDiscount, iRefId, iRefId2, iRefType, iBaseDocType, iBaseDocId,
+                iTaxDealType, iRefRoomId, iItemInternalKey, iCurrency, cExchangeRate, cVat) >= 0;
+        }
+
+        public bool InsInvoiceTender(short iItemId, int iInvoiceInternalKey, int iIndex, short iTenderId, decimal cAmount, string sDetails, short iCurrency, decimal cExchangeRate)
+        {
+            return Put("InvoiceTender", 3, "iItemId,iInvoiceInternalKey,iIndex,iTenderId,cAmount,sDetails,iCurrency,cExchangeRate",
+                iItemId, iInvoiceInternalKey, iIndex, iTenderId, cAmount, sDetails, iCurrency, cExchangeRate) >= 0;
+        }
+
+        /// <summary>
+        /// Closes the transfer of an invoice made off line: its number and marks; -99 where the service did not get
+        /// as many lines and tenders as the station sent.
+        /// </summary>
+        public int InsInvoice_OffLineToOnLine(short iItemId, short iInvoiceType, int iInvoiceId, int iOffLineInternalKey, bool bStatus, bool bPrint,
+            int iInvoiceInternalKey, short iLines, short iTenders)
+        {
+            lock (_oLock)
+            {
+                if (Rows("InvoiceLines", "iItemId,iInvoiceInternalKey", iItemId, iInvoiceInternalKey).Count != iLines
+                    || Rows("InvoiceTender", "iItemId,iInvoiceInternalKey", iItemId, iInvoiceInternalKey).Count != iTenders)
+                    return -99;
+                return Put("InvoiceHeader", 2, "iItemId,iInvoiceInternalKey,iInvoiceType,iInvoiceId,bStatus,bPrint",
+                    iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, bStatus, bPrint);
+            }
+        }
+
+        public bool InvoiceJoin_InsUpdLine(short iItemId, int iLineId, int iBaseInvInternalKey, int iInvInternalKey, decimal cAmount)
+        {
+            return Put("InvoiceJoin", 2, "iItemId,iLineId,iBaseInvInternalKey,iInvInternalKey,cInvAmount", iItemId, iLineId, iBaseInvInternalKey, iInvInternalKey, cAmount) >= 0;
+        }
+        #endregion
+    }
+}
