@@ -114,7 +114,7 @@ namespace EZdb
             }
         }
 
-        /// <summary>Each row of tbl into the station's table sTable: updated where a row has its keys, else inserted. Only the columns that both have.</summary>
+        /// <summary>Each row of tbl into the station's table sTable, by its keys (CMdb.InsUpdRow); only the columns that both have.</summary>
         private bool InsUpd(CMdb mdb, string sTable, string[] asKeys, DataTable tbl)
         {
             if (tbl.Rows.Count == 0)
@@ -122,40 +122,21 @@ namespace EZdb
             DataSet dsLocal = mdb.ds("SELECT * FROM " + sTable + " WHERE 1 = 0");
             if (dsLocal == null)
                 return false;
-            List<string> lstCols = new List<string>();
+            List<string> lstCols = new List<string>(asKeys);
             foreach (DataColumn col in tbl.Columns)
-                if (col.ColumnName != "dtRepl" && dsLocal.Tables[0].Columns.Contains(col.ColumnName))
+                if (col.ColumnName != "dtRepl" && !lstCols.Contains(col.ColumnName) && dsLocal.Tables[0].Columns.Contains(col.ColumnName))
                     lstCols.Add(col.ColumnName);
-            List<string> lstSet = new List<string>();
-            List<string> lstWhere = new List<string>();
-            foreach (string sCol in lstCols)
-            {
-                if (Array.IndexOf(asKeys, sCol) >= 0)
-                    lstWhere.Add(sCol + " = @" + sCol);
-                else
-                    lstSet.Add(sCol + " = @" + sCol);
-            }
-            if (lstWhere.Count != asKeys.Length)
-                return false;
-            string sWhere = " WHERE " + string.Join(" AND ", lstWhere.ToArray());
-            string sInsert = "INSERT INTO " + sTable + " (" + string.Join(", ", lstCols.ToArray()) + ") VALUES (@" + string.Join(", @", lstCols.ToArray()) + ")";
-            string sUpdate = "UPDATE " + sTable + " SET " + string.Join(", ", lstSet.ToArray()) + sWhere;
-            bool bOk = true;
+            string sCols = string.Join(",", lstCols.ToArray());
             foreach (DataRow dr in tbl.Rows)
             {
-                List<EzSqlParam> lstParams = new List<EzSqlParam>();
-                foreach (string sCol in lstCols)
-                    lstParams.Add(new EzSqlParam(SqlDbType.Variant, dr[sCol], "@" + sCol));
-                DataSet dsFound = mdb.Fill("SELECT count(*) FROM " + sTable + sWhere, lstParams.ToArray());
-                if (dsFound == null)
-                    return false;
-                bool bExists = Convert.ToInt32(dsFound.Tables[0].Rows[0][0]) > 0;
-                bOk = (bExists && lstSet.Count == 0) || mdb.ExecuteNonQuery(bExists ? sUpdate : sInsert, lstParams.ToArray());
-                if (!bOk)
+                object[] aValues = new object[lstCols.Count];
+                for (int i = 0; i < aValues.Length; i++)
+                    aValues[i] = dr[lstCols[i]];
+                if (!mdb.InsUpdRow(sTable, asKeys.Length, sCols, aValues))
                     return false;
                 bNeedRepl = true;
             }
-            return bOk;
+            return true;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using EZCommon;
 using EZdb;
 using EZMisc;
 using System.Data;

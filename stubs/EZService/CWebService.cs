@@ -326,9 +326,9 @@ namespace EZdb
             return Put("AddsLinesLines", 4, "iItemId,iAddsLineId,iLineType,iLineId,iValue,sValue,iInvoiceId", iItemId, iAddsLineId, iLineType, iLineId, iValue, sValue, iInvoiceId);
         }
 
-        public int InsUpdAddsMealsTiming(short iItemId, int iAddsLineId, short iIndex, DateTime dtDate, short iAdults, short iChilds)
+        public int InsUpdAddsMealsTiming(short iItemId, int iAddsLineId, DateTime dtDate, short iAdults, short iChilds)
         {
-            return Put("AddsMealsTiming", 3, "iItemId,iAddsLineId,iIndex,dtDate,iAdults,iChilds", iItemId, iAddsLineId, iIndex, dtDate, iAdults, iChilds);
+            return Put("AddsMealsTiming", 3, "iItemId,iAddsLineId,dtDate,iAdults,iChilds", iItemId, iAddsLineId, dtDate, iAdults, iChilds);
         }
 
         public int ReplByLocal_Activity(short iItemId, int iAddsLineId, short iIndex, short iActivityItemId, short iActivityId, DateTime dtStart, DateTime dtEnd,
@@ -439,6 +439,261 @@ namespace EZdb
         public bool InvoiceJoin_InsUpdLine(short iItemId, int iLineId, int iBaseInvInternalKey, int iInvInternalKey, decimal cAmount)
         {
             return Put("InvoiceJoin", 2, "iItemId,iLineId,iBaseInvInternalKey,iInvInternalKey,cInvAmount", iItemId, iLineId, iBaseInvInternalKey, iInvInternalKey, cAmount) >= 0;
+        }
+        #endregion
+
+        #region a property's settings and lists
+        public bool InsUpdItemParam(short iItemId, string sParam, string sValue)
+        {
+            return Put("Params", 2, "iItemId,sParam,sValue", iItemId, sParam, sValue) > 0;
+        }
+
+        public bool InsUpdItemParamLong(short iItemId, short iLang, string sParam, string sValue)
+        {
+            return Put("ParamsLong", 3, "iItemId,iLang,sParam,sValue", iItemId, iLang, sParam, sValue) > 0;
+        }
+
+        public int SetLangName(short iItemId, short iLangQt, short iLang, int iRefId, string sName)
+        {
+            return Put("LangNames", 4, "iItemId,iLangQt,iLang,iRefId,sName", iItemId, iLangQt, iLang, iRefId, sName);
+        }
+
+        public int InsUpdItemPrice(short iItemId, int iLineId, int iSubItemId, short iPriceLevel, decimal cWeekEnd, decimal cMidWeek, decimal cOneNightMidWeek,
+            decimal cOneNightWeekend, short iAdultsIncInPrice, decimal cAddAdult, decimal cAddAdult_Weekend, decimal cChild, decimal cChild_Weekend, decimal cInfant,
+            decimal cSingle_MidWeek, decimal cSingle_WeekEnd, decimal cSingle_MidWeek_OneNight, decimal cSingle_WeekEnd_OneNight, decimal cDailyRes_Single,
+            decimal cDailyRes, int iUpdateBy, DateTime dtStart, DateTime dtEnd, bool bActive, bool bHolidayPriceList, short iCurrency, short iBoardBase,
+            decimal cSecondExtraAdult_MidWeek, decimal cSecondExtraAdult_Weekend, decimal cSaparateRoom_3Childs, decimal cSaparateRoom_3Childs_Weekend)
+        {
+            return Put("ItemPrice", 2, "iItemId,iLineId,iSubItemId,iPriceLevel,cWeekEnd,cMidWeek,cOneNightMidWeek,cOneNightWeekend,iAdultsIncInPrice,cAddAdult,cAddAdult_Weekend,cChild,cChild_Weekend,cInfant,cSingle_MidWeek,cSingle_WeekEnd,cSingle_MidWeek_OneNight,cSingle_WeekEnd_OneNight,cDailyRes_Single,cDailyRes,iUpdateBy,dtStart,dtEnd,bActive,bHolidayPriceList,iCurrency,iBoardBase,cSecondExtraAdult_MidWeek,cSecondExtraAdult_Weekend,cSaparateRoom_3Childs,cSaparateRoom_3Childs_Weekend",
+                iItemId, iLineId, iSubItemId, iPriceLevel, cWeekEnd, cMidWeek, cOneNightMidWeek, cOneNightWeekend, iAdultsIncInPrice, cAddAdult, cAddAdult_Weekend,
+                cChild, cChild_Weekend, cInfant, cSingle_MidWeek, cSingle_WeekEnd, cSingle_MidWeek_OneNight, cSingle_WeekEnd_OneNight, cDailyRes_Single, cDailyRes,
+                iUpdateBy, dtStart, dtEnd, bActive, bHolidayPriceList, iCurrency, iBoardBase, cSecondExtraAdult_MidWeek, cSecondExtraAdult_Weekend,
+                cSaparateRoom_3Childs, cSaparateRoom_3Childs_Weekend);
+        }
+
+        public int InsUpdPriceLevels(short iItemId, short iPriceLevel, bool bActive, string sDesc, bool bBreakFastInclude, bool bLunchInclude, bool bDinnerInclude,
+            int iBoardBases, bool bVirtual, string sParams)
+        {
+            return Put("PriceLevels", 2, "iItemId,iPriceLevel,bActive,sDesc,bBreakFastInclude,bLunchInclude,bDinnerInclude,iBoardBases,bVirtual,sParams",
+                iItemId, iPriceLevel, bActive, sDesc, bBreakFastInclude, bLunchInclude, bDinnerInclude, iBoardBases, bVirtual, sParams);
+        }
+
+        public int InsUpdPriceLevels_BetweenDates(short iItemId, int iLineId, short iPriceLevel, DateTime dtStart, DateTime dtEnd, bool bActive)
+        {
+            lock (_oLock)
+            {
+                if (iLineId <= 0)
+                    iLineId = Max("PriceLevels_BetweenDates", "iLineId", iItemId) + 1;
+                return Put("PriceLevels_BetweenDates", 2, "iItemId,iLineId,iPriceLevel,dtStart,dtEnd,bActive", iItemId, iLineId, iPriceLevel, dtStart, dtEnd, bActive);
+            }
+        }
+
+        public int InsUpdAgents(short iItemId, short iAgentId, short iAgentType, int iClientId, decimal cAgent, short iPriceLevel)
+        {
+            return Put("Agents", 2, "iItemId,iAgentId,iAgentType,iClientId,cAgent,iPriceLevel", iItemId, iAgentId, iAgentType, iClientId, cAgent, iPriceLevel);
+        }
+
+        public int InsUpdExtra(short iItemId, short iExtraId, short iExtraType, string sDesc, short iDebitType, decimal cPrice, decimal cChildPrice, bool bActive,
+            decimal cCost, bool bCostOnly, short iActivityDefaultDuiration, bool bCPI, bool bTuristNoVat, string sCookOptions)
+        {
+            return Put("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions",
+                iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly, iActivityDefaultDuiration, bCPI, bTuristNoVat, sCookOptions);
+        }
+
+        public int InsUpdItemBarcode(short iItemId, string sItemInternalCode, string sCode, string sCode2)
+        {
+            return Put("ItemBarcodes", 2, "iItemId,sItemInternalCode,sCode,sCode2", iItemId, sItemInternalCode, sCode, sCode2);
+        }
+
+        public int InsUpdSIRoom(short iItemId, int iSubItemId, short iRoomId, string sRoomName, short iSort, short iBlockSort, decimal cPropertyOwnerPercent,
+            decimal cManagementFee, DateTime dtCreated, DateTime dtEnd)
+        {
+            return Put("tblSIRoomsNames", 3, "iItemId,iSubItemId,iRoomId,sRoomName,iSort,iBlockSort,cPropertyOwnerPercent,cManagementFee,dtCreated,dtEnd",
+                iItemId, iSubItemId, iRoomId, sRoomName, iSort, iBlockSort, cPropertyOwnerPercent, cManagementFee, dtCreated, dtEnd);
+        }
+
+        public int InsUpdResTerm(short iItemId, short iLang, short iLineId, string sText)
+        {
+            return Put("ResTerms", 3, "iItemId,iLang,iLineId,sText", iItemId, iLang, iLineId, sText);
+        }
+
+        /// <summary>Stores a line that belongs to a property; a line without a number gets the next of its property. Answers its number.</summary>
+        private int PutLine(string sTable, short iItemId, int iLineId, string sCols, params object[] aValues)
+        {
+            lock (_oLock)
+            {
+                if (iLineId <= 0)
+                    iLineId = Max(sTable, "iLineId", iItemId) + 1;
+                object[] aAll = new object[aValues.Length + 2];
+                aAll[0] = iItemId;
+                aAll[1] = iLineId;
+                aValues.CopyTo(aAll, 2);
+                return Put(sTable, 2, "iItemId,iLineId," + sCols, aAll);
+            }
+        }
+
+        public int InsUpdRoomMaintenance(short iItemId, int iLineId, short iRoomId, string sDesc, int iOrderId, DateTime dtStart, DateTime dtEnd, DateTime dtCreated,
+            bool bStatus, bool bDeleted)
+        {
+            return PutLine("RoomMaintenance", iItemId, iLineId, "iRoomId,sDesc,iOrderId,dtStart,dtEnd,dtCreated,bStatus,bDeleted",
+                iRoomId, sDesc, iOrderId, dtStart, dtEnd, dtCreated, bStatus, bDeleted);
+        }
+
+        public int InsUpdRoomInfo(short iItemId, int iLineId, short iRoomId, short iLineType, string sValue, bool bBold, bool bDeleted)
+        {
+            return PutLine("RoomInfo", iItemId, iLineId, "iRoomId,iLineType,sValue,bBold,bDeleted", iRoomId, iLineType, sValue, bBold, bDeleted);
+        }
+
+        public int InsUpdCleanType(short iItemId, int iCleanId, string sDesc, string sShortDesc, bool bCheckIn, bool bCheckOut, bool bDaily)
+        {
+            return Put("CleanTypes", 2, "iItemId,iCleanId,sDesc,sShortDesc,bCheckIn,bCheckOut,bDaily", iItemId, iCleanId, sDesc, sShortDesc, bCheckIn, bCheckOut, bDaily);
+        }
+
+        public int InsUpdRoomsCleanTime(short iItemId, short iRefType, int iSubItemId, short iRoomId, int iCleanId, decimal dTime)
+        {
+            return Put("RoomsCleanTime", 5, "iItemId,iRefType,iSubItemId,iRoomId,iCleanId,dTime", iItemId, iRefType, iSubItemId, iRoomId, iCleanId, dTime);
+        }
+
+        public int InsUpdCleaning(short iItemId, int iCleaningId, short iCleanId, int iOrderId, short iRoomId, int iTimingType, int iTimingTypeValue, DateTime dtDate, short iLineStatus)
+        {
+            return Put("Cleanings", 2, "iItemId,iCleaningId,iCleanId,iOrderId,iRoomId,iTimingType,iTimingTypeValue,dtDate,iLineStatus",
+                iItemId, iCleaningId, iCleanId, iOrderId, iRoomId, iTimingType, iTimingTypeValue, dtDate, iLineStatus);
+        }
+
+        public int ReplByLocalCleaningsLines(short iItemId, int iLineId, short iRefType, bool bManualSched, short iRoomId, int iRefLineId, DateTime dtDate,
+            short iCleanId, int iServiceWorker, short iLineStatus)
+        {
+            return Put("CleaningsLines", 2, "iItemId,iLineId,iRefType,bManualSched,iRoomId,iRefLineId,dtDate,iCleanId,iServiceWorker,iLineStatus",
+                iItemId, iLineId, iRefType, bManualSched, iRoomId, iRefLineId, dtDate, iCleanId, iServiceWorker, iLineStatus);
+        }
+
+        public int InsDeposit(short iItemId, short iResItemId, short iDepositId, short iLineStatus, DateTime dtDate, int iUpdateBy, short iHPIndex)
+        {
+            return Put("Deposits", 2, "iItemId,iDepositId,iResItemId,iLineStatus,dtDate,iUpdateBy,iHPIndex", iItemId, iDepositId, iResItemId, iLineStatus, dtDate, iUpdateBy, iHPIndex);
+        }
+
+        public int UpdDepositLine(short iItemId, short iDepositId, int iLineId, int iInvoiceTenderLineId)
+        {
+            return Put("DepositsLines", 3, "iItemId,iDepositId,iLineId,iInvoiceTenderLineId", iItemId, iDepositId, iLineId, iInvoiceTenderLineId);
+        }
+
+        public int InsUpdHoliday(short iItemId, short iLineId, string sDesc, DateTime dtStart, DateTime dtEnd)
+        {
+            return Put("Holidays", 2, "iItemId,iLineId,sDesc,dtStart,dtEnd", iItemId, iLineId, sDesc, dtStart, dtEnd);
+        }
+
+        public int InsUpdCouponTypes(short iItemId, short iCouponId, int iCouponCompanyId, string sDesc, decimal cCouponValue, bool bMyCoupon, bool bActive,
+            short iCouponType, int iFlag, string sCouponCode, DateTime dtStart, DateTime dtEnd)
+        {
+            return Put("CouponTypes", 2, "iItemId,iCouponId,iCouponCompanyId,sDesc,cCouponValue,bMyCoupon,bActive,iCouponType,iFlag,sCouponCode,dtStart,dtEnd",
+                iItemId, iCouponId, iCouponCompanyId, sDesc, cCouponValue, bMyCoupon, bActive, iCouponType, iFlag, sCouponCode, dtStart, dtEnd);
+        }
+
+        public int InsUpdUsers(short iItemId, int iUserId, string sFullName, string sUserName, string sUserPwd, short iPermission, bool bActive,
+            string sEMaillAdd, short iBranchItemId, string sTel1, bool bMidaliaNewsLetter)
+        {
+            return Put("Users", 2, "iItemId,iUserId,sFullName,sUserName,sUserPwd,iPermission,bActive,sEMaillAdd,iBranchItemId,sTel1,bMidaliaNewsLetter",
+                iItemId, iUserId, sFullName, sUserName, sUserPwd, iPermission, bActive, sEMaillAdd, iBranchItemId, sTel1, bMidaliaNewsLetter);
+        }
+
+        public int InsUpdExpenseType(short iItemId, short iExpenseId, string sDesc, short iExpenseType, decimal cPartiality, decimal cDepreciation, decimal cVatPartiality)
+        {
+            return Put("ExpensesTypes", 2, "iItemId,iExpenseId,sDesc,iExpenseType,cPartiality,cDepreciation,cVatPartiality",
+                iItemId, iExpenseId, sDesc, iExpenseType, cPartiality, cDepreciation, cVatPartiality);
+        }
+
+        public int InsUpdExpense(short iItemId, int iLineId, int iSubItemId, short iRoomId, int iParentLineId, bool bHasChilds, short iExpenseId, DateTime dtCreated,
+            DateTime dtValue, decimal cInputAmount, decimal cAmountNoVat, decimal cVat, decimal cAmount)
+        {
+            return PutLine("tblExpenses", iItemId, iLineId, "iSubItemId,iRoomId,iParentLineId,bHasChilds,iExpenseId,dtCreated,dtValue,cInputAmount,cAmountNoVat,cVat,cAmount",
+                iSubItemId, iRoomId, iParentLineId, bHasChilds, iExpenseId, dtCreated, dtValue, cInputAmount, cAmountNoVat, cVat, cAmount);
+        }
+
+        /// <summary>Stores a client status; one without a number gets the next of its property. Answers its number.</summary>
+        public int InsUpdClientStatusType(short iItemId, short iStatusId, string sDesc)
+        {
+            lock (_oLock)
+            {
+                if (iStatusId <= 0)
+                    iStatusId = (short)(Max("ClientStatusTypes", "iStatusId", iItemId) + 1);
+                return Put("ClientStatusTypes", 2, "iItemId,iStatusId,sDesc", iItemId, iStatusId, sDesc);
+            }
+        }
+
+        public int InsUpdTblStatus(short iItemId, string sTblName, short iStatusId, string sDesc)
+        {
+            return Put("tblStatus", 3, "iItemId,sTblName,iStatusId,sDesc", iItemId, sTblName, iStatusId, sDesc);
+        }
+
+        public int InsUpdMarketingHeader(short iItemId, int iLineId, bool bDeleted, short iAdvertiserId, int iClientId, int iContactId, short iMarketingStatus,
+            string sDesc, short iClerkId)
+        {
+            return PutLine("MarketingHeader", iItemId, iLineId, "bDeleted,iAdvertiserId,iClientId,iContactId,iMarketingStatus,sDesc,iClerkId",
+                bDeleted, iAdvertiserId, iClientId, iContactId, iMarketingStatus, sDesc, iClerkId);
+        }
+
+        public int InsUpdMarketingLines(short iItemId, int iLineId, int iHeaderLineId, int iClerkId, short iStatus, short iNextStatus, string sSummary,
+            DateTime dtStatus, DateTime dtNextStatus, short iLineType)
+        {
+            return PutLine("MarketingLines", iItemId, iLineId, "iHeaderLineId,iClerkId,iStatus,iNextStatus,sSummary,dtStatus,dtNextStatus,iLineType",
+                iHeaderLineId, iClerkId, iStatus, iNextStatus, sSummary, dtStatus, dtNextStatus, iLineType);
+        }
+
+        public int InsUpdTaxSettings(short iItemId, short iLineId, string sDesc, decimal cTax, bool bIncInPrice, bool bRoomRate, bool bServicies)
+        {
+            return PutLine("TaxSettings", iItemId, iLineId, "sDesc,cTax,bIncInPrice,bRoomRate,bServicies", sDesc, cTax, bIncInPrice, bRoomRate, bServicies);
+        }
+
+        /// <summary>Stores a currency; one without a number gets the next of its property, from 11 on. Answers its number.</summary>
+        public int InsUpdCurrency(short iItemId, short iCurrencyId, string sShortDesc, string sCountryName, string sCurrencySymbol)
+        {
+            lock (_oLock)
+            {
+                if (iCurrencyId <= 0)
+                    iCurrencyId = (short)(Math.Max(Max("Currencies", "iCurrencyId", iItemId), 10) + 1);
+                return Put("Currencies", 2, "iItemId,iCurrencyId,sShortDesc,sCountryName,sCurrencySymbol", iItemId, iCurrencyId, sShortDesc, sCountryName, sCurrencySymbol);
+            }
+        }
+
+        public int InsUpdTblJoin(short iItemId, short iJoinType, int iLeftId, int iRightId, bool bActive, string sText)
+        {
+            return Put("tblJoins", 4, "iItemId,iJoinType,iLeftId,iRightId,bActive,sText", iItemId, iJoinType, iLeftId, iRightId, bActive, sText);
+        }
+
+        public int InsUpdTblText(short iItemId, short iRefType, int iRefId, string sText)
+        {
+            return Put("tblTexts", 3, "iItemId,iRefType,iRefId,sText", iItemId, iRefType, iRefId, sText);
+        }
+
+        public int InsUpdTblRemark(short iItemId, short iRefType, int iRefId, string sRemark)
+        {
+            return Put("tblRemarks", 3, "iItemId,iRefType,iRefId,sRemark", iItemId, iRefType, iRefId, sRemark);
+        }
+
+        public int InsUpdWorkersScheduler(short iItemId, int iLineId, int iWorkerId, bool bActive, DateTime dtStart, DateTime dtEnd)
+        {
+            return PutLine("WorkersScheduler", iItemId, iLineId, "iWorkerId,bActive,dtStart,dtEnd", iWorkerId, bActive, dtStart, dtEnd);
+        }
+
+        public int InsUpdPackageHeader(short iItemId, short iPackageId, short iExtraId, bool bWithLina, bool bActive, decimal cRoomPrice, bool bDynamic, bool bVirtual)
+        {
+            return Put("PackageHeader", 2, "iItemId,iPackageId,iExtraId,bWithLina,bActive,cRoomPrice,bDynamic,bVirtual",
+                iItemId, iPackageId, iExtraId, bWithLina, bActive, cRoomPrice, bDynamic, bVirtual);
+        }
+
+        public int InsUpdPackageLine(short iItemId, short iPackageId, short iIndex, short iExtraId, short iQty, decimal cPrice, bool bActive)
+        {
+            return Put("PackageLines", 3, "iItemId,iPackageId,iIndex,iExtraId,iQty,cPrice,bActive", iItemId, iPackageId, iIndex, iExtraId, iQty, cPrice, bActive);
+        }
+
+        public int InsUpdRoomingList(short iItemId, int iReservationsLineId, string sClientName, bool bStaff, short iNoVat)
+        {
+            return Put("RoomingList", 3, "iItemId,iReservationsLineId,sClientName,bStaff,iNoVat", iItemId, iReservationsLineId, sClientName, bStaff, iNoVat);
+        }
+
+        public int InsUpdRestTable(short iItemId, short iTableId, string sValue)
+        {
+            return Put("RestaurantTblsStatus", 2, "iItemId,iTableId,sValue", iItemId, iTableId, sValue);
         }
         #endregion
     }

@@ -1,0 +1,55 @@
+using System;
+using System.Data;
+using EZCommon;
+using EZdb;
+using EZMisc;
+
+namespace EZResMgr.MyClasses
+{
+    /// <summary>A property's reservation terms (ResTerms): its lines of text by language.</summary>
+    public class CResTermsSettings
+    {
+        private CInfoToken _Token;
+        private CMdb _mdb;
+        private CWebService _Service;
+        private short _iItemId;
+        private DataTable _tblTerms;
+
+        public CResTermsSettings(CInfoToken a_Token, CMdb a_mdb, CWebService a_Service)
+        {
+            _Token = a_Token;
+            _mdb = a_mdb;
+            _Service = a_Service;
+        }
+
+        public bool Fill(short iItemId)
+        {
+            _iItemId = iItemId;
+            DataSet ds = _mdb.ds("SELECT iItemId, iLang, iLineId, sText FROM ResTerms WHERE iItemId = " + iItemId.ToString() + " ORDER BY iLang, iLineId");
+            _tblTerms = ds == null ? null : ds.Tables[0];
+            return _tblTerms != null;
+        }
+
+        /// <summary>Marks every term of the property as changed, so that the next replication sends them all.</summary>
+        public bool SetAllNeedUpdate()
+        {
+            return _mdb.ExecuteSQL("UPDATE ResTerms SET dtRepl = '" + dt.Now().ToString("yyyy-MM-dd HH:mm:ss") + "' WHERE iItemId = " + _iItemId.ToString());
+        }
+
+        /// <summary>Writes the terms read by Fill: to the online service where one is given, else to the local database.</summary>
+        public bool Upsert()
+        {
+            bool bRet = _tblTerms != null;
+            for (int i = 0; bRet && i < _tblTerms.Rows.Count; i++)
+            {
+                DataRow dr = _tblTerms.Rows[i];
+                short iLang = Convert.ToInt16(dr["iLang"]);
+                short iLineId = Convert.ToInt16(dr["iLineId"]);
+                string sText = dr["sText"].ToString();
+                bRet = _Service != null ? _Service.InsUpdResTerm(_iItemId, iLang, iLineId, sText) > 0
+                    : _mdb.InsUpdRow("ResTerms", 3, "iItemId,iLang,iLineId,sText,dtRepl", _iItemId, iLang, iLineId, sText, dt.Now());
+            }
+            return bRet;
+        }
+    }
+}

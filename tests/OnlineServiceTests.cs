@@ -1,0 +1,149 @@
+using System;
+using System.Data;
+using System.IO;
+using EZCommon;
+using EZdb;
+using EZMisc;
+using MidaLia.MyClasses;
+using Xunit;
+
+namespace MidaLia.Tests
+{
+    /// <summary>
+    /// Replication with the maker's online service (its stand-in, one store for the whole process: each test
+    /// works on a property number of its own).
+    /// </summary>
+    public class OnlineServiceTests
+    {
+        private static readonly DateTime _dtToday = DateTime.Today;
+
+        /// <summary>A station of property iItemId: a fresh database, its token naming that property.</summary>
+        private static CTestDb Station(short iItemId)
+        {
+            CTestDb db = new CTestDb();
+            db.Token.iItemId = iItemId;
+            db.Token.iParentItemId = iItemId;
+            db.Token.AddItem(new CItem { iItemId = iItemId, iParentItemId = iItemId, iInvoiceItemId = iItemId });
+            return db;
+        }
+
+        /// <summary>A client, an order of 600 and its reservation line made today at the station.</summary>
+        private static void Book(CTestDb db, short iItemId, DateTime dtStart)
+        {
+            string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName, sTel1, dtCreated) VALUES (" + iItemId + ", 5, 'Dana Levi', '050-1234567', '" + sNow + "')");
+            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice, dtCreated, dtUpdate, dtRepl) VALUES (" + iItemId + ", 12, 5, '"
+                + dtStart.ToString("yyyy-MM-dd") + "', 600, '" + sNow + "', '" + sNow + "', '" + sNow + "')");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, cPrice, iLineStatus, iClientId, dtCreated, dtUpdate, dtRepl) VALUES ("
+                + iItemId + ", 30, 12, 2, 4, '" + dtStart.ToString("yyyy-MM-dd") + "', '" + dtStart.AddDays(3).ToString("yyyy-MM-dd") + "', 2, 600, 1, 5, '" + sNow + "', '" + sNow + "', '" + sNow + "')");
+        }
+
+        private static bool ReplByLocal(CTestDb db)
+        {
+            return CReplByLocal.ReplByLocal(db.Token, db.mdb, _dtToday.AddDays(-1), _dtToday.AddDays(1));
+        }
+
+        [Fact]
+        public void Replication_SendsAStationsNewClientsOrdersAndReservations_AndAnEmptyStationOfThePropertyGetsThem()
+        {
+            using (CTestDb dbA = Station(71))
+            using (CTestDb dbB = Station(71))
+            using (CTestDb dbOther = Station(171))
+            {
+                Book(dbA, 71, _dtToday.AddDays(10));
+                Assert.True(ReplByLocal(dbA));
+                Assert.Equal(AppMode.OnLine, dbA.Token.eAppMode);
+
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+                Assert.Equal("Dana Levi", dbB.mdb.ExecuteScaler("SELECT sFullName FROM Clients WHERE iItemId = 71 AND iClientId = 5"));
+                DataRow drOrder = dbB.mdb.ds("SELECT * FROM Orders WHERE iItemId = 71").Tables[0].Rows[0];
+                Assert.Equal(12, drOrder["iOrderId"]);
+                Assert.Equal(5, drOrder["iClientId"]);
+                Assert.Equal(600m, drOrder["cPrice"]);
+                DataRow drRes = dbB.mdb.ds("SELECT * FROM Reservations WHERE iItemId = 71").Tables[0].Rows[0];
+                Assert.Equal(30, drRes["iLineId"]);
+                Assert.Equal(12, drRes["iOrderId"]);
+                Assert.Equal(_dtToday.AddDays(13), drRes["dtEnd"]);
+                Assert.True(dbB.mdb.GetdtParam(71, "dtLastRepl") > _dtToday);
+
+                // a station of another property gets none of them
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbOther.Token));
+                Assert.Equal(0, dbOther.Count("Orders"));
+                Assert.Equal(0, dbOther.Count("Clients"));
+            }
+        }
+
+        [Fact]
+        public void Replication_OfALaterChange_UpdatesTheRowTheOtherStationHolds_AndBringsNothingWhenNothingChanged()
+        {
+            using (CTestDb dbA = Station(72))
+            using (CTestDb dbB = Station(72))
+            {
+                Book(dbA, 72, _dtToday.AddDays(10));
+                Assert.True(ReplByLocal(dbA));
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+
+                dbA.Exec("UPDATE Orders SET cPrice = 750, dtRepl = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "' WHERE iItemId = 72 AND iOrderId = 12");
+                Assert.True(ReplByLocal(dbA));
+                System.Threading.Thread.Sleep(1100); // dtLastRepl is kept to the second: the next one starts after the change
+                CReplicator oRepl = new CReplicator(dbB.Token);
+                oRepl.Replicate();
+                Assert.True(oRepl.bStatus);
+                Assert.True(oRepl.bNeedRepl);
+                Assert.Equal(1, dbB.Count("Orders"));
+                Assert.Equal("750", dbB.mdb.ExecuteScaler("SELECT cPrice FROM Orders WHERE iItemId = 72 AND iOrderId = 12"));
+
+                oRepl.Replicate();
+                Assert.True(oRepl.bStatus);
+                Assert.False(oRepl.bNeedRepl);
+            }
+        }
+
+        [Fact]
+        public void ReplByLocal_Fails_AndTheStationGoesOffLine_WhenATableItSendsCannotBeRead()
+        {
+            using (CTestDb db = Station(73))
+            {
+                Book(db, 73, _dtToday.AddDays(10));
+                db.Exec("DROP TABLE ActivitiesTypes");
+                Assert.False(ReplByLocal(db));
+                Assert.Equal(AppMode.OffLine, db.Token.eAppMode);
+            }
+        }
+
+        [Fact]
+        public void IntegrityCheck_ComparesTheMonthsLocalTotalsWithTheServices_AndReportsTheDifference()
+        {
+            using (CTestDb db = Station(74))
+            {
+                DateTime dtFirst = new DateTime(_dtToday.Year, _dtToday.Month, 1);
+                Book(db, 74, dtFirst.AddDays(1));
+                Assert.True(ReplByLocal(db));
+                CIntegrityCheck oCheck = new CIntegrityCheck(db.Token, db.mdb, db.Token.GetItem(74));
+                Assert.True(oCheck.Check());
+                Assert.Equal("600", db.mdb.ExecuteScaler("SELECT cServer FROM IntegrityCheck WHERE iItemId = 74 AND iType = 1 AND dtDate = '" + dtFirst.ToString("yyyy-MM-dd") + "'"));
+
+                // the order's price changes here only: the month's order total differs from the service's
+                db.Exec("UPDATE Orders SET cPrice = 650 WHERE iItemId = 74 AND iOrderId = 12");
+                string sLogPath = CLogger.GetDefaultDataDir() + "ErrLog.txt";
+                int iLogLength = File.Exists(sLogPath) ? File.ReadAllText(sLogPath).Length : 0;
+                Assert.False(oCheck.Check());
+                string sLog = File.ReadAllText(sLogPath).Substring(iLogLength);
+                Assert.Contains("Err!: iItemId: 74, Date: " + dtFirst.ToString("yyyy-MM-dd") + ", cRes_Local: 650", sLog);
+            }
+        }
+
+        [Fact]
+        public void TheService_RefusesSignInAndEveryLicenceRequest()
+        {
+            using (CTestDb db = Station(75))
+            {
+                CWebService Service = new CWebService(db.Token);
+                Assert.Null(Service.dsClientDetails("code", "desk", "pwd"));
+                Assert.Null(Service.dsClientLicense("code", "desk", "pwd"));
+                Assert.Null(Service.dstblRepl("dtLicense", "01/01/2001", db.Token.iVer));
+                Assert.Null(Service.dstblRepl("ItemLicense", "01/01/2001", db.Token.iVer));
+            }
+        }
+    }
+}
