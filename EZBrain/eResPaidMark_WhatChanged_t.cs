@@ -1,10 +1,10 @@
 namespace EZBrain
 {
-    /// <summary>Why a reservation's paid mark is looked at again: it got invoices, or new charges on the order or on a line.</summary>
+    /// <summary>What changed in an order, so that its paid marks (Orders.bPaid, Reservations.bPaid) are worked out again.</summary>
     public enum eResPaidMark_WhatChanged_t
     {
-        HasInvoices = 1,
-        OrderAddTrx = 2,
-        ResAddTrx = 3
+        HasInvoices = 0,
+        OrderAddTrx = 1,
+        ResAddTrx = 2
     }
 }

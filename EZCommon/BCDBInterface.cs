@@ -1,6 +1,6 @@
 namespace EZCommon
 {
-    /// <summary>Where the maker's entity classes read and write: EZdb.CDBInterface (the local database, and the online service when it is given).</summary>
+    /// <summary>Where a part of the program reads and writes its data: EZdb.CDBInterface (the local database, and the online service on a client station).</summary>
     public abstract class BCDBInterface
     {
     }

@@ -1,12 +1,14 @@
 namespace EZCommon
 {
-    /// <summary>A property (item) that the station works for: a row of Items.</summary>
+    /// <summary>A property (a line of Items) as CInfoToken.lstItems holds it.</summary>
     public class CItem
     {
         public short iItemId;
         public short iParentItemId;
         public short iRealParentItemId;
         public short iInvoiceItemId;
+        public short iCallCntrItemId;
+        public bool bForeignItem;
         public bool bHeadOffice;
         public bool bSlave;
         public string sName = "";

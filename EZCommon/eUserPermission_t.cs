@@ -1,11 +1,12 @@
 namespace EZCommon
 {
-    /// <summary>A user's permission (Users.iPermission).</summary>
+    /// <summary>The permission level of the signed-in user (Users.iPermission); a higher value allows more.</summary>
     public enum eUserPermission_t
     {
-        eNone = 0,
-        Clerk = 1,
-        Manager = 2,
-        Admin = 3
+        NoCancel = 0, eNone = 0,
+        Receptionist = 1,
+        Clerk = 2,
+        Manager = 3,
+        Admin = 4
     }
 }

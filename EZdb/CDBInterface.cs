@@ -1,12 +1,7 @@
-using EZCommon;
-
 namespace EZdb
 {
-    /// <summary>
-    /// Where an entity reads and writes: the station's local database, and the online service when one is given
-    /// (then a change goes to the service, which the station gets back by replication).
-    /// </summary>
-    public class CDBInterface : BCDBInterface
+    /// <summary>The local database of the station, and the online service where the station is its client (null on a server station).</summary>
+    public class CDBInterface : EZCommon.BCDBInterface
     {
         public CMdb mdb;
         public CWebService Service;

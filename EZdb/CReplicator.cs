@@ -8,8 +8,10 @@ using EZMisc;
 namespace EZdb
 {
     /// <summary>
-    /// Brings into the station's database what the online service holds of its properties: the rows of each
-    /// replicated table changed since the station's last replication (Params dtLastRepl), inserted or updated by key.
+    /// Replication of a station with the online service: sends the reservation lines changed since the last
+    /// replication (Reservations.dtUpdate) to the service's store of lines, and brings into the station's database
+    /// what the service holds of its properties: the rows of each replicated table changed since the station's last
+    /// replication (Params dtLastRepl), inserted or updated by key. bStatus tells whether it went through.
     /// </summary>
     public class CReplicator
     {
@@ -48,7 +50,52 @@ namespace EZdb
         /// <summary>Every replicated table since the last replication; on success the service's time of the start becomes dtLastRepl.</summary>
         public void Replicate()
         {
-            Run(_aTables, null, DateTime.MinValue, true);
+            DateTime dtNow = DateTime.Now;
+            bStatus = SendResLines(_Token.dtLastRepl_LocalTime);
+            if (bStatus)
+                Run(_aTables, null, DateTime.MinValue, true);
+            if (bStatus)
+                _Token.dtLastRepl_LocalTime = dtNow;
+        }
+
+        /// <summary>The reservation lines changed since dtFrom into the service's store of lines (CWebService.lstResLines).</summary>
+        private bool SendResLines(DateTime dtFrom)
+        {
+            try
+            {
+                using (CMdb mdb = new CMdb(_Token, _Token.sDataDir + "ErrLog.txt"))
+                {
+                    DataSet ds = mdb.ds("SELECT iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iLineStatus FROM Reservations WHERE iLineType = 0 AND dtUpdate >= '" +
+                        dtFrom.ToString("yyyy-MM-dd HH:mm:ss") + "'");
+                    if (ds == null)
+                        return false;
+                    lock (CWebService.lstResLines)
+                    {
+                        foreach (DataRow dr in ds.Tables[0].Rows)
+                        {
+                            short iItemId = Convert.ToInt16(dr["iItemId"]);
+                            int iLineId = Convert.ToInt32(dr["iLineId"]);
+                            CWebService.lstResLines.RemoveAll(x => x.iItemId == iItemId && x.iLineId == iLineId);
+                            CWebService.CStoreResLine oLine = new CWebService.CStoreResLine();
+                            oLine.iItemId = iItemId;
+                            oLine.iLineId = iLineId;
+                            oLine.iOrderId = Convert.ToInt32(dr["iOrderId"]);
+                            oLine.iSubItemId = Convert.ToInt32(dr["iSubItemId"]);
+                            oLine.iRoomId = Convert.ToInt16(dr["iRoomId"]);
+                            oLine.dtStart = Convert.ToDateTime(dr["dtStart"]);
+                            oLine.dtEnd = Convert.ToDateTime(dr["dtEnd"]);
+                            oLine.bActive = Convert.ToInt32(dr["iLineStatus"]) == 1;
+                            CWebService.lstResLines.Add(oLine);
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CReplicator.SendResLines", ex);
+                return false;
+            }
         }
 
         /// <summary>One table, the rows changed since dtStart.</summary>
@@ -98,10 +145,7 @@ namespace EZdb
                         bStatus = ds != null && ds.Tables.Count == 1 && InsUpd(mdb, aTables[i, 0], aTables[i, 1].Split(','), ds.Tables[0]);
                     }
                 if (bStatus && bSinceLast)
-                {
                     mdb.SetParam(_Token.iItemId, sParam, dtServer);
-                    _Token.dtLastRepl_LocalTime = dt.Now();
-                }
             }
             catch (Exception ex)
             {
