@@ -4,8 +4,8 @@ namespace EZCommon
     public enum etblTextRefType_t
     {
         CancellationReason = 1,
-        Day = 2,
-        DatesTxts = 3,
-        brnSysParams = 4
+        brnSysParams = 2,
+        Day = 3,
+        DatesTxts = 4
     }
 }

@@ -1,39 +1,67 @@
+using System;
+using System.Data;
 using EZCommon;
 using EZdb;
 
 namespace EZMisc
 {
-    /// <summary>An extra that a property sells (ItemExtrasPriceList): to the online service where the interface has one, else to the local database.</summary>
+    /// <summary>
+    /// An extra of a property's price list (ItemExtrasPriceList): a service or an item that an order or the cash register sells.
+    /// InsUpd writes it to the online service where the interface has one, else to the local database.
+    /// </summary>
     public class CExtra
     {
-        private CDBInterface _DB;
+        private CDBInterface _dbi;
         public short iItemId;
-        public short iExtraId;
+        public int iExtraId;
+        public string sDesc = "";
+        public string sBarcode = "";
+        public short iDeptId;
+        public short iSubDeptId;
+        public decimal cPrice;
+        public decimal cCost;
+        public short iDefaultQty;
+        public int iStock;
+        public bool bInventory;
+        public bool bActive = true;
         public eExtraType_t eExtraType;
         public eDebitType_t eDebitType;
-        public string sDesc = "";
-        public decimal cPrice;
         public decimal cChildPrice;
-        public decimal cCost;
-        public bool bActive = true;
         public bool bCostOnly;
         public short iActivityDefaultDuiration;
         public bool bCPI;
         public bool bTuristNoVat;
         public string sBonCookOptions = "";
 
-        public CExtra(BCDBInterface a_DB)
+        public CExtra(BCDBInterface a_dbi)
         {
-            _DB = (CDBInterface)a_DB;
+            _dbi = (CDBInterface)a_dbi;
+        }
+
+        public CExtra(CDBInterface a_dbi, DataRow dr)
+            : this(a_dbi)
+        {
+            iItemId = Convert.ToInt16(dr["iItemId"]);
+            iExtraId = Convert.ToInt32(dr["iExtraId"]);
+            sDesc = dr["sDesc"].ToString();
+            sBarcode = dr["sBarcode"].ToString();
+            iDeptId = dr["iDeptId"] == DBNull.Value ? (short)0 : Convert.ToInt16(dr["iDeptId"]);
+            iSubDeptId = dr["iSubDeptId"] == DBNull.Value ? (short)0 : Convert.ToInt16(dr["iSubDeptId"]);
+            cPrice = CMisc.ToDecimal(dr["cPrice"]);
+            cCost = CMisc.ToDecimal(dr["cCost"]);
+            iDefaultQty = dr["iDefaultQty"] == DBNull.Value ? (short)0 : Convert.ToInt16(dr["iDefaultQty"]);
+            iStock = dr["iStock"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iStock"]);
+            bInventory = dr["bInventory"] != DBNull.Value && Convert.ToBoolean(dr["bInventory"]);
+            bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
         }
 
         /// <summary>Answers the extra's number; 0 where it failed.</summary>
         public int InsUpd()
         {
-            if (_DB.Service != null)
-                return _DB.Service.InsUpdExtra(iItemId, iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
+            if (_dbi.Service != null)
+                return _dbi.Service.InsUpdExtra(iItemId, (short)iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
                     iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions);
-            return _DB.mdb.InsUpdRow("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions,dtRepl",
+            return _dbi.mdb.InsUpdRow("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions,dtRepl",
                 iItemId, iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
                 iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions, dt.Now()) ? iExtraId : 0;
         }

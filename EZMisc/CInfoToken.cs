@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using EZCommon;
 
 namespace EZMisc
@@ -29,6 +30,9 @@ namespace EZMisc
         public int iCurrUserId;
         public List<CItem> lstItems = new List<CItem>();
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
+        public short iItemBranchId;
+        public short iRealParentItemId;
+        public EZdb.CCashRipo CashRipo;
 
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
         public bool bHeadOffice;
@@ -37,10 +41,8 @@ namespace EZMisc
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
 
-        // the online service: the program's version, the language's number, the chain's and the invoices' properties
+        // the online service: the program's version, the invoices' property
         public int iVer;
-        public short iLang;
-        public short iRealParentItemId;
         public short iInvoiceItemId;
 
         public void AddItem(CItem Item)
@@ -49,10 +51,44 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
+        /// <summary>The station's own property (iItemId) of lstItems.</summary>
+        public CItem Item
+        {
+            get { return GetItem(iItemId); }
+        }
+
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
         public CItem GetItem(short iItemId)
         {
             return lstItems.Find(x => x.iItemId == iItemId);
+        }
+
+        public int iLang
+        {
+            get { return (int)eLang; }
+        }
+
+        // currencies: the country's, the rates of the others (by iCurrencyId), and Currencies (iCurrencyId, sShortDesc, sCurrencySymbol)
+        public short iCountryCurrency = 1;
+        public Array aExchangeRates = new decimal[] { 1, 1, 1, 1 };
+        public DataSet dsCurrency;
+
+        public string GetCurrencyShortDesc(short iCurrencyId)
+        {
+            return CurrencyField(iCurrencyId, "sShortDesc");
+        }
+
+        public string GetCurrencySymbol(short iCurrencyId)
+        {
+            return CurrencyField(iCurrencyId, "sCurrencySymbol");
+        }
+
+        private string CurrencyField(short iCurrencyId, string sCol)
+        {
+            if (dsCurrency == null || dsCurrency.Tables.Count == 0)
+                return "";
+            DataRow[] adr = dsCurrency.Tables[0].Select("iCurrencyId = " + iCurrencyId.ToString());
+            return adr.Length > 0 ? adr[0][sCol].ToString() : "";
         }
     }
 }

@@ -12,7 +12,7 @@ using EZMisc;
 
 namespace EZdb
 {
-    public class CWebService
+    public partial class CWebService
     {
         /// <summary>A reservation line as the service keeps it: its nights from dtStart to dtEnd, both included.</summary>
         public class CStoreResLine
@@ -384,7 +384,7 @@ namespace EZdb
             lock (_oLock)
             {
                 if (iClientId <= 0)
-                    iClientId = Max("Clients", "iClientId", iItemId) + 1;
+                    C.iClientId = iClientId = Max("Clients", "iClientId", iItemId) + 1;
                 return Put("Clients", 2, "iItemId,iClientId,sFullName,sID,sTel1,sTel2,sEmailAdd,sAddress,sRemark,dtBirth",
                     iItemId, iClientId, C.sFullName, C.sID, C.sTel1, C.sTel2, C.sEmailAdd, C.sAddress, C.sRemark, C.dtBirth);
             }
@@ -732,12 +732,12 @@ namespace EZdb
         }
 
         /// <summary>Stores a client status; one without a number gets the next of its property. Answers its number.</summary>
-        public int InsUpdClientStatusType(short iItemId, short iStatusId, string sDesc)
+        public int InsUpdClientStatusType(short iItemId, int iStatusId, string sDesc)
         {
             lock (_oLock)
             {
                 if (iStatusId <= 0)
-                    iStatusId = (short)(Max("ClientStatusTypes", "iStatusId", iItemId) + 1);
+                    iStatusId = Max("ClientStatusTypes", "iStatusId", iItemId) + 1;
                 return Put("ClientStatusTypes", 2, "iItemId,iStatusId,sDesc", iItemId, iStatusId, sDesc);
             }
         }

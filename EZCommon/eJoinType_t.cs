@@ -1,6 +1,6 @@
-namespace EZMisc
+namespace EZCommon
 {
-    /// <summary>The kinds of link that tblJoins holds between two entities (iLeftId, iRightId).</summary>
+    /// <summary>The kinds of link of tblJoins (iJoinType) between two entities (iLeftId, iRightId).</summary>
     public enum eJoinType_t
     {
         Invoice2Res = 1,
