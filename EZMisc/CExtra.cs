@@ -1,10 +1,14 @@
 using System;
 using System.Data;
+using EZCommon;
 using EZdb;
 
 namespace EZMisc
 {
-    /// <summary>An extra of a property's price list (ItemExtrasPriceList): a service or an item that an order or the cash register sells.</summary>
+    /// <summary>
+    /// An extra of a property's price list (ItemExtrasPriceList): a service or an item that an order or the cash register sells.
+    /// InsUpd writes it to the online service where the interface has one, else to the local database.
+    /// </summary>
     public class CExtra
     {
         private CDBInterface _dbi;
@@ -20,10 +24,18 @@ namespace EZMisc
         public int iStock;
         public bool bInventory;
         public bool bActive = true;
+        public eExtraType_t eExtraType;
+        public eDebitType_t eDebitType;
+        public decimal cChildPrice;
+        public bool bCostOnly;
+        public short iActivityDefaultDuiration;
+        public bool bCPI;
+        public bool bTuristNoVat;
+        public string sBonCookOptions = "";
 
-        public CExtra(CDBInterface a_dbi)
+        public CExtra(BCDBInterface a_dbi)
         {
-            _dbi = a_dbi;
+            _dbi = (CDBInterface)a_dbi;
         }
 
         public CExtra(CDBInterface a_dbi, DataRow dr)
@@ -41,6 +53,17 @@ namespace EZMisc
             iStock = dr["iStock"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iStock"]);
             bInventory = dr["bInventory"] != DBNull.Value && Convert.ToBoolean(dr["bInventory"]);
             bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
+        }
+
+        /// <summary>Answers the extra's number; 0 where it failed.</summary>
+        public int InsUpd()
+        {
+            if (_dbi.Service != null)
+                return _dbi.Service.InsUpdExtra(iItemId, (short)iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
+                    iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions);
+            return _dbi.mdb.InsUpdRow("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions,dtRepl",
+                iItemId, iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
+                iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions, dt.Now()) ? iExtraId : 0;
         }
     }
 }

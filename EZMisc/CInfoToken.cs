@@ -42,6 +42,15 @@ namespace EZMisc
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
 
+        // the online service: the program's version
+        public int iVer;
+
+        public void AddItem(CItem Item)
+        {
+            if (GetItem(Item.iItemId) == null)
+                lstItems.Add(Item);
+        }
+
         /// <summary>The station's own property (iItemId) of lstItems.</summary>
         public CItem Item
         {

@@ -40,5 +40,13 @@ namespace EZResMgr
             }
             return bRetVal;
         }
+
+        /// <summary>The details of client iClientId of iItemId into Client; false where there is no such client.</summary>
+        public static bool FillClientDetails(BCDBInterface DBInterface, short iItemId, int iClientId, ref CClient Client)
+        {
+            if (Client == null)
+                Client = new CClient(((CDBInterface)DBInterface).mdb);
+            return Client.Fill(DBInterface, iItemId, iClientId);
+        }
     }
 }

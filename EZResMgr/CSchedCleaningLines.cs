@@ -12,6 +12,7 @@ namespace EZResMgr
     public class CSchedCleaningLines
     {
         private CMdb _mdb;
+        public CWebService Service;
 
         public CSchedCleaningLines(CMdb a_mdb)
         {

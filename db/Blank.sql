@@ -11,41 +11,41 @@ CREATE TABLE Months (iMonth smallint, iLang smallint, sDesc nvarchar(50), iDays 
 CREATE TABLE Continents (iContinentId smallint, iLang smallint, sDesc nvarchar(100));
 CREATE TABLE Countries (iCountryId smallint, iItemId smallint DEFAULT 0, iLang smallint, iContinentId smallint, sDesc nvarchar(100));
 
-CREATE TABLE Items (iItemId smallint PRIMARY KEY, iParentItemId smallint DEFAULT 0, sName nvarchar(100) COLLATE NOCASE, sSMSCallBack nvarchar(50), iSMSCredit int DEFAULT 0, bGreet_0 bit DEFAULT 0, bGreet_1 bit DEFAULT 0, bGreet_2 bit DEFAULT 0, bGreet_3 bit DEFAULT 0, bGreet_4 bit DEFAULT 0, bGreet_5 bit DEFAULT 0, bGreet_6 bit DEFAULT 0, bGreet_7 bit DEFAULT 0, bGreetSMS_0 bit DEFAULT 0, bGreetSMS_1 bit DEFAULT 0, bGreetSMS_2 bit DEFAULT 0, bGreetSMS_3 bit DEFAULT 0, bGreetSMS_4 bit DEFAULT 0, bGreetSMS_5 bit DEFAULT 0, bGreetSMS_6 bit DEFAULT 0, bGreetSMS_7 bit DEFAULT 0, sEmailAdd nvarchar(100), sTels nvarchar(100), sWebSite nvarchar(200), iFlag int DEFAULT 0, iCityId smallint DEFAULT 0);
+CREATE TABLE Items (iItemId smallint PRIMARY KEY, iParentItemId smallint DEFAULT 0, sName nvarchar(100) COLLATE NOCASE, sSMSCallBack nvarchar(50), iSMSCredit int DEFAULT 0, bGreet_0 bit DEFAULT 0, bGreet_1 bit DEFAULT 0, bGreet_2 bit DEFAULT 0, bGreet_3 bit DEFAULT 0, bGreet_4 bit DEFAULT 0, bGreet_5 bit DEFAULT 0, bGreet_6 bit DEFAULT 0, bGreet_7 bit DEFAULT 0, bGreetSMS_0 bit DEFAULT 0, bGreetSMS_1 bit DEFAULT 0, bGreetSMS_2 bit DEFAULT 0, bGreetSMS_3 bit DEFAULT 0, bGreetSMS_4 bit DEFAULT 0, bGreetSMS_5 bit DEFAULT 0, bGreetSMS_6 bit DEFAULT 0, bGreetSMS_7 bit DEFAULT 0, sEmailAdd nvarchar(100), sTels nvarchar(100), sWebSite nvarchar(200), iFlag int DEFAULT 0, iCityId smallint DEFAULT 0, iInvoiceItemId smallint);
 CREATE TABLE ItemsLang (iItemId smallint, iLang smallint, sName nvarchar(100));
-CREATE TABLE SubItems (iItemId smallint, iSubItemId int, sDesc nvarchar(100), iQty int DEFAULT 0, iStandardPersons int DEFAULT 0, sName nvarchar(100) COLLATE NOCASE, iItemBranchId smallint DEFAULT 0);
+CREATE TABLE SubItems (iItemId smallint, iSubItemId int, sDesc nvarchar(100), iQty int DEFAULT 0, iStandardPersons int DEFAULT 0, sName nvarchar(100) COLLATE NOCASE, iItemBranchId smallint DEFAULT 0, bDorm bit DEFAULT 0, iSort smallint DEFAULT 0, sBarcode nvarchar(50));
 CREATE TABLE SubItemsLang (iItemId smallint, iSubItemId int, iLang smallint, sDesc nvarchar(100));
-CREATE TABLE tblSIRoomsNames (iItemId smallint, iSubItemId int, iRoomId smallint, sRoomName nvarchar(50));
+CREATE TABLE tblSIRoomsNames (iItemId smallint, iSubItemId int, iRoomId smallint, sRoomName nvarchar(50), iSort smallint DEFAULT 0, cPropertyOwnerPercent money DEFAULT 100, cManagementFee money DEFAULT 0, sBarcode nvarchar(50));
 CREATE TABLE RoomInfo (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, iLineType smallint, sValue ntext);
 CREATE TABLE RoomInfo_Bills (iItemId smallint, iLineId int, iRoomId smallint);
-CREATE TABLE RoomMaintenance (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, dtStart datetime, dtEnd datetime, sDesc nvarchar(200));
+CREATE TABLE RoomMaintenance (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, dtStart datetime, dtEnd datetime, sDesc nvarchar(200), cAmount money DEFAULT 0, bPaid bit DEFAULT 0);
 CREATE TABLE RoomsCleanTime (iItemId smallint, iRoomId smallint, iCleanId smallint);
 CREATE TABLE RoomStatus (iItemId smallint, iRoomId smallint, iStatus smallint, iStatusId smallint, sDesc nvarchar(100));
 CREATE TABLE ItemPrice (iItemId smallint, iSubItemId int, iPriceLevel smallint, cPrice money);
-CREATE TABLE ItemExtrasPriceList (iItemId smallint, iExtraId smallint, cPrice money, sBarcode nvarchar(50), iDeptId smallint DEFAULT 0, iSubDeptId smallint DEFAULT 0, cCost money DEFAULT 0, iDefaultQty smallint DEFAULT 1, iStock int DEFAULT 0, bInventory bit DEFAULT 0, bActive bit DEFAULT 1, iExtraType smallint DEFAULT 0, bTiming bit DEFAULT 0, iPriceLevel smallint DEFAULT 0, sDesc nvarchar(100));
+CREATE TABLE ItemExtrasPriceList (iItemId smallint, iExtraId smallint, cPrice money, sBarcode nvarchar(50), iDeptId smallint DEFAULT 0, iSubDeptId smallint DEFAULT 0, cCost money DEFAULT 0, iDefaultQty smallint DEFAULT 1, iStock int DEFAULT 0, bInventory bit DEFAULT 0, bActive bit DEFAULT 1, iExtraType smallint DEFAULT 0, bTiming bit DEFAULT 0, iPriceLevel smallint DEFAULT 0, sDesc nvarchar(100), cPropertyOwnerPercent money, iDebitType smallint DEFAULT 0, cChildPrice money DEFAULT 0, bCostOnly bit, iActivityDefaultDuiration smallint, bCPI bit, bTuristNoVat bit, sCookOptions nvarchar(200), dtRepl datetime);
 CREATE TABLE PriceLevels (iItemId smallint, iPriceLevel smallint, sDesc nvarchar(100), bActive bit DEFAULT 1, dtRepl datetime, iPriceLevel_Extras smallint);
 CREATE TABLE TaxSettings (iItemId smallint, iLineId int, cVatPercent money);
 CREATE TABLE tblBarcodes (iItemId smallint, sCode nvarchar(50));
 CREATE TABLE tblCalendar (iItemId smallint, dtDate datetime);
 CREATE TABLE Users (iUserId INTEGER PRIMARY KEY AUTOINCREMENT, iItemId smallint, sUserName nvarchar(50) COLLATE NOCASE, sFullName nvarchar(100));
-CREATE TABLE Agents (iItemId smallint, iAgentId int, sDesc nvarchar(100), iClientId int DEFAULT 0, iAgentType smallint DEFAULT 0);
+CREATE TABLE Agents (iItemId smallint, iAgentId int, sDesc nvarchar(100), iClientId int DEFAULT 0, iAgentType smallint DEFAULT 0, cCommissionPercent money DEFAULT 0);
 
-CREATE TABLE Clients (iItemId smallint, iClientId INTEGER PRIMARY KEY AUTOINCREMENT, sFullName nvarchar(100) COLLATE NOCASE, sTel1 nvarchar(50), sEmailAdd nvarchar(100), dtBirth datetime, sTitle nvarchar(50), sTel2 nvarchar(50), sFax nvarchar(50), sAddress2 nvarchar(200), sZipCode nvarchar(20), sCarPlateNo nvarchar(50), sRemark ntext, sRemark2 ntext, sHashClientId nvarchar(100), iLang smallint DEFAULT 0, iStatus smallint DEFAULT 0, iCountryId smallint DEFAULT 0, iFlag int DEFAULT 0, bActive bit DEFAULT 1, bBlackList bit DEFAULT 0, bNoNewsLetter bit DEFAULT 0, dtBirth2 datetime, dtMarriage datetime, dtNoNewsLetter datetime, dtBirthSMS datetime, dtMarriageSMS datetime, bVIP bit DEFAULT 0, sID nvarchar(50), sAddress nvarchar(200), bNoVat bit DEFAULT 0);
+CREATE TABLE Clients (iItemId smallint, iClientId INTEGER PRIMARY KEY AUTOINCREMENT, sFullName nvarchar(100) COLLATE NOCASE, sTel1 nvarchar(50), sEmailAdd nvarchar(100), dtBirth datetime, sTitle nvarchar(50), sTel2 nvarchar(50), sFax nvarchar(50), sAddress2 nvarchar(200), sZipCode nvarchar(20), sCarPlateNo nvarchar(50), sRemark ntext, sRemark2 ntext, sHashClientId nvarchar(100), iLang smallint DEFAULT 0, iStatus smallint DEFAULT 0, iCountryId smallint DEFAULT 0, iFlag int DEFAULT 0, bActive bit DEFAULT 1, bBlackList bit DEFAULT 0, bNoNewsLetter bit DEFAULT 0, dtBirth2 datetime, dtMarriage datetime, dtNoNewsLetter datetime, dtBirthSMS datetime, dtMarriageSMS datetime, bVIP bit DEFAULT 0, sID nvarchar(50), sAddress nvarchar(200), bNoVat bit DEFAULT 0, dtCreated datetime, dtRepl datetime);
 CREATE TABLE ClientOpeningCredits (iItemId smallint, iClientId int, cCredit money);
-CREATE TABLE Orders (iItemId smallint, iOrderId INTEGER PRIMARY KEY AUTOINCREMENT, iLineType smallint DEFAULT 0, iClientId int, iStatus smallint DEFAULT 1, dtCreated datetime, dtUpdate datetime, dtStart datetime, iCurrency smallint DEFAULT 1, cExchangeRate money DEFAULT 1, cPrice money DEFAULT 0, cVat money DEFAULT 0, cDiscount money DEFAULT 0, bCoupon bit DEFAULT 0, bTurist bit DEFAULT 0, bPaid bit DEFAULT 0, dtEnd datetime, bWelcomeSMS bit DEFAULT 0, bByeByeSMS bit DEFAULT 0, iCompanyId int DEFAULT 0, iSalesSegment smallint DEFAULT 0, iAdvertiserId int DEFAULT 0, iSelfCustFld_0 int DEFAULT 0, iSelfCustFld_1 int DEFAULT 0, iSelfCustFld_2 int DEFAULT 0, sRemark ntext, sPrivateRemark ntext, iBoardBase smallint DEFAULT 0, iOTH_HU smallint DEFAULT 0, iNights smallint DEFAULT 1, iResMode smallint DEFAULT 0, dtRepl datetime, iRoomStatus smallint DEFAULT 0, iFlag int DEFAULT 0, sCCard nvarchar(200), iAgentId int DEFAULT 0, iCallCntr_ClientId int DEFAULT 0, cCommission money DEFAULT 0, iPayClientId int DEFAULT 0, bPriceWithNoVat bit DEFAULT 0, iPriceLevel smallint DEFAULT 0, sCheckOutTime nvarchar(10));
-CREATE TABLE Reservations (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, iLineType smallint DEFAULT 0, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, iStatus smallint DEFAULT 1, iLineStatus smallint DEFAULT 0, iAdults smallint DEFAULT 0, iChilds smallint DEFAULT 0, iInfants smallint DEFAULT 0, cPrice money DEFAULT 0, bPaid bit DEFAULT 0, iClientId int, sRemark ntext, dtCreated datetime, dtUpdate datetime, iUserId int DEFAULT 0, sRoomRemark ntext, sOperationRemark ntext, iBoardBase smallint DEFAULT 0, iResLineId smallint DEFAULT 0, iRoomStatus smallint DEFAULT 0, sCheckInTime nvarchar(10), sCheckOutTime nvarchar(10), bCoupon bit DEFAULT 0, bCouponRecieved bit DEFAULT 0);
+CREATE TABLE Orders (iItemId smallint, iOrderId INTEGER PRIMARY KEY AUTOINCREMENT, iLineType smallint DEFAULT 0, iClientId int, iStatus smallint DEFAULT 1, dtCreated datetime, dtUpdate datetime, dtStart datetime, iCurrency smallint DEFAULT 1, cExchangeRate money DEFAULT 1, cPrice money DEFAULT 0, cVat money DEFAULT 0, cDiscount money DEFAULT 0, bCoupon bit DEFAULT 0, bTurist bit DEFAULT 0, bPaid bit DEFAULT 0, dtEnd datetime, bWelcomeSMS bit DEFAULT 0, bByeByeSMS bit DEFAULT 0, iCompanyId int DEFAULT 0, iSalesSegment smallint DEFAULT 0, iAdvertiserId int DEFAULT 0, iSelfCustFld_0 int DEFAULT 0, iSelfCustFld_1 int DEFAULT 0, iSelfCustFld_2 int DEFAULT 0, sRemark ntext, sPrivateRemark ntext, iBoardBase smallint DEFAULT 0, iOTH_HU smallint DEFAULT 0, iNights smallint DEFAULT 1, iResMode smallint DEFAULT 0, dtRepl datetime, iRoomStatus smallint DEFAULT 0, iFlag int DEFAULT 0, sCCard nvarchar(200), iAgentId int DEFAULT 0, iCallCntr_ClientId int DEFAULT 0, cCommission money DEFAULT 0, iPayClientId int DEFAULT 0, bPriceWithNoVat bit DEFAULT 0, iPriceLevel smallint DEFAULT 0, sCheckOutTime nvarchar(10), sAgentOrderId nvarchar(50), bMonthly bit DEFAULT 0, iRooms smallint DEFAULT 1);
+CREATE TABLE Reservations (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, iLineType smallint DEFAULT 0, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, iStatus smallint DEFAULT 1, iLineStatus smallint DEFAULT 0, iAdults smallint DEFAULT 0, iChilds smallint DEFAULT 0, iInfants smallint DEFAULT 0, cPrice money DEFAULT 0, bPaid bit DEFAULT 0, iClientId int, sRemark ntext, dtCreated datetime, dtUpdate datetime, iUserId int DEFAULT 0, sRoomRemark ntext, sOperationRemark ntext, iBoardBase smallint DEFAULT 0, iResLineId smallint DEFAULT 0, iRoomStatus smallint DEFAULT 0, sCheckInTime nvarchar(10), sCheckOutTime nvarchar(10), bCoupon bit DEFAULT 0, bCouponRecieved bit DEFAULT 0, cPropertyOwnerFixed money DEFAULT 0, cMidaliaCommission money, cUnitPrice money DEFAULT 0, cDiscount money DEFAULT 0, iCouponRecievedBy int, dtCouponRecieved datetime, iCreatedBy int DEFAULT 0, iUpdateBy int DEFAULT 0, iPackageId smallint, bBlock bit, dtRepl datetime);
 CREATE TABLE ResHistory (iItemId smallint, iOrderId int, dtUpdate datetime);
 CREATE TABLE ResLinesHistory (iItemId smallint, iLineId int, dtUpdate datetime);
-CREATE TABLE ResLinesLines (iItemId smallint, iReservationLineId int, iCouponInvoiceId int);
+CREATE TABLE ResLinesLines (iItemId smallint, iReservationLineId int, iCouponInvoiceId int, iLineType smallint DEFAULT 0, iLineId smallint DEFAULT 0, iValue int DEFAULT 0, sValue nvarchar(200), sValue2 nvarchar(200));
 CREATE TABLE ResNightPrice (iItemId smallint, iReservationsLineId int, dtDate datetime, cPrice money);
 CREATE TABLE tblResLines_Paid (iItemId smallint, iReservationLineId int, cPaid money);
-CREATE TABLE Adds (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, iReservationLineId int, iExtraId smallint, iQty smallint, cPrice money, iLineStatus smallint DEFAULT 0, iQty_Adult smallint, iQty_Child smallint, sAdds nvarchar(100), iResLineId smallint DEFAULT 0, sRemark ntext, bPaid bit DEFAULT 0, sTiming nvarchar(50), iLineType smallint DEFAULT 0, dtValue datetime, bCoupon bit DEFAULT 0, bCouponRecieved bit DEFAULT 0);
-CREATE TABLE AddsMealsTiming (iItemId smallint, iAddsLineId int, dtDate datetime);
+CREATE TABLE Adds (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, iReservationLineId int, iExtraId smallint, iQty smallint, cPrice money, iLineStatus smallint DEFAULT 0, iQty_Adult smallint, iQty_Child smallint, sAdds nvarchar(100), iResLineId smallint DEFAULT 0, sRemark ntext, bPaid bit DEFAULT 0, sTiming nvarchar(50), iLineType smallint DEFAULT 0, dtValue datetime, bCoupon bit DEFAULT 0, bCouponRecieved bit DEFAULT 0, cAdds money DEFAULT 0, cMidaliaCommission money, cUnitPrice_Adult money DEFAULT 0, cUnitPrice_Child money DEFAULT 0, cUnitPrice money DEFAULT 0, cDiscount money DEFAULT 0, iDebitType smallint DEFAULT 0, iCurrency smallint DEFAULT 1, dtCreated datetime, iCreatedBy int DEFAULT 0, dtUpdate datetime, iUpdateBy int DEFAULT 0, iCouponId smallint, iCouponRecievedBy int, iCouponInvoiceId int, dtRepl datetime);
+CREATE TABLE AddsMealsTiming (iItemId smallint, iAddsLineId int, dtDate datetime, iAdults smallint DEFAULT 0, iChilds smallint DEFAULT 0);
 CREATE TABLE Activities (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iAddsLineId int, dtStart datetime, bSMS bit DEFAULT 0, iIndex smallint DEFAULT 0, iActivityItemId smallint DEFAULT 0, iActivityId smallint DEFAULT 0, dtEnd datetime, iQty smallint DEFAULT 1, iRoomStatus smallint DEFAULT 0, iStatus smallint DEFAULT 1, iTreatId int DEFAULT 0, iWorkerId smallint DEFAULT 0, sRemark ntext, dtRepl datetime);
-CREATE TABLE ActivitiesJoinExtras (iItemId smallint, iActivityTypeId smallint, iExtraId smallint, iActivityItemId smallint, iActivityId smallint, iExtraItemId smallint, bStatus bit DEFAULT 1);
-CREATE TABLE ActivitiesTypes (iItemId smallint, iActivityTypeId smallint, sDesc nvarchar(100), iActivityId smallint, iDeptId smallint DEFAULT 0, bActive bit DEFAULT 1, iType smallint DEFAULT 0, iQty smallint DEFAULT 1, iSort smallint DEFAULT 0, iDuration smallint DEFAULT 0);
-CREATE TABLE ActvTreatTypes (iItemId smallint, iTreatTypeId smallint, sDesc nvarchar(100), iTreatId int, sColor nvarchar(20));
-CREATE TABLE Cleanings (iItemId smallint, iCleaningId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, dtDate datetime, iCleanId smallint, iOrderId int, iReservationsLineId int, iLineStatus smallint DEFAULT 0);
+CREATE TABLE ActivitiesJoinExtras (iItemId smallint, iActivityTypeId smallint, iExtraId smallint, iActivityItemId smallint, iActivityId smallint, iExtraItemId smallint, bStatus bit DEFAULT 1, dtRepl datetime);
+CREATE TABLE ActivitiesTypes (iItemId smallint, iActivityTypeId smallint, sDesc nvarchar(100), iActivityId smallint, iDeptId smallint DEFAULT 0, bActive bit DEFAULT 1, iType smallint DEFAULT 0, iQty smallint DEFAULT 1, iSort smallint DEFAULT 0, iDuration smallint DEFAULT 0, iDefaultCleanId smallint, dtRepl datetime);
+CREATE TABLE ActvTreatTypes (iItemId smallint, iTreatTypeId smallint, sDesc nvarchar(100), iTreatId int, sColor nvarchar(20), iDeptId smallint DEFAULT 0, bActive bit DEFAULT 1, dtRepl datetime);
+CREATE TABLE Cleanings (iItemId smallint, iCleaningId INTEGER PRIMARY KEY AUTOINCREMENT, iRoomId smallint, dtDate datetime, iCleanId smallint, iOrderId int, iReservationsLineId int, iLineStatus smallint DEFAULT 0, iTimingType int, iTimingTypeValue int, dtRepl datetime);
 CREATE TABLE CleaningsManual (iItemId smallint, iRoomId smallint, dtDate datetime);
 CREATE TABLE CleanTypes (iCleanId smallint, sDesc nvarchar(100), bCheckIn bit DEFAULT 0, bDaily bit DEFAULT 0, bCheckOut bit DEFAULT 0);
 CREATE TABLE Notices (iItemId smallint, iNoticeId INTEGER PRIMARY KEY AUTOINCREMENT, iOrderId int, sNotice ntext, iOrderType smallint DEFAULT 0, dtDate datetime, sTime nvarchar(10), bJumping bit DEFAULT 0, iClientId int DEFAULT 0);
@@ -53,13 +53,13 @@ CREATE TABLE OrderBills (iItemId smallint, iOrderId int, iBillId int);
 CREATE TABLE BillsTypes (iItemId smallint, iBillTypeId smallint, sDesc nvarchar(100));
 CREATE TABLE ExtrasDepartments (iItemId smallint, iDeptId smallint, sDesc nvarchar(100), iParentDeptId smallint DEFAULT 0, bActive bit DEFAULT 1);
 CREATE TABLE ExpensesTypes (iItemId smallint, iExpenseId smallint, iExpenseType smallint, sDesc nvarchar(100), cDepreciation money, cPartiality money, cVatPartiality money);
-CREATE TABLE tblExpenses (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iExpenseId smallint, dtDate datetime, cAmount money);
+CREATE TABLE tblExpenses (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iExpenseId smallint, dtDate datetime, cAmount money, iSubItemId int DEFAULT 0, iRoomId smallint DEFAULT 0, iParentLineId int DEFAULT 0, dtValue datetime, bPaid bit DEFAULT 0);
 CREATE TABLE tblStatistics (iItemId smallint, dtDate datetime, iRooms int, cPrice money);
 
-CREATE TABLE InvoiceHeader (iItemId smallint, iInvoiceInternalKey INTEGER PRIMARY KEY AUTOINCREMENT, iInvoiceId int, iOrderId int, iClientId int, dtDate datetime, cTotal money, bHasTenderLines bit DEFAULT 0, bCashReg bit DEFAULT 0, iInvoiceType smallint, iResItemId smallint);
-CREATE TABLE InvoiceLines (iItemId smallint, iInvoiceInternalKey int, iRefId int, iBaseDocId int, cPrice money, iRefType smallint DEFAULT 1, iItemInternalKey int DEFAULT 0, iQty int DEFAULT 1, cVat money DEFAULT 0, bCoupon bit DEFAULT 0, iResItemId smallint, iBaseDocType smallint);
-CREATE TABLE InvoiceTender (iItemId smallint, iInvoiceInternalKey int, cAmount money);
-CREATE TABLE InvoiceJoin (iItemId smallint, iInvInternalKey int, iBaseInvInternalKey int, iLineStatus smallint);
+CREATE TABLE InvoiceHeader (iItemId smallint, iInvoiceInternalKey INTEGER PRIMARY KEY AUTOINCREMENT, iInvoiceId int, iOrderId int, iClientId int, dtDate datetime, cTotal money, bHasTenderLines bit DEFAULT 0, bCashReg bit DEFAULT 0, iInvoiceType smallint, iResItemId smallint, iHPIndex smallint DEFAULT 0, cAmount money DEFAULT 0, cVat money DEFAULT 0, cDiscount money DEFAULT 0, cAdvance money DEFAULT 0, iRoomId smallint DEFAULT 0, sRemark ntext, iCurrency smallint DEFAULT 1, cExchangeRate money DEFAULT 1, iTenderCurrency smallint DEFAULT 1, bClientNoVat bit DEFAULT 0, dtCreated datetime, bPriceWithNoVat bit DEFAULT 0, bLocationHeadOffice bit DEFAULT 0, cNikuyMasBaMakor money DEFAULT 0, dtPayment datetime, dtValue datetime, sInvFixedDetails ntext, iReservationsLineId int DEFAULT 0, iCashRegistrNo smallint DEFAULT 0, iAttribution smallint DEFAULT 0, bStatus bit DEFAULT 1, bPrint bit DEFAULT 0, dtRepl datetime);
+CREATE TABLE InvoiceLines (iItemId smallint, iInvoiceInternalKey int, iRefId int, iBaseDocId int, cPrice money, iRefType smallint DEFAULT 1, iItemInternalKey int DEFAULT 0, iQty int DEFAULT 1, cVat money DEFAULT 0, bCoupon bit DEFAULT 0, iResItemId smallint, iBaseDocType smallint, cAmount money, cExchangeRate money DEFAULT 1, iCurrency smallint DEFAULT 1, iIndex smallint, sDesc nvarchar(200), cUnitPrice money, cDiscount money, iRefId2 int, iTaxDealType smallint, iRefRoomId smallint);
+CREATE TABLE InvoiceTender (iItemId smallint, iInvoiceInternalKey int, cAmount money, iIndex smallint, iTenderId smallint, sDetails nvarchar(200), iCurrency smallint, cExchangeRate money);
+CREATE TABLE InvoiceJoin (iItemId smallint, iInvInternalKey int, iBaseInvInternalKey int, iLineStatus smallint, iLineId int, cInvAmount money, dtRepl datetime);
 CREATE TABLE Deposits (iItemId smallint, iDepositId int, dtDate datetime);
 CREATE TABLE CouponTypes (iItemId smallint, iCouponTypeId smallint, sDesc nvarchar(100));
 CREATE TABLE CouponHeader (iItemId smallint, iCouponId int, iSeriesId int, iQty int, cValue money, dtValidStart datetime, dtValidEnd datetime, dtUpdate datetime, iUpdateBy int, bDynamicSeries bit, sCouponSerialNoStart nvarchar(50));
@@ -81,7 +81,6 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6
 
 -- 3: local database procedures
 CREATE TABLE MemberEntriesLog (iItemId smallint, iPK int, iAddsLineId int, dtEntry datetime, bActive bit DEFAULT 1);
-ALTER TABLE Orders ADD COLUMN sAgentOrderId nvarchar(50);
 CREATE TABLE tmpMailingList (iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iItemId smallint, iId int, sFullName nvarchar(100), sEmailAdd nvarchar(100), iLang smallint, iEmailType smallint, iSubItemId int, iAgentId int, bSend bit DEFAULT 0);
 CREATE TABLE tmpTblSIRoomsNames (iItemId smallint, iSubItemId int, iRoomId smallint, sRoomName nvarchar(50));
 CREATE TABLE DepositLines (iItemId smallint, iDepositId int, iLineId int, iInvoiceInternalKey int, iInvoiceTenderLineId int, cAmount money, iHPIndex smallint DEFAULT 0);
@@ -93,30 +92,10 @@ CREATE TABLE Advertisers (iItemId smallint, iAdvertiserId int, sDesc nvarchar(10
 
 -- 4: reports
 CREATE TABLE tmpIncomeDetailed (iItemId smallint, iOrderId int, iReservationLineId int, iClientId int, iSalesSegment smallint, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, dtCreated datetime, iCurrency smallint, bCoupon bit, bTurist bit, cVatFactor money, cLocalRate money, iTotalNights int, iNightsInRange int, cLinePrice money, cExtrasPrice money, cLina_NoCoupons money, cLina_CouponsOnly money, cExtras_NoCoupons money, cExtras_CouponsOnly money, cLina_NoCoupons_NoVat money, cLina_CouponsOnly_NoVat money, cExtras_NoCoupons_NoVat money, cExtras_CouponsOnly_NoVat money, cLina_NoCoupons_ForiegnCurrency money, cLina_NoCoupons_ForiegnCurrency_NoVat money);
-ALTER TABLE SubItems ADD COLUMN bDorm bit DEFAULT 0;
-ALTER TABLE SubItems ADD COLUMN iSort smallint DEFAULT 0;
-ALTER TABLE tblSIRoomsNames ADD COLUMN iSort smallint DEFAULT 0;
-ALTER TABLE Orders ADD COLUMN bMonthly bit DEFAULT 0;
-ALTER TABLE Reservations ADD COLUMN cPropertyOwnerFixed money DEFAULT 0;
-ALTER TABLE tblSIRoomsNames ADD COLUMN cPropertyOwnerPercent money DEFAULT 100;
-ALTER TABLE tblSIRoomsNames ADD COLUMN cManagementFee money DEFAULT 0;
-ALTER TABLE Agents ADD COLUMN cCommissionPercent money DEFAULT 0;
-ALTER TABLE RoomMaintenance ADD COLUMN cAmount money DEFAULT 0;
-ALTER TABLE RoomMaintenance ADD COLUMN bPaid bit DEFAULT 0;
-ALTER TABLE tblExpenses ADD COLUMN iSubItemId int DEFAULT 0;
-ALTER TABLE tblExpenses ADD COLUMN iRoomId smallint DEFAULT 0;
-ALTER TABLE tblExpenses ADD COLUMN iParentLineId int DEFAULT 0;
-ALTER TABLE tblExpenses ADD COLUMN dtValue datetime;
-ALTER TABLE tblExpenses ADD COLUMN bPaid bit DEFAULT 0;
-ALTER TABLE Orders ADD COLUMN iRooms smallint DEFAULT 1;
-ALTER TABLE ItemExtrasPriceList ADD COLUMN cPropertyOwnerPercent money;
-ALTER TABLE InvoiceLines ADD COLUMN cAmount money;
-ALTER TABLE InvoiceLines ADD COLUMN cExchangeRate money DEFAULT 1;
-ALTER TABLE InvoiceLines ADD COLUMN iCurrency smallint DEFAULT 1;
 
 -- 5: boards
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
-CREATE TABLE ServiceWorkers (iItemId smallint, iWorkerId smallint, sName nvarchar(100), sColor nvarchar(20), iWorkerType smallint DEFAULT 0, iTreats int DEFAULT 0, bActive bit DEFAULT 1, iSort smallint DEFAULT 0);
+CREATE TABLE ServiceWorkers (iItemId smallint, iWorkerId smallint, sName nvarchar(100), sColor nvarchar(20), iWorkerType smallint DEFAULT 0, iTreats int DEFAULT 0, bActive bit DEFAULT 1, iSort smallint DEFAULT 0, sEMailAdd nvarchar(100), sTel1 nvarchar(50), sUniqeBarcode nvarchar(50), dtRepl datetime);
 CREATE TABLE Currencies (iItemId smallint, iCurrencyId smallint, sShortDesc nvarchar(20), sCountryName nvarchar(100), sCurrencySymbol nvarchar(10), dtRepl datetime);
 CREATE TABLE PriceLevels_BetweenDates (iItemId smallint, iLineId int, iPriceLevel smallint, dtStart datetime, dtEnd datetime, bActive bit DEFAULT 1, dtRepl datetime);
 CREATE TABLE Holidays (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, sDesc nvarchar(100), dtStart datetime, dtEnd datetime, bHoliday bit DEFAULT 1, iPriceLevel smallint DEFAULT 0);
@@ -128,5 +107,9 @@ CREATE TABLE tblRemarks (iItemId smallint, iRefType smallint, iRefId int, sRemar
 CREATE TABLE OrderCreditCards (iItemId smallint, iOrderId int, iLineType smallint, sCCard nvarchar(200));
 
 -- 7: online service
+CREATE TABLE IntegrityCheck (iItemId smallint, iType smallint, dtDate datetime, cLocal money, cServer money);
+CREATE TABLE AddsLinesLines (iItemId smallint, iAddsLineId int, iLineType smallint, iLineId smallint, iValue int DEFAULT 0, sValue nvarchar(200), iInvoiceId int);
+CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText ntext, dtRepl datetime);
+CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
 
 -- 8: import, cash register, tax documents, coupons
