@@ -1,26 +1,39 @@
 using System;
 using System.Threading;
+using EZMisc;
 
 namespace EZdb
 {
-    /// <summary>Starts a replication (CReplicator) on a thread of its own, so that the screen goes on.</summary>
+    /// <summary>Replication (CReplicator) on a thread of its own, awaited: the caller gets whether it succeeded.</summary>
     public static class CDoRepl
     {
-        public static void ReplOnDiferentThread(EZMisc.CInfoToken _Token)
+        public static bool ReplOnDiferentThread(CInfoToken Token)
         {
-            Start(() => new CReplicator(_Token).Replicate());
+            CReplicator Repl = new CReplicator(Token);
+            Run(Repl.Replicate);
+            return Repl.bStatus;
         }
 
-        public static void ReplOneTbl_OnDiferentThread(EZMisc.CInfoToken _Token, string sTable, DateTime dtFrom)
+        public static bool ReplOneTbl_OnDiferentThread(CInfoToken Token, string sTblName, DateTime dtStart)
         {
-            Start(() => new CReplicator(_Token).Replicate(sTable, dtFrom));
+            CReplicator Repl = new CReplicator(Token);
+            Run(() => Repl.ReplOneTbl(sTblName, dtStart));
+            return Repl.bStatus;
         }
 
-        private static void Start(ThreadStart fnRepl)
+        public static bool ReplSysTblsOnDiferentThread(CInfoToken Token)
         {
-            Thread th = new Thread(fnRepl);
-            th.IsBackground = true;
-            th.Start();
+            CReplicator Repl = new CReplicator(Token);
+            Run(Repl.ReplSysTbls);
+            return Repl.bStatus;
+        }
+
+        private static void Run(ThreadStart Start)
+        {
+            Thread thread = new Thread(Start);
+            thread.Name = "ReplThread";
+            thread.Start();
+            thread.Join();
         }
     }
 }

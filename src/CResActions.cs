@@ -797,7 +797,7 @@ namespace MidaLia
                                             RoomStatus oRoomStatusHandler = new RoomStatus(new CDBInterface(_mdb, WS));
                                             oRoomStatusHandler.SetRoomReceptionStatus(iItemId, iRetVal, (eRoomReceptionStatus_t)iRoomStatus);
 
-                                            CData.DynamicCheckInOut_DayUse_Handle(_Token, _mdb, WS, iItemId, iRetVal, (eRoomReceptionStatus_t)iRoomStatus);
+                                            EZResMgr.CData.DynamicCheckInOut_DayUse_Handle(_Token, _mdb, WS, iItemId, iRetVal, (eRoomReceptionStatus_t)iRoomStatus);
                                         }
                                     }
                                 }

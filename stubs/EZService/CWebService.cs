@@ -1,6 +1,8 @@
-// Stand-in for the maker's online service (EZdb.CWebService), which can't be had: no network. It keeps what is sent to it
-// in a store of its own, in memory (the reservation lines that a client station moves, splits and joins); sign-in and the
-// licence always refuse. README: "Stand-ins".
+// Stand-in for EZdb.CWebService, the client of the maker's online service (sign-in, licence, replication),
+// which can't be had here. In-process, no network: sign-in and every licence call always refuse; the calls
+// that store or return replicated rows keep them in the stand-in's own store, one for the whole process, so
+// that what one station uploads another downloads. Each stored row carries dtRepl, the service's time of its
+// last change, by which dstblRepl hands a station the rows changed since its last replication.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,7 +12,7 @@ using EZMisc;
 
 namespace EZdb
 {
-    public class CWebService
+    public partial class CWebService
     {
         /// <summary>A reservation line as the service keeps it: its nights from dtStart to dtEnd, both included.</summary>
         public class CStoreResLine
@@ -28,13 +30,19 @@ namespace EZdb
         /// <summary>The service's own store.</summary>
         public static readonly List<CStoreResLine> lstResLines = new List<CStoreResLine>();
 
+        private static readonly object _oLock = new object();
+        private static readonly DataSet _dsStore = new DataSet("Service");
+
         private CInfoToken _Token;
+        public AppMode AppMode;
 
         public CWebService(CInfoToken a_Token)
         {
             _Token = a_Token;
+            AppMode = a_Token.eAppMode;
         }
 
+        #region the reservation lines that a client station moves, splits and joins
         private static CStoreResLine Line(short iItemId, int iLineId)
         {
             return lstResLines.Find(x => x.iItemId == iItemId && x.iLineId == iLineId && x.bActive);
@@ -138,11 +146,13 @@ namespace EZdb
                 return oFirst.iLineId;
             }
         }
-    
-        private static readonly object _oLock = new object();
-        private static readonly System.Data.DataSet _dsStore = new System.Data.DataSet("Service");
+        #endregion
 
-        #region the store of the boards' rows: a table a kind of row
+        /// <summary>The service is in this process: it is always reachable.</summary>
+        public bool IsOnLine { get { return true; } }
+        public bool IsConnectedToInternet { get { return true; } }
+
+        #region the store
         /// <summary>
         /// Inserts or updates the row of sTable whose first iKeys columns (of sCols, split by ',') hold those values;
         /// answers the last key's value where it is a number, else 1.
@@ -158,10 +168,7 @@ namespace EZdb
                 for (int i = 0; i < asCols.Length; i++)
                     if (!tbl.Columns.Contains(asCols[i]))
                         tbl.Columns.Add(asCols[i], aValues[i] == null || aValues[i] == DBNull.Value ? typeof(string) : aValues[i].GetType());
-                DataRow dr = null;
-                foreach (DataRow drRow in tbl.Rows)
-                    if (Same(drRow, asCols, aValues, iKeys))
-                        dr = drRow;
+                DataRow dr = Find(tbl, asCols, aValues, iKeys);
                 if (dr == null)
                 {
                     dr = tbl.NewRow();
@@ -175,6 +182,14 @@ namespace EZdb
             }
         }
 
+        private static DataRow Find(DataTable tbl, string[] asCols, object[] aValues, int iKeys)
+        {
+            foreach (DataRow dr in tbl.Rows)
+                if (Same(dr, asCols, aValues, iKeys))
+                    return dr;
+            return null;
+        }
+
         private static bool Same(DataRow dr, string[] asCols, object[] aValues, int iKeys)
         {
             for (int i = 0; i < iKeys; i++)
@@ -184,40 +199,623 @@ namespace EZdb
             return true;
         }
 
+        /// <summary>The store's rows of sTable with those values in sCols (split by ','); none where the table is not there.</summary>
+        private static List<DataRow> Rows(string sTable, string sCols, params object[] aValues)
+        {
+            List<DataRow> lst = new List<DataRow>();
+            DataTable tbl = _dsStore.Tables[sTable];
+            string[] asCols = sCols.Split(',');
+            for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
+                if (Same(tbl.Rows[i], asCols, aValues, asCols.Length))
+                    lst.Add(tbl.Rows[i]);
+            return lst;
+        }
+
         /// <summary>The greatest value of sCol in the rows of sTable of iItemId; 0 where there is none.</summary>
         private static int Max(string sTable, string sCol, short iItemId)
         {
             int iMax = 0;
-            lock (_oLock)
-            {
-                DataTable tbl = _dsStore.Tables[sTable];
-                for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
-                    if (Convert.ToString(tbl.Rows[i]["iItemId"], CultureInfo.InvariantCulture) == iItemId.ToString() && !tbl.Rows[i].IsNull(sCol))
-                        iMax = Math.Max(iMax, Convert.ToInt32(tbl.Rows[i][sCol]));
-            }
+            foreach (DataRow dr in Rows(sTable, "iItemId", iItemId))
+                if (!dr.IsNull(sCol))
+                    iMax = Math.Max(iMax, Convert.ToInt32(dr[sCol]));
             return iMax;
         }
-        #endregion
-        #region boards: currencies, price levels by dates, the workers' shifts (a new line takes the next number)
-        public int InsUpdCurrency(short iItemId, short iCurrencyId, string sShortDesc, string sCountryName, string sCurrencySymbol)
+
+        /// <summary>Whether iItemId is one of this station's properties (items).</summary>
+        private bool IsMyItem(object oItemId)
         {
-            if (iCurrencyId == 0)
-                iCurrencyId = (short)Math.Max(11, Max("Currencies", "iCurrencyId", iItemId) + 1);
-            return Put("Currencies", 2, "iItemId,iCurrencyId,sShortDesc,sCountryName,sCurrencySymbol", iItemId, iCurrencyId, sShortDesc, sCountryName, sCurrencySymbol);
+            short iItemId = Convert.ToInt16(oItemId);
+            return iItemId == _Token.iItemId || iItemId == _Token.iParentItemId || _Token.GetItem(iItemId) != null;
+        }
+
+        private static DateTime ToDate(string sDate)
+        {
+            DateTime dtDate;
+            if (DateTime.TryParse(sDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtDate))
+                return dtDate;
+            return new DateTime(2001, 1, 1);
+        }
+        #endregion
+
+        #region sign-in, licence, the service's clock
+        /// <summary>Sign-in: always refused (no details).</summary>
+        public DataSet dsClientDetails(string sAccessCode, string sUsrName, string sPwd)
+        {
+            return null;
+        }
+
+        /// <summary>The licence: always refused (no licence).</summary>
+        public DataSet dsClientLicense(string sAccessCode, string sUsrName, string sPwd)
+        {
+            return null;
+        }
+
+        public bool Now(ref DateTime dtNow)
+        {
+            dtNow = dt.Now();
+            return true;
+        }
+
+        public bool SetVer(int iVer)
+        {
+            return Put("ClientVer", 1, "iItemId,iVer", _Token.iItemId, iVer) >= 0;
+        }
+
+        public bool Spy(string sValue)
+        {
+            return Put("Spy", 1, "iItemId,sValue", _Token.iItemId, sValue) >= 0;
+        }
+
+        /// <summary>Sets the number from which the service counts the orders of iItemId.</summary>
+        public int Init_iOrderId(short iItemId, int iOrderId)
+        {
+            return Put("OrderIds", 1, "iItemId,iOrderId", iItemId, iOrderId);
+        }
+        #endregion
+
+        #region what a station downloads
+        /// <summary>
+        /// The rows of sTblName of this station's properties changed since sdtStart; null (refused) for the licence
+        /// tables. "IntegrityCheck" and "CheckDbIntegrity" are the service's totals and counts of what it holds.
+        /// </summary>
+        public DataSet dstblRepl(string sTblName, string sdtStart, int iClientVer)
+        {
+            if (sTblName == "dtLicense" || sTblName == "ItemLicense")
+                return null;
+            if (sTblName == "IntegrityCheck")
+                return dsIntegrityCheck(ToDate(sdtStart));
+            if (sTblName == "CheckDbIntegrity")
+                return dsCheckDbIntegrity();
+            return dsRows(sTblName, ToDate(sdtStart));
+        }
+
+        public DataSet dstblRepl_Params(string sTblName, int iPrevClientVer, int iClientVer)
+        {
+            return dsRows(sTblName, DateTime.MinValue);
+        }
+
+        private DataSet dsRows(string sTblName, DateTime dtStart)
+        {
+            DataSet ds = new DataSet();
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables[sTblName];
+                if (tbl == null)
+                {
+                    ds.Tables.Add(sTblName);
+                    return ds;
+                }
+                DataTable tblRes = tbl.Clone();
+                foreach (DataRow dr in tbl.Rows)
+                    if (Convert.ToDateTime(dr["dtRepl"]) >= dtStart && (!tbl.Columns.Contains("iItemId") || IsMyItem(dr["iItemId"])))
+                        tblRes.ImportRow(dr);
+                ds.Tables.Add(tblRes);
+            }
+            return ds;
+        }
+
+        /// <summary>
+        /// The totals of the month of dtDate by property: [0] the orders' prices, [1] the invoices' amounts,
+        /// [2] the prices of the reservation lines that are not cancelled; each row iItemId, dtStart (the month), the total.
+        /// </summary>
+        private DataSet dsIntegrityCheck(DateTime dtDate)
+        {
+            DateTime dtFirst = new DateTime(dtDate.Year, dtDate.Month, 1);
+            DataSet ds = new DataSet();
+            lock (_oLock)
+            {
+                ds.Tables.Add(Totals("Orders", "dtStart", "cPrice", "cRes", dtFirst, dr => Convert.ToInt16(dr["iStatus"]) == 1));
+                ds.Tables.Add(Totals("InvoiceHeader", "dtCreated", "cAmount", "cInv", dtFirst, dr => true));
+                ds.Tables.Add(Totals("Reservations", "dtStart", "cPrice", "cRes", dtFirst,
+                    dr => Convert.ToInt16(dr["iStatus"]) == 1 && Convert.ToInt16(dr["iLineStatus"]) == 1));
+            }
+            return ds;
+        }
+
+        private DataTable Totals(string sTable, string sDateCol, string sSumCol, string sResCol, DateTime dtFirst, Predicate<DataRow> bTake)
+        {
+            SortedDictionary<short, decimal> lstSums = new SortedDictionary<short, decimal>();
+            DataTable tbl = _dsStore.Tables[sTable];
+            for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
+            {
+                DataRow dr = tbl.Rows[i];
+                DateTime dtRow = Convert.ToDateTime(dr[sDateCol]);
+                if (dtRow >= dtFirst && dtRow < dtFirst.AddMonths(1) && IsMyItem(dr["iItemId"]) && bTake(dr))
+                {
+                    short iItemId = Convert.ToInt16(dr["iItemId"]);
+                    decimal cSum;
+                    lstSums.TryGetValue(iItemId, out cSum);
+                    lstSums[iItemId] = cSum + Convert.ToDecimal(dr[sSumCol]);
+                }
+            }
+            DataTable tblRes = new DataTable(sTable);
+            tblRes.Columns.Add("iItemId", typeof(short));
+            tblRes.Columns.Add("dtStart", typeof(DateTime));
+            tblRes.Columns.Add(sResCol, typeof(decimal));
+            foreach (KeyValuePair<short, decimal> kv in lstSums)
+                tblRes.Rows.Add(kv.Key, dtFirst, kv.Value);
+            return tblRes;
+        }
+
+        /// <summary>How many rows of each table the service holds for the station's property.</summary>
+        private DataSet dsCheckDbIntegrity()
+        {
+            string[] asTables = { "Orders", "Reservations", "Adds", "Clients", "InvoiceHeader", "InvoiceLines", "InvoiceTender", "InvoiceJoin" };
+            DataTable tblRes = new DataTable("CheckDbIntegrity");
+            lock (_oLock)
+            {
+                foreach (string sTable in asTables)
+                    tblRes.Columns.Add("i" + sTable, typeof(int));
+                DataRow drRes = tblRes.Rows.Add();
+                foreach (string sTable in asTables)
+                    drRes["i" + sTable] = Rows(sTable, "iItemId", _Token.iItemId).Count;
+            }
+            DataSet ds = new DataSet();
+            ds.Tables.Add(tblRes);
+            return ds;
+        }
+        #endregion
+
+        #region what a station uploads
+        /// <summary>Stores the client; a client without a number gets the next of its property. Answers the client's number.</summary>
+        public int InsUpdClientDetails(short iItemId, CClient C)
+        {
+            int iClientId = C.iClientId;
+            lock (_oLock)
+            {
+                if (iClientId <= 0)
+                    C.iClientId = iClientId = Max("Clients", "iClientId", iItemId) + 1;
+                return Put("Clients", 2, "iItemId,iClientId,sFullName,sID,sTel1,sTel2,sEmailAdd,sAddress,sRemark,dtBirth",
+                    iItemId, iClientId, C.sFullName, C.sID, C.sTel1, C.sTel2, C.sEmailAdd, C.sAddress, C.sRemark, C.dtBirth);
+            }
+        }
+
+        /// <summary>Stores an order as the station's row holds it; answers its number.</summary>
+        public int ReplByLocal_Orders(DataRow dr)
+        {
+            List<string> lstCols = new List<string>();
+            List<object> lstValues = new List<object>();
+            foreach (string sKey in new string[] { "iItemId", "iOrderId", "iLineType" })
+            {
+                lstCols.Add(sKey);
+                lstValues.Add(dr[sKey]);
+            }
+            foreach (DataColumn col in dr.Table.Columns)
+                if (!lstCols.Contains(col.ColumnName) && col.ColumnName != "dtRepl")
+                {
+                    lstCols.Add(col.ColumnName);
+                    lstValues.Add(dr[col]);
+                }
+            Put("Orders", 3, string.Join(",", lstCols.ToArray()), lstValues.ToArray());
+            return Convert.ToInt32(dr["iOrderId"]);
+        }
+
+        public int ReplByLocal_Reservations(short iItemId, int iLineId, int iOrderId, short iLineType, short iStatus, int iSubItemId,
+            DateTime dtStart, DateTime dtEnd, short iAdults, short iChilds, short iInfants, decimal cPrice, decimal cMidaliaCommission,
+            bool bCoupon, short iResLineId, int iClientId, decimal cUnitPrice, decimal cDiscount, string sRemark, short iRoomId,
+            short iRoomStatus, short iUpdateBy, short iLineStatus, DateTime dtCreated, string sCheckInTime, string sCheckOutTime)
+        {
+            return Put("Reservations", 2, "iItemId,iLineId,iOrderId,iLineType,iStatus,iSubItemId,dtStart,dtEnd,iAdults,iChilds,iInfants,cPrice,cMidaliaCommission,bCoupon,iResLineId,iClientId,cUnitPrice,cDiscount,sRemark,iRoomId,iRoomStatus,iUpdateBy,iLineStatus,dtCreated,sCheckInTime,sCheckOutTime",
+                iItemId, iLineId, iOrderId, iLineType, iStatus, iSubItemId, dtStart, dtEnd, iAdults, iChilds, iInfants, cPrice, cMidaliaCommission,
+                bCoupon, iResLineId, iClientId, cUnitPrice, cDiscount, sRemark, iRoomId, iRoomStatus, iUpdateBy, iLineStatus, dtCreated, sCheckInTime, sCheckOutTime);
+        }
+
+        public int UpdReservationLinesExt(short iItemId, int iLineId, int iOrderId, short iLineType, short iResLineId, short iPackageId, bool bBlock, short iBoardBase)
+        {
+            return Put("Reservations", 2, "iItemId,iLineId,iPackageId,bBlock,iBoardBase", iItemId, iLineId, iPackageId, bBlock, iBoardBase);
+        }
+
+        public int ReplByLocal_ResLinesLines(short iItemId, int iReservationLineId, int iOrderId, short iLineType, short iLineId, int iValue, string sValue,
+            bool bCouponRecieved, int iCouponRecievedBy, DateTime dtCouponRecieved, int iCouponInvoiceId, string sValue2)
+        {
+            return Put("ResLinesLines", 4, "iItemId,iReservationLineId,iLineType,iLineId,iValue,sValue,bCouponRecieved,iCouponRecievedBy,dtCouponRecieved,iCouponInvoiceId,sValue2",
+                iItemId, iReservationLineId, iLineType, iLineId, iValue, sValue, bCouponRecieved, iCouponRecievedBy, dtCouponRecieved, iCouponInvoiceId, sValue2);
+        }
+
+        /// <summary>Stores an extra (a line of Adds); answers its line number.</summary>
+        public int ReplByLocal_Extras(short iItemId, int iOrderId, short iLineType, short iResLineId, int iReservationLineId, short iExtraId, int iLineId,
+            string sAdds, decimal cAdds, decimal cMidaliaCommission, short iQty, decimal cUnitPrice, decimal cDiscount, short iLineStatus,
+            short iQty_Adult, decimal cUnitPrice_Adult, short iQty_Child, decimal cUnitPrice_Child, short iDebitType, short iCurrency,
+            DateTime dtValue, string sRemark, int iUpdateBy, bool bCoupon, short iCouponId, string sCouponNo, int iCouponInvoiceId)
+        {
+            return Put("Adds", 2, "iItemId,iLineId,iOrderId,iLineType,iResLineId,iReservationLineId,iExtraId,sAdds,cAdds,cMidaliaCommission,iQty,cUnitPrice,cDiscount,iLineStatus,iQty_Adult,cUnitPrice_Adult,iQty_Child,cUnitPrice_Child,iDebitType,iCurrency,dtValue,sRemark,iUpdateBy,bCoupon,iCouponId,sCouponNo,iCouponInvoiceId",
+                iItemId, iLineId, iOrderId, iLineType, iResLineId, iReservationLineId, iExtraId, sAdds, cAdds, cMidaliaCommission, iQty, cUnitPrice, cDiscount, iLineStatus,
+                iQty_Adult, cUnitPrice_Adult, iQty_Child, cUnitPrice_Child, iDebitType, iCurrency, dtValue, sRemark, iUpdateBy, bCoupon, iCouponId, sCouponNo, iCouponInvoiceId);
+        }
+
+        public int InsUpd_AddsLinesLines(short iItemId, int iAddsLineId, short iLineType, short iLineId, int iValue, string sValue, int iInvoiceId)
+        {
+            return Put("AddsLinesLines", 4, "iItemId,iAddsLineId,iLineType,iLineId,iValue,sValue,iInvoiceId", iItemId, iAddsLineId, iLineType, iLineId, iValue, sValue, iInvoiceId);
+        }
+
+        public int InsUpdAddsMealsTiming(short iItemId, int iAddsLineId, DateTime dtDate, short iAdults, short iChilds)
+        {
+            return Put("AddsMealsTiming", 3, "iItemId,iAddsLineId,dtDate,iAdults,iChilds", iItemId, iAddsLineId, dtDate, iAdults, iChilds);
+        }
+
+        public int ReplByLocal_Activity(short iItemId, int iAddsLineId, short iIndex, short iActivityItemId, short iActivityId, DateTime dtStart, DateTime dtEnd,
+            short iQty, short iStatus, int iTreatId, short iWorkerId, short iRoomStatus)
+        {
+            return Put("Activities", 3, "iItemId,iAddsLineId,iIndex,iActivityItemId,iActivityId,dtStart,dtEnd,iQty,iStatus,iTreatId,iWorkerId,iRoomStatus",
+                iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iStatus, iTreatId, iWorkerId, iRoomStatus);
+        }
+
+        public int InsUpdActivityType(short iItemId, short iActivityId, string sDesc, short iDeptId, bool bActive, short iType, short iQty, short iSort, short iDefaultCleanId)
+        {
+            return Put("ActivitiesTypes", 2, "iItemId,iActivityId,sDesc,iDeptId,bActive,iType,iQty,iSort,iDefaultCleanId",
+                iItemId, iActivityId, sDesc, iDeptId, bActive, iType, iQty, iSort, iDefaultCleanId);
+        }
+
+        public int InsUpdActivitiesJoinExtras(short iItemId, short iActivityItemId, short iActivityId, short iExtraItemId, short iExtraId, bool bStatus)
+        {
+            return Put("ActivitiesJoinExtras", 4, "iActivityItemId,iActivityId,iExtraItemId,iExtraId,iItemId,bStatus",
+                iActivityItemId, iActivityId, iExtraItemId, iExtraId, iItemId, bStatus);
+        }
+
+        public int InsUpdActvTreatTypes(short iItemId, int iTreatId, short iDeptId, string sDesc, bool bActive, string sColor)
+        {
+            return Put("ActvTreatTypes", 2, "iItemId,iTreatId,iDeptId,sDesc,bActive,sColor", iItemId, iTreatId, iDeptId, sDesc, bActive, sColor);
+        }
+
+        public int InsUpdServiceWorkers(short iItemId, short iWorkerId, string sName, string sEMailAdd, string sTel1, short iWorkerType, int iTreats,
+            bool bActive, string sColor, string sUniqeBarcode)
+        {
+            return Put("ServiceWorkers", 2, "iItemId,iWorkerId,sName,sEMailAdd,sTel1,iWorkerType,iTreats,bActive,sColor,sUniqeBarcode",
+                iItemId, iWorkerId, sName, sEMailAdd, sTel1, iWorkerType, iTreats, bActive, sColor, sUniqeBarcode);
+        }
+
+        /// <summary>Sets the paid mark of the lines aLineIds of the order (all its lines where none are named): paid where sMark is "HasInvoices".</summary>
+        public int Res_Mark_Paid(short iItemId, string sMark, int iOrderId, int iReservationsLineId, int[] aLineIds)
+        {
+            int iCount = 0;
+            lock (_oLock)
+            {
+                foreach (DataRow dr in Rows("Reservations", "iItemId,iOrderId", iItemId, iOrderId))
+                    if ((aLineIds == null || aLineIds.Length == 0) ? (iReservationsLineId <= 0 || Convert.ToInt32(dr["iLineId"]) == iReservationsLineId)
+                        : Array.IndexOf(aLineIds, Convert.ToInt32(dr["iLineId"])) >= 0)
+                    {
+                        Put("Reservations", 2, "iItemId,iLineId,bPaid", iItemId, Convert.ToInt32(dr["iLineId"]), sMark == "HasInvoices");
+                        iCount++;
+                    }
+            }
+            return iCount + 1;
+        }
+        #endregion
+
+        #region invoices
+        /// <summary>How many invoices of iItemId the service holds.</summary>
+        public int InvoiceCount(short iItemId)
+        {
+            lock (_oLock)
+                return Rows("InvoiceHeader", "iItemId", iItemId).Count;
+        }
+
+        /// <summary>Stores the header of an invoice made off line; answers the number that the service gives it.</summary>
+        public int InsInvoiceHeader(short iItemId, short iResItemId, short iHPIndex, short iInvoiceType, int iClientId, decimal cAmount, decimal cVat,
+            decimal cDiscount, decimal cAdvance, int iOrderId, short iRoomId, string sRemark, short iCurrency, decimal cExchangeRate, short iTenderCurrency,
+            bool bClientNoVat, DateTime dtCreated, bool bPriceWithNoVat, bool bLocationHeadOffice, decimal cNikuyMasBaMakor, DateTime dtPayment,
+            DateTime dtValue, string sInvFixedDetails, int iReservationsLineId, short iCashRegistrNo, short iAttribution)
+        {
+            lock (_oLock)
+            {
+                int iInvoiceInternalKey = Max("InvoiceHeader", "iInvoiceInternalKey", iItemId) + 1;
+                return Put("InvoiceHeader", 2, "iItemId,iInvoiceInternalKey,iResItemId,iHPIndex,iInvoiceType,iClientId,cAmount,cVat,cDiscount,cAdvance,iOrderId,iRoomId,sRemark,iCurrency,cExchangeRate,iTenderCurrency,bClientNoVat,dtCreated,bPriceWithNoVat,bLocationHeadOffice,cNikuyMasBaMakor,dtPayment,dtValue,sInvFixedDetails,iReservationsLineId,iCashRegistrNo,iAttribution",
+                    iItemId, iInvoiceInternalKey, iResItemId, iHPIndex, iInvoiceType, iClientId, cAmount, cVat, cDiscount, cAdvance, iOrderId, iRoomId, sRemark,
+                    iCurrency, cExchangeRate, iTenderCurrency, bClientNoVat, dtCreated, bPriceWithNoVat, bLocationHeadOffice, cNikuyMasBaMakor, dtPayment,
+                    dtValue, sInvFixedDetails, iReservationsLineId, iCashRegistrNo, iAttribution);
+            }
+        }
+
+        public bool InsInvoiceLines(short iItemId, short iResItemId, int iInvoiceInternalKey, int iIndex, string sDesc, decimal cAmount, short iQty,
+            decimal cUnitPrice, decimal cDiscount, int iRefId, int iRefId2, short iRefType, short iBaseDocType, int iBaseDocId, short iTaxDealType,
+            short iRefRoomId, int iItemInternalKey, short iCurrency, decimal cExchangeRate, decimal cVat)
+        {
+            return Put("InvoiceLines", 3, "iItemId,iInvoiceInternalKey,iIndex,iResItemId,sDesc,cAmount,iQty,cUnitPrice,cDiscount,iRefId,iRefId2,iRefType,iBaseDocType,iBaseDocId,iTaxDealType,iRefRoomId,iItemInternalKey,iCurrency,cExchangeRate,cVat",
+                iItemId, iInvoiceInternalKey, iIndex, iResItemId, sDesc, cAmount, iQty, cUnitPrice, cDiscount, iRefId, iRefId2, iRefType, iBaseDocType, iBaseDocId,
+                iTaxDealType, iRefRoomId, iItemInternalKey, iCurrency, cExchangeRate, cVat) >= 0;
+        }
+
+        public bool InsInvoiceTender(short iItemId, int iInvoiceInternalKey, int iIndex, short iTenderId, decimal cAmount, string sDetails, short iCurrency, decimal cExchangeRate)
+        {
+            return Put("InvoiceTender", 3, "iItemId,iInvoiceInternalKey,iIndex,iTenderId,cAmount,sDetails,iCurrency,cExchangeRate",
+                iItemId, iInvoiceInternalKey, iIndex, iTenderId, cAmount, sDetails, iCurrency, cExchangeRate) >= 0;
+        }
+
+        /// <summary>
+        /// Closes the transfer of an invoice made off line: its number and marks; -99 where the service did not get
+        /// as many lines and tenders as the station sent.
+        /// </summary>
+        public int InsInvoice_OffLineToOnLine(short iItemId, short iInvoiceType, int iInvoiceId, int iOffLineInternalKey, bool bStatus, bool bPrint,
+            int iInvoiceInternalKey, short iLines, short iTenders)
+        {
+            lock (_oLock)
+            {
+                if (Rows("InvoiceLines", "iItemId,iInvoiceInternalKey", iItemId, iInvoiceInternalKey).Count != iLines
+                    || Rows("InvoiceTender", "iItemId,iInvoiceInternalKey", iItemId, iInvoiceInternalKey).Count != iTenders)
+                    return -99;
+                return Put("InvoiceHeader", 2, "iItemId,iInvoiceInternalKey,iInvoiceType,iInvoiceId,bStatus,bPrint",
+                    iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, bStatus, bPrint);
+            }
+        }
+
+        public bool InvoiceJoin_InsUpdLine(short iItemId, int iLineId, int iBaseInvInternalKey, int iInvInternalKey, decimal cAmount)
+        {
+            return Put("InvoiceJoin", 2, "iItemId,iLineId,iBaseInvInternalKey,iInvInternalKey,cInvAmount", iItemId, iLineId, iBaseInvInternalKey, iInvInternalKey, cAmount) >= 0;
+        }
+        #endregion
+
+        #region a property's settings and lists
+        public bool InsUpdItemParam(short iItemId, string sParam, string sValue)
+        {
+            return Put("Params", 2, "iItemId,sParam,sValue", iItemId, sParam, sValue) > 0;
+        }
+
+        public bool InsUpdItemParamLong(short iItemId, short iLang, string sParam, string sValue)
+        {
+            return Put("ParamsLong", 3, "iItemId,iLang,sParam,sValue", iItemId, iLang, sParam, sValue) > 0;
+        }
+
+        public int SetLangName(short iItemId, short iLangQt, short iLang, int iRefId, string sName)
+        {
+            return Put("LangNames", 4, "iItemId,iLangQt,iLang,iRefId,sName", iItemId, iLangQt, iLang, iRefId, sName);
+        }
+
+        public int InsUpdItemPrice(short iItemId, int iLineId, int iSubItemId, short iPriceLevel, decimal cWeekEnd, decimal cMidWeek, decimal cOneNightMidWeek,
+            decimal cOneNightWeekend, short iAdultsIncInPrice, decimal cAddAdult, decimal cAddAdult_Weekend, decimal cChild, decimal cChild_Weekend, decimal cInfant,
+            decimal cSingle_MidWeek, decimal cSingle_WeekEnd, decimal cSingle_MidWeek_OneNight, decimal cSingle_WeekEnd_OneNight, decimal cDailyRes_Single,
+            decimal cDailyRes, int iUpdateBy, DateTime dtStart, DateTime dtEnd, bool bActive, bool bHolidayPriceList, short iCurrency, short iBoardBase,
+            decimal cSecondExtraAdult_MidWeek, decimal cSecondExtraAdult_Weekend, decimal cSaparateRoom_3Childs, decimal cSaparateRoom_3Childs_Weekend)
+        {
+            return Put("ItemPrice", 2, "iItemId,iLineId,iSubItemId,iPriceLevel,cWeekEnd,cMidWeek,cOneNightMidWeek,cOneNightWeekend,iAdultsIncInPrice,cAddAdult,cAddAdult_Weekend,cChild,cChild_Weekend,cInfant,cSingle_MidWeek,cSingle_WeekEnd,cSingle_MidWeek_OneNight,cSingle_WeekEnd_OneNight,cDailyRes_Single,cDailyRes,iUpdateBy,dtStart,dtEnd,bActive,bHolidayPriceList,iCurrency,iBoardBase,cSecondExtraAdult_MidWeek,cSecondExtraAdult_Weekend,cSaparateRoom_3Childs,cSaparateRoom_3Childs_Weekend",
+                iItemId, iLineId, iSubItemId, iPriceLevel, cWeekEnd, cMidWeek, cOneNightMidWeek, cOneNightWeekend, iAdultsIncInPrice, cAddAdult, cAddAdult_Weekend,
+                cChild, cChild_Weekend, cInfant, cSingle_MidWeek, cSingle_WeekEnd, cSingle_MidWeek_OneNight, cSingle_WeekEnd_OneNight, cDailyRes_Single, cDailyRes,
+                iUpdateBy, dtStart, dtEnd, bActive, bHolidayPriceList, iCurrency, iBoardBase, cSecondExtraAdult_MidWeek, cSecondExtraAdult_Weekend,
+                cSaparateRoom_3Childs, cSaparateRoom_3Childs_Weekend);
+        }
+
+        public int InsUpdPriceLevels(short iItemId, short iPriceLevel, bool bActive, string sDesc, bool bBreakFastInclude, bool bLunchInclude, bool bDinnerInclude,
+            int iBoardBases, bool bVirtual, string sParams)
+        {
+            return Put("PriceLevels", 2, "iItemId,iPriceLevel,bActive,sDesc,bBreakFastInclude,bLunchInclude,bDinnerInclude,iBoardBases,bVirtual,sParams",
+                iItemId, iPriceLevel, bActive, sDesc, bBreakFastInclude, bLunchInclude, bDinnerInclude, iBoardBases, bVirtual, sParams);
         }
 
         public int InsUpdPriceLevels_BetweenDates(short iItemId, int iLineId, short iPriceLevel, DateTime dtStart, DateTime dtEnd, bool bActive)
         {
-            if (iLineId == 0)
-                iLineId = Max("PriceLevels_BetweenDates", "iLineId", iItemId) + 1;
-            return Put("PriceLevels_BetweenDates", 2, "iItemId,iLineId,iPriceLevel,dtStart,dtEnd,bActive", iItemId, iLineId, iPriceLevel, dtStart, dtEnd, bActive);
+            lock (_oLock)
+            {
+                if (iLineId <= 0)
+                    iLineId = Max("PriceLevels_BetweenDates", "iLineId", iItemId) + 1;
+                return Put("PriceLevels_BetweenDates", 2, "iItemId,iLineId,iPriceLevel,dtStart,dtEnd,bActive", iItemId, iLineId, iPriceLevel, dtStart, dtEnd, bActive);
+            }
+        }
+
+        public int InsUpdAgents(short iItemId, short iAgentId, short iAgentType, int iClientId, decimal cAgent, short iPriceLevel)
+        {
+            return Put("Agents", 2, "iItemId,iAgentId,iAgentType,iClientId,cAgent,iPriceLevel", iItemId, iAgentId, iAgentType, iClientId, cAgent, iPriceLevel);
+        }
+
+        public int InsUpdExtra(short iItemId, short iExtraId, short iExtraType, string sDesc, short iDebitType, decimal cPrice, decimal cChildPrice, bool bActive,
+            decimal cCost, bool bCostOnly, short iActivityDefaultDuiration, bool bCPI, bool bTuristNoVat, string sCookOptions)
+        {
+            return Put("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions",
+                iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly, iActivityDefaultDuiration, bCPI, bTuristNoVat, sCookOptions);
+        }
+
+        public int InsUpdItemBarcode(short iItemId, string sItemInternalCode, string sCode, string sCode2)
+        {
+            return Put("ItemBarcodes", 2, "iItemId,sItemInternalCode,sCode,sCode2", iItemId, sItemInternalCode, sCode, sCode2);
+        }
+
+        public int InsUpdSIRoom(short iItemId, int iSubItemId, short iRoomId, string sRoomName, short iSort, short iBlockSort, decimal cPropertyOwnerPercent,
+            decimal cManagementFee, DateTime dtCreated, DateTime dtEnd)
+        {
+            return Put("tblSIRoomsNames", 3, "iItemId,iSubItemId,iRoomId,sRoomName,iSort,iBlockSort,cPropertyOwnerPercent,cManagementFee,dtCreated,dtEnd",
+                iItemId, iSubItemId, iRoomId, sRoomName, iSort, iBlockSort, cPropertyOwnerPercent, cManagementFee, dtCreated, dtEnd);
+        }
+
+        public int InsUpdResTerm(short iItemId, short iLang, short iLineId, string sText)
+        {
+            return Put("ResTerms", 3, "iItemId,iLang,iLineId,sText", iItemId, iLang, iLineId, sText);
+        }
+
+        /// <summary>Stores a line that belongs to a property; a line without a number gets the next of its property. Answers its number.</summary>
+        private int PutLine(string sTable, short iItemId, int iLineId, string sCols, params object[] aValues)
+        {
+            lock (_oLock)
+            {
+                if (iLineId <= 0)
+                    iLineId = Max(sTable, "iLineId", iItemId) + 1;
+                object[] aAll = new object[aValues.Length + 2];
+                aAll[0] = iItemId;
+                aAll[1] = iLineId;
+                aValues.CopyTo(aAll, 2);
+                return Put(sTable, 2, "iItemId,iLineId," + sCols, aAll);
+            }
+        }
+
+        public int InsUpdRoomMaintenance(short iItemId, int iLineId, short iRoomId, string sDesc, int iOrderId, DateTime dtStart, DateTime dtEnd, DateTime dtCreated,
+            bool bStatus, bool bDeleted)
+        {
+            return PutLine("RoomMaintenance", iItemId, iLineId, "iRoomId,sDesc,iOrderId,dtStart,dtEnd,dtCreated,bStatus,bDeleted",
+                iRoomId, sDesc, iOrderId, dtStart, dtEnd, dtCreated, bStatus, bDeleted);
+        }
+
+        public int InsUpdRoomInfo(short iItemId, int iLineId, short iRoomId, short iLineType, string sValue, bool bBold, bool bDeleted)
+        {
+            return PutLine("RoomInfo", iItemId, iLineId, "iRoomId,iLineType,sValue,bBold,bDeleted", iRoomId, iLineType, sValue, bBold, bDeleted);
+        }
+
+        public int InsUpdCleanType(short iItemId, int iCleanId, string sDesc, string sShortDesc, bool bCheckIn, bool bCheckOut, bool bDaily)
+        {
+            return Put("CleanTypes", 2, "iItemId,iCleanId,sDesc,sShortDesc,bCheckIn,bCheckOut,bDaily", iItemId, iCleanId, sDesc, sShortDesc, bCheckIn, bCheckOut, bDaily);
+        }
+
+        public int InsUpdRoomsCleanTime(short iItemId, short iRefType, int iSubItemId, short iRoomId, int iCleanId, decimal dTime)
+        {
+            return Put("RoomsCleanTime", 5, "iItemId,iRefType,iSubItemId,iRoomId,iCleanId,dTime", iItemId, iRefType, iSubItemId, iRoomId, iCleanId, dTime);
+        }
+
+        public int InsUpdCleaning(short iItemId, int iCleaningId, short iCleanId, int iOrderId, short iRoomId, int iTimingType, int iTimingTypeValue, DateTime dtDate, short iLineStatus)
+        {
+            return Put("Cleanings", 2, "iItemId,iCleaningId,iCleanId,iOrderId,iRoomId,iTimingType,iTimingTypeValue,dtDate,iLineStatus",
+                iItemId, iCleaningId, iCleanId, iOrderId, iRoomId, iTimingType, iTimingTypeValue, dtDate, iLineStatus);
+        }
+
+        public int ReplByLocalCleaningsLines(short iItemId, int iLineId, short iRefType, bool bManualSched, short iRoomId, int iRefLineId, DateTime dtDate,
+            short iCleanId, int iServiceWorker, short iLineStatus)
+        {
+            return Put("CleaningsLines", 2, "iItemId,iLineId,iRefType,bManualSched,iRoomId,iRefLineId,dtDate,iCleanId,iServiceWorker,iLineStatus",
+                iItemId, iLineId, iRefType, bManualSched, iRoomId, iRefLineId, dtDate, iCleanId, iServiceWorker, iLineStatus);
+        }
+
+        public int InsDeposit(short iItemId, short iResItemId, short iDepositId, short iLineStatus, DateTime dtDate, int iUpdateBy, short iHPIndex)
+        {
+            return Put("Deposits", 2, "iItemId,iDepositId,iResItemId,iLineStatus,dtDate,iUpdateBy,iHPIndex", iItemId, iDepositId, iResItemId, iLineStatus, dtDate, iUpdateBy, iHPIndex);
+        }
+
+        public int UpdDepositLine(short iItemId, short iDepositId, int iLineId, int iInvoiceTenderLineId)
+        {
+            return Put("DepositsLines", 3, "iItemId,iDepositId,iLineId,iInvoiceTenderLineId", iItemId, iDepositId, iLineId, iInvoiceTenderLineId);
+        }
+
+        public int InsUpdHoliday(short iItemId, short iLineId, string sDesc, DateTime dtStart, DateTime dtEnd)
+        {
+            return Put("Holidays", 2, "iItemId,iLineId,sDesc,dtStart,dtEnd", iItemId, iLineId, sDesc, dtStart, dtEnd);
+        }
+
+        public int InsUpdCouponTypes(short iItemId, short iCouponId, int iCouponCompanyId, string sDesc, decimal cCouponValue, bool bMyCoupon, bool bActive,
+            short iCouponType, int iFlag, string sCouponCode, DateTime dtStart, DateTime dtEnd)
+        {
+            return Put("CouponTypes", 2, "iItemId,iCouponId,iCouponCompanyId,sDesc,cCouponValue,bMyCoupon,bActive,iCouponType,iFlag,sCouponCode,dtStart,dtEnd",
+                iItemId, iCouponId, iCouponCompanyId, sDesc, cCouponValue, bMyCoupon, bActive, iCouponType, iFlag, sCouponCode, dtStart, dtEnd);
+        }
+
+        public int InsUpdUsers(short iItemId, int iUserId, string sFullName, string sUserName, string sUserPwd, short iPermission, bool bActive,
+            string sEMaillAdd, short iBranchItemId, string sTel1, bool bMidaliaNewsLetter)
+        {
+            return Put("Users", 2, "iItemId,iUserId,sFullName,sUserName,sUserPwd,iPermission,bActive,sEMaillAdd,iBranchItemId,sTel1,bMidaliaNewsLetter",
+                iItemId, iUserId, sFullName, sUserName, sUserPwd, iPermission, bActive, sEMaillAdd, iBranchItemId, sTel1, bMidaliaNewsLetter);
+        }
+
+        public int InsUpdExpenseType(short iItemId, short iExpenseId, string sDesc, short iExpenseType, decimal cPartiality, decimal cDepreciation, decimal cVatPartiality)
+        {
+            return Put("ExpensesTypes", 2, "iItemId,iExpenseId,sDesc,iExpenseType,cPartiality,cDepreciation,cVatPartiality",
+                iItemId, iExpenseId, sDesc, iExpenseType, cPartiality, cDepreciation, cVatPartiality);
+        }
+
+        public int InsUpdExpense(short iItemId, int iLineId, int iSubItemId, short iRoomId, int iParentLineId, bool bHasChilds, short iExpenseId, DateTime dtCreated,
+            DateTime dtValue, decimal cInputAmount, decimal cAmountNoVat, decimal cVat, decimal cAmount)
+        {
+            return PutLine("tblExpenses", iItemId, iLineId, "iSubItemId,iRoomId,iParentLineId,bHasChilds,iExpenseId,dtCreated,dtValue,cInputAmount,cAmountNoVat,cVat,cAmount",
+                iSubItemId, iRoomId, iParentLineId, bHasChilds, iExpenseId, dtCreated, dtValue, cInputAmount, cAmountNoVat, cVat, cAmount);
+        }
+
+        /// <summary>Stores a client status; one without a number gets the next of its property. Answers its number.</summary>
+        public int InsUpdClientStatusType(short iItemId, int iStatusId, string sDesc)
+        {
+            lock (_oLock)
+            {
+                if (iStatusId <= 0)
+                    iStatusId = Max("ClientStatusTypes", "iStatusId", iItemId) + 1;
+                return Put("ClientStatusTypes", 2, "iItemId,iStatusId,sDesc", iItemId, iStatusId, sDesc);
+            }
+        }
+
+        public int InsUpdTblStatus(short iItemId, string sTblName, short iStatusId, string sDesc)
+        {
+            return Put("tblStatus", 3, "iItemId,sTblName,iStatusId,sDesc", iItemId, sTblName, iStatusId, sDesc);
+        }
+
+        public int InsUpdMarketingHeader(short iItemId, int iLineId, bool bDeleted, short iAdvertiserId, int iClientId, int iContactId, short iMarketingStatus,
+            string sDesc, short iClerkId)
+        {
+            return PutLine("MarketingHeader", iItemId, iLineId, "bDeleted,iAdvertiserId,iClientId,iContactId,iMarketingStatus,sDesc,iClerkId",
+                bDeleted, iAdvertiserId, iClientId, iContactId, iMarketingStatus, sDesc, iClerkId);
+        }
+
+        public int InsUpdMarketingLines(short iItemId, int iLineId, int iHeaderLineId, int iClerkId, short iStatus, short iNextStatus, string sSummary,
+            DateTime dtStatus, DateTime dtNextStatus, short iLineType)
+        {
+            return PutLine("MarketingLines", iItemId, iLineId, "iHeaderLineId,iClerkId,iStatus,iNextStatus,sSummary,dtStatus,dtNextStatus,iLineType",
+                iHeaderLineId, iClerkId, iStatus, iNextStatus, sSummary, dtStatus, dtNextStatus, iLineType);
+        }
+
+        public int InsUpdTaxSettings(short iItemId, short iLineId, string sDesc, decimal cTax, bool bIncInPrice, bool bRoomRate, bool bServicies)
+        {
+            return PutLine("TaxSettings", iItemId, iLineId, "sDesc,cTax,bIncInPrice,bRoomRate,bServicies", sDesc, cTax, bIncInPrice, bRoomRate, bServicies);
+        }
+
+        /// <summary>Stores a currency; one without a number gets the next of its property, from 11 on. Answers its number.</summary>
+        public int InsUpdCurrency(short iItemId, short iCurrencyId, string sShortDesc, string sCountryName, string sCurrencySymbol)
+        {
+            lock (_oLock)
+            {
+                if (iCurrencyId <= 0)
+                    iCurrencyId = (short)(Math.Max(Max("Currencies", "iCurrencyId", iItemId), 10) + 1);
+                return Put("Currencies", 2, "iItemId,iCurrencyId,sShortDesc,sCountryName,sCurrencySymbol", iItemId, iCurrencyId, sShortDesc, sCountryName, sCurrencySymbol);
+            }
+        }
+
+        public int InsUpdTblJoin(short iItemId, short iJoinType, int iLeftId, int iRightId, bool bActive, string sText)
+        {
+            return Put("tblJoins", 4, "iItemId,iJoinType,iLeftId,iRightId,bActive,sText", iItemId, iJoinType, iLeftId, iRightId, bActive, sText);
+        }
+
+        public int InsUpdTblText(short iItemId, short iRefType, int iRefId, string sText)
+        {
+            return Put("tblTexts", 3, "iItemId,iRefType,iRefId,sText", iItemId, iRefType, iRefId, sText);
+        }
+
+        public int InsUpdTblRemark(short iItemId, short iRefType, int iRefId, string sRemark)
+        {
+            return Put("tblRemarks", 3, "iItemId,iRefType,iRefId,sRemark", iItemId, iRefType, iRefId, sRemark);
         }
 
         public int InsUpdWorkersScheduler(short iItemId, int iLineId, int iWorkerId, bool bActive, DateTime dtStart, DateTime dtEnd)
         {
-            if (iLineId == 0)
-                iLineId = Max("WorkersScheduler", "iLineId", iItemId) + 1;
-            return Put("WorkersScheduler", 2, "iItemId,iLineId,iWorkerId,bActive,dtStart,dtEnd", iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd);
+            return PutLine("WorkersScheduler", iItemId, iLineId, "iWorkerId,bActive,dtStart,dtEnd", iWorkerId, bActive, dtStart, dtEnd);
+        }
+
+        public int InsUpdPackageHeader(short iItemId, short iPackageId, short iExtraId, bool bWithLina, bool bActive, decimal cRoomPrice, bool bDynamic, bool bVirtual)
+        {
+            return Put("PackageHeader", 2, "iItemId,iPackageId,iExtraId,bWithLina,bActive,cRoomPrice,bDynamic,bVirtual",
+                iItemId, iPackageId, iExtraId, bWithLina, bActive, cRoomPrice, bDynamic, bVirtual);
+        }
+
+        public int InsUpdPackageLine(short iItemId, short iPackageId, short iIndex, short iExtraId, short iQty, decimal cPrice, bool bActive)
+        {
+            return Put("PackageLines", 3, "iItemId,iPackageId,iIndex,iExtraId,iQty,cPrice,bActive", iItemId, iPackageId, iIndex, iExtraId, iQty, cPrice, bActive);
+        }
+
+        public int InsUpdRoomingList(short iItemId, int iReservationsLineId, string sClientName, bool bStaff, short iNoVat)
+        {
+            return Put("RoomingList", 3, "iItemId,iReservationsLineId,sClientName,bStaff,iNoVat", iItemId, iReservationsLineId, sClientName, bStaff, iNoVat);
+        }
+
+        public int InsUpdRestTable(short iItemId, short iTableId, string sValue)
+        {
+            return Put("RestaurantTblsStatus", 2, "iItemId,iTableId,sValue", iItemId, iTableId, sValue);
         }
         #endregion
     }
