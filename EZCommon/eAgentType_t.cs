@@ -4,6 +4,7 @@ namespace EZCommon
     public enum eAgentType_t
     {
         Other = 0,
-        Corporate = 1
+        Corporate = 1,
+        eAgentType_Full = 2
     }
 }

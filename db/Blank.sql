@@ -113,3 +113,7 @@ CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
 
 -- 8: import, cash register, tax documents, coupons
+
+-- 9: main window
+ALTER TABLE Orders ADD COLUMN iContactId int DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;

@@ -7,7 +7,7 @@ using EZMisc;
 
 namespace MidaLia.Forms
 {
-    /// <summary>A new notice of the property (Notices): the text that the user writes is saved with OK.</summary>
+    /// <summary>A new notice of the property (Notices) for the date given: the text that the user writes is saved with OK.</summary>
     public class frmNotice : Form
     {
         private bool _bHeadOffice;
@@ -37,9 +37,10 @@ namespace MidaLia.Forms
             {
                 if (txtNotice.Text.Trim().Length == 0)
                     return;
-                if (_mdb.ExecuteNonQuery("INSERT INTO Notices (iItemId, iOrderId, sNotice) VALUES (@iItemId, 0, @sNotice)",
+                if (_mdb.ExecuteNonQuery("INSERT INTO Notices (iItemId, iOrderId, sNotice, dtDate) VALUES (@iItemId, 0, @sNotice, @dtDate)",
                     new EzSqlParam(SqlDbType.SmallInt, _iItemId, "@iItemId"),
-                    new EzSqlParam(SqlDbType.NText, txtNotice.Text.Trim(), "@sNotice")))
+                    new EzSqlParam(SqlDbType.NText, txtNotice.Text.Trim(), "@sNotice"),
+                    new EzSqlParam(SqlDbType.DateTime, _dtDate, "@dtDate")))
                     DialogResult = DialogResult.OK;
             };
             Controls.AddRange(new Control[] { txtNotice, btOK });
