@@ -1,4 +1,4 @@
-namespace EZCommon
+namespace MidaLia
 {
     /// <summary>The mark of a rooms board's cell (its eStyle attribute; 0: none).</summary>
     public enum eCellStyle_t
