@@ -6,13 +6,8 @@ namespace MidaLia
     /// <summary>
     /// Summary description for Form1.
     /// </summary>
-    [System.Runtime.InteropServices.ComVisible(true)]
-    [System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name="FullTrust")]
-    public class Form1 : System.Windows.Forms.Form, EZCommon.IUiForm
+    public partial class Form1 : System.Windows.Forms.Form, EZCommon.IUiForm
     {
-        private CSettings _Settings = null;
-        private EZMisc.CInfoToken _Token { get; }
-        private EZdb.CMdb _mdb = null;
 
         private void SetMainToolBarPermmissions()
         {
@@ -475,6 +470,5 @@ namespace MidaLia
             return null;
         }
 
-        private System.Windows.Forms.WebBrowser webBrowser1;
     }
 }

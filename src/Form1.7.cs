@@ -9,7 +9,6 @@ using EZInvoice;
 namespace MidaLia
 {
 	[System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name="FullTrust")]
-	[ComVisible (true)]
 	public partial class Form1 : System.Windows.Forms.Form, EZCommon.IUiForm
 	{
 		#region Methods

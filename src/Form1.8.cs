@@ -19,7 +19,7 @@ namespace MidaLia
 	/// <summary>
 	/// Summary description for Form1.
 	/// </summary>
-	[ComVisible(true), PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
+	[PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
 	public partial class Form1 : System.Windows.Forms.Form, EZCommon.IUiForm
 	{
 		private void Chain_Item_EnableDisable_MenuItems()
