@@ -13,6 +13,12 @@ namespace EZMiscForms
     {
         public static DialogResult Show(CInfoToken _Token, string sMsg, MessageBoxButtons eButtons, MessageBoxIcon eIcon)
         {
+            return Show(null, _Token, sMsg, eButtons, eIcon);
+        }
+
+        /// <summary>The message over frmParent (the main window).</summary>
+        public static DialogResult Show(Form frmParent, CInfoToken _Token, string sMsg, MessageBoxButtons eButtons, MessageBoxIcon eIcon)
+        {
             string[] aButtons;
             switch (eButtons)
             {
@@ -20,7 +26,7 @@ namespace EZMiscForms
                 case MessageBoxButtons.OKCancel: aButtons = new string[] { "OK", "Cancel" }; break;
                 default: aButtons = new string[] { "OK" }; break;
             }
-            int iAnswer = Ask(null, _Token, sMsg, aButtons);
+            int iAnswer = Ask(frmParent, _Token, sMsg, aButtons);
             return iAnswer == 1 ? DialogResult.OK : (eButtons == MessageBoxButtons.YesNo ? DialogResult.No : DialogResult.Cancel);
         }
 
