@@ -1,9 +1,8 @@
 namespace EZCommon
 {
-    /// <summary>What an order is (Orders.iResMode): a reservation, or an order of activities only (7).</summary>
+    /// <summary>What an order is (Orders.iResMode): a reservation (0); others, e.g. an order of activities only (7), are taken as numbers.</summary>
     public enum eResMode_t
     {
-        eReservation = 0,
-        eActivitiesOnly = 7
+        eReservation = 0
     }
 }
