@@ -9,7 +9,7 @@ namespace EZBrain
 {
     /// <summary>
     /// The dining room over a period: day by day, each room's diners at each meal. A reservation line dines by its board base
-    /// (Reservations.iBoardBase): breakfast on the mornings after its nights (1 and up), dinner on the evenings of its nights
+    /// (Reservations.iBoardBase), its nights being dtStart to dtEnd: breakfast on the mornings after its nights (1 and up), dinner on the evenings of its nights
     /// (2 and up), lunch on its whole days (3); its adults and children dine, infants are counted apart.
     /// </summary>
     public class CDinningRoomRpt2
@@ -58,10 +58,10 @@ namespace EZBrain
                     "FROM Reservations R INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId LEFT JOIN Clients C ON C.iClientId = O.iClientId " +
                     "WHERE R.iItemId = " + _iItemId.ToString() + " AND R.iLineType = 0 AND R.iStatus <> 0 AND O.iStatus <> 0 AND isnull(R.iBoardBase, 0) > 0 " +
                     (bByOrder ? "AND R.iOrderId = " + iOrderId.ToString() + " " : "") + (bByRoom ? "AND R.iRoomId = " + iRoomId.ToString() + " " : "") +
-                    "AND R.dtStart <= '" + _dtEnd.ToString("yyyy-MM-dd") + "' AND R.dtEnd >= '" + _dtStart.ToString("yyyy-MM-dd") + "' ORDER BY R.iRoomId");
+                    "AND R.dtStart <= '" + _dtEnd.ToString("yyyy-MM-dd") + "' AND R.dtEnd >= '" + _dtStart.AddDays(-1).ToString("yyyy-MM-dd") + "' ORDER BY R.iRoomId");
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
-                    DateTime dtIn = Convert.ToDateTime(dr["dtStart"]).Date, dtOut = Convert.ToDateTime(dr["dtEnd"]).Date;
+                    DateTime dtIn = Convert.ToDateTime(dr["dtStart"]).Date, dtOut = Convert.ToDateTime(dr["dtEnd"]).Date.AddDays(1);
                     int iBoardBase = Convert.ToInt32(dr["iBoardBase"]);
                     foreach (CDinningRoomRpt_DateNode oDay in aDates)
                     {
@@ -76,11 +76,11 @@ namespace EZBrain
                             {
                                 oLine = new CDinningRoomRpt2_Line { iItemId = Convert.ToInt16(dr["iItemId"]), iOrderId = Convert.ToInt32(dr["iOrderId"]),
                                     iReservationLineId = Convert.ToInt32(dr["iLineId"]), iRoomId = dr["iRoomId"] == DBNull.Value ? (short)0 : Convert.ToInt16(dr["iRoomId"]),
-                                    sClientName = dr["sClientName"].ToString(), aaMeals = Array.CreateInstance(typeof(CRoomMeal), MealsTyps.lstMealsHeader.Count) };
-                                for (int i = 0; i < oLine.aaMeals.Length; i++) oLine.aaMeals.SetValue(new CRoomMeal(), i);
+                                    sClientName = dr["sClientName"].ToString(), aaMeals = new CRoomMeal[MealsTyps.lstMealsHeader.Count] };
+                                for (int i = 0; i < oLine.aaMeals.Length; i++) oLine.aaMeals[i] = new CRoomMeal();
                                 oDay.lstValues.Add(oLine);
                             }
-                            CRoomMeal oMeal = (CRoomMeal)oLine.aaMeals.GetValue(MealsTyps.GetMealTypeIndex(iMeal, 0));
+                            CRoomMeal oMeal = oLine.aaMeals[MealsTyps.GetMealTypeIndex(iMeal, 0)];
                             oMeal.iAdults += Convert.ToInt32(dr["iAdults"]);
                             oMeal.iChilds += Convert.ToInt32(dr["iChilds"]);
                             oMeal.iInfants += Convert.ToInt32(dr["iInfants"]);

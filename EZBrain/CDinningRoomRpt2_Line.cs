@@ -10,6 +10,6 @@ namespace EZBrain
         public int iReservationLineId;
         public short iRoomId;
         public string sClientName = "";
-        public Array aaMeals;
+        public CRoomMeal[] aaMeals;
     }
 }

@@ -11,7 +11,7 @@ namespace EZBrain
 {
     /// <summary>
     /// The occupancy of a property (or of its branch) night by night: the rooms of each room type (SubItems.iQty), the rooms
-    /// that active reservation lines take (a line takes its nights from dtStart up to dtEnd) and their guests; then shown
+    /// that active reservation lines take (a line takes the nights dtStart to dtEnd, its last night) and their guests; then shown
     /// by room type, by month, by day of the week or day by day. The occupancy is the rooms taken of the rooms there are.
     /// </summary>
     public class COccRpts
@@ -83,10 +83,10 @@ namespace EZBrain
                 ds = mdb.ds("SELECT R.iSubItemId, R.dtStart, R.dtEnd, isnull(R.iAdults, 0) + isnull(R.iChilds, 0) AS iGuests " +
                     "FROM Reservations R INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId " +
                     "WHERE " + sItem.Replace("iItemId", "R.iItemId") + " AND R.iLineType = 0 AND R.iStatus <> 0 AND O.iStatus <> 0 " +
-                    "AND R.dtStart < '" + _dtEnd.ToString("yyyy-MM-dd") + "' AND R.dtEnd > '" + _dtStart.ToString("yyyy-MM-dd") + "'");
+                    "AND R.dtStart < '" + _dtEnd.ToString("yyyy-MM-dd") + "' AND R.dtEnd >= '" + _dtStart.ToString("yyyy-MM-dd") + "'");
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
-                    DateTime dtLineEnd = Convert.ToDateTime(dr["dtEnd"]).Date;
+                    DateTime dtLineEnd = Convert.ToDateTime(dr["dtEnd"]).Date.AddDays(1);
                     for (DateTime dt = Convert.ToDateTime(dr["dtStart"]).Date; dt < dtLineEnd; dt = dt.AddDays(1))
                     {
                         CNight oNight;

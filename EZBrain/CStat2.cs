@@ -71,5 +71,44 @@ namespace EZBrain
             }
             return ds;
         }
+
+        /// <summary>The lines of the period [dtStart, dtEnd) in lstDataAsIs: the extras of the active orders on their day (iExtraId, iDeptId, iQty)
+        /// and, for the forecast (bForForcast), the room lines that arrive in the period (iResMode Stay, their first night, their room status).</summary>
+        public bool FillStatLines(eFillSource_t eFillSource, short iItemId, short iItemBranchId, DateTime dtStart, DateTime dtEnd,
+            cStat2_ReportType_e eReportType, bool bWithCoupons, bool bForForcast)
+        {
+            lstDataAsIs.Clear();
+            string sStart = dtStart.ToString("yyyy-MM-dd"), sEnd = dtEnd.ToString("yyyy-MM-dd");
+            string sItem = (iItemBranchId > 0 ? iItemBranchId : iItemId).ToString();
+            string sSQL = "SELECT D.iItemId, D.iOrderId, D.iExtraId, isnull(X.iDeptId, 0) AS iDeptId, D.iQty, 1.0 * D.iQty * D.cPrice AS cExtras, 0 AS iResMode, 0 AS iRoomStatus, " +
+                "isnull(D.dtValue, isnull(R.dtStart, O.dtStart)) AS dtStart " +
+                "FROM Adds D INNER JOIN Orders O ON O.iItemId = D.iItemId AND O.iOrderId = D.iOrderId " +
+                "LEFT JOIN Reservations R ON R.iItemId = D.iItemId AND R.iLineId = D.iReservationLineId " +
+                "LEFT JOIN ItemExtrasPriceList X ON X.iItemId = D.iItemId AND X.iExtraId = D.iExtraId " +
+                "WHERE D.iItemId = " + sItem + " AND O.iStatus = 1 AND isnull(D.iLineStatus, 0) <> 2 " +
+                "AND isnull(D.dtValue, isnull(R.dtStart, O.dtStart)) >= '" + sStart + "' AND isnull(D.dtValue, isnull(R.dtStart, O.dtStart)) < '" + sEnd + "'";
+            if (bForForcast)
+                sSQL += " UNION ALL SELECT R.iItemId, R.iOrderId, 0, 0, 1, 1.0 * R.cPrice, " + ((short)eResMode_t.Stay).ToString() + ", isnull(R.iRoomStatus, 0), R.dtStart " +
+                    "FROM Reservations R INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId " +
+                    "WHERE R.iItemId = " + sItem + " AND R.iLineType = 0 AND R.iStatus = 1 AND O.iStatus = 1 AND R.dtStart >= '" + sStart + "' AND R.dtStart < '" + sEnd + "'";
+            DataSet ds = _mdb.ds(sSQL + " ORDER BY 9, 2");
+            if (ds == null)
+                return false;
+            foreach (DataRow dr in ds.Tables[0].Rows)
+            {
+                CStatLine oLine = new CStatLine();
+                oLine.iItemId = Convert.ToInt16(dr["iItemId"]);
+                oLine.iOrderId = Convert.ToInt32(dr["iOrderId"]);
+                oLine.iExtraId = Convert.ToInt32(dr["iExtraId"]);
+                oLine.iDeptId = Convert.ToInt16(dr["iDeptId"]);
+                oLine.iQty = Convert.ToInt32(dr["iQty"]);
+                oLine.cExtras = CMisc.ToDecimal(dr["cExtras"]);
+                oLine.dtStart = Convert.ToDateTime(dr["dtStart"]).Date;
+                oLine.iResMode = Convert.ToInt16(dr["iResMode"]);
+                oLine.iRoomStatus = Convert.ToInt16(dr["iRoomStatus"]);
+                lstDataAsIs.Add(oLine);
+            }
+            return true;
+        }
     }
 }

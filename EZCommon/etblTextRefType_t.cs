@@ -1,9 +1,11 @@
 namespace EZCommon
 {
-    /// <summary>What a free text of tblText refers to (tblText.iRefType).</summary>
+    /// <summary>What a free text of tblText (or a remark of tblRemarks) refers to (iRefType).</summary>
     public enum etblTextRefType_t
     {
         CancellationReason = 1,
-        brnSysParams = 2
+        Day = 2,
+        DatesTxts = 3,
+        brnSysParams = 4
     }
 }

@@ -10,7 +10,7 @@ namespace EZResMgr
     {
         /// <summary>
         /// Fills tmpIncomeDetailed, which the Income_Detailed queries read (T), with the income of each reservation line of the
-        /// property in the period [dtStart, dtEnd): its room price (Lina) and its extras (Adds of the line), split into coupon orders
+        /// property in the period [dtStart, dtEnd) (a line's nights are dtStart to dtEnd, its last night; a day use, dtEnd before dtStart, counts as one): its room price (Lina) and its extras (Adds of the line), split into coupon orders
         /// and the others, with and without VAT (a tourist's order has none), in the country's currency and (ForiegnCurrency) in the order's.
         /// By the charge date (the default) a line counts for its nights in the period, pro rata; by the first night (ByDtStart,
         /// GroupByReservation, GroupByOrder_By_FirstNight_Date) a line counts wholly where its first night is in the period.
@@ -38,11 +38,12 @@ namespace EZResMgr
                                            : "R.iItemId = " + iItemId.ToString();
                 bool bByFirstNight = eByWhat == RptIncomeDetailed_ByWhat_e.eIncomeDetailed_ByDtStart || eByWhat == RptIncomeDetailed_ByWhat_e.GroupByReservation
                                   || eByWhat == RptIncomeDetailed_ByWhat_e.GroupByOrder_By_FirstNight_Date;
-                string sNights = "datediff(d, R.dtStart, R.dtEnd)";
+                string sNights = "(CASE WHEN R.dtEnd < R.dtStart THEN 1 ELSE datediff(d, R.dtStart, R.dtEnd) + 1 END)";
                 string sInRange = bByFirstNight ? sNights
-                    : "datediff(d, CASE WHEN R.dtStart > '" + sStart + "' THEN R.dtStart ELSE '" + sStart + "' END, CASE WHEN R.dtEnd < '" + sEnd + "' THEN R.dtEnd ELSE '" + sEnd + "' END)";
+                    : "(CASE WHEN R.dtEnd < R.dtStart THEN 1 ELSE datediff(d, CASE WHEN R.dtStart > '" + sStart + "' THEN R.dtStart ELSE '" + sStart + "' END, " +
+                      "CASE WHEN dateadd(d, 1, R.dtEnd) < '" + sEnd + "' THEN dateadd(d, 1, R.dtEnd) ELSE '" + sEnd + "' END) END)";
                 string sWhere = sItem + " AND R.iStatus <> 0 AND O.iStatus <> 0 AND " +
-                    (bByFirstNight ? "R.dtStart >= '" + sStart + "' AND R.dtStart < '" + sEnd + "'" : "R.dtStart < '" + sEnd + "' AND R.dtEnd > '" + sStart + "'");
+                    (bByFirstNight ? "R.dtStart >= '" + sStart + "' AND R.dtStart < '" + sEnd + "'" : "R.dtStart < '" + sEnd + "' AND (R.dtEnd >= '" + sStart + "' OR R.dtStart >= '" + sStart + "')");
                 decimal cVat = EZMisc.CMisc.ToDecimal(mdb.ExecuteScaler("SELECT max(cVatPercent) FROM TaxSettings WHERE iItemId = " + iItemId.ToString()));
                 string sVat = "(CASE WHEN O.bTurist = 1 THEN 1.0 ELSE " + (1 + cVat / 100).ToString(System.Globalization.CultureInfo.InvariantCulture) + " END)";
                 string sLocal = "(CASE WHEN O.iCurrency = " + _Token.iCountryCurrency.ToString() + " THEN 1.0 ELSE O.cExchangeRate END)";

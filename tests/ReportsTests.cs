@@ -28,7 +28,7 @@ namespace MidaLia.Tests
             return Convert.ToDecimal(node.SelectSingleNode(sPath).InnerText, System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Two orders of property 1: order 1 (Dana) a line of 4 nights from 30/3 at 400 with 2 extras of 50 on it,
+        /// <summary>Two orders of property 1: order 1 (Dana) a line of 4 nights from 30/3 (to its last night 2/4) at 400 with 2 extras of 50 on it,
         /// order 2 (Eli, a coupon order) a line of 2 nights from 10/4 at 300, and a cancelled line in April.</summary>
         private static void FillIncome(CTestDb db)
         {
@@ -36,9 +36,9 @@ namespace MidaLia.Tests
             db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 2, 'Eli')");
             db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, dtCreated) VALUES (1, 1, 1, 1, '2026-02-01')");
             db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency, bCoupon, dtCreated) VALUES (1, 2, 2, 1, 1, '2026-02-02')");
-            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 1, 1, 1, 101, '2026-03-30', '2026-04-03', 400)");
-            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 2, 2, 1, 102, '2026-04-10', '2026-04-12', 300)");
-            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd, cPrice) VALUES (1, 3, 1, 1, 103, 0, '2026-04-05', '2026-04-06', 999)");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 1, 1, 1, 101, '2026-03-30', '2026-04-02', 400)");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 2, 2, 1, 102, '2026-04-10', '2026-04-11', 300)");
+            db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd, cPrice) VALUES (1, 3, 1, 1, 103, 0, '2026-04-05', '2026-04-05', 999)");
             db.Exec("INSERT INTO Adds (iItemId, iOrderId, iReservationLineId, iExtraId, iQty, cPrice) VALUES (1, 1, 1, 7, 2, 50)");
         }
 
@@ -129,8 +129,8 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 1, 101, '101'), (1, 1, 102, '102'), (1, 2, 201, '201')");
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1), (1, 2)");
                 db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults) VALUES " +
-                    "(1, 1, 1, 101, '2026-01-30', '2026-02-02', 2), (1, 2, 1, 102, '2026-02-10', '2026-02-13', 3), (1, 2, 2, 201, '2026-02-01', '2026-02-02', 2)");
-                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd) VALUES (1, 2, 2, 201, 0, '2026-03-01', '2026-03-09')");
+                    "(1, 1, 1, 101, '2026-01-30', '2026-02-01', 2), (1, 2, 1, 102, '2026-02-10', '2026-02-12', 3), (1, 2, 2, 201, '2026-02-01', '2026-02-01', 2)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, iStatus, dtStart, dtEnd) VALUES (1, 2, 2, 201, 0, '2026-03-01', '2026-03-08')");
                 db.Exec("INSERT INTO RoomMaintenance (iItemId, iRoomId, dtStart, dtEnd) VALUES (1, 101, '2026-02-20', '2026-02-21')");
 
                 XmlDocument doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
@@ -266,7 +266,7 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId) VALUES (1, 8, 5, 101)");
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency) VALUES (1, 1, 1, 1), (1, 2, 1, 1), (1, 3, 1, 1)");
                 db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES " +
-                    "(1, 1, 1, 1, 101, '2026-03-05', '2026-03-08', 1000), (1, 2, 2, 1, 102, '2026-03-05', '2026-03-08', 500), (1, 3, 3, 1, 101, '2026-04-02', '2026-04-04', 800)");
+                    "(1, 1, 1, 1, 101, '2026-03-05', '2026-03-07', 1000), (1, 2, 2, 1, 102, '2026-03-05', '2026-03-07', 500), (1, 3, 3, 1, 101, '2026-04-02', '2026-04-03', 800)");
                 db.Exec("INSERT INTO tblExpenses (iItemId, iExpenseId, iSubItemId, iRoomId, dtDate, cAmount) VALUES (1, 1, 1, 101, '2026-03-10', 120)");
 
                 XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, 5, 0));
@@ -292,8 +292,8 @@ namespace MidaLia.Tests
             {
                 db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 1, 'Double', 2)");
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1)");
-                // Monday and Tuesday nights, 2 guests
-                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, dtStart, dtEnd, iAdults) VALUES (1, 1, 1, '2026-03-02', '2026-03-04', 2)");
+                // Monday and Tuesday nights (Tuesday its last), 2 guests
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, dtStart, dtEnd, iAdults) VALUES (1, 1, 1, '2026-03-02', '2026-03-03', 2)");
 
                 XmlDocument doc = Xml(CStatRpts.xmlRptOcc(db.Token, false, db.mdb, 1, 0, "Occ", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, CStatRpts.eGroupBy_t.Month));
                 XmlNode month = doc.SelectSingleNode("/NewDataSet/Table[sMonth='2026-03']");
@@ -305,6 +305,39 @@ namespace MidaLia.Tests
                 Assert.Equal(new[] { 0m, 1m, 1m, 0m, 0m, 0m, 0m }, doc.SelectNodes("/NewDataSet/Table/iOccupied").Cast<XmlNode>().Select(x => Dec(x, ".")).ToArray());
                 // March 2026 has five Mondays: 1 of 10 rooms
                 Assert.Equal(10m, Dec(doc.SelectSingleNode("/NewDataSet/Table[iWeekDay=1]"), "cOccPercent"));
+            }
+        }
+    
+        [Fact]
+        public void Forecast_CountsEachDaysRoomsArrivalsDeparturesAndMeals()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+                db.Exec("INSERT INTO Items (iItemId, iParentItemId, sName) VALUES (1, 0, 'Hotel')");
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 1, 'Double', 4)");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1), (1, 2)");
+                // order 1: two nights from Monday 2/3, half board, 2 adults and a child; order 2: one night on Tuesday, bed and breakfast, 2 adults
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, iChilds, iBoardBase) VALUES " +
+                    "(1, 1, 1, 101, '2026-03-02', '2026-03-03', 2, 1, 2), (1, 2, 1, 102, '2026-03-03', '2026-03-03', 2, 0, 1)");
+                db.Exec("INSERT INTO tblRemarks (iItemId, iRefType, iRefId, sRemark) VALUES (1, 2, 20260303, 'Wedding')");
+
+                MidaLia.MyClasses.CRptForcast rpt = new MidaLia.MyClasses.CRptForcast(db.Token, db.mdb);
+                Assert.True(rpt.Fill(1, new DateTime(2026, 3, 2), new DateTime(2026, 3, 5)));
+                XmlDocument doc = Xml(rpt.sXml());
+                Func<string, string[]> Days = sTitle => doc.SelectNodes("/root/Line[Col[1]/Value='" + sTitle + "']")[0]
+                    .SelectNodes("Col[position() > 1]/Value").Cast<XmlNode>().Select(x => x.InnerText).ToArray();
+
+                Assert.Equal(3, doc.SelectNodes("/root/Day").Count);
+                Assert.Equal(new[] { "25.00%", "50.00%", "0.00%" }, Days("Occ"));
+                Assert.Equal(new[] { "1 , 3", "2 , 5", "0 , 0" }, Days("Rooms , Beds"));
+                Assert.Equal(new[] { "1", "1", "-" }, Days("CheckIn"));
+                // both leave on Wednesday, after their last night
+                Assert.Equal(new[] { "-", "-", "2" }, Days("CheckOut"));
+                // breakfast the mornings after a night, dinner the evenings of the half board nights
+                Assert.Equal(new[] { "-", "3", "5" }, Days("Breakfast"));
+                Assert.Equal(new[] { "3", "3", "-" }, Days("Dinner"));
+                Assert.Equal(new[] { "-", "Wedding", "-" }, Days("Remark"));
             }
         }
     }
