@@ -21,6 +21,24 @@ namespace EZBrain
             LoadFromDB();
         }
 
+        /// <summary>A list that LoadFromDB(iItemId, ...) fills.</summary>
+        public CExtrasList(CDBInterface a_dbi)
+        {
+            _dbi = a_dbi;
+        }
+
+        /// <summary>The extras of property iItemId (an apartment property sells the same price list).</summary>
+        public bool LoadFromDB(short iItemId, eItemsType_t eItemsType, eLang_t eLang)
+        {
+            return LoadFromDB(iItemId, eLang);
+        }
+
+        public bool LoadFromDB(short iItemId, eLang_t eLang)
+        {
+            _iItemId = iItemId;
+            return LoadFromDB();
+        }
+
         public bool LoadFromDB()
         {
             lstExtras.Clear();

@@ -28,6 +28,13 @@ namespace EZBrain
             return dsIncomeDetails(eFillSource, iItemId, iItemBranchId, sRptName, dtStart, dtEnd, eReportType, b1, b2, b3, b4, 0, -99);
         }
 
+        /// <summary>The lines of the property owners sPropIds (the property owner report).</summary>
+        public DataSet dsIncomeDetails(eFillSource_t eFillSource, short iItemId, short iItemBranchId, string sPropIds, DateTime dtStart, DateTime dtEnd,
+            cStat2_ReportType_e eReportType, bool b1)
+        {
+            return dsIncomeDetails(eFillSource, iItemId, iItemBranchId, sPropIds, dtStart, dtEnd, eReportType, b1, false, false, false, 0, -99);
+        }
+
         /// <summary>The lines from dtStart up to dtEnd (dtEnd itself excluded where it is a later day); of extra iExtraId only where iExtraId > 0.</summary>
         public DataSet dsIncomeDetails(eFillSource_t eFillSource, short iItemId, short iItemBranchId, string sRptName, DateTime dtStart, DateTime dtEnd,
             cStat2_ReportType_e eReportType, bool b1, bool b2, bool b3, bool b4, int iMinutes, int iExtraId)

@@ -4,6 +4,7 @@ namespace EZCommon
     public enum eItemsType_t
     {
         Regular = 0,
-        DayUse = 1
+        DayUse = 1,
+        Apartment = 2
     }
 }

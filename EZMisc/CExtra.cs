@@ -20,6 +20,7 @@ namespace EZMisc
         public int iStock;
         public bool bInventory;
         public bool bActive = true;
+        public decimal cPropertyOwnerPercent;
 
         public CExtra(CDBInterface a_dbi)
         {
@@ -41,6 +42,7 @@ namespace EZMisc
             iStock = dr["iStock"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iStock"]);
             bInventory = dr["bInventory"] != DBNull.Value && Convert.ToBoolean(dr["bInventory"]);
             bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
+            cPropertyOwnerPercent = dr.Table.Columns.Contains("cPropertyOwnerPercent") ? CMisc.ToDecimal(dr["cPropertyOwnerPercent"]) : 0;
         }
     }
 }

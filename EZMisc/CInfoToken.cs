@@ -63,6 +63,7 @@ namespace EZMisc
         public short iCountryCurrency = 1;
         public Array aExchangeRates = new decimal[] { 1, 1, 1, 1 };
         public DataSet dsCurrency;
+        public CCurrencyInfoList lstCurrencyInfo = new CCurrencyInfoList();
 
         public string GetCurrencyShortDesc(short iCurrencyId)
         {

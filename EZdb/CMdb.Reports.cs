@@ -6,6 +6,12 @@ namespace EZdb
     /// <summary>What the reports read of the local database.</summary>
     public partial class CMdb
     {
+        /// <summary>The agent's name (Agents.sDesc) of the property or of its parent; "" where there is none.</summary>
+        public string sAgentName(EZCommon.CItem Item, short iAgentId)
+        {
+            return ExecuteScaler("SELECT sDesc FROM Agents WHERE iAgentId = " + iAgentId.ToString() + " AND iItemId IN (" + Item.iItemId.ToString() + ", " + Item.iParentItemId.ToString() + ")") ?? "";
+        }
+
         /// <summary>How many rooms the property has (the rooms of its room types).</summary>
         public short RoomQty(short iItemId)
         {

@@ -503,7 +503,7 @@ namespace MidaLia.MyClasses
 
                                 if (ileftIdCount == 1 || (iRefType == (Int32)eRefType_t.PropertyOwnerType_Lina && iRefId == RCLina.iReservationLineId))
                                 {
-                                    decimal x = Convert.ToDecimal((iInvoiceType == (int)eInvoiceType_t.Credit ? -1 : 1)) * Convert.ToDecimal(dr1["cAmount"]);
+                                    decimal x = Convert.ToDecimal((iInvoiceType == (int)EZCommon.eInvoiceType_t.Credit ? -1 : 1)) * Convert.ToDecimal(dr1["cAmount"]);
                                     decimal y = Convert.ToDecimal(dr1["cExchangeRate"]);
                                     xx2 += x * y;
                                     xx1 += x;
