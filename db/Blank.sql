@@ -107,6 +107,8 @@ ALTER TABLE tblExpenses ADD COLUMN dtValue datetime;
 ALTER TABLE tblExpenses ADD COLUMN bPaid bit DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN iRooms smallint DEFAULT 1;
 ALTER TABLE ItemExtrasPriceList ADD COLUMN cPropertyOwnerPercent money;
+ALTER TABLE Reservations ADD COLUMN iTariffType smallint DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iRoomGroup smallint DEFAULT 0;
 ALTER TABLE InvoiceLines ADD COLUMN cAmount money;
 ALTER TABLE InvoiceLines ADD COLUMN cExchangeRate money DEFAULT 1;
 ALTER TABLE InvoiceLines ADD COLUMN iCurrency smallint DEFAULT 1;
