@@ -23,6 +23,18 @@ namespace MidaLia.Tests
             return doc;
         }
 
+        /// <summary>The report's HTML, as the report screen makes it with the sheet of XmlXsl.</summary>
+        private static string Html(CTestDb db, string sXslFile, string sXml)
+        {
+            using (frmSimpleHtml frm = new frmSimpleHtml(db.Token))
+            {
+                frm.sXslPath = EZMiscForms.XslFactory.XmlXslPath(db.Token, db.mdb, db.Token.eLang, sXslFile);
+                frm.sXML = sXml;
+                Assert.True(frm.LoadHtml(500, 360, db.mdb));
+                return frm.sHtml;
+            }
+        }
+
         private static decimal Dec(XmlNode node, string sPath)
         {
             return Convert.ToDecimal(node.SelectSingleNode(sPath).InnerText, System.Globalization.CultureInfo.InvariantCulture);
@@ -48,7 +60,9 @@ namespace MidaLia.Tests
             using (CTestDb db = new CTestDb())
             {
                 FillIncome(db);
-                XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_GroupByOrder(db.Token, false, db.mdb, 1, "Income", new DateTime(2026, 4, 1), new DateTime(2026, 5, 1), eLang_t.English));
+                string sXml = CStatRpts.xmlIncome_Detailed_GroupByOrder(db.Token, false, db.mdb, 1, "Income", new DateTime(2026, 4, 1), new DateTime(2026, 5, 1), eLang_t.English);
+                XmlDocument doc = Xml(sXml);
+                Assert.Equal(2, Html(db, "Table.xsl", sXml).Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
 
                 XmlNodeList lst = doc.SelectNodes("/NewDataSet/Table");
                 Assert.Equal(2, lst.Count);
@@ -103,7 +117,10 @@ namespace MidaLia.Tests
                     "(1, 3, 2, '2026-03-02 14:00:00', '2026-03-02 22:00:00'), (1, 4, 2, '2026-03-09 08:00:00', '2026-03-09 12:00:00')");
                 db.Exec("INSERT INTO WorkersScheduler (iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd) VALUES (1, 5, 2, 0, '2026-03-03 08:00:00', '2026-03-03 12:00:00')");
 
-                XmlDocument doc = Xml(CStatRpts.xmlRptWorkersScheduler(false, db.mdb, 1, "Shifts", new DateTime(2026, 3, 2), new DateTime(2026, 3, 8), eLang_t.English, true));
+                string sXml = CStatRpts.xmlRptWorkersScheduler(false, db.mdb, 1, "Shifts", new DateTime(2026, 3, 2), new DateTime(2026, 3, 8), eLang_t.English, true);
+                XmlDocument doc = Xml(sXml);
+                // the sheet totals each worker's hours
+                Assert.Contains("<td>12.5</td>", Html(db, "WorkersScheduler.xsl", sXml));
                 XmlNodeList lst = doc.SelectNodes("/root/Attendant");
                 Assert.Equal(2, lst.Count);
                 Assert.Equal("Avi", lst[0].SelectSingleNode("sAttendantName").InnerText);
@@ -146,6 +163,7 @@ namespace MidaLia.Tests
                 // the suite's cancelled March line is not counted
                 Assert.Equal(0m, Value("SubItem[iSubItemId=2]", 3, "iOccupation"));
                 Assert.Equal(5m, Value("Total", 2, "iOccupation"));
+                Assert.Contains("<td>4 (2)</td>", Html(db, "Occupancy.xsl", doc.OuterXml));
 
                 doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
                     new DateTime(2025, 1, 1), new DateTime(2026, 1, 1), eLang_t.English));
@@ -324,7 +342,9 @@ namespace MidaLia.Tests
 
                 MidaLia.MyClasses.CRptForcast rpt = new MidaLia.MyClasses.CRptForcast(db.Token, db.mdb);
                 Assert.True(rpt.Fill(1, new DateTime(2026, 3, 2), new DateTime(2026, 3, 5)));
-                XmlDocument doc = Xml(rpt.sXml());
+                string sXml = rpt.sXml();
+                XmlDocument doc = Xml(sXml);
+                Assert.Contains("Wedding", Html(db, "Lines.xsl", sXml));
                 Func<string, string[]> Days = sTitle => doc.SelectNodes("/root/Line[Col[1]/Value='" + sTitle + "']")[0]
                     .SelectNodes("Col[position() > 1]/Value").Cast<XmlNode>().Select(x => x.InnerText).ToArray();
 
