@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using EZCommon;
 
 namespace EZMisc
@@ -17,5 +18,47 @@ namespace EZMisc
 
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
+
+        // the properties that the station serves, its invoicing property, its user and its slip printers (8: cash register)
+        public List<CItem> lstItems = new List<CItem>();
+        public short iInvoiceItemId;
+        public int iCurrUserId;
+        public short iCountryCurrency;
+        public BCPrintSettings PrintSettings;
+
+        /// <summary>The station's own property (iItemId) of lstItems; a bare one where the list lacks it.</summary>
+        public CItem Item
+        {
+            get { return GetItem(iItemId) ?? new CItem { iItemId = iItemId, iParentItemId = iParentItemId, iInvoiceItemId = iInvoiceItemId }; }
+        }
+
+        /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
+        public CItem GetItem(short iItemId)
+        {
+            return lstItems.Find(x => x.iItemId == iItemId);
+        }
+
+        /// <summary>The program's own currencies, as its slips name them: 0 the shekel, 1 the dollar, 2 the euro.</summary>
+        public string GetCurrencySymbol(short iCurrency)
+        {
+            switch (iCurrency)
+            {
+                case 0: return "\u20AA";
+                case 1: return "$";
+                case 2: return "\u20AC";
+                default: return "";
+            }
+        }
+
+        public string GetCurrencyShortDesc(short iCurrency)
+        {
+            switch (iCurrency)
+            {
+                case 0: return "ILS";
+                case 1: return "USD";
+                case 2: return "EUR";
+                default: return "";
+            }
+        }
     }
 }

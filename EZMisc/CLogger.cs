@@ -30,6 +30,11 @@ namespace EZMisc
             catch { }
         }
 
+        public static void LogErr(string sMsg, string sDetail)
+        {
+            LogErr(sMsg + ": " + sDetail);
+        }
+
         public static void LogErr(string sMsg, Exception ex)
         {
             LogErr(sMsg + ": " + (ex == null ? "" : ex.ToString()));

@@ -90,3 +90,10 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6
 -- 7: online service
 
 -- 8: import, cash register, tax documents, coupons
+CREATE TABLE Extras (iItemId smallint, iExtraId smallint, iExtraType smallint DEFAULT 0, sDesc nvarchar(100), iDeptId smallint DEFAULT 0, cPrice money DEFAULT 0, bActive bit DEFAULT 1);
+CREATE TABLE ItemBranches (iItemId smallint, iItemBranchId smallint, sName nvarchar(100));
+CREATE TABLE tblResTerms (iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iItemId smallint, iItemBranchId smallint DEFAULT 0, iType smallint, iLang smallint, iSort smallint, bActive bit DEFAULT 1, iFlag_eOrderLineType int DEFAULT 0, iFlag_eOrderType2 int DEFAULT 0, iSalesSegment int DEFAULT 0, iSelfCustField_0 int DEFAULT 0, lstSIs ntext, sValue ntext, dtUpdate datetime);
+ALTER TABLE tblStatus ADD COLUMN iItemId smallint DEFAULT 0;
+ALTER TABLE Adds ADD COLUMN sRemark ntext;
+ALTER TABLE Adds ADD COLUMN bBonPrinted bit DEFAULT 0;
+ALTER TABLE Activities ADD COLUMN iStatus smallint DEFAULT 1;

@@ -9,7 +9,7 @@ using EZCommon;
 
 namespace MidaLia
 {
-    public static class CMisc
+    public static partial class CMisc
     {
         public static string sDayOfWeek(int iWD, eLang_t eLang)
         {

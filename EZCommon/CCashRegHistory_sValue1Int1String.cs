@@ -1,0 +1,8 @@
+namespace EZCommon
+{
+    /// <summary>An action of the cash register that carries a text, such as a paid-out: its amounts as "currency^amount" parts split by '~' (sData).</summary>
+    public class CCashRegHistory_sValue1Int1String
+    {
+        public string sData = "";
+    }
+}

@@ -1,0 +1,11 @@
+namespace EZCommon
+{
+    /// <summary>A property (a line of Items) as CInfoToken.lstItems holds it.</summary>
+    public class CItem
+    {
+        public short iItemId;
+        public short iParentItemId;
+        public short iInvoiceItemId;
+        public string sName = "";
+    }
+}

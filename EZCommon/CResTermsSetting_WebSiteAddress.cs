@@ -1,0 +1,12 @@
+namespace EZCommon
+{
+    /// <summary>A part of the reservation form's terms: the property's web site.</summary>
+    public class CResTermsSetting_WebSiteAddress : BCResTermsSetting
+    {
+        public string sValue = "";
+
+        public override short iType { get { return 4; } }
+
+        public override string sValues { get { return sValue; } }
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using EZCommon;
+using Xunit;
+
+namespace MidaLia.Tests
+{
+    public class CashRegisterTests
+    {
+        /// <summary>The station's slip printer as its settings name it: the OPOS printer "demo", that is the simulator (CPrintSettings.Init).</summary>
+        private static void UseDemoPosPrinter(CTestDb db)
+        {
+            db.mdb.SetParam("bPosPrinter", true.ToString());
+            db.mdb.SetParam("sPosPrinter", "demo");
+            db.Token.PrintSettings = new CPrintSettings();
+            db.Token.PrintSettings.Init(db.mdb);
+        }
+
+        private static string[] Printed(CTestDb db)
+        {
+            string sPath = Path.Combine(db.sDataDir, "PosPrinter.txt");
+            return File.Exists(sPath) ? File.ReadAllLines(sPath) : new string[0];
+        }
+
+        [Fact]
+        public void ExtraBon_PrintsTheOrdersExtraLineWithItsClientAndQuantity()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                UseDemoPosPrinter(db);
+                db.Exec("INSERT INTO Items (iItemId, sName) VALUES (1, 'Hotel Dan')");
+                db.Exec("INSERT INTO Clients (iItemId, sFullName) VALUES (1, 'Dana Levi')");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId) VALUES (1, 40, 1)");
+                db.Exec("INSERT INTO Extras (iItemId, iExtraId, sDesc) VALUES (1, 7, 'Massage')");
+                db.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty, cPrice, sRemark) VALUES (1, 40, 7, 3, 250, 'at noon')");
+
+                Assert.True(CProcs.PosPrint_ExtraBon000(db.Token, db.mdb, db.Token.Item, 40, 1, eOrderLineType_t.Reservation, EZCommon.eLang_t.English));
+
+                string[] aLines = Printed(db);
+                Assert.Contains(aLines, s => s.Trim() == "Hotel Dan");
+                Assert.Contains(aLines, s => s.StartsWith("reservation") && s.EndsWith(" 40"));
+                Assert.Contains(aLines, s => s.StartsWith("Guest") && s.EndsWith(" Dana Levi"));
+                Assert.Contains(aLines, s => s.Trim() == "Massage");
+                Assert.Contains(aLines, s => s.StartsWith("Qty") && s.EndsWith(" 3"));
+                Assert.Contains(aLines, s => s.StartsWith("Remark") && s.EndsWith(" at noon"));
+                Assert.Contains(aLines, s => s.Trim() == "Original");
+                Assert.Equal(new string('=', 32), aLines.Last());
+            }
+        }
+
+        [Fact]
+        public void ExtraBon_OnAnEposPrinterThatDoesNotAnswer_PrintsNothingAndFails()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.mdb.SetParam("sAltPrn_EZCreditSlip", "EPSON_TM");
+                db.Token.PrintSettings = new CPrintSettings();
+                db.Token.PrintSettings.Init(db.mdb);
+                db.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty) VALUES (1, 40, 7, 3)");
+
+                Assert.Equal(EZMisc.ePosPrinter_t.Epos, db.Token.PrintSettings.ePosPrinter);
+                Assert.False(CProcs.PosPrint_ExtraBon000(db.Token, db.mdb, db.Token.Item, 40, 1, eOrderLineType_t.Reservation, EZCommon.eLang_t.English));
+                Assert.Empty(Printed(db));
+            }
+        }
+
+        [Fact]
+        public void RptZ_PrintsEachTendersLinesAndTotalsAndTheGrandTotal()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                UseDemoPosPrinter(db);
+                db.Token.eLang = EZCommon.eLang_t.English;
+                string sXml =
+                    "<RptZ><InvoiceBusinessName>Hotel Dan Ltd</InvoiceBusinessName><InvoiceSelfAddress>1 Sea Road</InvoiceSelfAddress>" +
+                    "<sRptName>Z report 12</sRptName><iCashRegNo>2</iCashRegNo><sCashRegistrName>Front</sCashRegistrName>" +
+                    "<dtCreated>2026-03-05 23:00</dtCreated><HPNumber>512345678</HPNumber>" +
+                    "<Tender><iTenderId>1</iTenderId><sTenderId>Cash</sTenderId>" +
+                    "<Currency><iCurrency>0</iCurrency><sCurrency>ILS</sCurrency><cSum>350.50</cSum><iCountTotal>2</iCountTotal></Currency>" +
+                    "<cSum>350.50</cSum></Tender>" +
+                    "<Tender><iTenderId>3</iTenderId><sTenderId>Credit card</sTenderId>" +
+                    "<Currency><iCurrency>0</iCurrency><sCurrency>ILS</sCurrency>" +
+                    "<CCType><iCCardId>1</iCCardId><sCCardId>Visa</sCCardId>" +
+                    "<Table><dtCreated>2026-03-05 10:00</dtCreated><cAmount2>1200</cAmount2><CCNo>4580</CCNo></Table><cSum>1200</cSum></CCType>" +
+                    "<cSum>1200</cSum></Currency><cSum>1200</cSum></Tender>" +
+                    "<cSumTotal>1550.50</cSumTotal></RptZ>";
+
+                CProcs.PosPrint_RptZ000(db.Token, db.mdb, sXml);
+
+                string[] aLines = Printed(db);
+                Assert.Contains(aLines, s => s.Trim() == "Z report 12");
+                Assert.Contains(aLines, s => s.StartsWith("business No.") && s.EndsWith(" 512345678"));
+                Assert.Contains(aLines, s => s.StartsWith("Total Cash ILS") && s.EndsWith(" " + 350.50m.ToString("N2")));
+                Assert.Contains(aLines, s => s.StartsWith("Total Lines") && s.EndsWith(" 2"));
+                Assert.Contains(aLines, s => s.Trim() == "Visa");
+                Assert.Contains(aLines, s => s.Contains(" - 4580") && s.EndsWith(" " + 1200m.ToString("N2")));
+                Assert.Contains(aLines, s => s.StartsWith("Total Visa") && s.EndsWith(" " + 1200m.ToString("N2")));
+                Assert.Contains(aLines, s => s.StartsWith("Total ") && !s.StartsWith("Total C") && !s.StartsWith("Total L") && !s.StartsWith("Total V") && s.EndsWith(" " + 1550.50m.ToString("N2")));
+            }
+        }
+    }
+}
