@@ -6,6 +6,8 @@ namespace EZCommon
         public short iItemId;
         public short iParentItemId;
         public short iInvoiceItemId;
+        public short iCallCntrItemId;
+        public bool bForeignItem;
         public string sName = "";
     }
 }

@@ -19,10 +19,26 @@ namespace EZMisc
         public eLang_t eLang = eLang_t.Heb;
         public EZResMgr.CDictionary Dictionary;
 
-        // the properties that the station serves, its invoicing property, its user and its slip printers (8: cash register)
-        public List<CItem> lstItems = new List<CItem>();
-        public short iInvoiceItemId;
+        // the station's mode, licence and user; the properties it serves; the program's events
+        public AppMode eAppMode = AppMode.Server;
+        public int iLicenseType;
+        public bool bSafeMode;
+        public DateTime dtLastRepl_LocalTime = CMisc.dt20000101();
+        public eUserPermission_t eUserPermission = eUserPermission_t.NoCancel;
+        public int iUserId;
         public int iCurrUserId;
+        public List<CItem> lstItems = new List<CItem>();
+        public CGeneralEvent GeneralEvent = new CGeneralEvent();
+
+        // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
+        public bool bHeadOffice;
+        public bool bHeadOfficeStation;
+        public short iLoginItemId;
+        public eDir_t eLangDir = eDir_t.HR;
+        public BCCash Cash;
+
+        // the invoicing property, the country's currency and the slip printers (the cash register)
+        public short iInvoiceItemId;
         public short iCountryCurrency;
         public BCPrintSettings PrintSettings;
 

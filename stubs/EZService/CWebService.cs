@@ -1,16 +1,32 @@
-// Stand-in for a server: the maker's online service (EZdb.CWebService, a web service that the program calls to
-// store and read its data on line). Here nothing leaves the machine: the calls that store data keep it in an
-// in-memory store of the stand-in's own (one DataSet for the process); sign-in and licence calls always refuse.
+// Stand-in for the maker's online service (EZdb.CWebService), which can't be had: no network. It keeps what is sent to it
+// in a store of its own, in memory (the reservation lines that a client station moves, splits and joins); sign-in and the
+// licence always refuse. README: "Stand-ins".
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
+using EZCommon;
 using EZMisc;
 
 namespace EZdb
 {
     public class CWebService
     {
-        private static readonly object _oLock = new object();
-        private static DataSet _dsStore = new DataSet("CWebService");
+        /// <summary>A reservation line as the service keeps it: its nights from dtStart to dtEnd, both included.</summary>
+        public class CStoreResLine
+        {
+            public short iItemId;
+            public int iLineId;
+            public int iOrderId;
+            public int iSubItemId;
+            public short iRoomId;
+            public DateTime dtStart;
+            public DateTime dtEnd;
+            public bool bActive = true;
+        }
+
+        /// <summary>The service's own store.</summary>
+        public static readonly List<CStoreResLine> lstResLines = new List<CStoreResLine>();
 
         private CInfoToken _Token;
 
@@ -19,27 +35,190 @@ namespace EZdb
             _Token = a_Token;
         }
 
-        /// <summary>The table sTable of the store, made with the columns given where it is new.</summary>
-        private static DataTable Table(string sTable, params string[] aCols)
+        private static CStoreResLine Line(short iItemId, int iLineId)
         {
-            DataTable tbl = _dsStore.Tables[sTable];
-            if (tbl == null)
-            {
-                tbl = _dsStore.Tables.Add(sTable);
-                foreach (string sCol in aCols)
-                    tbl.Columns.Add(sCol, typeof(object));
-            }
-            return tbl;
+            return lstResLines.Find(x => x.iItemId == iItemId && x.iLineId == iLineId && x.bActive);
         }
 
-        /// <summary>The rows that the store keeps in sTable (a copy); an empty table where it keeps none.</summary>
-        public static DataTable dsStored(string sTable)
+        private static bool bRoomFree(short iItemId, short iRoomId, DateTime dtFirst, DateTime dtLast, int iExceptLineId)
         {
+            return iRoomId == 0 || !lstResLines.Exists(x => x.bActive && x.iItemId == iItemId && x.iRoomId == iRoomId && x.iLineId != iExceptLineId
+                && x.dtStart <= dtLast && (x.dtEnd < x.dtStart ? x.dtStart : x.dtEnd) >= dtFirst);
+        }
+
+        /// <summary>Moves iNights nights from dtStart of the line to the room; the line's id, 0 where it is unknown or the room is held.</summary>
+        public int MoveRoom_ByLineId(short iItemId, int iUserId, int iLineId, int iSubItemId, short iRoomId, DateTime dtStart, short iNights, bool bBronze)
+        {
+            return MoveRoom_ByLineId2(iItemId, iUserId, iLineId, iSubItemId, iRoomId, dtStart, dtStart.Date.AddDays(Math.Max(1, (int)iNights)), bBronze);
+        }
+
+        /// <summary>As MoveRoom_ByLineId, for the stay from dtStart to the check-out day dtEnd.</summary>
+        public int MoveRoom_ByLineId2(short iItemId, int iUserId, int iLineId, int iSubItemId, short iRoomId, DateTime dtStart, DateTime dtEnd, bool bBronze)
+        {
+            lock (lstResLines)
+            {
+                CStoreResLine oLine = Line(iItemId, iLineId);
+                DateTime dtLast = dtEnd.Date.AddDays(-1) < dtStart.Date ? dtStart.Date : dtEnd.Date.AddDays(-1);
+                if (oLine == null || !bRoomFree(iItemId, iRoomId, dtStart.Date, dtLast, iLineId))
+                    return 0;
+                oLine.iSubItemId = iSubItemId;
+                oLine.iRoomId = iRoomId;
+                oLine.dtStart = dtStart.Date;
+                oLine.dtEnd = dtLast;
+                return iLineId;
+            }
+        }
+
+        public int MoveDayUseRoom_RoomOnly(short iItemId, int iLineId, int iSubItemId, short iRoomId, bool bBronze, int iUserId)
+        {
+            lock (lstResLines)
+            {
+                CStoreResLine oLine = Line(iItemId, iLineId);
+                if (oLine == null || !bRoomFree(iItemId, iRoomId, oLine.dtStart, oLine.dtStart, iLineId))
+                    return 0;
+                oLine.iSubItemId = iSubItemId;
+                oLine.iRoomId = iRoomId;
+                return iLineId;
+            }
+        }
+
+        /// <summary>Takes the line out of its room (room 0: its room type only).</summary>
+        public int RemRoomBlock(short iItemId, int iUserId, int iLineId, bool bBronze)
+        {
+            lock (lstResLines)
+            {
+                CStoreResLine oLine = Line(iItemId, iLineId);
+                if (oLine == null)
+                    return 0;
+                oLine.iRoomId = 0;
+                return iLineId;
+            }
+        }
+
+        /// <summary>Splits the line at dtSplit: a new line takes iNights nights from dtSplit; its id, 0 where the line doesn't hold nights on both sides.</summary>
+        public int UpdReservation_SplitRoom(short iItemId, int iLineId, int iUserId, int iFlags, int iOrderId, int iSubItemId, short iResLineId, DateTime dtStart,
+            short iRoomId, short iNights, DateTime dtSplit)
+        {
+            lock (lstResLines)
+            {
+                CStoreResLine oLine = Line(iItemId, iLineId);
+                if (oLine == null || dtSplit.Date <= oLine.dtStart || dtSplit.Date > oLine.dtEnd)
+                    return 0;
+                CStoreResLine oNew = new CStoreResLine();
+                oNew.iItemId = iItemId;
+                oNew.iLineId = 1;
+                foreach (CStoreResLine x in lstResLines)
+                    oNew.iLineId = Math.Max(oNew.iLineId, x.iLineId + 1);
+                oNew.iOrderId = oLine.iOrderId;
+                oNew.iSubItemId = oLine.iSubItemId;
+                oNew.iRoomId = oLine.iRoomId;
+                oNew.dtStart = dtSplit.Date;
+                oNew.dtEnd = oLine.dtEnd;
+                oLine.dtEnd = dtSplit.Date.AddDays(-1);
+                lstResLines.Add(oNew);
+                return oNew.iLineId;
+            }
+        }
+
+        /// <summary>Joins the line with a line of its order in the same room whose nights run on from it; the kept line's id, 0 where there is none.</summary>
+        public int UpdReservation_TryMergeRoom(short iItemId, int iUserId, int iFlags, int iLineId)
+        {
+            lock (lstResLines)
+            {
+                CStoreResLine oLine = Line(iItemId, iLineId);
+                if (oLine == null || oLine.iRoomId == 0)
+                    return 0;
+                CStoreResLine oOther = lstResLines.Find(x => x.bActive && x.iItemId == iItemId && x.iOrderId == oLine.iOrderId && x.iLineId != iLineId
+                    && x.iRoomId == oLine.iRoomId && x.iSubItemId == oLine.iSubItemId && (x.dtEnd == oLine.dtStart.AddDays(-1) || x.dtStart == oLine.dtEnd.AddDays(1)));
+                if (oOther == null)
+                    return 0;
+                CStoreResLine oFirst = oOther.dtStart < oLine.dtStart ? oOther : oLine, oLast = oFirst == oLine ? oOther : oLine;
+                oFirst.dtEnd = oLast.dtEnd;
+                oLast.bActive = false;
+                return oFirst.iLineId;
+            }
+        }
+    
+        private static readonly object _oLock = new object();
+        private static readonly System.Data.DataSet _dsStore = new System.Data.DataSet("Service");
+
+        #region the store of the boards' rows: a table a kind of row
+        /// <summary>
+        /// Inserts or updates the row of sTable whose first iKeys columns (of sCols, split by ',') hold those values;
+        /// answers the last key's value where it is a number, else 1.
+        /// </summary>
+        private static int Put(string sTable, int iKeys, string sCols, params object[] aValues)
+        {
+            string[] asCols = sCols.Split(',');
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables[sTable] ?? _dsStore.Tables.Add(sTable);
+                if (!tbl.Columns.Contains("dtRepl"))
+                    tbl.Columns.Add("dtRepl", typeof(DateTime));
+                for (int i = 0; i < asCols.Length; i++)
+                    if (!tbl.Columns.Contains(asCols[i]))
+                        tbl.Columns.Add(asCols[i], aValues[i] == null || aValues[i] == DBNull.Value ? typeof(string) : aValues[i].GetType());
+                DataRow dr = null;
+                foreach (DataRow drRow in tbl.Rows)
+                    if (Same(drRow, asCols, aValues, iKeys))
+                        dr = drRow;
+                if (dr == null)
+                {
+                    dr = tbl.NewRow();
+                    tbl.Rows.Add(dr);
+                }
+                for (int i = 0; i < asCols.Length; i++)
+                    dr[asCols[i]] = aValues[i] ?? DBNull.Value;
+                dr["dtRepl"] = dt.Now();
+                object oKey = aValues[iKeys - 1];
+                return (oKey is int || oKey is short) ? Convert.ToInt32(oKey) : 1;
+            }
+        }
+
+        private static bool Same(DataRow dr, string[] asCols, object[] aValues, int iKeys)
+        {
+            for (int i = 0; i < iKeys; i++)
+                if (!dr.Table.Columns.Contains(asCols[i]) ||
+                    Convert.ToString(dr[asCols[i]], CultureInfo.InvariantCulture) != Convert.ToString(aValues[i], CultureInfo.InvariantCulture))
+                    return false;
+            return true;
+        }
+
+        /// <summary>The greatest value of sCol in the rows of sTable of iItemId; 0 where there is none.</summary>
+        private static int Max(string sTable, string sCol, short iItemId)
+        {
+            int iMax = 0;
             lock (_oLock)
             {
                 DataTable tbl = _dsStore.Tables[sTable];
-                return tbl == null ? new DataTable(sTable) : tbl.Copy();
+                for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
+                    if (Convert.ToString(tbl.Rows[i]["iItemId"], CultureInfo.InvariantCulture) == iItemId.ToString() && !tbl.Rows[i].IsNull(sCol))
+                        iMax = Math.Max(iMax, Convert.ToInt32(tbl.Rows[i][sCol]));
             }
+            return iMax;
         }
+        #endregion
+        #region boards: currencies, price levels by dates, the workers' shifts (a new line takes the next number)
+        public int InsUpdCurrency(short iItemId, short iCurrencyId, string sShortDesc, string sCountryName, string sCurrencySymbol)
+        {
+            if (iCurrencyId == 0)
+                iCurrencyId = (short)Math.Max(11, Max("Currencies", "iCurrencyId", iItemId) + 1);
+            return Put("Currencies", 2, "iItemId,iCurrencyId,sShortDesc,sCountryName,sCurrencySymbol", iItemId, iCurrencyId, sShortDesc, sCountryName, sCurrencySymbol);
+        }
+
+        public int InsUpdPriceLevels_BetweenDates(short iItemId, int iLineId, short iPriceLevel, DateTime dtStart, DateTime dtEnd, bool bActive)
+        {
+            if (iLineId == 0)
+                iLineId = Max("PriceLevels_BetweenDates", "iLineId", iItemId) + 1;
+            return Put("PriceLevels_BetweenDates", 2, "iItemId,iLineId,iPriceLevel,dtStart,dtEnd,bActive", iItemId, iLineId, iPriceLevel, dtStart, dtEnd, bActive);
+        }
+
+        public int InsUpdWorkersScheduler(short iItemId, int iLineId, int iWorkerId, bool bActive, DateTime dtStart, DateTime dtEnd)
+        {
+            if (iLineId == 0)
+                iLineId = Max("WorkersScheduler", "iLineId", iItemId) + 1;
+            return Put("WorkersScheduler", 2, "iItemId,iLineId,iWorkerId,bActive,dtStart,dtEnd", iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd);
+        }
+        #endregion
     }
 }
