@@ -5,6 +5,7 @@ namespace EZCommon
     {
         public short iItemId;
         public short iParentItemId;
+        public short iRealParentItemId;
         public short iInvoiceItemId;
         public short iCallCntrItemId;
         public bool bForeignItem;

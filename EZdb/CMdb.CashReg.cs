@@ -35,5 +35,11 @@ namespace EZdb
         {
             return GetParamLong(iItemId, eLang == eLang_t.Heb ? sParam : sParam + "_" + ((int)eLang).ToString());
         }
+
+        /// <summary>The client's row of Clients (with its language, iLang); an empty table where there is none.</summary>
+        public System.Data.DataSet dsClientDetails(short iItemId, int iClientId)
+        {
+            return ds("SELECT * FROM Clients WHERE iClientId = " + iClientId.ToString());
+        }
     }
 }

@@ -137,7 +137,7 @@ ALTER TABLE PriceLevels ADD COLUMN iPriceLevel_Extras smallint;
 -- 7: online service
 
 -- 8: import, cash register, tax documents, coupons
-CREATE TABLE Extras (iItemId smallint, iExtraId smallint, iExtraType smallint DEFAULT 0, sDesc nvarchar(100), iDeptId smallint DEFAULT 0, cPrice money DEFAULT 0, bActive bit DEFAULT 1);
+CREATE TABLE CouponLinesLines (iItemId smallint, iCouponInternalKey int, iIndex smallint, iExtraItemId smallint, iExtraId smallint, iQty smallint, dtUpdate datetime, bIsPackageHeader bit DEFAULT 0, bPackageWithLina bit DEFAULT 0, bIsPackageLine bit DEFAULT 0);
 CREATE TABLE ItemBranches (iItemId smallint, iItemBranchId smallint, sName nvarchar(100));
 CREATE TABLE tblResTerms (iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iItemId smallint, iItemBranchId smallint DEFAULT 0, iType smallint, iLang smallint, iSort smallint, bActive bit DEFAULT 1, iFlag_eOrderLineType int DEFAULT 0, iFlag_eOrderType2 int DEFAULT 0, iSalesSegment int DEFAULT 0, iSelfCustField_0 int DEFAULT 0, lstSIs ntext, sValue ntext, dtUpdate datetime);
 ALTER TABLE tblStatus ADD COLUMN iItemId smallint DEFAULT 0;
@@ -158,3 +158,5 @@ ALTER TABLE InvoiceTender ADD COLUMN iTenderId smallint DEFAULT 1;
 ALTER TABLE InvoiceTender ADD COLUMN sDetails nvarchar(200);
 ALTER TABLE InvoiceTender ADD COLUMN iCurrency smallint DEFAULT 0;
 ALTER TABLE InvoiceTender ADD COLUMN cExchangeRate money DEFAULT 1;
+ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
+ALTER TABLE Clients ADD COLUMN iLang smallint DEFAULT 0;

@@ -32,7 +32,7 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO Items (iItemId, sName) VALUES (1, 'Hotel Dan')");
                 db.Exec("INSERT INTO Clients (iItemId, sFullName) VALUES (1, 'Dana Levi')");
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId) VALUES (1, 40, 1)");
-                db.Exec("INSERT INTO Extras (iItemId, iExtraId, sDesc) VALUES (1, 7, 'Massage')");
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc) VALUES (1, 7, 'Massage')");
                 db.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty, cPrice, sRemark) VALUES (1, 40, 7, 3, 250, 'at noon')");
 
                 Assert.True(CProcs.PosPrint_ExtraBon000(db.Token, db.mdb, db.Token.Item, 40, 1, eOrderLineType_t.Reservation, EZCommon.eLang_t.English));

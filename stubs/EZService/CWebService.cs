@@ -220,5 +220,59 @@ namespace EZdb
             return Put("WorkersScheduler", 2, "iItemId,iLineId,iWorkerId,bActive,dtStart,dtEnd", iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd);
         }
         #endregion
+        #region coupons: the series (header), its coupons (lines, a new one takes the next internal key) and what each gives (lines lines)
+        public int InsUpdCouponHeader(short iItemId, short iSeriesId, short iCouponId, string sCouponSerialNoStart, short iQty, DateTime dtValidStart, DateTime dtValidEnd,
+            decimal cValue, short iStatus, int iUpdateBy, int iClientId, bool bRandomCouponNumbers, bool bDynamicSeries)
+        {
+            if (iSeriesId == 0)
+                iSeriesId = (short)(Max("CouponHeader", "iSeriesId", iItemId) + 1);
+            Put("CouponHeader", 2, "iItemId,iSeriesId,iCouponId,sCouponSerialNoStart,iQty,dtValidStart,dtValidEnd,cValue,iUpdateBy,bDynamicSeries",
+                iItemId, iSeriesId, iCouponId, sCouponSerialNoStart, iQty, dtValidStart, dtValidEnd, cValue, iUpdateBy, bDynamicSeries);
+            if (!bRandomCouponNumbers && !bDynamicSeries)
+            {
+                int iFirstNo = 0;
+                int.TryParse(sCouponSerialNoStart, out iFirstNo);
+                for (int i = 0; i < iQty; i++)
+                    InsUpdCouponLines(iItemId, iSeriesId, iCouponId, 0, (iFirstNo + i).ToString(), iStatus, cValue, iClientId, dtValidEnd, dt.Now(), iUpdateBy);
+            }
+            return iSeriesId;
+        }
+
+        public int InsUpdCouponLines(short iItemId, short iSeriesId, short iCouponId, int iCouponInternalKey, string sCouponNo, short iStatus, decimal cValue,
+            int iGuestClientId, DateTime dtValidEnd, DateTime dtCreated, int iCreatedBy)
+        {
+            if (iCouponInternalKey == 0)
+                iCouponInternalKey = Max("CouponLines", "iCouponInternalKey", iItemId) + 1;
+            return Put("CouponLines", 2, "iItemId,iCouponInternalKey,iSeriesId,iCouponId,sCouponNo,iStatus,cValue,iGuestClientId,dtValidEnd,dtCreated,iCreatedBy",
+                iItemId, iCouponInternalKey, iSeriesId, iCouponId, sCouponNo, iStatus, cValue, iGuestClientId, dtValidEnd, dtCreated, iCreatedBy);
+        }
+
+        public int InsUpdCouponLinesLines(short iItemId, int iCouponInternalKey, short iIndex, short iExtraItemId, short iExtraId, short iQty,
+            bool bIsPackageHeader, bool bPackageWithLina, bool bIsPackageLine)
+        {
+            return Put("CouponLinesLines", 3, "iItemId,iCouponInternalKey,iIndex,iExtraItemId,iExtraId,iQty,bIsPackageHeader,bPackageWithLina,bIsPackageLine",
+                iItemId, iCouponInternalKey, iIndex, iExtraItemId, iExtraId, iQty, bIsPackageHeader, bPackageWithLina, bIsPackageLine) >= 0 ? 1 : 0;
+        }
+
+        /// <summary>Gives the coupon to its client (iStatus 1); 0 where the store has no such coupon.</summary>
+        public int ActivateDynamicCoupon(short iItemId, int iCouponInternalKey, int iClientId, int iInvoiceInternalKey)
+        {
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables["CouponLines"];
+                for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
+                    if (Convert.ToString(tbl.Rows[i]["iItemId"], CultureInfo.InvariantCulture) == iItemId.ToString() && Convert.ToInt32(tbl.Rows[i]["iCouponInternalKey"]) == iCouponInternalKey)
+                    {
+                        if (!tbl.Columns.Contains("iClientId"))
+                            tbl.Columns.Add("iClientId", typeof(int));
+                        tbl.Rows[i]["iStatus"] = (short)1;
+                        tbl.Rows[i]["iClientId"] = iClientId;
+                        tbl.Rows[i]["dtRepl"] = dt.Now();
+                        return 1;
+                    }
+            }
+            return 0;
+        }
+        #endregion
     }
 }

@@ -1,0 +1,20 @@
+using EZCommon;
+using EZdb;
+
+namespace EZBrain
+{
+    /// <summary>The settings of a property's confirmations and forms: its logo (ParamsLong "sLogoPath") and where the logo stands (param "sLogoLocation").</summary>
+    public class ResConfirmationParams
+    {
+        public string sLogoPath = "";
+        public string sLogoLocation = "";
+
+        public void Fill(BCDBInterface DB, short iItemId, short iItemBranchId)
+        {
+            CMdb mdb = ((CDBInterface)DB).mdb;
+            string sPrefix = iItemBranchId > 0 ? "BR." + iItemBranchId.ToString() + "_" : "";
+            sLogoPath = mdb.GetParamLong(iItemId, "sLogoPath" + sPrefix);
+            sLogoLocation = mdb.GetParam(iItemId, "sLogoLocation" + sPrefix) ?? "";
+        }
+    }
+}
