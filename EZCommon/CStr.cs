@@ -80,5 +80,14 @@ namespace EZCommon
         {
             return dtDate.ToString("HHmm", CultureInfo.InvariantCulture);
         }
+
+        /// <summary>A card number as the program may keep it: all its digits hidden but the last four.</summary>
+        public static string EnCode_CreditCardNo(string sCardNo)
+        {
+            string sDigits = new string(Array.FindAll((sCardNo ?? "").ToCharArray(), char.IsDigit));
+            if (sDigits.Length <= 4)
+                return sDigits;
+            return new string('*', sDigits.Length - 4) + sDigits.Substring(sDigits.Length - 4);
+        }
     }
 }

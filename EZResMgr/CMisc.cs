@@ -38,5 +38,17 @@ namespace EZResMgr
                 return false;
             }
         }
+
+        /// <summary>
+        /// Whether new clients may be given numbers on the online service: the station holds no client of the property that
+        /// it made off line and has not yet sent (tmpLineKeys with no new number), whose number a new one would take.
+        /// </summary>
+        public static bool bClientsIntegrityOk(CWebService _Service, CMdb _mdb, short iItemId)
+        {
+            if (_Service == null)
+                return false;
+            return _mdb.ExecuteScaler("SELECT count(*) FROM tmpLineKeys WHERE iItemId = " + iItemId.ToString() + " AND iKeyType = " + ((int)EZCommon.eLineKeyType_t.Clients).ToString() +
+                " AND iNewVal IS NULL") == "0";
+        }
     }
 }

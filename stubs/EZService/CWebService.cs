@@ -274,5 +274,39 @@ namespace EZdb
             return 0;
         }
         #endregion
+        #region clients, agents and advertisers (a new one takes the next number of its property)
+        /// <summary>Stores the client; a client without a number gets the next of its property. Answers the client's number.</summary>
+        public int InsUpdClientDetails(short iItemId, CClient C)
+        {
+            int iClientId = C.iClientId;
+            lock (_oLock)
+            {
+                if (iClientId <= 0)
+                    iClientId = Max("Clients", "iClientId", iItemId) + 1;
+                return Put("Clients", 2, "iItemId,iClientId,sFullName,sID,sTel1,sTel2,sEmailAdd,sAddress,sRemark,dtBirth",
+                    iItemId, iClientId, C.sFullName, C.sID, C.sTel1, C.sTel2, C.sEmailAdd, C.sAddress, C.sRemark, C.dtBirth);
+            }
+        }
+
+        public int InsUpdAgents(short iItemId, short iAgentId, short iAgentType, int iClientId, decimal cAgent, short iPriceLevel)
+        {
+            lock (_oLock)
+            {
+                if (iAgentId <= 0)
+                    iAgentId = (short)(Max("Agents", "iAgentId", iItemId) + 1);
+                return Put("Agents", 2, "iItemId,iAgentId,iAgentType,iClientId,cAgent,iPriceLevel", iItemId, iAgentId, iAgentType, iClientId, cAgent, iPriceLevel);
+            }
+        }
+
+        public short InsUpdAdvertiser(short iItemId, short iAdvertiserId, string sDesc, bool bActive)
+        {
+            lock (_oLock)
+            {
+                if (iAdvertiserId <= 0)
+                    iAdvertiserId = (short)(Max("Advertisers", "iAdvertiserId", iItemId) + 1);
+                return (short)Put("Advertisers", 2, "iItemId,iAdvertiserId,sDesc,bActive", iItemId, iAdvertiserId, sDesc, bActive);
+            }
+        }
+        #endregion
     }
 }
