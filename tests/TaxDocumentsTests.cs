@@ -24,12 +24,19 @@ namespace MidaLia.Tests
                         "VALUES (1, 12, 2, 7005, 40, 3, '2026-03-05 14:30', 1170, 170, 17)");
                 db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, dtDate, cTotal) VALUES (1, 13, 2, 7006, '2026-04-02', 50)");
                 db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iTenderId, cAmount, sDetails) VALUES (1, 12, 3, 1170, '2;0')");
+                db.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iExtraId, sDesc, iQty, cPrice) VALUES (1, 12, 7, 'Massage', 2, 1170)");
 
                 DataTable tblHeaders = OpenFrmt(db, 0);
                 Assert.Equal(1, tblHeaders.Rows.Count);
                 CTaxInvoiceHeader oH = new CTaxInvoiceHeader("512345678");
                 oH.Fill(tblHeaders.Rows[0]);
                 oH.sClientName = "Dana Levi";
+                foreach (DataRowView dr in OpenFrmt(db, 1).DefaultView)
+                {
+                    CTaxInvoiceLine oL = new CTaxInvoiceLine();
+                    oL.Fill(dr, oH.cVatPercent, oH.bPriceWithNoVat, oH.iInvoiceType);
+                    oH.lstLine.Add(oL);
+                }
                 foreach (DataRowView dr in OpenFrmt(db, 2).DefaultView)
                 {
                     CTaxTenderLine oTL = new CTaxTenderLine();
@@ -44,6 +51,13 @@ namespace MidaLia.Tests
                 Assert.StartsWith("C100000000001512345678320" + "7005".PadRight(20) + "202603051430" + "Dana Levi", sC100);
                 // before discount, discount, without VAT, VAT, with VAT
                 Assert.Contains("+00000000100000+00000000000000+00000000100000+00000000017000+00000000117000", sC100);
+
+                // the line without VAT: 2 massages of 500
+                string sD110 = Assert.Single(oH.lstLine).Format(db.Token, 2, 1, "512345678", oH.iInvoiceId, oH.iInvoiceType, oH.cVatPercent, null);
+                Assert.Equal(339, sD110.Length);
+                Assert.StartsWith("D110000000002512345678320" + "7005".PadRight(20) + "0001", sD110);
+                Assert.Contains("Massage".PadRight(30), sD110);
+                Assert.Contains("+0000000000020000+00000000050000+00000000000000+000000001000001700", sD110);
 
                 Assert.Single(oH.lstTenderLine);
                 string sD120 = oH.lstTenderLine[0].Format(2, 1, "512345678", oH.iInvoiceId, oH.iInvoiceType, oH.cVatPercent);

@@ -117,7 +117,7 @@ namespace MidaLia.MyClasses
         }
 
         /// <summary>The open format's number of the kind of document (as CTaxTenderLine.Format numbers it).</summary>
-        private static string sDocType(int iInvoiceType)
+        public static string sDocType(int iInvoiceType)
         {
             if (iInvoiceType == -2)
                 return "420";
