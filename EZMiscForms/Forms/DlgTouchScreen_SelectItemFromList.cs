@@ -18,6 +18,12 @@ namespace EZMiscForms.Forms
         public bool bMultiLineSelection;
         public Array aRetVal = new CListItemPlusDefValue[0];
 
+        /// <summary>The (first) line taken; null where none was.</summary>
+        public object RetVal
+        {
+            get { return aRetVal.Length > 0 ? aRetVal.GetValue(0) : null; }
+        }
+
         private CInfoToken _Token;
         private ListBox lstItems = new ListBox();
         private Button btOK = new Button();
