@@ -167,3 +167,7 @@ ALTER TABLE Orders ADD COLUMN sAgentOrderId nvarchar(50);
 ALTER TABLE Orders ADD COLUMN sRemark ntext;
 ALTER TABLE Orders ADD COLUMN sPrivateRemark ntext;
 ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);
+ALTER TABLE ItemExtrasPriceList ADD COLUMN bInventory bit DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN iStock int DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN cCost money DEFAULT 0;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN sBarcode nvarchar(50);
