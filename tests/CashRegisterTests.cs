@@ -99,5 +99,50 @@ namespace MidaLia.Tests
                 Assert.Contains(aLines, s => s.StartsWith("Total ") && !s.StartsWith("Total C") && !s.StartsWith("Total L") && !s.StartsWith("Total V") && s.EndsWith(" " + 1550.50m.ToString("N2")));
             }
         }
+
+        [Fact]
+        public void CCSlip_PrintsTheChargeTwice_TheClientsCopyWithASignatureLine()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                UseDemoPosPrinter(db);
+                db.Token.eLang = EZCommon.eLang_t.English;
+                string sXml = "<root><Slip><iLang>1</iLang><dtNow>2026-03-05 10:00</dtNow><sBussinessName>Hotel Dan Ltd</sBussinessName><sItemName>Hotel Dan</sItemName>" +
+                    "<sTermId>0881234</sTermId><sTermVer>12</sTermVer><sBussinessNumber>512345678</sBussinessNumber><iActionType>1</iActionType><sActionType>01</sActionType>" +
+                    "<bTuristCard>0</bTuristCard><bIsClientPresent>1</bIsClientPresent><sCCType>Visa</sCCType><sCCNumber>****4580</sCCNumber><sFullCCNumber>4580000000004580</sFullCCNumber>" +
+                    "<sExpr>12/28</sExpr><iCCType>2</iCCType><iCurrency>1</iCurrency><cAmount>1200</cAmount><iPayments>1</iPayments><bCredit>0</bCredit>" +
+                    "<cFirstPayment>1200</cFirstPayment><cOtherPayment>0</cOtherPayment><sValidationNumber>77123</sValidationNumber><sRemark></sRemark></Slip></root>";
+
+                CProcs.PosPrint_CCSlip000(db.Token, db.mdb, sXml);
+
+                string[] aLines = Printed(db);
+                Assert.Equal(2, aLines.Count(s => s.StartsWith("amount") && s.EndsWith(" " + 1200m.ToString("N2") + "$")));
+                Assert.Equal(2, aLines.Count(s => s.StartsWith("Card No.") && s.EndsWith(" ****4580")));
+                Assert.Equal(1, aLines.Count(s => s.StartsWith("Signature")));
+                Assert.True(Array.FindLastIndex(aLines, s => s.StartsWith("amount")) < Array.FindIndex(aLines, s => s.StartsWith("Signature")));
+            }
+        }
+
+        [Fact]
+        public void PaidOut_PrintsTheCashTakenOutInEachCurrency()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                UseDemoPosPrinter(db);
+                db.Token.eLang = EZCommon.eLang_t.English;
+                db.mdb.SetParam(0, "InvoiceBusinessName", "Hotel Dan Ltd");
+                db.mdb.SetParam(0, "InvoiceSelfAddress", "1 Sea Road");
+                CCashRegHistory_sValue1Int1String oPaidOut = new CCashRegHistory_sValue1Int1String();
+                oPaidOut.sData = "0^150~1^20.5";
+
+                CProcs.PosPrint_PaidOut000(db.Token, db.mdb, oPaidOut);
+
+                string[] aLines = Printed(db);
+                Assert.Contains(aLines, s => s.Trim() == "PaidOut");
+                Assert.Contains(aLines, s => s.Trim() == "Hotel Dan Ltd");
+                Assert.Contains(aLines, s => s.StartsWith("Cash ") && s.EndsWith(" " + 150m.ToString("N2")));
+                Assert.Contains(aLines, s => s.StartsWith("Cash $") && s.EndsWith(" " + 20.5m.ToString("N2")));
+            }
+        }
     }
 }
