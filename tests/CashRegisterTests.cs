@@ -144,5 +144,31 @@ namespace MidaLia.Tests
                 Assert.Contains(aLines, s => s.StartsWith("Cash $") && s.EndsWith(" " + 20.5m.ToString("N2")));
             }
         }
+
+        [Fact]
+        public void BOD_PrintsTheCashRegisterAndTheCashPutInAtTheOpeningOfTheDay()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                UseDemoPosPrinter(db);
+                db.Token.eLang = EZCommon.eLang_t.English;
+                db.Token.iInvoiceItemId = 1;
+                db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel Dan Ltd");
+                db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
+                db.mdb.SetParam(1, "sCashRegistrName_3", "Bar");
+                CCashRegHistory_sValue1Int1Decimal oBOD = new CCashRegHistory_sValue1Int1Decimal();
+                oBOD._iCasgRegNo = 3;
+                oBOD._dtCreated = new DateTime(2026, 3, 5, 7, 30, 0);
+                oBOD.cCashAmount = 500;
+
+                CProcs.PosPrint_BOD000(db.Token, db.mdb, oBOD);
+
+                string[] aLines = Printed(db);
+                Assert.Contains(aLines, s => s.Trim() == "BOD");
+                Assert.Contains(aLines, s => s.StartsWith("cashregister No. Bar") && s.EndsWith(" 3"));
+                Assert.Contains(aLines, s => s.StartsWith("date") && s.EndsWith(" " + oBOD._dtCreated.ToShortDateString() + " " + oBOD._dtCreated.ToShortTimeString()));
+                Assert.Contains(aLines, s => s.StartsWith("Cash ") && s.EndsWith(" " + 500m.ToString("N2")));
+            }
+        }
     }
 }
