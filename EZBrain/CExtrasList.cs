@@ -7,38 +7,62 @@ using EZMisc;
 
 namespace EZBrain
 {
-    /// <summary>The extras of a property (ItemExtrasPriceList), with their descriptions.</summary>
+    /// <summary>The extras of a property's price list (ItemExtrasPriceList), read from the database.</summary>
     public class CExtrasList
     {
-        private CDBInterface _DB;
+        private CDBInterface _dbi;
+        private short _iItemId;
         public List<CExtra> lstExtras = new List<CExtra>();
 
-        public CExtrasList(CDBInterface a_DB)
+        public CExtrasList(CDBInterface a_dbi)
         {
-            _DB = a_DB;
+            _dbi = a_dbi;
         }
 
-        /// <summary>Reads the extras of iItemId; false where the database failed.</summary>
-        public bool LoadFromDB(short iItemId, eLang_t eLang)
+        public CExtrasList(CDBInterface a_dbi, short iItemId, short iParentItemId, eLang_t eLang)
+        {
+            _dbi = a_dbi;
+            _iItemId = iItemId;
+            LoadFromDB();
+        }
+
+        public bool LoadFromDB()
         {
             lstExtras.Clear();
-            DataSet ds = _DB.mdb.ds("SELECT iItemId, iExtraId, sDesc, cPrice FROM ItemExtrasPriceList WHERE iItemId = " + iItemId.ToString() + " ORDER BY iExtraId");
+            DataSet ds = _dbi.mdb.ds("SELECT * FROM ItemExtrasPriceList WHERE iItemId = " + _iItemId.ToString() + " ORDER BY iExtraId");
             if (ds == null)
                 return false;
             foreach (DataRow dr in ds.Tables[0].Rows)
-            {
-                CExtra oExtra = new CExtra(_DB);
-                oExtra.iItemId = Convert.ToInt16(dr["iItemId"]);
-                oExtra.iExtraId = Convert.ToInt16(dr["iExtraId"]);
-                oExtra.sDesc = dr["sDesc"].ToString();
-                oExtra.cPrice = CMisc.ToDecimal(dr["cPrice"]);
-                lstExtras.Add(oExtra);
-            }
+                lstExtras.Add(new CExtra(_dbi, dr));
             return true;
         }
 
-        /// <summary>The extra of that number; null where the list lacks it.</summary>
-        public CExtra GetExtraBy_iExtraId(short iExtraId)
+        /// <summary>Reads the list of property iItemId.</summary>
+        public bool LoadFromDB(short iItemId, eLang_t eLang)
+        {
+            _iItemId = iItemId;
+            return LoadFromDB();
+        }
+
+        /// <summary>Reads the one extra iExtraId of property iItemId into the list (the list of a property that lacked it).</summary>
+        public bool LoadFromDB(short iItemId, short iExtraId, eLang_t eLang)
+        {
+            DataSet ds = _dbi.mdb.ds("SELECT * FROM ItemExtrasPriceList WHERE iItemId = " + iItemId.ToString() + " AND iExtraId = " + iExtraId.ToString());
+            if (ds == null || ds.Tables[0].Rows.Count == 0)
+                return false;
+            lstExtras.RemoveAll(x => x.iExtraId == iExtraId);
+            lstExtras.Add(new CExtra(_dbi, ds.Tables[0].Rows[0]));
+            return true;
+        }
+
+        /// <summary>Reads the list again (the price list may have changed).</summary>
+        public void Refresh()
+        {
+            LoadFromDB();
+        }
+
+        /// <summary>The extra iExtraId; null where the list lacks it.</summary>
+        public CExtra GetExtraBy_iExtraId(int iExtraId)
         {
             return lstExtras.Find(x => x.iExtraId == iExtraId);
         }

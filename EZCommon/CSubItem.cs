@@ -1,12 +1,21 @@
 using System;
+using System.Collections.Generic;
 
 namespace EZCommon
 {
-    /// <summary>A line of a reservation: a room of a room type (iSubItemId) from dtStart to its last night dtEnd, its guests and price.</summary>
+    /// <summary>
+    /// A room type of a property (SubItems) with its rooms; and, as a line of a reservation, a room of that type from
+    /// dtStart to its last night dtEnd, its guests and price.
+    /// </summary>
     public class CSubItem
     {
-        public short iResLineId;
+        public short iItemId;
         public int iSubItemId;
+        public string sName = "";
+        public List<CRoom> lstRooms = new List<CRoom>();
+
+        // as a line of a reservation
+        public short iResLineId;
         public short iRoomId;
         public short iRoomStatus;
         public DateTime dtStart;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using EZCommon;
 
 namespace EZMisc
@@ -29,6 +30,9 @@ namespace EZMisc
         public int iCurrUserId;
         public List<CItem> lstItems = new List<CItem>();
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
+        public short iItemBranchId;
+        public short iRealParentItemId;
+        public EZdb.CCashRipo CashRipo;
 
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
         public bool bHeadOffice;
@@ -37,9 +41,8 @@ namespace EZMisc
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
 
-        // the invoicing property, the country's currency and the slip printers (the cash register)
+        // the invoicing property and the slip printers (the cash register)
         public short iInvoiceItemId;
-        public short iCountryCurrency;
         public BCPrintSettings PrintSettings;
 
         /// <summary>The station's own property (iItemId) of lstItems; a bare one where the list lacks it.</summary>
@@ -54,27 +57,32 @@ namespace EZMisc
             return lstItems.Find(x => x.iItemId == iItemId);
         }
 
-        /// <summary>The program's own currencies, as its slips name them: 0 the shekel, 1 the dollar, 2 the euro.</summary>
-        public string GetCurrencySymbol(short iCurrency)
+        public int iLang
         {
-            switch (iCurrency)
-            {
-                case 0: return "\u20AA";
-                case 1: return "$";
-                case 2: return "\u20AC";
-                default: return "";
-            }
+            get { return (int)eLang; }
         }
 
-        public string GetCurrencyShortDesc(short iCurrency)
+        // currencies: the country's, the rates of the others (by iCurrencyId), and Currencies (iCurrencyId, sShortDesc, sCurrencySymbol)
+        public short iCountryCurrency = 1;
+        public Array aExchangeRates = new decimal[] { 1, 1, 1, 1 };
+        public DataSet dsCurrency;
+
+        public string GetCurrencyShortDesc(short iCurrencyId)
         {
-            switch (iCurrency)
-            {
-                case 0: return "ILS";
-                case 1: return "USD";
-                case 2: return "EUR";
-                default: return "";
-            }
+            return CurrencyField(iCurrencyId, "sShortDesc");
+        }
+
+        public string GetCurrencySymbol(short iCurrencyId)
+        {
+            return CurrencyField(iCurrencyId, "sCurrencySymbol");
+        }
+
+        private string CurrencyField(short iCurrencyId, string sCol)
+        {
+            if (dsCurrency == null || dsCurrency.Tables.Count == 0)
+                return "";
+            DataRow[] adr = dsCurrency.Tables[0].Select("iCurrencyId = " + iCurrencyId.ToString());
+            return adr.Length > 0 ? adr[0][sCol].ToString() : "";
         }
     }
 }

@@ -12,12 +12,6 @@ namespace EZdb
             return ExecuteScaler("SELECT sName FROM Items WHERE iItemId = " + iItemId.ToString()) ?? "";
         }
 
-        /// <summary>The client's full name; "" where there is none.</summary>
-        public string sClientName(short iItemId, int iClientId)
-        {
-            return ExecuteScaler("SELECT sFullName FROM Clients WHERE iClientId = " + iClientId.ToString()) ?? "";
-        }
-
         /// <summary>The client of the order; 0 where there is none.</summary>
         public int iClientIdByOrderId(short iItemId, int iOrderId, eOrderLineType_t eLineType)
         {

@@ -132,6 +132,9 @@ namespace MidaLia.Tests
                 db.Token.eLang = EZCommon.eLang_t.English;
                 db.mdb.SetParam(0, "InvoiceBusinessName", "Hotel Dan Ltd");
                 db.mdb.SetParam(0, "InvoiceSelfAddress", "1 Sea Road");
+                db.Exec("INSERT INTO Currencies (iItemId, iCurrencyId, sShortDesc, sCurrencySymbol) VALUES (0, 1, 'USD', '$')");
+                // as the main window reads them (Form1.2)
+                db.Token.dsCurrency = db.mdb.ds("select iCurrencyId, sShortDesc, sCurrencySymbol from Currencies where iItemId = 0");
                 CCashRegHistory_sValue1Int1String oPaidOut = new CCashRegHistory_sValue1Int1String();
                 oPaidOut.sData = "0^150~1^20.5";
 

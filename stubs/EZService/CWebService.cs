@@ -10,7 +10,7 @@ using EZMisc;
 
 namespace EZdb
 {
-    public class CWebService
+    public partial class CWebService
     {
         /// <summary>A reservation line as the service keeps it: its nights from dtStart to dtEnd, both included.</summary>
         public class CStoreResLine
@@ -219,6 +219,34 @@ namespace EZdb
                 iLineId = Max("WorkersScheduler", "iLineId", iItemId) + 1;
             return Put("WorkersScheduler", 2, "iItemId,iLineId,iWorkerId,bActive,dtStart,dtEnd", iItemId, iLineId, iWorkerId, bActive, dtStart, dtEnd);
         }
+
+        /// <summary>A text of an entity (tblTexts), kept by iItemId, iRefType and iRefId.</summary>
+        public int InsUpdTblText(short iItemId, short iRefType, int iRefId, string sText)
+        {
+            return Put("tblTexts", 3, "iItemId,iRefType,iRefId,sText", iItemId, iRefType, iRefId, sText) > 0 ? 1 : 0;
+        }
+
+        /// <summary>The rows of sTblName that the store holds, changed since sdtStart; no table where it holds none.</summary>
+        public DataSet dstblRepl(string sTblName, string sdtStart, int iClientVer)
+        {
+            DataSet dsRes = new DataSet();
+            DateTime dtSince;
+            if (!DateTime.TryParse(sdtStart, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtSince))
+                dtSince = DateTime.MinValue;
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables[sTblName];
+                if (tbl != null)
+                {
+                    DataTable tblRes = tbl.Clone();
+                    foreach (DataRow dr in tbl.Rows)
+                        if ((DateTime)dr["dtRepl"] >= dtSince)
+                            tblRes.ImportRow(dr);
+                    dsRes.Tables.Add(tblRes);
+                }
+            }
+            return dsRes;
+        }
         #endregion
         #region coupons: the series (header), its coupons (lines, a new one takes the next internal key) and what each gives (lines lines)
         public int InsUpdCouponHeader(short iItemId, short iSeriesId, short iCouponId, string sCouponSerialNoStart, short iQty, DateTime dtValidStart, DateTime dtValidEnd,
@@ -274,30 +302,7 @@ namespace EZdb
             return 0;
         }
         #endregion
-        #region clients, agents and advertisers (a new one takes the next number of its property)
-        /// <summary>Stores the client; a client without a number gets the next of its property. Answers the client's number.</summary>
-        public int InsUpdClientDetails(short iItemId, CClient C)
-        {
-            int iClientId = C.iClientId;
-            lock (_oLock)
-            {
-                if (iClientId <= 0)
-                    iClientId = Max("Clients", "iClientId", iItemId) + 1;
-                return Put("Clients", 2, "iItemId,iClientId,sFullName,sID,sTel1,sTel2,sEmailAdd,sAddress,sRemark,dtBirth",
-                    iItemId, iClientId, C.sFullName, C.sID, C.sTel1, C.sTel2, C.sEmailAdd, C.sAddress, C.sRemark, C.dtBirth);
-            }
-        }
-
-        public int InsUpdAgents(short iItemId, short iAgentId, short iAgentType, int iClientId, decimal cAgent, short iPriceLevel)
-        {
-            lock (_oLock)
-            {
-                if (iAgentId <= 0)
-                    iAgentId = (short)(Max("Agents", "iAgentId", iItemId) + 1);
-                return Put("Agents", 2, "iItemId,iAgentId,iAgentType,iClientId,cAgent,iPriceLevel", iItemId, iAgentId, iAgentType, iClientId, cAgent, iPriceLevel);
-            }
-        }
-
+        #region advertisers (a new one takes the next number of its property)
         public short InsUpdAdvertiser(short iItemId, short iAdvertiserId, string sDesc, bool bActive)
         {
             lock (_oLock)
