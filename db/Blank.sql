@@ -81,6 +81,9 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6
 
 -- 3: local database procedures
 CREATE TABLE MemberEntriesLog (iItemId smallint, iPK int, iAddsLineId int, dtEntry datetime, bActive bit DEFAULT 1);
+ALTER TABLE Orders ADD COLUMN sAgentOrderId nvarchar(50);
+CREATE TABLE tmpMailingList (iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iItemId smallint, iId int, sFullName nvarchar(100), sEmailAdd nvarchar(100), iLang smallint, iEmailType smallint, iSubItemId int, iAgentId int, bSend bit DEFAULT 0);
+CREATE TABLE tmpTblSIRoomsNames (iItemId smallint, iSubItemId int, iRoomId smallint, sRoomName nvarchar(50));
 CREATE TABLE DepositLines (iItemId smallint, iDepositId int, iLineId int, iInvoiceInternalKey int, iInvoiceTenderLineId int, cAmount money, iHPIndex smallint DEFAULT 0);
 CREATE TABLE Cities (iCityId smallint, iLang smallint, sDesc nvarchar(100));
 CREATE TABLE SysMessages (iSysMsgId INTEGER PRIMARY KEY AUTOINCREMENT, sMsg ntext, bRead bit DEFAULT 0, dtCreated datetime, dtLastShow datetime);
@@ -125,5 +128,4 @@ ALTER TABLE InvoiceTender ADD COLUMN iCurrency smallint DEFAULT 0;
 ALTER TABLE InvoiceTender ADD COLUMN cExchangeRate money DEFAULT 1;
 ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
 ALTER TABLE Orders ADD COLUMN iRooms smallint DEFAULT 1;
-ALTER TABLE Orders ADD COLUMN sAgentOrderId nvarchar(50);
 ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);
