@@ -12,6 +12,7 @@ namespace EZCommon
         public short iInvoiceItemId;
         public short iCallCntrItemId;
         public short iMailItemId;
+        public bool bSlave;
         public bool bForeignItem;
         public bool bHeadOffice;
         public string sName = "";

@@ -12,7 +12,7 @@ namespace EZCommon
             return c >= '\u0590' && c <= '\u05FF';
         }
 
-        /// <summary>A Hebrew text in visual order for a printer that prints left to right: reversed, with each run of digits and Latin letters kept as it reads. A text with no Hebrew stays as it is.</summary>
+        /// <summary>A Hebrew text in visual order (for a printer that prints left to right, and the DOS files of the bookkeeping export): reversed, with each run of digits and Latin letters kept as it reads. A text with no Hebrew stays as it is.</summary>
         public static string ReverseHeb(string sText)
         {
             if (string.IsNullOrEmpty(sText) || !Array.Exists(sText.ToCharArray(), IsHeb))

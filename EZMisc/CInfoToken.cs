@@ -32,6 +32,7 @@ namespace EZMisc
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
         public short iItemBranchId;
         public short iRealParentItemId;
+        public short iInvoiceItemId;
         public EZdb.CCashRipo CashRipo;
 
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
@@ -41,8 +42,7 @@ namespace EZMisc
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
 
-        // the invoicing property and the slip printers (the cash register)
-        public short iInvoiceItemId;
+        // the slip printers (the cash register)
         public BCPrintSettings PrintSettings;
 
         /// <summary>The station's own property (iItemId) of lstItems; a bare one where the list lacks it.</summary>
@@ -70,6 +70,11 @@ namespace EZMisc
         public string GetCurrencyShortDesc(short iCurrencyId)
         {
             return CurrencyField(iCurrencyId, "sShortDesc");
+        }
+
+        public string sCurrencySymbol
+        {
+            get { return GetCurrencySymbol(iCountryCurrency); }
         }
 
         public string GetCurrencySymbol(short iCurrencyId)

@@ -92,6 +92,27 @@ CREATE TABLE MarketingLines (iItemId smallint, iLineId int, iHeaderLineId int, i
 CREATE TABLE Advertisers (iItemId smallint, iAdvertiserId int, sDesc nvarchar(100));
 
 -- 4: reports
+CREATE TABLE tmpIncomeDetailed (iItemId smallint, iOrderId int, iReservationLineId int, iClientId int, iSalesSegment smallint, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, dtCreated datetime, iCurrency smallint, bCoupon bit, bTurist bit, cVatFactor money, cLocalRate money, iTotalNights int, iNightsInRange int, cLinePrice money, cExtrasPrice money, cLina_NoCoupons money, cLina_CouponsOnly money, cExtras_NoCoupons money, cExtras_CouponsOnly money, cLina_NoCoupons_NoVat money, cLina_CouponsOnly_NoVat money, cExtras_NoCoupons_NoVat money, cExtras_CouponsOnly_NoVat money, cLina_NoCoupons_ForiegnCurrency money, cLina_NoCoupons_ForiegnCurrency_NoVat money);
+ALTER TABLE SubItems ADD COLUMN bDorm bit DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN iSort smallint DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iSort smallint DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN bMonthly bit DEFAULT 0;
+ALTER TABLE Reservations ADD COLUMN cPropertyOwnerFixed money DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN cPropertyOwnerPercent money DEFAULT 100;
+ALTER TABLE tblSIRoomsNames ADD COLUMN cManagementFee money DEFAULT 0;
+ALTER TABLE Agents ADD COLUMN cCommissionPercent money DEFAULT 0;
+ALTER TABLE RoomMaintenance ADD COLUMN cAmount money DEFAULT 0;
+ALTER TABLE RoomMaintenance ADD COLUMN bPaid bit DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN iSubItemId int DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN iRoomId smallint DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN iParentLineId int DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN dtValue datetime;
+ALTER TABLE tblExpenses ADD COLUMN bPaid bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iRooms smallint DEFAULT 1;
+ALTER TABLE ItemExtrasPriceList ADD COLUMN cPropertyOwnerPercent money;
+ALTER TABLE InvoiceLines ADD COLUMN cAmount money;
+ALTER TABLE InvoiceLines ADD COLUMN cExchangeRate money DEFAULT 1;
+ALTER TABLE InvoiceLines ADD COLUMN iCurrency smallint DEFAULT 1;
 
 -- 5: boards
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
@@ -127,5 +148,4 @@ ALTER TABLE InvoiceTender ADD COLUMN sDetails nvarchar(200);
 ALTER TABLE InvoiceTender ADD COLUMN iCurrency smallint DEFAULT 0;
 ALTER TABLE InvoiceTender ADD COLUMN cExchangeRate money DEFAULT 1;
 ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
-ALTER TABLE Orders ADD COLUMN iRooms smallint DEFAULT 1;
 ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);
