@@ -1,9 +1,9 @@
 namespace EZCommon
 {
-    /// <summary>The permission level of the signed-in user; a higher value allows more.</summary>
+    /// <summary>The permission level of the signed-in user (Users.iPermission); a higher value allows more.</summary>
     public enum eUserPermission_t
     {
-        NoCancel = 0,
+        NoCancel = 0, eNone = 0,
         Receptionist = 1,
         Clerk = 2,
         Manager = 3,

@@ -24,12 +24,6 @@ namespace EZdb
             return ExecuteScaler("SELECT CASE WHEN isnull(sFullName, '') = '' THEN sUserName ELSE sFullName END FROM Users WHERE iUserId = " + iUserId.ToString()) ?? "";
         }
 
-        /// <summary>A long setting of a property in a language: Hebrew's under sParam, another language's under sParam + "_" + its number.</summary>
-        public string GetParamLong(short iItemId, string sParam, eLang_t eLang)
-        {
-            return GetParamLong(iItemId, eLang == eLang_t.Heb ? sParam : sParam + "_" + ((int)eLang).ToString());
-        }
-
         /// <summary>The client's row of Clients (with its language, iLang); an empty table where there is none.</summary>
         public System.Data.DataSet dsClientDetails(short iItemId, int iClientId)
         {

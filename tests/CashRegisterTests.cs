@@ -173,5 +173,27 @@ namespace MidaLia.Tests
                 Assert.Contains(aLines, s => s.StartsWith("Cash ") && s.EndsWith(" " + 500m.ToString("N2")));
             }
         }
+
+        [Fact]
+        public void OldWayToNewWay_KeepsTheFormsTermsAndWebSiteAsResTermsLines()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1 });
+                db.mdb.SetParamLong(1, "ResForm_sTermHeader_0", "Terms");
+                db.mdb.SetParamLong(1, "ResForm_sTermLines_0", "No smoking");
+                db.mdb.SetParam(1, "ResForm_bTermHeader_Lng_0_0_0", true.ToString());
+                db.mdb.SetParam(1, "WebSite", "www.dan.example");
+
+                Assert.True(CProcs.Old_Way_To_New_Way_Fill_tblResTerms(db.Token, db.mdb, null));
+
+                System.Data.DataTable tbl = db.mdb.ds("SELECT iLang, iLineId, iType, sText, iFlag_eOrderLineType FROM ResTerms WHERE iItemId = 1 ORDER BY iLineId").Tables[0];
+                Assert.Equal(2, tbl.Rows.Count);
+                Assert.Equal("Terms~No smoking", tbl.Rows[0]["sText"]);
+                Assert.NotEqual(0, Convert.ToInt32(tbl.Rows[0]["iFlag_eOrderLineType"]));
+                Assert.Equal("www.dan.example", tbl.Rows[1]["sText"]);
+                Assert.Equal(new[] { 1, 2 }, new[] { Convert.ToInt32(tbl.Rows[0]["iLineId"]), Convert.ToInt32(tbl.Rows[1]["iLineId"]) });
+            }
+        }
     }
 }

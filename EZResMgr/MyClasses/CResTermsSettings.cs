@@ -6,12 +6,17 @@ using EZMisc;
 
 namespace EZResMgr.MyClasses
 {
-    /// <summary>The parts of the reservation form's terms (tblResTerms) of the station's properties.</summary>
+    /// <summary>
+    /// A property's reservation terms (ResTerms): its lines of text by language; each line may be a part of the
+    /// reservation form's terms (BCResTermsSetting: its kind, branch, order kinds, segments and room types).
+    /// </summary>
     public class CResTermsSettings
     {
         private CInfoToken _Token;
         private CMdb _mdb;
         private CWebService _Service;
+        private short _iItemId;
+        private DataTable _tblTerms;
 
         public CResTermsSettings(CInfoToken a_Token, CMdb a_mdb, CWebService a_Service)
         {
@@ -20,41 +25,52 @@ namespace EZResMgr.MyClasses
             _Service = a_Service;
         }
 
+        public bool Fill(short iItemId)
+        {
+            _iItemId = iItemId;
+            DataSet ds = _mdb.ds("SELECT iItemId, iLang, iLineId, sText FROM ResTerms WHERE iItemId = " + iItemId.ToString() + " ORDER BY iLang, iLineId");
+            _tblTerms = ds == null ? null : ds.Tables[0];
+            return _tblTerms != null;
+        }
+
+        /// <summary>Marks every term of the property as changed, so that the next replication sends them all.</summary>
+        public bool SetAllNeedUpdate()
+        {
+            return _mdb.ExecuteSQL("UPDATE ResTerms SET dtRepl = '" + dt.Now().ToString("yyyy-MM-dd HH:mm:ss") + "' WHERE iItemId = " + _iItemId.ToString());
+        }
+
+        /// <summary>Writes the terms read by Fill: to the online service where one is given, else to the local database.</summary>
+        public bool Upsert()
+        {
+            bool bRet = _tblTerms != null;
+            for (int i = 0; bRet && i < _tblTerms.Rows.Count; i++)
+            {
+                DataRow dr = _tblTerms.Rows[i];
+                short iLang = Convert.ToInt16(dr["iLang"]);
+                short iLineId = Convert.ToInt16(dr["iLineId"]);
+                string sText = dr["sText"].ToString();
+                bRet = _Service != null ? _Service.InsUpdResTerm(_iItemId, iLang, iLineId, sText) > 0
+                    : _mdb.InsUpdRow("ResTerms", 3, "iItemId,iLang,iLineId,sText,dtRepl", _iItemId, iLang, iLineId, sText, dt.Now());
+            }
+            return bRet;
+        }
+
         /// <summary>
-        /// Keeps the part: a new one (iLineId 0) takes the line of the same property, branch, language and kind
-        /// with the same values where there is one, else a new line; its iLineId is set.
+        /// Keeps a part of the form's terms as a line of ResTerms (a new part, iLineId 0, takes the next line of its property and
+        /// language); the online service, where one is given, gets the line's text too.
         /// </summary>
         public bool Upsert(CInfoToken a_Token, CMdb a_mdb, CWebService a_Service, BCResTermsSetting oR)
         {
             try
             {
-                EzSqlParam[] aParams = new EzSqlParam[] {
-                    new EzSqlParam(SqlDbType.SmallInt, oR.iItemId, "@iItemId"),
-                    new EzSqlParam(SqlDbType.SmallInt, oR.iItemBranchId, "@iItemBranchId"),
-                    new EzSqlParam(SqlDbType.SmallInt, oR.iType, "@iType"),
-                    new EzSqlParam(SqlDbType.SmallInt, oR.iLang, "@iLang"),
-                    new EzSqlParam(SqlDbType.SmallInt, oR.iSort, "@iSort"),
-                    new EzSqlParam(SqlDbType.Bit, oR.bActive, "@bActive"),
-                    new EzSqlParam(SqlDbType.Int, oR.iFlag_eOrderLineType, "@iFlag_eOrderLineType"),
-                    new EzSqlParam(SqlDbType.Int, oR.iFlag_eOrderType2, "@iFlag_eOrderType2"),
-                    new EzSqlParam(SqlDbType.Int, oR.iSalesSegment, "@iSalesSegment"),
-                    new EzSqlParam(SqlDbType.Int, oR.iSelfCustField_0, "@iSelfCustField_0"),
-                    new EzSqlParam(SqlDbType.NText, oR.lstSIs ?? "", "@lstSIs"),
-                    new EzSqlParam(SqlDbType.NText, oR.sValues, "@sValue") };
                 if (oR.iLineId == 0)
-                {
-                    DataSet ds = a_mdb.Fill("SELECT iLineId FROM tblResTerms WHERE iItemId = @iItemId AND iItemBranchId = @iItemBranchId AND iType = @iType AND iLang = @iLang AND sValue = @sValue", aParams);
-                    if (ds != null && ds.Tables[0].Rows.Count > 0)
-                        oR.iLineId = Convert.ToInt32(ds.Tables[0].Rows[0]["iLineId"]);
-                }
-                if (oR.iLineId > 0)
-                    return a_mdb.ExecuteNonQuery("UPDATE tblResTerms SET iSort = @iSort, bActive = @bActive, iFlag_eOrderLineType = @iFlag_eOrderLineType, iFlag_eOrderType2 = @iFlag_eOrderType2, " +
-                        "iSalesSegment = @iSalesSegment, iSelfCustField_0 = @iSelfCustField_0, lstSIs = @lstSIs, sValue = @sValue, dtUpdate = getdate() WHERE iLineId = " + oR.iLineId.ToString(), aParams);
-                if (!a_mdb.ExecuteNonQuery("INSERT INTO tblResTerms (iItemId, iItemBranchId, iType, iLang, iSort, bActive, iFlag_eOrderLineType, iFlag_eOrderType2, iSalesSegment, iSelfCustField_0, lstSIs, sValue, dtUpdate) " +
-                    "VALUES (@iItemId, @iItemBranchId, @iType, @iLang, @iSort, @bActive, @iFlag_eOrderLineType, @iFlag_eOrderType2, @iSalesSegment, @iSelfCustField_0, @lstSIs, @sValue, getdate())", aParams))
-                    return false;
-                oR.iLineId = a_mdb.ExecuteIntScalar("SELECT max(iLineId) FROM tblResTerms");
-                return oR.iLineId > 0;
+                    oR.iLineId = a_mdb.ExecuteIntScalar("SELECT max(iLineId) FROM ResTerms WHERE iItemId = " + oR.iItemId.ToString() + " AND iLang = " + oR.iLang.ToString()) + 1;
+                bool bRet = a_mdb.InsUpdRow("ResTerms", 3, "iItemId,iLang,iLineId,sText,iItemBranchId,iType,iSort,bActive,iFlag_eOrderLineType,iFlag_eOrderType2,iSalesSegment,iSelfCustField_0,lstSIs,dtRepl",
+                    oR.iItemId, oR.iLang, (short)oR.iLineId, oR.sValues, oR.iItemBranchId, oR.iType, oR.iSort, oR.bActive, oR.iFlag_eOrderLineType, oR.iFlag_eOrderType2,
+                    oR.iSalesSegment, oR.iSelfCustField_0, oR.lstSIs ?? "", dt.Now());
+                if (bRet && a_Service != null)
+                    bRet = a_Service.InsUpdResTerm(oR.iItemId, oR.iLang, (short)oR.iLineId, oR.sValues) > 0;
+                return bRet;
             }
             catch (Exception ex)
             {
