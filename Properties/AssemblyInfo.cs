@@ -1,2 +1,2 @@
-// The tests reach the program's internal classes (the boards, ...) directly.
+// The tests reach the program's internal classes (the boards, the tax documents, ...) directly.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("MidaLia.Tests")]
