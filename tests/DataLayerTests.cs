@@ -74,6 +74,7 @@ namespace MidaLia.Tests
         [InlineData("SELECT count(*) FROM Params WHERE sValue = 'it''s TOP 5'", "0")]
         [InlineData("SELECT P.sParam + ': ' + sValue FROM Params P WHERE P.sParam = 'iDBVer'", "iDBVer: 30")]
         [InlineData("SELECT iItemId + 2 FROM Params WHERE sParam = 'iDBVer'", "2")]
+        [InlineData("SELECT -- the guest's room\n isnull(NULL, 4)", "4")]
         public void TSqlForms_GiveWhatSqlServerGives(string sSQL, string sExpected)
         {
             using (CTestDb db = new CTestDb())

@@ -16,7 +16,7 @@ namespace System.Data.SqlServerCe
 
         public static string ToSqlite(string sSql)
         {
-            // Set the string literals aside, so that only the SQL itself is rewritten
+            // Set the string literals and the comments aside, so that only the SQL itself is rewritten
             List<string> lstStrings = new List<string>();
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < sSql.Length; i++)
@@ -39,6 +39,15 @@ namespace System.Data.SqlServerCe
                     lstStrings.Add(NormalizeDateLiteral(sLit));
                     i = j;
                 }
+                else if ((c == '-' || c == '/') && i + 1 < sSql.Length && sSql[i + 1] == (c == '-' ? '-' : '*'))
+                {
+                    // a comment (-- to the end of the line, /* ... */) is set aside whole, apostrophes and all
+                    int j = c == '-' ? sSql.IndexOf('\n', i) : sSql.IndexOf("*/", i + 2);
+                    j = j < 0 ? sSql.Length : (c == '-' ? j : j + 2);
+                    sb.Append('\u0002').Append(lstStrings.Count).Append('\u0002');
+                    lstStrings.Add(sSql.Substring(i, j - i));
+                    i = j - 1;
+                }
                 else sb.Append(c);
             }
             string s = sb.ToString();
@@ -50,7 +59,7 @@ namespace System.Data.SqlServerCe
             s = RewriteConvert(s);
             s = RewriteStringPlus(s);
             s = RewriteTop(s);
-            return Regex.Replace(s, "\u0001(\\d+)\u0001", m => lstStrings[int.Parse(m.Groups[1].Value)]);
+            return Regex.Replace(s, "[\u0001\u0002](\\d+)[\u0001\u0002]", m => lstStrings[int.Parse(m.Groups[1].Value)]);
         }
 
         /// <summary>'2024-05-01 00:00:00' and the like are the day '2024-05-01', as the dates are kept.</summary>
