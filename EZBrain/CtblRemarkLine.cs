@@ -4,7 +4,7 @@ using EZMisc;
 
 namespace EZBrain
 {
-    /// <summary>A remark that belongs to an entity (tblRemarks: iItemId, iRefType, iRefId).</summary>
+    /// <summary>A remark that belongs to an entity (tblRemarks): to the online service where the interface has one, else to the local database.</summary>
     public class CtblRemarkLine
     {
         private CDBInterface _DB;
@@ -24,6 +24,13 @@ namespace EZBrain
             sRemark = _DB.mdb.ExecuteScaler("SELECT sRemark FROM tblRemarks WHERE iItemId = " + iItemId.ToString() +
                 " AND iRefType = " + ((short)etblTextRefType).ToString() + " AND iRefId = " + iRefId.ToString());
             return sRemark != null;
+        }
+
+        public bool InsUpd()
+        {
+            if (_DB.Service != null)
+                return _DB.Service.InsUpdTblRemark(iItemId, (short)etblTextRefType, iRefId, sRemark) > 0;
+            return _DB.mdb.InsUpdRow("tblRemarks", 3, "iItemId,iRefType,iRefId,sRemark,dtRepl", iItemId, (short)etblTextRefType, iRefId, sRemark, dt.Now());
         }
     }
 }

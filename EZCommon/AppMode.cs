@@ -1,10 +1,14 @@
 namespace EZCommon
 {
-    /// <summary>How this station works: on its own local database (Server, also named Local) or as a client of the online service (Client, WebApp/Web, Kiosk, MOBILE); Standalone and Desktop are modes of their own.</summary>
+    /// <summary>
+    /// How this station works: on its own local database (Server, also named Local; off line) or as a client of the
+    /// online service (Client; on line), WebApp/Web, Kiosk, MOBILE; Standalone and Desktop are modes of their own.
+    /// The other names are those that parts of the program give to the same modes.
+    /// </summary>
     public enum AppMode
     {
-        Server = 0, Local = 0,
-        Client = 1,
+        Server = 0, Local = 0, OffLine = 0, eClientOffLine = 0, _Main = 0,
+        Client = 1, OnLine = 1, eClientOnLine = 1,
         WebApp = 2, Web = 2,
         Kiosk = 3,
         MOBILE = 4,

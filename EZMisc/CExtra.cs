@@ -1,16 +1,19 @@
 using System;
 using System.Data;
+using EZCommon;
 using EZdb;
 
 namespace EZMisc
 {
-    /// <summary>An extra of a property's price list (ItemExtrasPriceList): a service or an item that an order or the cash register sells.</summary>
-    public class CExtra
+    /// <summary>
+    /// An extra of a property's price list (ItemExtrasPriceList): a service or an item that an order or the cash register sells.
+    /// InsUpd writes it to the online service where the interface has one, else to the local database.
+    /// </summary>
+    public class CExtra : EZCommon.BCExtra
     {
         private CDBInterface _dbi;
         public short iItemId;
         public int iExtraId;
-        public string sDesc = "";
         public string sBarcode = "";
         public short iDeptId;
         public short iSubDeptId;
@@ -20,11 +23,19 @@ namespace EZMisc
         public int iStock;
         public bool bInventory;
         public bool bActive = true;
+        public eExtraType_t eExtraType;
+        public eDebitType_t eDebitType;
+        public decimal cChildPrice;
+        public bool bCostOnly;
+        public short iActivityDefaultDuiration;
+        public bool bCPI;
+        public bool bTuristNoVat;
+        public string sBonCookOptions = "";
         public decimal cPropertyOwnerPercent;
 
-        public CExtra(CDBInterface a_dbi)
+        public CExtra(BCDBInterface a_dbi)
         {
-            _dbi = a_dbi;
+            _dbi = (CDBInterface)a_dbi;
         }
 
         public CExtra(CDBInterface a_dbi, DataRow dr)
@@ -43,6 +54,17 @@ namespace EZMisc
             bInventory = dr["bInventory"] != DBNull.Value && Convert.ToBoolean(dr["bInventory"]);
             bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
             cPropertyOwnerPercent = dr.Table.Columns.Contains("cPropertyOwnerPercent") ? CMisc.ToDecimal(dr["cPropertyOwnerPercent"]) : 0;
+        }
+
+        /// <summary>Answers the extra's number; 0 where it failed.</summary>
+        public int InsUpd()
+        {
+            if (_dbi.Service != null)
+                return _dbi.Service.InsUpdExtra(iItemId, (short)iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
+                    iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions);
+            return _dbi.mdb.InsUpdRow("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions,dtRepl",
+                iItemId, iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
+                iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions, dt.Now()) ? iExtraId : 0;
         }
     }
 }

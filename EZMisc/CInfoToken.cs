@@ -42,10 +42,22 @@ namespace EZMisc
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
 
-        /// <summary>The station's own property (iItemId) of lstItems.</summary>
+        // the online service: the program's version
+        public int iVer;
+
+        public void AddItem(CItem Item)
+        {
+            if (GetItem(Item.iItemId) == null)
+                lstItems.Add(Item);
+        }
+
+        // the slip printers (the cash register)
+        public BCPrintSettings PrintSettings;
+
+        /// <summary>The station's own property (iItemId) of lstItems; a bare one where the list lacks it.</summary>
         public CItem Item
         {
-            get { return GetItem(iItemId); }
+            get { return GetItem(iItemId) ?? new CItem { iItemId = iItemId, iParentItemId = iParentItemId, iInvoiceItemId = iInvoiceItemId }; }
         }
 
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>

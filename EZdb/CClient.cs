@@ -5,11 +5,9 @@ using EZCommon;
 namespace EZdb
 {
     /// <summary>A client (a line of Clients, kept under the parent property).</summary>
-    public class CClient
+    public class CClient : BCClient
     {
         private CMdb _mdb;
-        public short iItemId;
-        public int iClientId;
         public string sFullName = "", sTitle = "", sID = "", sTel1 = "", sTel2 = "", sFax = "", sEmailAdd = "";
         public string sAddress = "", sAddress2 = "", sZipCode = "", sCarPlateNo = "", sRemark = "", sRemark2 = "", sHashClientId = "";
         public short iLang, iCountryId;
