@@ -38,5 +38,11 @@ namespace EZResMgr
                 return false;
             }
         }
+
+        /// <summary>The name that the property gives its cash register number iCashRegistrNo (Params sCashRegistrName_n); "" where it gives none.</summary>
+        public static string sCashRegistrName(EZCommon.CItem Item, CMdb _mdb, short iCashRegistrNo)
+        {
+            return _mdb.GetParam(Item.iItemId, "sCashRegistrName_" + iCashRegistrNo.ToString()) ?? "";
+        }
     }
 }

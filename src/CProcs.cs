@@ -1447,7 +1447,7 @@ namespace MidaLia
 
                     if (iCashRegistrNo > 0)
                     {
-                        String sCashRegistrName = CMisc.sCashRegistrName(_Token.Item, _mdb, Convert.ToInt16(iCashRegistrNo));
+                        String sCashRegistrName = EZResMgr.CMisc.sCashRegistrName(_Token.Item, _mdb, Convert.ToInt16(iCashRegistrNo));
 
                         sTmp = _mdb.Translate("cashregister", _Token.eLang) + " " + _mdb.Translate("No.", _Token.eLang);
                         sTmp = (bReverseHeb ? sTmp : CStr.ReverseHeb(sTmp));
@@ -1742,7 +1742,7 @@ namespace MidaLia
 
                     if (iCashRegistrNo > 0)
                     {
-                        String sCashRegistrName = CMisc.sCashRegistrName(_Token.Item, _mdb, Convert.ToInt16(iCashRegistrNo));
+                        String sCashRegistrName = EZResMgr.CMisc.sCashRegistrName(_Token.Item, _mdb, Convert.ToInt16(iCashRegistrNo));
 
                         sTmp = _mdb.Translate("cashregister", _Token.eLang) + " " + _mdb.Translate("No.", _Token.eLang) + " " + sCashRegistrName;
                         sTmp = (bReverseHeb ? sTmp : CStr.ReverseHeb(sTmp));

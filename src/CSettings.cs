@@ -224,7 +224,7 @@ namespace MidaLia
                                         sLog += "\nelse";
                                         try
                                         {
-                                            if (CMisc.GetDriveType("D:") != Convert.ToInt32(CMisc.eDriveType_t.DRIVE_FIXED))
+                                            if (EZMisc.CMisc.GetDriveType("D:") != Convert.ToInt32(EZMisc.CMisc.eDriveType_t.DRIVE_FIXED))
                                             {
                                                 sLog += "\n!bDIsRegularDrive";
                                                 Token.sDataDir = "C:\\MidaLia\\";
@@ -1358,7 +1358,7 @@ namespace MidaLia
                 return (System.Convert.ToDateTime(sTmp));
             }
             catch
-            { return (CMisc.dt20000101()); }
+            { return (EZMisc.CMisc.dt20000101()); }
             finally
             {
                 if (r != null)

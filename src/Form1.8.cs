@@ -705,7 +705,7 @@ namespace MidaLia
 		private void Init_tblResLines_Paid()
 		{
 			if (_Settings.Token.eAppMode == AppMode.REPL)
-				CMisc.Refresh_Paid_Mark(_Token, _mdb, null);
+				MyClasses.CMisc.Refresh_Paid_Mark(_Token, _mdb, null);
 
 			_mdb.SetParam("Need_Drop_tblResLines_Paid", false.ToString());
 		}

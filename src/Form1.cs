@@ -40,7 +40,7 @@ namespace MidaLia
 
         string sPrevSId = "";
 
-        private DateTime _dtClock = CMisc.dt20000101();
+        private DateTime _dtClock = EZMisc.CMisc.dt20000101();
 
         #endregion
 

@@ -509,7 +509,7 @@ namespace MidaLia.MyClasses
                 l.iItemId = _iItemId;
                 for (DateTime dt = _dtStart; dt < _dtEnd; dt = dt.AddDays(1))
                 {
-                    l.iRefId = CMisc.ToInt32(dt);
+                    l.iRefId = EZMisc.CMisc.ToInt32(dt);
                     l.LoadFromDB();
 
                     if (l.sRemark != null)
