@@ -48,5 +48,29 @@ namespace EZResMgr
                 Client = new CClient(((CDBInterface)DBInterface).mdb);
             return Client.Fill(DBInterface, iItemId, iClientId);
         }
+
+        /// <summary>The order as the online service takes it: its header, its lines and extras, and what is to be cancelled.</summary>
+        public static wsZimClientReservation Copy(COnLineEditReservation Res, bool bQuotation, FormMode_t eFormMode, bool bFillActivities, bool bMonthlyPayments)
+        {
+            wsZimClientReservation wsRes = new wsZimClientReservation();
+            wsRes.Header.iItemId = Res.iItemId;
+            wsRes.Header.iOrderId = Res.iOrderId;
+            wsRes.Header.iLineType = (short)Res.eLineType;
+            wsRes.Header.iClientId = Res.iClientId;
+            wsRes.Header.iPriceLevel = Res.iPriceLevel;
+            wsRes.Header.dtStart = Res.dtStart;
+            wsRes.Header.cPrice = Res.cPrice;
+            wsRes.lstLines.AddRange(Res.lstSubItems);
+            wsRes.lstAdds.AddRange(Res.lstAdds);
+            foreach (CSubItem sub in Res.lstSubItems)
+                wsRes.lstAdds.AddRange(sub.lstAdds);
+            if (Res.lstLinesToDelete != null)
+                foreach (CSubItem sub in Res.lstLinesToDelete)
+                    wsRes.lstLinesToDelete.Add(sub.iLineId);
+            if (Res.lstExtrasToDelete != null)
+                foreach (CAdd add in Res.lstExtrasToDelete)
+                    wsRes.lstExtrasToDelete.Add(add.iLineId);
+            return wsRes;
+        }
     }
 }

@@ -16,6 +16,14 @@ namespace EZdb
         public bool bActive = true, bBlackList, bNoNewsLetter, bNoVat, bVIP;
         public DateTime dtBirth, dtBirth2, dtMarriage, dtNoNewsLetter;
 
+        /// <summary>Whether every detail is to be sent (TurnOnSetFlags), not only those set since the client was read.</summary>
+        public bool bAllSet;
+
+        public void TurnOnSetFlags()
+        {
+            bAllSet = true;
+        }
+
         public CClient(CMdb a_mdb)
         {
             _mdb = a_mdb;

@@ -21,6 +21,14 @@ namespace EZdb
             return Repl.bStatus;
         }
 
+        /// <summary>One table, the rows changed since dtStart of order iPKEntity (all orders where it is 0).</summary>
+        public static bool ReplOneTbl_OnDiferentThread_WithRowCount_WithPKEntity(CInfoToken Token, string sTblName, DateTime dtStart, int iRowCount, int iPKEntity)
+        {
+            CReplicator Repl = new CReplicator(Token);
+            Run(() => Repl.ReplOneTbl(sTblName, dtStart, iPKEntity));
+            return Repl.bStatus;
+        }
+
         public static bool ReplSysTblsOnDiferentThread(CInfoToken Token)
         {
             CReplicator Repl = new CReplicator(Token);

@@ -17,6 +17,7 @@ namespace EZdb
     {
         private CInfoToken _Token;
         private Form _Frm;
+        private int _iOrderId;
 
         /// <summary>Whether the last replication succeeded.</summary>
         public bool bStatus;
@@ -98,12 +99,14 @@ namespace EZdb
             }
         }
 
-        /// <summary>One table, the rows changed since dtStart.</summary>
-        public void ReplOneTbl(string sTblName, DateTime dtStart)
+        /// <summary>One table, the rows changed since dtStart (of order iOrderId alone where it is given).</summary>
+        public void ReplOneTbl(string sTblName, DateTime dtStart, int iOrderId = 0)
         {
+            _iOrderId = iOrderId;
             Run(_aTables, sTblName, dtStart, false);
             if (!bStatus && Keys(_aSysTables, sTblName) != null)
                 Run(_aSysTables, sTblName, dtStart, false);
+            _iOrderId = 0;
         }
 
         /// <summary>The system tables, the rows changed since dtLastSysTblsRepl.</summary>
@@ -173,6 +176,8 @@ namespace EZdb
             string sCols = string.Join(",", lstCols.ToArray());
             foreach (DataRow dr in tbl.Rows)
             {
+                if (_iOrderId > 0 && tbl.Columns.Contains("iOrderId") && Convert.ToInt32(dr["iOrderId"]) != _iOrderId)
+                    continue;
                 object[] aValues = new object[lstCols.Count];
                 for (int i = 0; i < aValues.Length; i++)
                     aValues[i] = dr[lstCols[i]];

@@ -6,6 +6,7 @@ using System.Collections;
 using EZMisc;
 using EZCommon;
 using EZResMgr;
+using EZdb;
 
 namespace MidaLia
 {

@@ -443,6 +443,41 @@ namespace EZdb
                 iQty_Adult, cUnitPrice_Adult, iQty_Child, cUnitPrice_Child, iDebitType, iCurrency, dtValue, sRemark, iUpdateBy, bCoupon, iCouponId, sCouponNo, iCouponInvoiceId);
         }
 
+        /// <summary>
+        /// Stores an order with its lines and extras: an order, line or extra without a number gets the next of its
+        /// property; the lines and extras to delete are cancelled (iLineStatus 0). Answers the order's number.
+        /// </summary>
+        public wsInsUpdRes_response InsUpdRes_NewWay(wsZimClientReservation wsRes, bool bQuotation, bool bFillActivities, bool bMonthlyPayments)
+        {
+            wsInsUpdRes_response Response = new wsInsUpdRes_response();
+            wsZimClientReservation.CHeader H = wsRes.Header;
+            lock (_oLock)
+            {
+                int iOrderId = H.iOrderId > 0 ? H.iOrderId : Max("Orders", "iOrderId", H.iItemId) + 1;
+                Put("Orders", 3, "iItemId,iOrderId,iLineType,iClientId,iPriceLevel,dtStart,cPrice,iStatus", H.iItemId, iOrderId, H.iLineType, H.iClientId, H.iPriceLevel, H.dtStart, H.cPrice, (short)1);
+                foreach (CSubItem sub in wsRes.lstLines)
+                {
+                    int iLineId = sub.iLineId > 0 ? sub.iLineId : Max("Reservations", "iLineId", H.iItemId) + 1;
+                    Put("Reservations", 2, "iItemId,iLineId,iOrderId,iLineType,iSubItemId,iRoomId,dtStart,dtEnd,iAdults,iChilds,cPrice,iClientId,sRemark,iStatus,iLineStatus",
+                        H.iItemId, iLineId, iOrderId, H.iLineType, sub.iSubItemId, sub.iRoomId, sub.dtStart, sub.dtEnd, sub.iAdults, sub.iChilds, sub.cPrice, sub.iClientId, sub.sRemark, (short)1, (short)1);
+                    foreach (CAdd add in sub.lstAdds)
+                        add.iReservationLineId = iLineId;
+                }
+                foreach (CAdd add in wsRes.lstAdds)
+                {
+                    int iLineId = add.iLineId > 0 ? add.iLineId : Max("Adds", "iLineId", H.iItemId) + 1;
+                    Put("Adds", 2, "iItemId,iLineId,iOrderId,iLineType,iReservationLineId,iExtraId,iQty,cPrice,iLineStatus,sRemark",
+                        H.iItemId, iLineId, iOrderId, H.iLineType, add.iReservationLineId, add.iExtraId, add.iQty, add.cPrice, add.iLineStatus, add.sRemark);
+                }
+                foreach (int iLineId in wsRes.lstLinesToDelete)
+                    Put("Reservations", 2, "iItemId,iLineId,iLineStatus", H.iItemId, iLineId, (short)0);
+                foreach (int iLineId in wsRes.lstExtrasToDelete)
+                    Put("Adds", 2, "iItemId,iLineId,iLineStatus", H.iItemId, iLineId, (short)0);
+                Response.iOrderId = iOrderId;
+            }
+            return Response;
+        }
+
         public int InsUpd_AddsLinesLines(short iItemId, int iAddsLineId, short iLineType, short iLineId, int iValue, string sValue, int iInvoiceId)
         {
             return Put("AddsLinesLines", 4, "iItemId,iAddsLineId,iLineType,iLineId,iValue,sValue,iInvoiceId", iItemId, iAddsLineId, iLineType, iLineId, iValue, sValue, iInvoiceId);
