@@ -104,6 +104,7 @@ CREATE TABLE tblRemarks (iItemId smallint, iRefType smallint, iRefId int, sRemar
 CREATE TABLE OrderCreditCards (iItemId smallint, iOrderId int, iLineType smallint, sCCard nvarchar(200));
 
 -- 7: online service
+CREATE TABLE CleaningsLines (iItemId smallint, iLineId int, iRefType smallint DEFAULT 0, bManualSched bit DEFAULT 0, iRoomId smallint, iRefLineId int, dtDate datetime, iCleanId smallint, iServiceWorker int DEFAULT 0, iLineStatus smallint DEFAULT 0, dtRepl datetime);
 CREATE TABLE IntegrityCheck (iItemId smallint, iType smallint, dtDate datetime, cLocal money, cServer money);
 CREATE TABLE AddsLinesLines (iItemId smallint, iAddsLineId int, iLineType smallint, iLineId smallint, iValue int DEFAULT 0, sValue nvarchar(200), iInvoiceId int);
 ALTER TABLE ServiceWorkers ADD COLUMN sEMailAdd nvarchar(100);
@@ -127,6 +128,7 @@ ALTER TABLE ItemExtrasPriceList ADD COLUMN dtRepl datetime;
 ALTER TABLE SubItems ADD COLUMN sBarcode nvarchar(50);
 ALTER TABLE tblSIRoomsNames ADD COLUMN sBarcode nvarchar(50);
 ALTER TABLE Items ADD COLUMN iInvoiceItemId smallint;
+ALTER TABLE tmpLineKeys ADD COLUMN iClientId int;
 ALTER TABLE Clients ADD COLUMN bForceOffLine bit DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN bForceOffLine bit DEFAULT 0;
 ALTER TABLE Reservations ADD COLUMN bForceOffLine bit DEFAULT 0;

@@ -134,6 +134,24 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void BackOnline_SendsTheClientsOfTheExtrasChangedWhileOffLine_AndAnotherStationGetsThem()
+        {
+            using (CTestDb dbA = Station(76))
+            using (CTestDb dbB = Station(76))
+            {
+                DateTime dtForceOffLine = DateTime.Now.AddHours(-1);
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                dbA.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName, dtCreated) VALUES (76, 8, 'Noa Cohen', '" + dtForceOffLine.AddDays(-3).ToString("yyyy-MM-dd") + "')");
+                dbA.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, dtUpdate) VALUES (76, 20, 8, '" + _dtToday.ToString("yyyy-MM-dd") + "', '" + dtForceOffLine.AddDays(-3).ToString("yyyy-MM-dd") + "')");
+                dbA.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty, cPrice, iLineStatus, dtUpdate) VALUES (76, 20, 3, 1, 40, 1, '" + sNow + "')");
+
+                Assert.True(new CBackOnline(dbA.Token, dbA.mdb, new CWebService(dbA.Token)).Action(dtForceOffLine));
+                Assert.True(CDoRepl.ReplOneTbl_OnDiferentThread(dbB.Token, "Clients", _dtToday.AddDays(-1)));
+                Assert.Equal("Noa Cohen", dbB.mdb.ExecuteScaler("SELECT sFullName FROM Clients WHERE iItemId = 76 AND iClientId = 8"));
+            }
+        }
+
+        [Fact]
         public void TheService_RefusesSignInAndEveryLicenceRequest()
         {
             using (CTestDb db = Station(75))
