@@ -152,6 +152,35 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ReplByLocal2_SendsAnOrderMadeOffLine_AndTheStationTakesTheServicesNumbers()
+        {
+            using (CTestDb db = Station(77))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName, bForceOffLine, dtRepl) VALUES (77, 5, 'Dana Levi', 1, '" + sNow + "')");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice, bForceOffLine, dtRepl) VALUES (77, 12, 5, '" + _dtToday.ToString("yyyy-MM-dd") + "', 600, 1, '" + sNow + "')");
+                db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, cPrice, iLineStatus, iClientId, sRemark, bForceOffLine, dtRepl) VALUES (77, 30, 12, 2, 4, '"
+                    + _dtToday.ToString("yyyy-MM-dd") + "', '" + _dtToday.AddDays(2).ToString("yyyy-MM-dd") + "', 2, 600, 1, 5, 'sea view', 1, '" + sNow + "')");
+
+                CReplByLocal2 oRepl = new CReplByLocal2(db.Token, db.mdb, DateTime.Now.AddHours(-1));
+                Assert.True(oRepl.ReplByLocal_Create_Upd_Orders());
+                Assert.Equal(AppMode.OnLine, db.Token.eAppMode);
+
+                // the next replication brings the order as the service numbered it; the station's own numbers are gone
+                Assert.True(CDoRepl.ReplOnDiferentThread(db.Token));
+                Assert.Equal("1", db.mdb.ExecuteScaler("SELECT iClientId FROM Clients WHERE iItemId = 77 AND sFullName = 'Dana Levi'"));
+                DataTable tblOrders = db.mdb.ds("SELECT * FROM Orders WHERE iItemId = 77").Tables[0];
+                Assert.Equal(1, tblOrders.Rows.Count);
+                Assert.Equal(1, tblOrders.Rows[0]["iOrderId"]);
+                Assert.Equal(1, tblOrders.Rows[0]["iClientId"]);
+                DataTable tblLines = db.mdb.ds("SELECT * FROM Reservations WHERE iItemId = 77").Tables[0];
+                Assert.Equal(1, tblLines.Rows.Count);
+                Assert.Equal(1, tblLines.Rows[0]["iOrderId"]);
+                Assert.Equal("1030;sea view", tblLines.Rows[0]["sRemark"]);
+            }
+        }
+
+        [Fact]
         public void TheService_RefusesSignInAndEveryLicenceRequest()
         {
             using (CTestDb db = Station(75))
