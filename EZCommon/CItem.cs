@@ -12,9 +12,9 @@ namespace EZCommon
         public short iInvoiceItemId;
         public short iCallCntrItemId;
         public short iMailItemId;
+        public bool bSlave;
         public bool bForeignItem;
         public bool bHeadOffice;
-        public bool bSlave;
         public string sName = "";
 
         /// <summary>The number that the property's SMS show as the sender (Items.sSMSCallBack); "" where none is set.</summary>

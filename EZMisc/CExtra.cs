@@ -9,12 +9,11 @@ namespace EZMisc
     /// An extra of a property's price list (ItemExtrasPriceList): a service or an item that an order or the cash register sells.
     /// InsUpd writes it to the online service where the interface has one, else to the local database.
     /// </summary>
-    public class CExtra
+    public class CExtra : EZCommon.BCExtra
     {
         private CDBInterface _dbi;
         public short iItemId;
         public int iExtraId;
-        public string sDesc = "";
         public string sBarcode = "";
         public short iDeptId;
         public short iSubDeptId;

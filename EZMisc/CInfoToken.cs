@@ -32,6 +32,7 @@ namespace EZMisc
         public CGeneralEvent GeneralEvent = new CGeneralEvent();
         public short iItemBranchId;
         public short iRealParentItemId;
+        public short iInvoiceItemId;
         public EZdb.CCashRipo CashRipo;
 
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
@@ -41,9 +42,8 @@ namespace EZMisc
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
 
-        // the online service: the program's version, the invoices' property
+        // the online service: the program's version
         public int iVer;
-        public short iInvoiceItemId;
 
         public void AddItem(CItem Item)
         {
@@ -51,10 +51,13 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
-        /// <summary>The station's own property (iItemId) of lstItems.</summary>
+        // the slip printers (the cash register)
+        public BCPrintSettings PrintSettings;
+
+        /// <summary>The station's own property (iItemId) of lstItems; a bare one where the list lacks it.</summary>
         public CItem Item
         {
-            get { return GetItem(iItemId); }
+            get { return GetItem(iItemId) ?? new CItem { iItemId = iItemId, iParentItemId = iParentItemId, iInvoiceItemId = iInvoiceItemId }; }
         }
 
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
@@ -76,6 +79,11 @@ namespace EZMisc
         public string GetCurrencyShortDesc(short iCurrencyId)
         {
             return CurrencyField(iCurrencyId, "sShortDesc");
+        }
+
+        public string sCurrencySymbol
+        {
+            get { return GetCurrencySymbol(iCountryCurrency); }
         }
 
         public string GetCurrencySymbol(short iCurrencyId)

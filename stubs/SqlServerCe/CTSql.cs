@@ -16,7 +16,7 @@ namespace System.Data.SqlServerCe
 
         public static string ToSqlite(string sSql)
         {
-            // Set the string literals aside, so that only the SQL itself is rewritten
+            // Set the string literals and the comments aside, so that only the SQL itself is rewritten
             List<string> lstStrings = new List<string>();
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < sSql.Length; i++)
@@ -39,6 +39,15 @@ namespace System.Data.SqlServerCe
                     lstStrings.Add(NormalizeDateLiteral(sLit));
                     i = j;
                 }
+                else if ((c == '-' || c == '/') && i + 1 < sSql.Length && sSql[i + 1] == (c == '-' ? '-' : '*'))
+                {
+                    // a comment (-- to the end of the line, /* ... */) is set aside whole, apostrophes and all
+                    int j = c == '-' ? sSql.IndexOf('\n', i) : sSql.IndexOf("*/", i + 2);
+                    j = j < 0 ? sSql.Length : (c == '-' ? j : j + 2);
+                    sb.Append('\u0002').Append(lstStrings.Count).Append('\u0002');
+                    lstStrings.Add(sSql.Substring(i, j - i));
+                    i = j - 1;
+                }
                 else sb.Append(c);
             }
             string s = sb.ToString();
@@ -48,8 +57,9 @@ namespace System.Data.SqlServerCe
             s = Regex.Replace(s, @"\b(datediff|dateadd)\s*\(\s*(\w+)\s*,", "$1('$2',", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = RewriteConvert(s);
+            s = RewriteStringPlus(s);
             s = RewriteTop(s);
-            return Regex.Replace(s, "\u0001(\\d+)\u0001", m => lstStrings[int.Parse(m.Groups[1].Value)]);
+            return Regex.Replace(s, "[\u0001\u0002](\\d+)[\u0001\u0002]", m => lstStrings[int.Parse(m.Groups[1].Value)]);
         }
 
         /// <summary>'2024-05-01 00:00:00' and the like are the day '2024-05-01', as the dates are kept.</summary>
@@ -88,6 +98,23 @@ namespace System.Data.SqlServerCe
                 else sNew = "CAST(" + lstArgs[1] + " AS TEXT)";
                 s = s.Substring(0, m.Index) + sNew + s.Substring(iEnd + 1);
             }
+            return s;
+        }
+
+        /// <summary>
+        /// T-SQL joins strings with +, SQLite with ||: a + beside a string literal or a text column (named s..., as the
+        /// program names them) joins strings.
+        /// </summary>
+        private static string RewriteStringPlus(string s)
+        {
+            const string sText = @"(?:\u0001\d+\u0001|\b(?:\w+\.)?s[A-Z]\w*\b(?!\s*\())";
+            string sPrev;
+            do
+            {
+                sPrev = s;
+                s = Regex.Replace(s, "(" + sText + @")\s*\+", "$1 ||");
+                s = Regex.Replace(s, @"\+(\s*" + sText + ")", "||$1");
+            } while (s != sPrev);
             return s;
         }
 
