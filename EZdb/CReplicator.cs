@@ -33,7 +33,7 @@ namespace EZdb
             { "ActivitiesJoinExtras", "iActivityItemId,iActivityId,iExtraItemId,iExtraId" }, { "ActvTreatTypes", "iItemId,iTreatId" },
             { "ServiceWorkers", "iItemId,iWorkerId" }, { "InvoiceHeader", "iItemId,iInvoiceInternalKey" },
             { "InvoiceLines", "iItemId,iInvoiceInternalKey,iIndex" }, { "InvoiceTender", "iItemId,iInvoiceInternalKey,iIndex" },
-            { "InvoiceJoin", "iItemId,iLineId" } };
+            { "InvoiceJoin", "iItemId,iLineId" }, { "MemberEntriesLog", "iItemId,iPK" } };
         // the system tables, the same for every station
         private static readonly string[,] _aSysTables = { { "Msgs", "iMsgId,iLang" }, { "Dictionary", "sKey,iLang" } };
 

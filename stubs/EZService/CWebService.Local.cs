@@ -1,5 +1,5 @@
 // Stand-in for the maker's online service (see CWebService.cs): the calls of the local database procedures (CLocalMdb),
-// which keep what they are sent in the stand-in's own store, in memory.
+// which keep what they are sent in the stand-in's own store (CWebService.cs), from which the stations replicate it.
 using System;
 using System.Collections.Generic;
 using EZMisc;
@@ -8,52 +8,14 @@ namespace EZdb
 {
     public partial class CWebService
     {
-        private static readonly object _oStoreLock = new object();
-        private static Dictionary<string, int> _lstLastKeys = new Dictionary<string, int>();
-
-        /// <summary>The member entries that the stations logged: iItemId, iPK, iAddsLineId, dtDate, bActive.</summary>
-        public static readonly List<object[]> lstMemberEntries = new List<object[]>();
-
-        /// <summary>The next key of a table of a property, as the service hands it out.</summary>
-        private static int NextKey(string sTable, short iItemId)
-        {
-            lock (_oStoreLock)
-            {
-                string sKey = sTable + "_" + iItemId.ToString();
-                int iKey;
-                _lstLastKeys.TryGetValue(sKey, out iKey);
-                _lstLastKeys[sKey] = ++iKey;
-                return iKey;
-            }
-        }
-
-        /// <summary>Logs a member's entry (bExit false: a new entry, whose key it returns) or cancels entry iPK (bExit true: returns iPK).</summary>
+        /// <summary>Logs a member's entry (bExit false: a new entry, whose key it returns) or closes entry iPK (bExit true: returns iPK).</summary>
         public int InsMemberEntriesLog(short iItemId, int iPK, int iAddsLineId, DateTime dtDate, bool bExit)
         {
-            lock (_oStoreLock)
+            lock (_oLock)
             {
                 if (!bExit)
-                    iPK = NextKey("MemberEntriesLog", iItemId);
-                lstMemberEntries.Add(new object[] { iItemId, iPK, iAddsLineId, dtDate, !bExit });
-                return iPK;
-            }
-        }
-    
-        /// <summary>The rows that the stations sent, by table: each an array of the call's values.</summary>
-        public static readonly Dictionary<string, List<object[]>> lstRows = new Dictionary<string, List<object[]>>();
-
-        private static int Store(string sTable, short iItemId, int iKey, params object[] aValues)
-        {
-            lock (_oStoreLock)
-            {
-                if (iKey <= 0)
-                    iKey = NextKey(sTable, iItemId);
-                if (!lstRows.ContainsKey(sTable))
-                    lstRows[sTable] = new List<object[]>();
-                List<object> lst = new List<object> { iItemId, iKey };
-                lst.AddRange(aValues);
-                lstRows[sTable].Add(lst.ToArray());
-                return iKey;
+                    return Put("MemberEntriesLog", 2, "iItemId,iPK,iAddsLineId,dtEntry,bActive", iItemId, Max("MemberEntriesLog", "iPK", iItemId) + 1, iAddsLineId, dtDate, true);
+                return Put("MemberEntriesLog", 2, "iItemId,iPK,bActive", iItemId, iPK, false);
             }
         }
 
@@ -69,6 +31,5 @@ namespace EZdb
                 InsUpdClientDetails(iItemId, oClient);
             return true;
         }
-
     }
 }
