@@ -113,6 +113,13 @@ CREATE TABLE IntegrityCheck (iItemId smallint, iType smallint, dtDate datetime, 
 CREATE TABLE AddsLinesLines (iItemId smallint, iAddsLineId int, iLineType smallint, iLineId smallint, iValue int DEFAULT 0, sValue nvarchar(200), iInvoiceId int);
 CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText ntext, dtRepl datetime);
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
+CREATE TABLE CleaningsLines (iItemId smallint, iLineId int, iRefType smallint DEFAULT 0, bManualSched bit DEFAULT 0, iRoomId smallint, iRefLineId int, dtDate datetime, iCleanId smallint, iServiceWorker int DEFAULT 0, iLineStatus smallint DEFAULT 0, dtRepl datetime);
+ALTER TABLE tmpLineKeys ADD COLUMN iClientId int;
+ALTER TABLE Clients ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE Reservations ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE Adds ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE InvoiceHeader ADD COLUMN bForceOffLine bit DEFAULT 0;
 
 -- 8: import, cash register, tax documents, coupons
 ALTER TABLE ResTerms ADD COLUMN iItemBranchId smallint DEFAULT 0;
