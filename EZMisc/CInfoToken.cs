@@ -45,6 +45,13 @@ namespace EZMisc
         // the online service: the program's version
         public int iVer;
 
+        // the mails: the pictures' folder (beside the program); the property whose mail settings (Params) the station sends with
+        public string sImagesDir = AppDomain.CurrentDomain.BaseDirectory + "Images\\";
+        public short iMailItemId
+        {
+            get { CItem oItem = GetItem(iItemId); return oItem != null && oItem.iMailItemId > 0 ? oItem.iMailItemId : iItemId; }
+        }
+
         public void AddItem(CItem Item)
         {
             if (GetItem(Item.iItemId) == null)

@@ -66,11 +66,11 @@ namespace EZdb
         #endregion
     
         #region Clients and orders
-        /// <summary>The active clients of the parent property whose name, phone, ID or e-mail holds sLikeExpr (iClientId, sFullName, sTel1), by name.</summary>
+        /// <summary>The active clients of the parent property whose name, phone, ID or e-mail holds sLikeExpr (iItemId, iClientId, sFullName, sTel1), by name.</summary>
         public DataSet dsClientList(short iParentItemId, string sLikeExpr)
         {
             string sLike = "'%" + (sLikeExpr ?? "").Trim().Replace("'", "''").Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]") + "%'";
-            return ds("SELECT iClientId, sFullName, sTel1 FROM Clients WHERE iItemId = " + iParentItemId.ToString() + " AND isnull(bActive, 1) = 1 AND " +
+            return ds("SELECT iItemId, iClientId, sFullName, sTel1 FROM Clients WHERE iItemId = " + iParentItemId.ToString() + " AND isnull(bActive, 1) = 1 AND " +
                 "(sFullName LIKE " + sLike + " OR sTel1 LIKE " + sLike + " OR sTel2 LIKE " + sLike + " OR sID LIKE " + sLike + " OR sEmailAdd LIKE " + sLike + ") ORDER BY sFullName");
         }
 
@@ -418,7 +418,7 @@ namespace EZdb
 
         #region Mailing queue, screens, station
         /// <summary>Takes the next mails of the property out of the queue (tmpMailingList): those of the first kind still waiting, at most 50
-        /// (sEmailAdd, sFullName, iEmailType, iLang, iEntityId); null where none waits.</summary>
+        /// (iItemId, iId, sEmailAdd, sFullName, iEmailType, iLang, iEntityId); null where none waits.</summary>
         public DataSet GetNextEmailDetailsBulk(short iItemId)
         {
             int iEmailType = ExecuteIntScalar("SELECT isnull(min(iEmailType), -1) FROM tmpMailingList WHERE iItemId = " + iItemId.ToString() + " AND isnull(bSend, 0) = 0");
@@ -426,7 +426,7 @@ namespace EZdb
                 return null;
             string sWhere = "iItemId = " + iItemId.ToString() + " AND iEmailType = " + iEmailType.ToString() + " AND isnull(bSend, 0) = 0 AND iLineId IN " +
                 "(SELECT TOP 50 iLineId FROM tmpMailingList WHERE iItemId = " + iItemId.ToString() + " AND iEmailType = " + iEmailType.ToString() + " AND isnull(bSend, 0) = 0 ORDER BY iLineId)";
-            DataSet dsMails = ds("SELECT iLineId, sEmailAdd, sFullName, iEmailType, isnull(iLang, 0) AS iLang, iId AS iEntityId FROM tmpMailingList WHERE " + sWhere);
+            DataSet dsMails = ds("SELECT iLineId, iItemId, iId, sEmailAdd, sFullName, iEmailType, isnull(iLang, 0) AS iLang, iId AS iEntityId FROM tmpMailingList WHERE " + sWhere);
             if (dsMails != null)
                 ExecuteSQL("UPDATE tmpMailingList SET bSend = 1 WHERE " + sWhere);
             return dsMails;

@@ -113,3 +113,13 @@ CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
 
 -- 8: import, cash register, tax documents, coupons
+
+-- 12: clients, CRM, greetings, mail
+ALTER TABLE Clients ADD COLUMN dtBirthMail datetime;
+ALTER TABLE Clients ADD COLUMN dtMarriageMail datetime;
+ALTER TABLE Clients ADD COLUMN dtHolidayMail datetime;
+ALTER TABLE Clients ADD COLUMN bFreeTextMail bit DEFAULT 0;
+ALTER TABLE Clients ADD COLUMN dtLast_FreeTextMail datetime;
+ALTER TABLE Clients ADD COLUMN CalcDtLastOrder datetime;
+ALTER TABLE Orders ADD COLUMN bWelcomeMail bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN bByeByeMail bit DEFAULT 0;
