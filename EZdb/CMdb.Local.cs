@@ -418,7 +418,7 @@ namespace EZdb
 
         #region Mailing queue, screens, station
         /// <summary>Takes the next mails of the property out of the queue (tmpMailingList): those of the first kind still waiting, at most 50
-        /// (iItemId, iId, sEmailAdd, sFullName, iEmailType, iLang, iEntityId); null where none waits.</summary>
+        /// (iItemId, iId, sEmailAdd, sFullName, iEmailType, iLang, and iEntityId: the room type of a welcome, the agent of a goodbye); null where none waits.</summary>
         public DataSet GetNextEmailDetailsBulk(short iItemId)
         {
             int iEmailType = ExecuteIntScalar("SELECT isnull(min(iEmailType), -1) FROM tmpMailingList WHERE iItemId = " + iItemId.ToString() + " AND isnull(bSend, 0) = 0");
@@ -426,7 +426,8 @@ namespace EZdb
                 return null;
             string sWhere = "iItemId = " + iItemId.ToString() + " AND iEmailType = " + iEmailType.ToString() + " AND isnull(bSend, 0) = 0 AND iLineId IN " +
                 "(SELECT TOP 50 iLineId FROM tmpMailingList WHERE iItemId = " + iItemId.ToString() + " AND iEmailType = " + iEmailType.ToString() + " AND isnull(bSend, 0) = 0 ORDER BY iLineId)";
-            DataSet dsMails = ds("SELECT iLineId, iItemId, iId, sEmailAdd, sFullName, iEmailType, isnull(iLang, 0) AS iLang, iId AS iEntityId FROM tmpMailingList WHERE " + sWhere);
+            DataSet dsMails = ds("SELECT iLineId, iItemId, iId, sEmailAdd, sFullName, iEmailType, isnull(iLang, 0) AS iLang, " +
+                "CASE iEmailType WHEN 0 THEN isnull(iSubItemId, 0) WHEN 1 THEN isnull(iAgentId, 0) ELSE iId END AS iEntityId FROM tmpMailingList WHERE " + sWhere);
             if (dsMails != null)
                 ExecuteSQL("UPDATE tmpMailingList SET bSend = 1 WHERE " + sWhere);
             return dsMails;
