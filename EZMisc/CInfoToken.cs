@@ -58,10 +58,13 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
-        /// <summary>The station's own property (iItemId) of lstItems.</summary>
+        // the slip printers (the cash register)
+        public BCPrintSettings PrintSettings;
+
+        /// <summary>The station's own property (iItemId) of lstItems; a bare one where the list lacks it.</summary>
         public CItem Item
         {
-            get { return GetItem(iItemId); }
+            get { return GetItem(iItemId) ?? new CItem { iItemId = iItemId, iParentItemId = iParentItemId, iInvoiceItemId = iInvoiceItemId }; }
         }
 
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
