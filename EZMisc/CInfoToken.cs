@@ -46,7 +46,7 @@ namespace EZMisc
         public int iVer;
 
         // the mails: the pictures' folder (beside the program); the property whose mail settings (Params) the station sends with
-        public string sImagesDir = AppDomain.CurrentDomain.BaseDirectory + "Images\\";
+        public string sImagesDir = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images") + System.IO.Path.DirectorySeparatorChar;
         public short iMailItemId
         {
             get { CItem oItem = GetItem(iItemId); return oItem != null && oItem.iMailItemId > 0 ? oItem.iMailItemId : iItemId; }
