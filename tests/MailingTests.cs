@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MidaLia.Tests
 {
-    /// <summary>The sending of greetings: the SMS through the maker's service (its stand-in keeps them), the queue of mails.</summary>
+    /// <summary>The clients' search, and the sending of greetings: the SMS through the maker's service (its stand-in keeps them), the queue of mails.</summary>
     public class MailingTests
     {
         [Fact]
@@ -29,6 +29,19 @@ namespace MidaLia.Tests
                 Assert.Equal(2, iSent);
                 Assert.Equal(new[] { "054-7654321", "+972 52-1234567" }, aSms.Select(x => x.sTel).ToArray());
                 Assert.All(aSms, x => { Assert.Equal("Happy birthday", x.sMessage); Assert.Equal("0509999999", x.sCallBack); });
+            }
+        }
+
+        [Fact]
+        public void ClientSearch_ByPartOfAPhone_FindsItsClient_AndNothingForAnUnknownNumber()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, sFullName, sTel1, sTel2) VALUES (1, 'Dana', '054-7654321', ''), (1, 'Avi', '03-5551234', '052-1112233')");
+
+                Assert.Equal(new[] { "1:Dana" }, db.mdb.dsClientList(1, "765").Tables[0].Rows.Cast<DataRow>().Select(dr => dr["iItemId"] + ":" + dr["sFullName"]).ToArray());
+                Assert.Equal(new[] { "Avi" }, db.mdb.dsClientList(1, "111").Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sFullName"].ToString()).ToArray());
+                Assert.Equal(0, db.mdb.dsClientList(1, "999").Tables[0].Rows.Count);
             }
         }
 
