@@ -15,16 +15,10 @@ namespace EZMiscForms
             return Regex.Replace(sHtml ?? "", @"\[\[([^\[\]]+)\]\]", m => _mdb.Translate(m.Groups[1].Value, eLang));
         }
 
-        /// <summary>The template sFileName of the Scripts folder beside the program, translated in eLang; "" where it is not there.</summary>
+        /// <summary>The template sFileName of the Scripts folder beside the program, translated in eLang (MidaLia.CBalagan.InnerHTML).</summary>
         public static string InnerHTML(string sFileName, CMdb _mdb, CInfoToken _Token, eLang_t eLang)
         {
-            string sPath = System.IO.Path.Combine(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts"), sFileName);
-            if (!System.IO.File.Exists(sPath))
-            {
-                CLogger.LogErr("CWasMisc.InnerHTML: no " + sPath);
-                return "";
-            }
-            return TranslateButtons(TranslateScript(System.IO.File.ReadAllText(sPath), _mdb, _Token, eLang), eLang);
+            return MidaLia.CBalagan.InnerHTML(_mdb, _Token, sFileName, eLang, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts") + System.IO.Path.DirectorySeparatorChar);
         }
 
         private static readonly string[,] _aHebButtons = new string[,] {
