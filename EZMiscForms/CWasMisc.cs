@@ -15,6 +15,12 @@ namespace EZMiscForms
             return Regex.Replace(sHtml ?? "", @"\[\[([^\[\]]+)\]\]", m => _mdb.Translate(m.Groups[1].Value, eLang));
         }
 
+        /// <summary>The template sFileName of the Scripts folder beside the program, translated in eLang (MidaLia.CBalagan.InnerHTML).</summary>
+        public static string InnerHTML(string sFileName, CMdb _mdb, CInfoToken _Token, eLang_t eLang)
+        {
+            return MidaLia.CBalagan.InnerHTML(_mdb, _Token, sFileName, eLang, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts") + System.IO.Path.DirectorySeparatorChar);
+        }
+
         private static readonly string[,] _aHebButtons = new string[,] {
             { "OK", "אישור" }, { "Cancel", "ביטול" }, { "Yes", "כן" }, { "No", "לא" }, { "Close", "סגור" }, { "Save", "שמור" }, { "Print", "הדפס" } };
 

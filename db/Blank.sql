@@ -139,3 +139,13 @@ ALTER TABLE InvoiceHeader ADD COLUMN iLineStatus smallint DEFAULT 1;
 ALTER TABLE InvoiceLines ADD COLUMN iExtraId smallint DEFAULT 0;
 ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
 ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);
+
+-- 12: clients, CRM, greetings, mail
+ALTER TABLE Clients ADD COLUMN dtBirthMail datetime;
+ALTER TABLE Clients ADD COLUMN dtMarriageMail datetime;
+ALTER TABLE Clients ADD COLUMN dtHolidayMail datetime;
+ALTER TABLE Clients ADD COLUMN bFreeTextMail bit DEFAULT 0;
+ALTER TABLE Clients ADD COLUMN dtLast_FreeTextMail datetime;
+ALTER TABLE Clients ADD COLUMN CalcDtLastOrder datetime;
+ALTER TABLE Orders ADD COLUMN bWelcomeMail bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN bByeByeMail bit DEFAULT 0;
