@@ -9,12 +9,11 @@ namespace EZMisc
     /// An extra of a property's price list (ItemExtrasPriceList): a service or an item that an order or the cash register sells.
     /// InsUpd writes it to the online service where the interface has one, else to the local database.
     /// </summary>
-    public class CExtra
+    public class CExtra : EZCommon.BCExtra
     {
         private CDBInterface _dbi;
         public short iItemId;
         public int iExtraId;
-        public string sDesc = "";
         public string sBarcode = "";
         public short iDeptId;
         public short iSubDeptId;
@@ -32,6 +31,7 @@ namespace EZMisc
         public bool bCPI;
         public bool bTuristNoVat;
         public string sBonCookOptions = "";
+        public decimal cPropertyOwnerPercent;
 
         public CExtra(BCDBInterface a_dbi)
         {
@@ -53,6 +53,7 @@ namespace EZMisc
             iStock = dr["iStock"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iStock"]);
             bInventory = dr["bInventory"] != DBNull.Value && Convert.ToBoolean(dr["bInventory"]);
             bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
+            cPropertyOwnerPercent = dr.Table.Columns.Contains("cPropertyOwnerPercent") ? CMisc.ToDecimal(dr["cPropertyOwnerPercent"]) : 0;
         }
 
         /// <summary>Answers the extra's number; 0 where it failed.</summary>

@@ -45,16 +45,26 @@ namespace EZMisc
         // the online service: the program's version
         public int iVer;
 
+        // the mails: the pictures' folder (beside the program); the property whose mail settings (Params) the station sends with
+        public string sImagesDir = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images") + System.IO.Path.DirectorySeparatorChar;
+        public short iMailItemId
+        {
+            get { CItem oItem = GetItem(iItemId); return oItem != null && oItem.iMailItemId > 0 ? oItem.iMailItemId : iItemId; }
+        }
+
         public void AddItem(CItem Item)
         {
             if (GetItem(Item.iItemId) == null)
                 lstItems.Add(Item);
         }
 
-        /// <summary>The station's own property (iItemId) of lstItems.</summary>
+        // the slip printers (the cash register)
+        public BCPrintSettings PrintSettings;
+
+        /// <summary>The station's own property (iItemId) of lstItems; a bare one where the list lacks it.</summary>
         public CItem Item
         {
-            get { return GetItem(iItemId); }
+            get { return GetItem(iItemId) ?? new CItem { iItemId = iItemId, iParentItemId = iParentItemId, iInvoiceItemId = iInvoiceItemId }; }
         }
 
         /// <summary>The property iItemId of lstItems; null where the station doesn't serve it.</summary>
@@ -72,6 +82,7 @@ namespace EZMisc
         public short iCountryCurrency = 1;
         public Array aExchangeRates = new decimal[] { 1, 1, 1, 1 };
         public DataSet dsCurrency;
+        public CCurrencyInfoList lstCurrencyInfo = new CCurrencyInfoList();
 
         public string GetCurrencyShortDesc(short iCurrencyId)
         {

@@ -134,6 +134,53 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void BackOnline_SendsTheClientsOfTheExtrasChangedWhileOffLine_AndAnotherStationGetsThem()
+        {
+            using (CTestDb dbA = Station(76))
+            using (CTestDb dbB = Station(76))
+            {
+                DateTime dtForceOffLine = DateTime.Now.AddHours(-1);
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                dbA.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName, dtCreated) VALUES (76, 8, 'Noa Cohen', '" + dtForceOffLine.AddDays(-3).ToString("yyyy-MM-dd") + "')");
+                dbA.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, dtUpdate) VALUES (76, 20, 8, '" + _dtToday.ToString("yyyy-MM-dd") + "', '" + dtForceOffLine.AddDays(-3).ToString("yyyy-MM-dd") + "')");
+                dbA.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty, cPrice, iLineStatus, dtUpdate) VALUES (76, 20, 3, 1, 40, 1, '" + sNow + "')");
+
+                Assert.True(new CBackOnline(dbA.Token, dbA.mdb, new CWebService(dbA.Token)).Action(dtForceOffLine));
+                Assert.True(CDoRepl.ReplOneTbl_OnDiferentThread(dbB.Token, "Clients", _dtToday.AddDays(-1)));
+                Assert.Equal("Noa Cohen", dbB.mdb.ExecuteScaler("SELECT sFullName FROM Clients WHERE iItemId = 76 AND iClientId = 8"));
+            }
+        }
+
+        [Fact]
+        public void ReplByLocal2_SendsAnOrderMadeOffLine_AndTheStationTakesTheServicesNumbers()
+        {
+            using (CTestDb db = Station(77))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName, bForceOffLine, dtRepl) VALUES (77, 5, 'Dana Levi', 1, '" + sNow + "')");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice, bForceOffLine, dtRepl) VALUES (77, 12, 5, '" + _dtToday.ToString("yyyy-MM-dd") + "', 600, 1, '" + sNow + "')");
+                db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, cPrice, iLineStatus, iClientId, sRemark, bForceOffLine, dtRepl) VALUES (77, 30, 12, 2, 4, '"
+                    + _dtToday.ToString("yyyy-MM-dd") + "', '" + _dtToday.AddDays(2).ToString("yyyy-MM-dd") + "', 2, 600, 1, 5, 'sea view', 1, '" + sNow + "')");
+
+                CReplByLocal2 oRepl = new CReplByLocal2(db.Token, db.mdb, DateTime.Now.AddHours(-1));
+                Assert.True(oRepl.ReplByLocal_Create_Upd_Orders());
+                Assert.Equal(AppMode.OnLine, db.Token.eAppMode);
+
+                // the next replication brings the order as the service numbered it; the station's own numbers are gone
+                Assert.True(CDoRepl.ReplOnDiferentThread(db.Token));
+                Assert.Equal("1", db.mdb.ExecuteScaler("SELECT iClientId FROM Clients WHERE iItemId = 77 AND sFullName = 'Dana Levi'"));
+                DataTable tblOrders = db.mdb.ds("SELECT * FROM Orders WHERE iItemId = 77").Tables[0];
+                Assert.Equal(1, tblOrders.Rows.Count);
+                Assert.Equal(1, tblOrders.Rows[0]["iOrderId"]);
+                Assert.Equal(1, tblOrders.Rows[0]["iClientId"]);
+                DataTable tblLines = db.mdb.ds("SELECT * FROM Reservations WHERE iItemId = 77").Tables[0];
+                Assert.Equal(1, tblLines.Rows.Count);
+                Assert.Equal(1, tblLines.Rows[0]["iOrderId"]);
+                Assert.Equal("1030;sea view", tblLines.Rows[0]["sRemark"]);
+            }
+        }
+
+        [Fact]
         public void TheService_RefusesSignInAndEveryLicenceRequest()
         {
             using (CTestDb db = Station(75))

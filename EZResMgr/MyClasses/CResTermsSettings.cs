@@ -6,7 +6,10 @@ using EZMisc;
 
 namespace EZResMgr.MyClasses
 {
-    /// <summary>A property's reservation terms (ResTerms): its lines of text by language.</summary>
+    /// <summary>
+    /// A property's reservation terms (ResTerms): its lines of text by language; each line may be a part of the
+    /// reservation form's terms (BCResTermsSetting: its kind, branch, order kinds, segments and room types).
+    /// </summary>
     public class CResTermsSettings
     {
         private CInfoToken _Token;
@@ -50,6 +53,30 @@ namespace EZResMgr.MyClasses
                     : _mdb.InsUpdRow("ResTerms", 3, "iItemId,iLang,iLineId,sText,dtRepl", _iItemId, iLang, iLineId, sText, dt.Now());
             }
             return bRet;
+        }
+
+        /// <summary>
+        /// Keeps a part of the form's terms as a line of ResTerms (a new part, iLineId 0, takes the next line of its property and
+        /// language); the online service, where one is given, gets the line's text too.
+        /// </summary>
+        public bool Upsert(CInfoToken a_Token, CMdb a_mdb, CWebService a_Service, BCResTermsSetting oR)
+        {
+            try
+            {
+                if (oR.iLineId == 0)
+                    oR.iLineId = a_mdb.ExecuteIntScalar("SELECT max(iLineId) FROM ResTerms WHERE iItemId = " + oR.iItemId.ToString() + " AND iLang = " + oR.iLang.ToString()) + 1;
+                bool bRet = a_mdb.InsUpdRow("ResTerms", 3, "iItemId,iLang,iLineId,sText,iItemBranchId,iType,iSort,bActive,iFlag_eOrderLineType,iFlag_eOrderType2,iSalesSegment,iSelfCustField_0,lstSIs,dtRepl",
+                    oR.iItemId, oR.iLang, (short)oR.iLineId, oR.sValues, oR.iItemBranchId, oR.iType, oR.iSort, oR.bActive, oR.iFlag_eOrderLineType, oR.iFlag_eOrderType2,
+                    oR.iSalesSegment, oR.iSelfCustField_0, oR.lstSIs ?? "", dt.Now());
+                if (bRet && a_Service != null)
+                    bRet = a_Service.InsUpdResTerm(oR.iItemId, oR.iLang, (short)oR.iLineId, oR.sValues) > 0;
+                return bRet;
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CResTermsSettings.Upsert", ex);
+                return false;
+            }
         }
     }
 }
