@@ -113,3 +113,6 @@ CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
 
 -- 8: import, cash register, tax documents, coupons
+
+-- 13: exports, settings, replication agent, maintenance
+CREATE TABLE BookKeepingExport (iItemId smallint PRIMARY KEY, iBookKeepingExport smallint DEFAULT 1, iHashFileNumerator int DEFAULT 0, iLastExport_Start int DEFAULT 0, iLastExport_End int DEFAULT 0, dtLastExport_Start datetime, dtLastExport_End datetime, iLastDepositExport_Start int DEFAULT 0, iLastDepositExport_End int DEFAULT 0, dtUpdate datetime);
