@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml;
 using EZBrain.HashExport;
 using EZdb;
 using Xunit;
@@ -30,6 +31,17 @@ namespace MidaLia.Tests
             return Params;
         }
 
+        /// <summary>The debit and credit accounts of a MOVEIN line (MOVEIN.PRM: 62-69, 78-85).</summary>
+        private static string[] Accounts(string sLine)
+        {
+            return new[] { sLine.Substring(61, 8).Trim(), sLine.Substring(77, 8).Trim() };
+        }
+
+        private static decimal Amount(string sLine, int iStart)
+        {
+            return decimal.Parse(sLine.Substring(iStart, 12), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         [Fact]
         public void Hashavshevet_MonthWritesAMovementAnInvoice()
         {
@@ -42,17 +54,38 @@ namespace MidaLia.Tests
                 Assert.True(cs.Fill(ref sErr));
                 Assert.True(cs.WriteToFile(db.sDataDir));
 
-                string[] aLines = File.ReadAllLines(Path.Combine(db.sDataDir, "MOVEIN.DOC"), Encoding.GetEncoding(1255));
+                string[] aLines = File.ReadAllLines(Path.Combine(db.sDataDir, "MOVEIN.DOC"), Encoding.GetEncoding("ISO-8859-8-I"));
                 Assert.Equal(3, aLines.Length);
-                Assert.All(aLines, s => Assert.Equal(79, s.Length));
-                Assert.Equal("000000011", aLines[0].Substring(0, 9));
-                Assert.Equal("02/03/26", aLines[0].Substring(9, 8));
+                Assert.All(aLines, s => Assert.Equal(213, s.Length));
+                Assert.Equal("000000011", aLines[0].Substring(3, 9));
+                Assert.Equal("020326", aLines[0].Substring(21, 6));
                 // the invoice: the clients to the income; the receipt: the cash box from the clients; the credit: back
-                Assert.Equal("1000    4000    ", aLines[0].Substring(39, 16));
-                Assert.Equal("1100    1000    ", aLines[1].Substring(39, 16));
-                Assert.Equal("4000    1000    ", aLines[2].Substring(39, 16));
-                Assert.Equal(1787m, aLines.Sum(s => decimal.Parse(s.Substring(55, 12), System.Globalization.CultureInfo.InvariantCulture)));
-                Assert.Equal(187m, aLines.Sum(s => decimal.Parse(s.Substring(67, 12), System.Globalization.CultureInfo.InvariantCulture)));
+                Assert.Equal(new[] { "1000", "4000" }, Accounts(aLines[0]));
+                Assert.Equal(new[] { "1100", "1000" }, Accounts(aLines[1]));
+                Assert.Equal(new[] { "4000", "1000" }, Accounts(aLines[2]));
+                Assert.Equal(1787m, aLines.Sum(s => Amount(s, 93)));
+                Assert.Equal(187m, aLines.Sum(s => Amount(s, 189)));
+
+                // read back as the program shows it (CShowMoveIn, with the MOVEIN.PRM that the export copies): each account's balance
+                db.Token.lstItems.Add(new EZCommon.CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
+                db.mdb.SetParam(1, "sHashExportDir", db.sDataDir);
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts", "MOVEIN.PRM"), Path.Combine(db.sDataDir, "movein.prm"));
+                // (Windows reads MOVEIN.DOC as movein.doc; this file system minds the case)
+                File.Move(Path.Combine(db.sDataDir, "MOVEIN.DOC"), Path.Combine(db.sDataDir, "movein.doc"));
+                new CShowMoveIn(db.Token, db.mdb).Run();
+                EZResMgr.frmSimpleHtml frm = System.Windows.Forms.Application.OpenForms.OfType<EZResMgr.frmSimpleHtml>().Last();
+                try
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.LoadXml(frm.sXML);
+                    Assert.Equal(3, doc.SelectNodes("/NewDataSet/Table").Count);
+                    var lstTotals = doc.SelectNodes("/NewDataSet/Totals/Table").Cast<XmlNode>().ToDictionary(x => x.SelectSingleNode("sAcc").InnerText.Trim(),
+                        x => decimal.Parse(x.SelectSingleNode("cAcc").InnerText, System.Globalization.CultureInfo.InvariantCulture));
+                    Assert.Equal(553m, lstTotals["1000"]);
+                    Assert.Equal(500m, lstTotals["1100"]);
+                    Assert.Equal(-1053m, lstTotals["4000"]);
+                }
+                finally { frm.Dispose(); }
             }
         }
 
@@ -69,10 +102,10 @@ namespace MidaLia.Tests
                 Assert.True(cs.Fill(ref sErr));
                 Assert.True(cs.WriteToFile(db.sDataDir));
 
-                string[] aLines = File.ReadAllLines(Path.Combine(db.sDataDir, "MOVEIN.DOC"), Encoding.GetEncoding(1255));
-                Assert.Equal(new[] { "000000013", "000000014" }, aLines.Select(s => s.Substring(0, 9)).ToArray());
-                Assert.Equal("4000    2       ", aLines[0].Substring(39, 16));
-                Assert.Equal(new[] { "2       Eli" }, File.ReadAllLines(Path.Combine(db.sDataDir, "HESHIN.DAT"), Encoding.GetEncoding(1255)).Select(s => s.TrimEnd()).ToArray());
+                string[] aLines = File.ReadAllLines(Path.Combine(db.sDataDir, "MOVEIN.DOC"), Encoding.GetEncoding("ISO-8859-8-I"));
+                Assert.Equal(new[] { "000000013", "000000014" }, aLines.Select(s => s.Substring(3, 9)).ToArray());
+                Assert.Equal(new[] { "4000", "2" }, Accounts(aLines[0]));
+                Assert.Equal(new[] { "2       Eli" }, File.ReadAllLines(Path.Combine(db.sDataDir, "HESHIN.DAT"), Encoding.GetEncoding("ISO-8859-8-I")).Select(s => s.TrimEnd()).ToArray());
             }
         }
 
