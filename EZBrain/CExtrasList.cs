@@ -14,11 +14,22 @@ namespace EZBrain
         private short _iItemId;
         public List<CExtra> lstExtras = new List<CExtra>();
 
+        public CExtrasList(CDBInterface a_dbi)
+        {
+            _dbi = a_dbi;
+        }
+
         public CExtrasList(CDBInterface a_dbi, short iItemId, short iParentItemId, eLang_t eLang)
         {
             _dbi = a_dbi;
             _iItemId = iItemId;
             LoadFromDB();
+        }
+
+        /// <summary>The extras of property iItemId (an apartment property sells the same price list).</summary>
+        public bool LoadFromDB(short iItemId, eItemsType_t eItemsType, eLang_t eLang)
+        {
+            return LoadFromDB(iItemId, eLang);
         }
 
         public bool LoadFromDB()
@@ -30,6 +41,13 @@ namespace EZBrain
             foreach (DataRow dr in ds.Tables[0].Rows)
                 lstExtras.Add(new CExtra(_dbi, dr));
             return true;
+        }
+
+        /// <summary>Reads the list of property iItemId.</summary>
+        public bool LoadFromDB(short iItemId, eLang_t eLang)
+        {
+            _iItemId = iItemId;
+            return LoadFromDB();
         }
 
         /// <summary>Reads the one extra iExtraId of property iItemId into the list (the list of a property that lacked it).</summary>

@@ -7,7 +7,7 @@ namespace EZCommon
     /// </summary>
     public enum AppMode
     {
-        Server = 0, Local = 0, OffLine = 0, eClientOffLine = 0,
+        Server = 0, Local = 0, OffLine = 0, eClientOffLine = 0, _Main = 0,
         Client = 1, OnLine = 1, eClientOnLine = 1,
         WebApp = 2, Web = 2,
         Kiosk = 3,

@@ -443,6 +443,41 @@ namespace EZdb
                 iQty_Adult, cUnitPrice_Adult, iQty_Child, cUnitPrice_Child, iDebitType, iCurrency, dtValue, sRemark, iUpdateBy, bCoupon, iCouponId, sCouponNo, iCouponInvoiceId);
         }
 
+        /// <summary>
+        /// Stores an order with its lines and extras: an order, line or extra without a number gets the next of its
+        /// property; the lines and extras to delete are cancelled (iLineStatus 0). Answers the order's number.
+        /// </summary>
+        public wsInsUpdRes_response InsUpdRes_NewWay(wsZimClientReservation wsRes, bool bQuotation, bool bFillActivities, bool bMonthlyPayments)
+        {
+            wsInsUpdRes_response Response = new wsInsUpdRes_response();
+            wsZimClientReservation.CHeader H = wsRes.Header;
+            lock (_oLock)
+            {
+                int iOrderId = H.iOrderId > 0 ? H.iOrderId : Max("Orders", "iOrderId", H.iItemId) + 1;
+                Put("Orders", 3, "iItemId,iOrderId,iLineType,iClientId,iPriceLevel,dtStart,cPrice,iStatus", H.iItemId, iOrderId, H.iLineType, H.iClientId, H.iPriceLevel, H.dtStart, H.cPrice, (short)1);
+                foreach (CSubItem sub in wsRes.lstLines)
+                {
+                    int iLineId = sub.iLineId > 0 ? sub.iLineId : Max("Reservations", "iLineId", H.iItemId) + 1;
+                    Put("Reservations", 2, "iItemId,iLineId,iOrderId,iLineType,iSubItemId,iRoomId,dtStart,dtEnd,iAdults,iChilds,cPrice,iClientId,sRemark,iStatus,iLineStatus",
+                        H.iItemId, iLineId, iOrderId, H.iLineType, sub.iSubItemId, sub.iRoomId, sub.dtStart, sub.dtEnd, sub.iAdults, sub.iChilds, sub.cPrice, sub.iClientId, sub.sRemark, (short)1, (short)1);
+                    foreach (CAdd add in sub.lstAdds)
+                        add.iReservationLineId = iLineId;
+                }
+                foreach (CAdd add in wsRes.lstAdds)
+                {
+                    int iLineId = add.iLineId > 0 ? add.iLineId : Max("Adds", "iLineId", H.iItemId) + 1;
+                    Put("Adds", 2, "iItemId,iLineId,iOrderId,iLineType,iReservationLineId,iExtraId,iQty,cPrice,iLineStatus,sRemark",
+                        H.iItemId, iLineId, iOrderId, H.iLineType, add.iReservationLineId, add.iExtraId, add.iQty, add.cPrice, add.iLineStatus, add.sRemark);
+                }
+                foreach (int iLineId in wsRes.lstLinesToDelete)
+                    Put("Reservations", 2, "iItemId,iLineId,iLineStatus", H.iItemId, iLineId, (short)0);
+                foreach (int iLineId in wsRes.lstExtrasToDelete)
+                    Put("Adds", 2, "iItemId,iLineId,iLineStatus", H.iItemId, iLineId, (short)0);
+                Response.iOrderId = iOrderId;
+            }
+            return Response;
+        }
+
         public int InsUpd_AddsLinesLines(short iItemId, int iAddsLineId, short iLineType, short iLineId, int iValue, string sValue, int iInvoiceId)
         {
             return Put("AddsLinesLines", 4, "iItemId,iAddsLineId,iLineType,iLineId,iValue,sValue,iInvoiceId", iItemId, iAddsLineId, iLineType, iLineId, iValue, sValue, iInvoiceId);
@@ -816,6 +851,71 @@ namespace EZdb
         public int InsUpdRestTable(short iItemId, short iTableId, string sValue)
         {
             return Put("RestaurantTblsStatus", 2, "iItemId,iTableId,sValue", iItemId, iTableId, sValue);
+        }
+        #endregion
+        #region coupons: the series (header), its coupons (lines, a new one takes the next internal key) and what each gives (lines lines)
+        public int InsUpdCouponHeader(short iItemId, short iSeriesId, short iCouponId, string sCouponSerialNoStart, short iQty, DateTime dtValidStart, DateTime dtValidEnd,
+            decimal cValue, short iStatus, int iUpdateBy, int iClientId, bool bRandomCouponNumbers, bool bDynamicSeries)
+        {
+            if (iSeriesId == 0)
+                iSeriesId = (short)(Max("CouponHeader", "iSeriesId", iItemId) + 1);
+            Put("CouponHeader", 2, "iItemId,iSeriesId,iCouponId,sCouponSerialNoStart,iQty,dtValidStart,dtValidEnd,cValue,iUpdateBy,bDynamicSeries",
+                iItemId, iSeriesId, iCouponId, sCouponSerialNoStart, iQty, dtValidStart, dtValidEnd, cValue, iUpdateBy, bDynamicSeries);
+            if (!bRandomCouponNumbers && !bDynamicSeries)
+            {
+                int iFirstNo = 0;
+                int.TryParse(sCouponSerialNoStart, out iFirstNo);
+                for (int i = 0; i < iQty; i++)
+                    InsUpdCouponLines(iItemId, iSeriesId, iCouponId, 0, (iFirstNo + i).ToString(), iStatus, cValue, iClientId, dtValidEnd, dt.Now(), iUpdateBy);
+            }
+            return iSeriesId;
+        }
+
+        public int InsUpdCouponLines(short iItemId, short iSeriesId, short iCouponId, int iCouponInternalKey, string sCouponNo, short iStatus, decimal cValue,
+            int iGuestClientId, DateTime dtValidEnd, DateTime dtCreated, int iCreatedBy)
+        {
+            if (iCouponInternalKey == 0)
+                iCouponInternalKey = Max("CouponLines", "iCouponInternalKey", iItemId) + 1;
+            return Put("CouponLines", 2, "iItemId,iCouponInternalKey,iSeriesId,iCouponId,sCouponNo,iStatus,cValue,iGuestClientId,dtValidEnd,dtCreated,iCreatedBy",
+                iItemId, iCouponInternalKey, iSeriesId, iCouponId, sCouponNo, iStatus, cValue, iGuestClientId, dtValidEnd, dtCreated, iCreatedBy);
+        }
+
+        public int InsUpdCouponLinesLines(short iItemId, int iCouponInternalKey, short iIndex, short iExtraItemId, short iExtraId, short iQty,
+            bool bIsPackageHeader, bool bPackageWithLina, bool bIsPackageLine)
+        {
+            return Put("CouponLinesLines", 3, "iItemId,iCouponInternalKey,iIndex,iExtraItemId,iExtraId,iQty,bIsPackageHeader,bPackageWithLina,bIsPackageLine",
+                iItemId, iCouponInternalKey, iIndex, iExtraItemId, iExtraId, iQty, bIsPackageHeader, bPackageWithLina, bIsPackageLine) >= 0 ? 1 : 0;
+        }
+
+        /// <summary>Gives the coupon to its client (iStatus 1); 0 where the store has no such coupon.</summary>
+        public int ActivateDynamicCoupon(short iItemId, int iCouponInternalKey, int iClientId, int iInvoiceInternalKey)
+        {
+            lock (_oLock)
+            {
+                DataTable tbl = _dsStore.Tables["CouponLines"];
+                for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
+                    if (Convert.ToString(tbl.Rows[i]["iItemId"], CultureInfo.InvariantCulture) == iItemId.ToString() && Convert.ToInt32(tbl.Rows[i]["iCouponInternalKey"]) == iCouponInternalKey)
+                    {
+                        if (!tbl.Columns.Contains("iClientId"))
+                            tbl.Columns.Add("iClientId", typeof(int));
+                        tbl.Rows[i]["iStatus"] = (short)1;
+                        tbl.Rows[i]["iClientId"] = iClientId;
+                        tbl.Rows[i]["dtRepl"] = dt.Now();
+                        return 1;
+                    }
+            }
+            return 0;
+        }
+        #endregion
+        #region advertisers (a new one takes the next number of its property)
+        public short InsUpdAdvertiser(short iItemId, short iAdvertiserId, string sDesc, bool bActive)
+        {
+            lock (_oLock)
+            {
+                if (iAdvertiserId <= 0)
+                    iAdvertiserId = (short)(Max("Advertisers", "iAdvertiserId", iItemId) + 1);
+                return (short)Put("Advertisers", 2, "iItemId,iAdvertiserId,sDesc,bActive", iItemId, iAdvertiserId, sDesc, bActive);
+            }
         }
         #endregion
     }
