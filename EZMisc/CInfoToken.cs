@@ -52,6 +52,26 @@ namespace EZMisc
             get { CItem oItem = GetItem(iItemId); return oItem != null && oItem.iMailItemId > 0 ? oItem.iMailItemId : iItemId; }
         }
 
+        // the bookkeeping export's parameter files (Scripts beside the program)
+        public string sScriptsDir = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts") + System.IO.Path.DirectorySeparatorChar;
+
+        // the scheduler: when the program started, the replication's thread and switch, the screens that hold it back, the user's last click
+        public DateTime dtStartSystem = DateTime.Now;
+        public System.Threading.Thread ReplThread;
+        public bool bReplEnabled;
+        public bool bCashRegOpen;
+        public bool bRestaurantOpen;
+        public bool bAirPortBoardOpen;
+        public bool bIsOpen_ActivityTiming;
+        public bool bNeedSuspendStation;
+        public DateTime dtLastSystemClicked = DateTime.Now;
+
+        public void MarkSystemClicked()
+        {
+            dtLastSystemClicked = DateTime.Now;
+            bNeedSuspendStation = false;
+        }
+
         public void AddItem(CItem Item)
         {
             if (GetItem(Item.iItemId) == null)
