@@ -131,5 +131,34 @@ namespace MidaLia.Tests
                 Assert.Equal("1,06/03/2026,deposit,1200,1100,500.00,0.00", File.ReadAllLines(Path.Combine(db.sDataDir, "LOADFNC")).Last());
             }
         }
+
+        [Fact]
+        public void DailyDinningRoom_CountsTheMealsOfTheBoardBookedForTheDay()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                // Dana: 2 adults and a child, half board (breakfast and dinner) from 1/3 to 4/3; a cancelled line beside it
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana')");
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, dtEnd) VALUES (1, 1, 1, 1, '2026-03-01', '2026-03-04')");
+                db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iRoomId, iStatus, iBoardBase, iAdults, iChilds, dtStart, dtEnd) VALUES " +
+                    "(1, 1, 1, 101, 1, 2, 2, 1, '2026-03-01', '2026-03-04'), (1, 2, 1, 102, 0, 2, 4, 0, '2026-03-01', '2026-03-04')");
+
+                MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "DailyDinningRoom", true, new DateTime(2026, 3, 2), new DateTime(2026, 3, 2), "", 0);
+
+                EZResMgr.frmSimpleHtml frm = System.Windows.Forms.Application.OpenForms.OfType<EZResMgr.frmSimpleHtml>().Last();
+                try
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.LoadXml(frm.sXML);
+                    XmlNodeList lstDays = doc.SelectNodes("/NewDataSet/DayDevide");
+                    Assert.Equal(1, lstDays.Count);
+                    XmlNodeList lstMeals = lstDays[0].SelectNodes("Room/Meals/Meal");
+                    Assert.Equal(new[] { "2", "0", "2" }, lstMeals.Cast<XmlNode>().Select(x => x.SelectSingleNode("iAdults").InnerText).ToArray());
+                    Assert.Equal(new[] { "1", "0", "1" }, lstMeals.Cast<XmlNode>().Select(x => x.SelectSingleNode("iChilds").InnerText).ToArray());
+                    Assert.Contains("<td>2+1</td>", frm.sHtml);
+                }
+                finally { frm.Dispose(); }
+            }
+        }
     }
 }

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using EZBrain;
+using EZdb;
+using EZMisc;
+using EZMiscForms;
+using EZResMgr;
+
+namespace MidaLia.MyClasses
+{
+    public static partial class COpenRpts
+    {
+        /// <summary>
+        /// Opens the report a_sRpt of the station's property over dtStart..dtEnd (without dates: the day of dtStart) in the
+        /// report screen, with its own sheet (XmlXsl\a_sRpt.xsl; the dining room reports: dinningRoom.xsl) where there is one, else the plain table.
+        /// </summary>
+        public static void OpenRpt(CInfoToken _Token, CMdb _mdb, string a_sRpt, bool bHasDates, DateTime dtStart, DateTime dtEnd, string sOpenArgs, int iAddsLineId)
+        {
+            try
+            {
+                if (!bHasDates)
+                    dtEnd = dtStart;
+                string sTitle = _mdb.Translate(a_sRpt, _Token.eLang);
+                string sXml = xmlRpt(_Token, _mdb, a_sRpt, sTitle, dtStart.Date, dtEnd.Date);
+                if (sXml == null)
+                {
+                    CLogger.LogErr("COpenRpts.OpenRpt: no such report " + a_sRpt);
+                    return;
+                }
+                frmSimpleHtml frm = new frmSimpleHtml(_Token);
+                frm.sTitle = sTitle;
+                string sSheet = a_sRpt == "DailyDinningRoom" || a_sRpt == "kitchen" ? "dinningRoom" : a_sRpt;
+                frm.sXslPath = XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, sSheet + ".xsl");
+                if (!File.Exists(frm.sXslPath))
+                    frm.sXslPath = XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "Table.xsl");
+                frm.sXML = sXml;
+                frm.LoadHtml(0, 0, _mdb);
+                frm.bIsNotDialog = true;
+                frm.Show();
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("COpenRpts.OpenRpt " + a_sRpt, ex);
+            }
+        }
+
+        /// <summary>The XML of the report; null where there is no such report.</summary>
+        private static string xmlRpt(CInfoToken _Token, CMdb _mdb, string a_sRpt, string sTitle, DateTime dtStart, DateTime dtEnd)
+        {
+            switch (a_sRpt)
+            {
+            case "dinningRoom":
+            case "DailyDinningRoom":
+            case "kitchen":
+                // the meals that the reservations' board gives, day by day (the daily report and the kitchen's: that day)
+                CDinningRoomRpt2 Rpt = new CDinningRoomRpt2(new CDBInterface(_mdb));
+                Rpt.Init(_Token.iItemId, _Token.eLang, eDinningRoomGroupBy_t.Day, dtStart, a_sRpt == "dinningRoom" ? dtEnd.AddDays(1) : dtStart.AddDays(1));
+                Rpt.Fill(false, 0, false, 0, a_sRpt);
+                return Rpt.GetXml(sTitle, _Token.eLang);
+            case "CanceledOrders":
+                // the orders cancelled (iStatus 0) that were made in the period
+                return xmlTable(_mdb, sTitle, "SELECT O.iOrderId, O.dtCreated, O.dtStart, O.dtEnd, isnull(C.sFullName, '') AS sClientName, O.cPrice FROM Orders O " +
+                    "LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE O.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus = 0 " +
+                    "AND O.dtCreated >= '" + dtStart.ToString("yyyy-MM-dd") + "' AND O.dtCreated < '" + dtEnd.AddDays(1).ToString("yyyy-MM-dd") + "' ORDER BY O.iOrderId");
+            }
+            return null;
+        }
+
+        private static string xmlTable(CMdb _mdb, string sTitle, string sSQL)
+        {
+            System.Data.DataSet ds = _mdb.ds(sSQL);
+            if (ds == null)
+                return null;
+            ds.DataSetName = "NewDataSet";
+            string sXml = ds.GetXml();
+            return sXml.Replace("<NewDataSet>", "<NewDataSet><sRptName>" + EZCommon.CStr.ParseXmlCompitible(sTitle) + "</sRptName>").Replace("<NewDataSet />", "<NewDataSet><sRptName>" + EZCommon.CStr.ParseXmlCompitible(sTitle) + "</sRptName></NewDataSet>");
+        }
+    }
+}
