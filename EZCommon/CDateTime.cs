@@ -17,6 +17,15 @@ namespace EZCommon
             dtDate = a_dtDate.Date;
         }
 
+        /// <summary>The day written as the program keeps its settings (MM/dd/yyyy).</summary>
+        public void SetDate(string sDate)
+        {
+            DateTime dt;
+            if (!DateTime.TryParseExact(sDate, "MM/dd/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt))
+                dt = DateTime.ParseExact(sDate, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            dtDate = dt.Date;
+        }
+
         public void SetFirstDayOfMonth()
         {
             dtDate = new DateTime(dtDate.Year, dtDate.Month, 1);
