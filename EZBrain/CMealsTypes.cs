@@ -26,6 +26,21 @@ namespace EZBrain
                 lstMealsHeader.Add(new CMealHeader { iExtraType = iMeal, sDesc = DBInterface.mdb.Translate(iMeal == Breakfast ? "Breakfast" : iMeal == Lunch ? "Lunch" : "Dinner", eLang) });
         }
 
+        /// <summary>
+        /// The meals of the board, then, for the kitchen's reports (eRpt), each meal that the property sells as an extra
+        /// (ItemExtrasPriceList of kind 1 breakfast, 2 lunch, 3 dinner) in a column of its own.
+        /// </summary>
+        public void Fill(short iItemId, CDBInterface DBInterface, eLang_t eLang, DateTime dtDate, eRpt_t eRpt)
+        {
+            Fill(iItemId, DBInterface, eLang, dtDate);
+            System.Data.DataSet ds = DBInterface.mdb.ds("SELECT iExtraType, iExtraId, isnull(sDesc, '') AS sDesc FROM ItemExtrasPriceList WHERE iItemId = " + iItemId.ToString() +
+                " AND iExtraType IN (1, 2, 3) AND isnull(bActive, 1) = 1 ORDER BY iExtraType, iExtraId");
+            if (ds == null)
+                return;
+            foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
+                lstMealsHeader.Add(new CMealHeader { iExtraType = Convert.ToInt16(dr["iExtraType"]), iExtraId = Convert.ToInt16(dr["iExtraId"]), sDesc = dr["sDesc"].ToString() });
+        }
+
         /// <summary>The place of the meal in lstMealsHeader; -1 where there is none.</summary>
         public int GetMealTypeIndex(short iExtraType, short iExtraId)
         {
