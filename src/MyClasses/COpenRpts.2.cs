@@ -58,12 +58,38 @@ namespace MidaLia.MyClasses
                 Rpt.Fill(false, 0, false, 0, a_sRpt);
                 return Rpt.GetXml(sTitle, _Token.eLang);
             case "CanceledOrders":
-                // the orders cancelled (iStatus 0) that were made in the period
+            case "OrdersByDtCreated":
+            case "OrdersByDtStart":
+                // the orders made (cancelled ones: iStatus 0), or that start, in the period
+                string sDate = a_sRpt == "OrdersByDtStart" ? "O.dtStart" : "O.dtCreated";
                 return xmlTable(_mdb, sTitle, "SELECT O.iOrderId, O.dtCreated, O.dtStart, O.dtEnd, isnull(C.sFullName, '') AS sClientName, O.cPrice FROM Orders O " +
-                    "LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE O.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus = 0 " +
-                    "AND O.dtCreated >= '" + dtStart.ToString("yyyy-MM-dd") + "' AND O.dtCreated < '" + dtEnd.AddDays(1).ToString("yyyy-MM-dd") + "' ORDER BY O.iOrderId");
+                    "LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE O.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus " +
+                    (a_sRpt == "CanceledOrders" ? "= 0" : "<> 0") + Period(sDate, dtStart, dtEnd) + " ORDER BY " + sDate + ", O.iOrderId");
+            case "Agents":
+                // each agent's orders that start in the period: how many, their total and the agent's commission
+                return xmlTable(_mdb, sTitle, "SELECT A.iAgentId, A.sDesc, count(O.iOrderId) AS iOrders, isnull(sum(O.cPrice), 0) AS cPrice, " +
+                    "isnull(sum(O.cPrice), 0) * isnull(A.cCommissionPercent, 0) / 100 AS cCommission FROM Agents A INNER JOIN Orders O ON O.iItemId = A.iItemId AND O.iAgentId = A.iAgentId " +
+                    "WHERE A.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus <> 0" + Period("O.dtStart", dtStart, dtEnd) +
+                    " GROUP BY A.iAgentId, A.sDesc ORDER BY A.sDesc");
+            case "MailsLog":
+                // the mails sent in the period
+                return xmlTable(_mdb, sTitle, "SELECT dtSend, sEmailTo, iOrderId, iClientId, iMailType, iStatus FROM MailsLog WHERE iItemId = " + _Token.iItemId.ToString() +
+                    Period("dtSend", dtStart, dtEnd) + " ORDER BY dtSend");
+            case "Cleanings":
+                // the rooms' cleanings of the period
+                return xmlTable(_mdb, sTitle, "SELECT dtDate, iRoomId, iCleanId, iOrderId, iLineStatus FROM Cleanings WHERE iItemId = " + _Token.iItemId.ToString() +
+                    Period("dtDate", dtStart, dtEnd) + " ORDER BY dtDate, iRoomId");
+            case "RptOffLineToOnLine":
+                // what the station moved on to the online service in the period: each entity's old and new key
+                return xmlTable(_mdb, sTitle, "SELECT dtUpdate, iEntityType, iOldKey, iNewKey, iLineType FROM OffLineToOnLineLog WHERE iItemId = " + _Token.iItemId.ToString() +
+                    Period("dtUpdate", dtStart, dtEnd) + " ORDER BY dtUpdate");
             }
             return null;
+        }
+
+        private static string Period(string sCol, DateTime dtStart, DateTime dtEnd)
+        {
+            return " AND " + sCol + " >= '" + dtStart.ToString("yyyy-MM-dd") + "' AND " + sCol + " < '" + dtEnd.AddDays(1).ToString("yyyy-MM-dd") + "'";
         }
 
         private static string xmlTable(CMdb _mdb, string sTitle, string sSQL)
