@@ -160,5 +160,60 @@ namespace MidaLia.Tests
                 finally { frm.Dispose(); }
             }
         }
+
+        [Fact]
+        public void BookKeepingRecord_IsOneRowAProperty_ThatTheNextExportReads()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                db.Token.iInvoiceItemId = 1;
+                EZResMgr.CBookKeepingExport kk = new EZResMgr.CBookKeepingExport(db.Token, db.mdb);
+                Assert.False(kk.LoadFromDB());
+                kk.iHashFileNumerator = 1;
+                kk.iLastExport_End = 10;
+                Assert.True(kk.UpsertDB());
+                kk.iHashFileNumerator = 2;
+                kk.iLastExport_End = 14;
+                kk.dtLastExport_End = new DateTime(2026, 3, 31);
+                Assert.True(kk.UpsertDB());
+
+                EZResMgr.CBookKeepingExport kk2 = new EZResMgr.CBookKeepingExport(db.Token, db.mdb);
+                Assert.True(kk2.LoadFromDB());
+                Assert.Equal(1, db.Count("BookKeepingExport"));
+                Assert.Equal(2, kk2.iHashFileNumerator);
+                Assert.Equal(14, kk2.iLastExport_End);
+                Assert.Equal(new DateTime(2026, 3, 31), kk2.dtLastExport_End);
+            }
+        }
+
+        [Fact]
+        public void FillReservation_CopiesTheOrderWithItsActiveLinesAndExtras()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                // order 1 of Dana: two lines (one cancelled), an extra on the first line and one on the whole order
+                db.Exec("INSERT INTO Orders (iItemId, iOrderId, iLineType, iClientId, iStatus, dtStart, iNights, cPrice, sRemark) VALUES (1, 1, 0, 7, 1, '2026-03-01', 3, 900, 'late')");
+                db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iLineType, iSubItemId, iRoomId, iResLineId, iStatus, iLineStatus, iAdults, cPrice, dtStart, dtEnd) VALUES " +
+                    "(1, 1, 1, 0, 2, 101, 1, 1, 1, 2, 600, '2026-03-01', '2026-03-03'), (1, 2, 1, 0, 2, 102, 2, 0, 1, 2, 300, '2026-03-01', '2026-03-03')");
+                db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iLineType, iReservationLineId, iExtraId, iQty, cPrice, iLineStatus) VALUES (1, 1, 1, 0, 1, 5, 2, 40, 1), (1, 2, 1, 0, 0, 6, 1, 25, 1)");
+
+                EZCommon.CReservation Res = new EZCommon.COffLineReservation(1, db.Token, db.mdb);
+                int iClientId = 0;
+                Assert.True(EZResMgr.CMakeRes.FillReservation(db.Token, db.mdb, 1, 1, EZCommon.eOrderLineType_t.Single, ref Res, ref iClientId));
+                Assert.False(EZResMgr.CMakeRes.FillReservation(db.Token, db.mdb, 1, 9, EZCommon.eOrderLineType_t.Single, ref Res, ref iClientId));
+                Assert.True(EZResMgr.CMakeRes.FillReservation(db.Token, db.mdb, 1, 1, EZCommon.eOrderLineType_t.Single, ref Res, ref iClientId));
+
+                Assert.Equal(7, iClientId);
+                Assert.Equal("late", Res.sRemark);
+                Assert.Single(Res.lstSubItems);
+                Assert.Equal((short)101, Res.lstSubItems[0].iRoomId);
+                Assert.Equal((short)5, Res.lstSubItems[0].lstAdds.Single().iExtraId);
+                Assert.Equal((short)6, Res.lstAdds.Single().iExtraId);
+                // made anew (as the agent moves it on): a new order with the line
+                int iNewOrderId = Res.MakeReservation(iClientId, Res.sRemark, true, false).iOrderId;
+                Assert.Equal(2, iNewOrderId);
+                Assert.Equal(600, db.mdb.ExecuteIntScalar("SELECT sum(cPrice) FROM Reservations WHERE iOrderId = 2"));
+            }
+        }
     }
 }
