@@ -14,7 +14,7 @@ using EZMiscForms.Forms;
 namespace MidaLia
 {
     // Israel tax files - Mof Gov
-    class CMofGovTaxes
+    partial class CMofGovTaxes
     {
 
         private CSettings _Settings;
