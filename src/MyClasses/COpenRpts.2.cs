@@ -79,6 +79,26 @@ namespace MidaLia.MyClasses
                 // the rooms' cleanings of the period
                 return xmlTable(_mdb, sTitle, "SELECT dtDate, iRoomId, iCleanId, iOrderId, iLineStatus FROM Cleanings WHERE iItemId = " + _Token.iItemId.ToString() +
                     Period("dtDate", dtStart, dtEnd) + " ORDER BY dtDate, iRoomId");
+            case "CleaningsTotals":
+                // each kind of cleaning of the period: how many rooms it was done to
+                return xmlTable(_mdb, sTitle, "SELECT C.iCleanId, isnull(T.sDesc, '') AS sDesc, count(*) AS iCount FROM Cleanings C LEFT JOIN CleanTypes T ON T.iCleanId = C.iCleanId " +
+                    "WHERE C.iItemId = " + _Token.iItemId.ToString() + Period("C.dtDate", dtStart, dtEnd) + " GROUP BY C.iCleanId, T.sDesc ORDER BY C.iCleanId");
+            case "Nationality":
+                // the guests of the orders that start in the period by their country: orders and persons
+                return xmlTable(_mdb, sTitle, "SELECT isnull(CL.iCountryId, 0) AS iCountryId, isnull(CN.sDesc, '') AS sCountry, count(DISTINCT O.iOrderId) AS iOrders, " +
+                    "isnull(sum(R.iAdults), 0) + isnull(sum(R.iChilds), 0) AS iPersons FROM Orders O INNER JOIN Reservations R ON R.iItemId = O.iItemId AND R.iOrderId = O.iOrderId AND R.iStatus <> 0 " +
+                    "LEFT JOIN Clients CL ON CL.iClientId = O.iClientId LEFT JOIN Countries CN ON CN.iCountryId = CL.iCountryId AND CN.iLang = " + ((int)_Token.eLang).ToString() +
+                    " WHERE O.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus <> 0" + Period("O.dtStart", dtStart, dtEnd) +
+                    " GROUP BY CL.iCountryId, CN.sDesc ORDER BY iPersons DESC");
+            case "CheckInLabes":
+                // the guests who arrive in the period, a label each: the room, the client and the stay
+                return xmlTable(_mdb, sTitle, "SELECT R.dtStart, R.dtEnd, R.iRoomId, isnull(C.sFullName, '') AS sClientName, R.iAdults, R.iChilds FROM Reservations R " +
+                    "INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE R.iItemId = " + _Token.iItemId.ToString() +
+                    " AND R.iLineType = 0 AND R.iStatus <> 0 AND O.iStatus <> 0" + Period("R.dtStart", dtStart, dtEnd) + " ORDER BY R.dtStart, R.iRoomId");
+            case "Coupons":
+                // the coupons made in the period, their value and status
+                return xmlTable(_mdb, sTitle, "SELECT dtCreated, sCouponNo, iSeriesId, cValue, iStatus, dtValidEnd FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() +
+                    Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo");
             case "RptOffLineToOnLine":
                 // what the station moved on to the online service in the period: each entity's old and new key
                 return xmlTable(_mdb, sTitle, "SELECT dtUpdate, iEntityType, iOldKey, iNewKey, iLineType FROM OffLineToOnLineLog WHERE iItemId = " + _Token.iItemId.ToString() +
