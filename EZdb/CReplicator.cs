@@ -33,7 +33,12 @@ namespace EZdb
             { "ActivitiesJoinExtras", "iActivityItemId,iActivityId,iExtraItemId,iExtraId" }, { "ActvTreatTypes", "iItemId,iTreatId" },
             { "ServiceWorkers", "iItemId,iWorkerId" }, { "InvoiceHeader", "iItemId,iInvoiceInternalKey" },
             { "InvoiceLines", "iItemId,iInvoiceInternalKey,iIndex" }, { "InvoiceTender", "iItemId,iInvoiceInternalKey,iIndex" },
-            { "InvoiceJoin", "iItemId,iLineId" }, { "MemberEntriesLog", "iItemId,iPK" } };
+            { "InvoiceJoin", "iItemId,iLineId" }, { "MemberEntriesLog", "iItemId,iPK" },
+            { "ResNightPrice", "iItemId,iReservationsLineId,dtDate" }, { "ResLinesHistory", "iItemId,iLineId,dtUpdate" },
+            { "tblJoins", "iItemId,iJoinType,iLeftId,iRightId" }, { "tblTexts", "iItemId,iRefType,iRefId" }, { "tblRemarks", "iItemId,iRefType,iRefId" },
+            { "ResTerms", "iItemId,iLang,iLineId" }, { "ClientStatusTypes", "iItemId,iStatusId" }, { "Agents", "iItemId,iAgentId" },
+            { "Advertisers", "iItemId,iAdvertiserId" }, { "Currencies", "iItemId,iCurrencyId" }, { "PriceLevels", "iItemId,iPriceLevel" },
+            { "PriceLevels_BetweenDates", "iItemId,iLineId" }, { "WorkersScheduler", "iItemId,iLineId" } };
         // the system tables, the same for every station
         private static readonly string[,] _aSysTables = { { "Msgs", "iMsgId,iLang" }, { "Dictionary", "sKey,iLang" } };
 

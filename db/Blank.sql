@@ -112,6 +112,7 @@ CREATE TABLE AddsLinesLines (iItemId smallint, iAddsLineId int, iLineType smalli
 CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText ntext, dtRepl datetime);
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
 CREATE TABLE CleaningsLines (iItemId smallint, iLineId int, iRefType smallint DEFAULT 0, bManualSched bit DEFAULT 0, iRoomId smallint, iRefLineId int, dtDate datetime, iCleanId smallint, iServiceWorker int DEFAULT 0, iLineStatus smallint DEFAULT 0, dtRepl datetime);
+CREATE TABLE ClientStatusTypes (iItemId smallint, iStatusId int, sDesc nvarchar(100), dtRepl datetime);
 ALTER TABLE tmpLineKeys ADD COLUMN iClientId int;
 ALTER TABLE Clients ADD COLUMN bForceOffLine bit DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN bForceOffLine bit DEFAULT 0;
