@@ -74,6 +74,33 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void Replication_SendsAnInvoiceMadeOffLine_WithItsLinesAndTenders_AndTheOtherStationGetsThem()
+        {
+            using (CTestDb dbA = Station(78))
+            using (CTestDb dbB = Station(78))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                dbA.Exec("INSERT INTO Items (iItemId, iParentItemId, sName, iInvoiceItemId) VALUES (78, 78, 'Sea Inn', 78)");
+                dbA.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, iInvoiceType, iResItemId, iClientId, iOrderId, cAmount, cVat, dtCreated, dtRepl) VALUES (78, 8001, 0, 78, 5, 12, 702, 102, '"
+                    + sNow + "', '" + sNow + "')");
+                int iKey = dbA.mdb.ExecuteIntScalar("SELECT max(iInvoiceInternalKey) FROM InvoiceHeader");
+                dbA.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iIndex, sDesc, cAmount, cPrice, iQty) VALUES (78, " + iKey + ", 0, 'Room 4, 3 nights', 600, 600, 1)");
+                dbA.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iIndex, sDesc, cAmount, cPrice, iQty) VALUES (78, " + iKey + ", 1, 'VAT', 102, 102, 1)");
+                dbA.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iIndex, iTenderId, cAmount) VALUES (78, " + iKey + ", 0, 1, 702)");
+
+                Assert.True(ReplByLocal(dbA));
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+                DataRow drInv = dbB.mdb.ds("SELECT * FROM InvoiceHeader WHERE iItemId = 78").Tables[0].Rows[0];
+                Assert.Equal(8001, drInv["iInvoiceId"]);
+                Assert.Equal(702m, drInv["cAmount"]);
+                string sKeyB = drInv["iInvoiceInternalKey"].ToString();
+                Assert.Equal("Room 4, 3 nights", dbB.mdb.ExecuteScaler("SELECT sDesc FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB + " AND iIndex = 0"));
+                Assert.Equal(2, dbB.mdb.ExecuteIntScalar("SELECT count(*) FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
+                Assert.Equal("702", dbB.mdb.ExecuteScaler("SELECT cAmount FROM InvoiceTender WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
+            }
+        }
+
+        [Fact]
         public void Replication_OfALaterChange_UpdatesTheRowTheOtherStationHolds_AndBringsNothingWhenNothingChanged()
         {
             using (CTestDb dbA = Station(72))
