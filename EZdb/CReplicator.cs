@@ -37,7 +37,7 @@ namespace EZdb
             { "ResNightPrice", "iItemId,iReservationsLineId,dtDate" }, { "ResLinesHistory", "iItemId,iLineId,dtUpdate" },
             { "tblJoins", "iItemId,iJoinType,iLeftId,iRightId" }, { "tblTexts", "iItemId,iRefType,iRefId" }, { "tblRemarks", "iItemId,iRefType,iRefId" },
             { "ResTerms", "iItemId,iLang,iLineId" }, { "ClientStatusTypes", "iItemId,iStatusId" }, { "Agents", "iItemId,iAgentId" },
-            { "Advertisers", "iItemId,iAdvertiserId" }, { "Currencies", "iItemId,iCurrencyId" }, { "PriceLevels", "iItemId,iPriceLevel" },
+            { "Advertisers", "iItemId,iAdvertiserId" }, { "Currencies", "iItemId,iCurrencyId" }, { "ItemExtrasPriceList", "iItemId,iExtraId" }, { "PriceLevels", "iItemId,iPriceLevel" },
             { "PriceLevels_BetweenDates", "iItemId,iLineId" }, { "WorkersScheduler", "iItemId,iLineId" } };
         // the system tables, the same for every station
         private static readonly string[,] _aSysTables = { { "Msgs", "iMsgId,iLang" }, { "Dictionary", "sKey,iLang" } };

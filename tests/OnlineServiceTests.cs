@@ -23,6 +23,7 @@ namespace MidaLia.Tests
             CTestDb db = new CTestDb();
             db.Token.iItemId = iItemId;
             db.Token.iParentItemId = iItemId;
+            db.Token.iInvoiceItemId = iItemId;
             db.Token.AddItem(new CItem { iItemId = iItemId, iParentItemId = iItemId, iInvoiceItemId = iItemId });
             return db;
         }
@@ -97,6 +98,26 @@ namespace MidaLia.Tests
                 Assert.Equal("Room 4, 3 nights", dbB.mdb.ExecuteScaler("SELECT sDesc FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB + " AND iIndex = 0"));
                 Assert.Equal(2, dbB.mdb.ExecuteIntScalar("SELECT count(*) FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
                 Assert.Equal("702", dbB.mdb.ExecuteScaler("SELECT cAmount FROM InvoiceTender WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
+            }
+        }
+
+        [Fact]
+        public void ReplByLocal_OtherTables_SendsThePropertysListsAndSettings_AndTheOtherStationGetsThem()
+        {
+            using (CTestDb dbA = Station(79))
+            using (CTestDb dbB = Station(79))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                dbA.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId, bActive, dtRepl) VALUES (79, 5, 12, 8001, 1, '" + sNow + "')");
+                dbA.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, dtRepl) VALUES (79, 3, 0, 'Breakfast', 1, 45, 25, '" + sNow + "')");
+                dbA.Exec("INSERT INTO Currencies (iItemId, iCurrencyId, sShortDesc, sCountryName, sCurrencySymbol, dtRepl) VALUES (79, 11, 'EUR', 'Europe', 'E', '" + sNow + "')");
+
+                Assert.True(CReplByLocal.ReplByLocal_OtherTables(dbA.Token, dbA.mdb, _dtToday.AddDays(-1)));
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+                Assert.Equal(1, dbB.mdb.ExecuteIntScalar("SELECT count(*) FROM tblJoins WHERE iItemId = 79 AND iJoinType = 5 AND iLeftId = 12 AND iRightId = 8001"));
+                Assert.Equal("Breakfast", dbB.mdb.ExecuteScaler("SELECT sDesc FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
+                Assert.Equal("25", dbB.mdb.ExecuteScaler("SELECT cChildPrice FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
+                Assert.Equal("EUR", dbB.mdb.ExecuteScaler("SELECT sShortDesc FROM Currencies WHERE iItemId = 79 AND iCurrencyId = 11"));
             }
         }
 
