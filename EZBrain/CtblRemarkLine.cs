@@ -18,6 +18,14 @@ namespace EZBrain
             _DB = (CDBInterface)a_DB;
         }
 
+        /// <summary>Reads the remark of (iItemId, etblTextRefType, iRefId); sRemark is null where there is none.</summary>
+        public bool LoadFromDB()
+        {
+            sRemark = _DB.mdb.ExecuteScaler("SELECT sRemark FROM tblRemarks WHERE iItemId = " + iItemId.ToString() +
+                " AND iRefType = " + ((short)etblTextRefType).ToString() + " AND iRefId = " + iRefId.ToString());
+            return sRemark != null;
+        }
+
         public bool InsUpd()
         {
             if (_DB.Service != null)

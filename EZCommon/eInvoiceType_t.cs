@@ -7,7 +7,7 @@ namespace EZCommon
         InvoiceFS = 0,
         CashSale = 1,
         T = 2,
-        CreditNote = 3,
+        CreditNote = 3, Credit = 3,
         ServiceInvoice = 5
     }
 }

@@ -31,6 +31,7 @@ namespace EZMisc
         public bool bCPI;
         public bool bTuristNoVat;
         public string sBonCookOptions = "";
+        public decimal cPropertyOwnerPercent;
 
         public CExtra(BCDBInterface a_dbi)
         {
@@ -52,6 +53,7 @@ namespace EZMisc
             iStock = dr["iStock"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iStock"]);
             bInventory = dr["bInventory"] != DBNull.Value && Convert.ToBoolean(dr["bInventory"]);
             bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
+            cPropertyOwnerPercent = dr.Table.Columns.Contains("cPropertyOwnerPercent") ? CMisc.ToDecimal(dr["cPropertyOwnerPercent"]) : 0;
         }
 
         /// <summary>Answers the extra's number; 0 where it failed.</summary>

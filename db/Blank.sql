@@ -92,6 +92,8 @@ CREATE TABLE Advertisers (iItemId smallint, iAdvertiserId int, sDesc nvarchar(10
 
 -- 4: reports
 CREATE TABLE tmpIncomeDetailed (iItemId smallint, iOrderId int, iReservationLineId int, iClientId int, iSalesSegment smallint, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, dtCreated datetime, iCurrency smallint, bCoupon bit, bTurist bit, cVatFactor money, cLocalRate money, iTotalNights int, iNightsInRange int, cLinePrice money, cExtrasPrice money, cLina_NoCoupons money, cLina_CouponsOnly money, cExtras_NoCoupons money, cExtras_CouponsOnly money, cLina_NoCoupons_NoVat money, cLina_CouponsOnly_NoVat money, cExtras_NoCoupons_NoVat money, cExtras_CouponsOnly_NoVat money, cLina_NoCoupons_ForiegnCurrency money, cLina_NoCoupons_ForiegnCurrency_NoVat money);
+ALTER TABLE Reservations ADD COLUMN iTariffType smallint DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iRoomGroup smallint DEFAULT 0;
 
 -- 5: boards
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
@@ -180,3 +182,13 @@ ALTER TABLE InvoiceHeader ADD COLUMN iLineStatus smallint DEFAULT 1;
 ALTER TABLE InvoiceLines ADD COLUMN iExtraId smallint DEFAULT 0;
 ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
 ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);
+
+-- 12: clients, CRM, greetings, mail
+ALTER TABLE Clients ADD COLUMN dtBirthMail datetime;
+ALTER TABLE Clients ADD COLUMN dtMarriageMail datetime;
+ALTER TABLE Clients ADD COLUMN dtHolidayMail datetime;
+ALTER TABLE Clients ADD COLUMN bFreeTextMail bit DEFAULT 0;
+ALTER TABLE Clients ADD COLUMN dtLast_FreeTextMail datetime;
+ALTER TABLE Clients ADD COLUMN CalcDtLastOrder datetime;
+ALTER TABLE Orders ADD COLUMN bWelcomeMail bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN bByeByeMail bit DEFAULT 0;
