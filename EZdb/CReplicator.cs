@@ -38,7 +38,7 @@ namespace EZdb
             { "tblJoins", "iItemId,iJoinType,iLeftId,iRightId" }, { "tblTexts", "iItemId,iRefType,iRefId" }, { "tblRemarks", "iItemId,iRefType,iRefId" },
             { "ResTerms", "iItemId,iLang,iLineId" }, { "ClientStatusTypes", "iItemId,iStatusId" }, { "Agents", "iItemId,iAgentId" },
             { "Advertisers", "iItemId,iAdvertiserId" }, { "Currencies", "iItemId,iCurrencyId" }, { "ItemExtrasPriceList", "iItemId,iExtraId" }, { "PriceLevels", "iItemId,iPriceLevel" },
-            { "PriceLevels_BetweenDates", "iItemId,iLineId" }, { "WorkersScheduler", "iItemId,iLineId" } };
+            { "PriceLevels_BetweenDates", "iItemId,iLineId" }, { "RoomingList", "iItemId,iReservationsLineId,sClientName" }, { "WorkersScheduler", "iItemId,iLineId" } };
         // the system tables, the same for every station
         private static readonly string[,] _aSysTables = { { "Msgs", "iMsgId,iLang" }, { "Dictionary", "sKey,iLang" } };
 
@@ -108,9 +108,10 @@ namespace EZdb
         public void ReplOneTbl(string sTblName, DateTime dtStart, int iOrderId = 0)
         {
             _iOrderId = iOrderId;
-            Run(_aTables, sTblName, dtStart, false);
-            if (!bStatus && Keys(_aSysTables, sTblName) != null)
-                Run(_aSysTables, sTblName, dtStart, false);
+            if (Keys(_aTables, sTblName) == null && Keys(_aSysTables, sTblName) == null)
+                bStatus = NothingToBring(sTblName, dtStart);
+            else
+                Run(Keys(_aTables, sTblName) != null ? _aTables : _aSysTables, sTblName, dtStart, false);
             _iOrderId = 0;
         }
 
@@ -118,6 +119,16 @@ namespace EZdb
         public void ReplSysTbls()
         {
             Run(_aSysTables, null, DateTime.MinValue, true);
+        }
+
+        /// <summary>A table that no station replicates here: fine where the service holds none of its rows since dtStart, else (it can't be keyed) a failure.</summary>
+        private bool NothingToBring(string sTblName, DateTime dtStart)
+        {
+            DataSet ds = new CWebService(_Token).dstblRepl(sTblName, dtStart.ToString("yyyy-MM-dd HH:mm:ss"), _Token.iVer);
+            if (ds != null && ds.Tables.Count == 1 && ds.Tables[0].Rows.Count == 0)
+                return true;
+            CLogger.LogErr("CReplicator: no such replicated table " + sTblName);
+            return false;
         }
 
         private static string Keys(string[,] aTables, string sTblName)
@@ -141,11 +152,6 @@ namespace EZdb
                 bStatus = Service.Now(ref dtServer);
                 if (bSinceLast)
                     dtStart = mdb.GetdtParam(_Token.iItemId, sParam);
-                if (sOneTbl != null && Keys(aTables, sOneTbl) == null)
-                {
-                    CLogger.LogErr("CReplicator: no such replicated table " + sOneTbl);
-                    bStatus = false;
-                }
                 for (int i = 0; bStatus && i < aTables.GetLength(0); i++)
                     if (sOneTbl == null || string.Equals(aTables[i, 0], sOneTbl, StringComparison.OrdinalIgnoreCase))
                     {

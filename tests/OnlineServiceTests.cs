@@ -229,6 +229,42 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void IntegrityCheck_TryFix_BringsBackFromTheServiceTheRowsTheStationLost()
+        {
+            using (CTestDb db = Station(80))
+            {
+                Book(db, 80, _dtToday.AddDays(5));
+                Assert.True(ReplByLocal(db));
+                db.Exec("DELETE FROM Reservations WHERE iItemId = 80");
+                db.Exec("UPDATE Orders SET cPrice = 1 WHERE iItemId = 80");
+
+                Assert.True(new CIntegrityCheck(db.Token, db.mdb, db.Token.GetItem(80)).TryFix());
+                Assert.Equal(30, db.mdb.ExecuteIntScalar("SELECT iLineId FROM Reservations WHERE iItemId = 80 AND iOrderId = 12"));
+                Assert.Equal("600", db.mdb.ExecuteScaler("SELECT cPrice FROM Orders WHERE iItemId = 80 AND iOrderId = 12"));
+            }
+        }
+
+        [Fact]
+        public void RefreshPaidMark_MarksPaidTheOrdersWhoseInvoicesCoverThem_Only()
+        {
+            using (CTestDb db = Station(81))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), sStart = _dtToday.ToString("yyyy-MM-dd"), sEnd = _dtToday.AddDays(2).ToString("yyyy-MM-dd");
+                foreach (int iOrderId in new[] { 12, 13 })
+                {
+                    db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice) VALUES (81, " + iOrderId + ", 5, '" + sStart + "', 600)");
+                    db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice, iLineStatus) VALUES (81, " + iOrderId + ", 2, 4, '" + sStart + "', '" + sEnd + "', 600, 1)");
+                }
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iResItemId, iOrderId, cTotal, dtCreated) VALUES (81, 81, 12, 600, '" + sNow + "')");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iResItemId, iOrderId, cTotal, dtCreated) VALUES (81, 81, 13, 100, '" + sNow + "')");
+
+                Assert.True(MyClasses.CMisc.Refresh_Paid_Mark(db.Token, db.mdb, null));
+                Assert.Equal("True", db.mdb.ExecuteScaler("SELECT bPaid FROM Orders WHERE iItemId = 81 AND iOrderId = 12"));
+                Assert.Equal("False", db.mdb.ExecuteScaler("SELECT bPaid FROM Orders WHERE iItemId = 81 AND iOrderId = 13"));
+            }
+        }
+
+        [Fact]
         public void TheService_RefusesSignInAndEveryLicenceRequest()
         {
             using (CTestDb db = Station(75))
