@@ -6,10 +6,10 @@ namespace EZdb
     /// <summary>The clients, the greetings and the mails (issue 12).</summary>
     public partial class CMdb
     {
-        /// <summary>The property's name (Items.sName); "" where it is unknown.</summary>
+        /// <summary>The property's name in that language: the property keeps one name (Items.sName).</summary>
         public string ItemName(short iItemId, eLang_t eLang)
         {
-            return ExecuteScaler("SELECT sName FROM Items WHERE iItemId = " + iItemId.ToString()) ?? "";
+            return ItemName(iItemId);
         }
     }
 }
