@@ -26,6 +26,12 @@ namespace EZBrain
             LoadFromDB();
         }
 
+        /// <summary>The extras of property iItemId (an apartment property sells the same price list).</summary>
+        public bool LoadFromDB(short iItemId, eItemsType_t eItemsType, eLang_t eLang)
+        {
+            return LoadFromDB(iItemId, eLang);
+        }
+
         public bool LoadFromDB()
         {
             lstExtras.Clear();

@@ -1,3 +1,4 @@
+using System.Xml;
 using EZCommon;
 using EZdb;
 
@@ -15,6 +16,17 @@ namespace EZBrain
             string sPrefix = iItemBranchId > 0 ? "BR." + iItemBranchId.ToString() + "_" : "";
             sLogoPath = mdb.GetParamLong(iItemId, "sLogoPath" + sPrefix);
             sLogoLocation = mdb.GetParam(iItemId, "sLogoLocation" + sPrefix) ?? "";
+        }
+
+        /// <summary>Adds the logo (sLogoPath, sLogoLocation) to a report's XML, under xnParent.</summary>
+        public void Xml(ref XmlDocument doc, ref XmlElement xnParent, short iLang, short iItemBranchId)
+        {
+            foreach (string[] a in new string[][] { new string[] { "sLogoPath", sLogoPath }, new string[] { "sLogoLocation", sLogoLocation } })
+            {
+                XmlElement el = doc.CreateElement(a[0]);
+                el.AppendChild(doc.CreateTextNode(a[1] ?? ""));
+                xnParent.AppendChild(el);
+            }
         }
     }
 }

@@ -92,6 +92,8 @@ CREATE TABLE Advertisers (iItemId smallint, iAdvertiserId int, sDesc nvarchar(10
 
 -- 4: reports
 CREATE TABLE tmpIncomeDetailed (iItemId smallint, iOrderId int, iReservationLineId int, iClientId int, iSalesSegment smallint, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, dtCreated datetime, iCurrency smallint, bCoupon bit, bTurist bit, cVatFactor money, cLocalRate money, iTotalNights int, iNightsInRange int, cLinePrice money, cExtrasPrice money, cLina_NoCoupons money, cLina_CouponsOnly money, cExtras_NoCoupons money, cExtras_CouponsOnly money, cLina_NoCoupons_NoVat money, cLina_CouponsOnly_NoVat money, cExtras_NoCoupons_NoVat money, cExtras_CouponsOnly_NoVat money, cLina_NoCoupons_ForiegnCurrency money, cLina_NoCoupons_ForiegnCurrency_NoVat money);
+ALTER TABLE Reservations ADD COLUMN iTariffType smallint DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iRoomGroup smallint DEFAULT 0;
 
 -- 5: boards
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
@@ -111,6 +113,13 @@ CREATE TABLE IntegrityCheck (iItemId smallint, iType smallint, dtDate datetime, 
 CREATE TABLE AddsLinesLines (iItemId smallint, iAddsLineId int, iLineType smallint, iLineId smallint, iValue int DEFAULT 0, sValue nvarchar(200), iInvoiceId int);
 CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText ntext, dtRepl datetime);
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
+CREATE TABLE CleaningsLines (iItemId smallint, iLineId int, iRefType smallint DEFAULT 0, bManualSched bit DEFAULT 0, iRoomId smallint, iRefLineId int, dtDate datetime, iCleanId smallint, iServiceWorker int DEFAULT 0, iLineStatus smallint DEFAULT 0, dtRepl datetime);
+ALTER TABLE tmpLineKeys ADD COLUMN iClientId int;
+ALTER TABLE Clients ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE Reservations ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE Adds ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE InvoiceHeader ADD COLUMN bForceOffLine bit DEFAULT 0;
 
 -- 8: import, cash register, tax documents, coupons
 ALTER TABLE ResTerms ADD COLUMN iItemBranchId smallint DEFAULT 0;
