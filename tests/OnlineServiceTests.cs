@@ -23,6 +23,7 @@ namespace MidaLia.Tests
             CTestDb db = new CTestDb();
             db.Token.iItemId = iItemId;
             db.Token.iParentItemId = iItemId;
+            db.Token.iInvoiceItemId = iItemId;
             db.Token.AddItem(new CItem { iItemId = iItemId, iParentItemId = iItemId, iInvoiceItemId = iItemId });
             return db;
         }
@@ -70,6 +71,53 @@ namespace MidaLia.Tests
                 Assert.True(CDoRepl.ReplOnDiferentThread(dbOther.Token));
                 Assert.Equal(0, dbOther.Count("Orders"));
                 Assert.Equal(0, dbOther.Count("Clients"));
+            }
+        }
+
+        [Fact]
+        public void Replication_SendsAnInvoiceMadeOffLine_WithItsLinesAndTenders_AndTheOtherStationGetsThem()
+        {
+            using (CTestDb dbA = Station(78))
+            using (CTestDb dbB = Station(78))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                dbA.Exec("INSERT INTO Items (iItemId, iParentItemId, sName, iInvoiceItemId) VALUES (78, 78, 'Sea Inn', 78)");
+                dbA.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, iInvoiceType, iResItemId, iClientId, iOrderId, cAmount, cVat, dtCreated, dtRepl) VALUES (78, 8001, 0, 78, 5, 12, 702, 102, '"
+                    + sNow + "', '" + sNow + "')");
+                int iKey = dbA.mdb.ExecuteIntScalar("SELECT max(iInvoiceInternalKey) FROM InvoiceHeader");
+                dbA.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iIndex, sDesc, cAmount, cPrice, iQty) VALUES (78, " + iKey + ", 0, 'Room 4, 3 nights', 600, 600, 1)");
+                dbA.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iIndex, sDesc, cAmount, cPrice, iQty) VALUES (78, " + iKey + ", 1, 'VAT', 102, 102, 1)");
+                dbA.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iIndex, iTenderId, cAmount) VALUES (78, " + iKey + ", 0, 1, 702)");
+
+                Assert.True(ReplByLocal(dbA));
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+                DataRow drInv = dbB.mdb.ds("SELECT * FROM InvoiceHeader WHERE iItemId = 78").Tables[0].Rows[0];
+                Assert.Equal(8001, drInv["iInvoiceId"]);
+                Assert.Equal(702m, drInv["cAmount"]);
+                string sKeyB = drInv["iInvoiceInternalKey"].ToString();
+                Assert.Equal("Room 4, 3 nights", dbB.mdb.ExecuteScaler("SELECT sDesc FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB + " AND iIndex = 0"));
+                Assert.Equal(2, dbB.mdb.ExecuteIntScalar("SELECT count(*) FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
+                Assert.Equal("702", dbB.mdb.ExecuteScaler("SELECT cAmount FROM InvoiceTender WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
+            }
+        }
+
+        [Fact]
+        public void ReplByLocal_OtherTables_SendsThePropertysListsAndSettings_AndTheOtherStationGetsThem()
+        {
+            using (CTestDb dbA = Station(79))
+            using (CTestDb dbB = Station(79))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                dbA.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId, bActive, dtRepl) VALUES (79, 5, 12, 8001, 1, '" + sNow + "')");
+                dbA.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, dtRepl) VALUES (79, 3, 0, 'Breakfast', 1, 45, 25, '" + sNow + "')");
+                dbA.Exec("INSERT INTO Currencies (iItemId, iCurrencyId, sShortDesc, sCountryName, sCurrencySymbol, dtRepl) VALUES (79, 11, 'EUR', 'Europe', 'E', '" + sNow + "')");
+
+                Assert.True(CReplByLocal.ReplByLocal_OtherTables(dbA.Token, dbA.mdb, _dtToday.AddDays(-1)));
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+                Assert.Equal(1, dbB.mdb.ExecuteIntScalar("SELECT count(*) FROM tblJoins WHERE iItemId = 79 AND iJoinType = 5 AND iLeftId = 12 AND iRightId = 8001"));
+                Assert.Equal("Breakfast", dbB.mdb.ExecuteScaler("SELECT sDesc FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
+                Assert.Equal("25", dbB.mdb.ExecuteScaler("SELECT cChildPrice FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
+                Assert.Equal("EUR", dbB.mdb.ExecuteScaler("SELECT sShortDesc FROM Currencies WHERE iItemId = 79 AND iCurrencyId = 11"));
             }
         }
 
@@ -177,6 +225,42 @@ namespace MidaLia.Tests
                 Assert.Equal(1, tblLines.Rows.Count);
                 Assert.Equal(1, tblLines.Rows[0]["iOrderId"]);
                 Assert.Equal("1030;sea view", tblLines.Rows[0]["sRemark"]);
+            }
+        }
+
+        [Fact]
+        public void IntegrityCheck_TryFix_BringsBackFromTheServiceTheRowsTheStationLost()
+        {
+            using (CTestDb db = Station(80))
+            {
+                Book(db, 80, _dtToday.AddDays(5));
+                Assert.True(ReplByLocal(db));
+                db.Exec("DELETE FROM Reservations WHERE iItemId = 80");
+                db.Exec("UPDATE Orders SET cPrice = 1 WHERE iItemId = 80");
+
+                Assert.True(new CIntegrityCheck(db.Token, db.mdb, db.Token.GetItem(80)).TryFix());
+                Assert.Equal(30, db.mdb.ExecuteIntScalar("SELECT iLineId FROM Reservations WHERE iItemId = 80 AND iOrderId = 12"));
+                Assert.Equal("600", db.mdb.ExecuteScaler("SELECT cPrice FROM Orders WHERE iItemId = 80 AND iOrderId = 12"));
+            }
+        }
+
+        [Fact]
+        public void RefreshPaidMark_MarksPaidTheOrdersWhoseInvoicesCoverThem_Only()
+        {
+            using (CTestDb db = Station(81))
+            {
+                string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), sStart = _dtToday.ToString("yyyy-MM-dd"), sEnd = _dtToday.AddDays(2).ToString("yyyy-MM-dd");
+                foreach (int iOrderId in new[] { 12, 13 })
+                {
+                    db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice) VALUES (81, " + iOrderId + ", 5, '" + sStart + "', 600)");
+                    db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice, iLineStatus) VALUES (81, " + iOrderId + ", 2, 4, '" + sStart + "', '" + sEnd + "', 600, 1)");
+                }
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iResItemId, iOrderId, cTotal, dtCreated) VALUES (81, 81, 12, 600, '" + sNow + "')");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iResItemId, iOrderId, cTotal, dtCreated) VALUES (81, 81, 13, 100, '" + sNow + "')");
+
+                Assert.True(MyClasses.CMisc.Refresh_Paid_Mark(db.Token, db.mdb, null));
+                Assert.Equal("True", db.mdb.ExecuteScaler("SELECT bPaid FROM Orders WHERE iItemId = 81 AND iOrderId = 12"));
+                Assert.Equal("False", db.mdb.ExecuteScaler("SELECT bPaid FROM Orders WHERE iItemId = 81 AND iOrderId = 13"));
             }
         }
 
