@@ -114,12 +114,55 @@ CREATE TABLE AddsLinesLines (iItemId smallint, iAddsLineId int, iLineType smalli
 CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText ntext, dtRepl datetime);
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
 CREATE TABLE CleaningsLines (iItemId smallint, iLineId int, iRefType smallint DEFAULT 0, bManualSched bit DEFAULT 0, iRoomId smallint, iRefLineId int, dtDate datetime, iCleanId smallint, iServiceWorker int DEFAULT 0, iLineStatus smallint DEFAULT 0, dtRepl datetime);
+CREATE TABLE ClientStatusTypes (iItemId smallint, iStatusId int, sDesc nvarchar(100), dtRepl datetime);
 ALTER TABLE tmpLineKeys ADD COLUMN iClientId int;
 ALTER TABLE Clients ADD COLUMN bForceOffLine bit DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN bForceOffLine bit DEFAULT 0;
 ALTER TABLE Reservations ADD COLUMN bForceOffLine bit DEFAULT 0;
 ALTER TABLE Adds ADD COLUMN bForceOffLine bit DEFAULT 0;
 ALTER TABLE InvoiceHeader ADD COLUMN bForceOffLine bit DEFAULT 0;
+ALTER TABLE ItemPrice ADD COLUMN iLineId int;
+ALTER TABLE ItemPrice ADD COLUMN dtRepl datetime;
+ALTER TABLE PriceLevels ADD COLUMN bBreakFastInclude bit DEFAULT 0;
+ALTER TABLE PriceLevels ADD COLUMN bLunchInclude bit DEFAULT 0;
+ALTER TABLE PriceLevels ADD COLUMN bDinnerInclude bit DEFAULT 0;
+ALTER TABLE PriceLevels ADD COLUMN iBoardBases int;
+ALTER TABLE PriceLevels ADD COLUMN bVirtual bit;
+ALTER TABLE PriceLevels ADD COLUMN sParams ntext;
+ALTER TABLE Agents ADD COLUMN sName nvarchar(100);
+ALTER TABLE Agents ADD COLUMN cAgent money DEFAULT 0;
+ALTER TABLE Agents ADD COLUMN iPriceLevel smallint;
+ALTER TABLE Agents ADD COLUMN dtRepl datetime;
+ALTER TABLE RoomMaintenance ADD COLUMN iOrderId int DEFAULT 0;
+ALTER TABLE RoomMaintenance ADD COLUMN dtCreated datetime;
+ALTER TABLE RoomMaintenance ADD COLUMN bStatus bit DEFAULT 1;
+ALTER TABLE RoomMaintenance ADD COLUMN bDeleted bit DEFAULT 0;
+ALTER TABLE RoomMaintenance ADD COLUMN dtRepl datetime;
+ALTER TABLE Deposits ADD COLUMN iLineStatus smallint DEFAULT 1;
+ALTER TABLE Deposits ADD COLUMN iUpdateBy int DEFAULT 0;
+ALTER TABLE Deposits ADD COLUMN iHPIndex smallint DEFAULT 0;
+ALTER TABLE Deposits ADD COLUMN iResItemId smallint;
+ALTER TABLE Deposits ADD COLUMN dtRepl datetime;
+CREATE TABLE DepositsLines (iItemId smallint, iDepositId int, iLineId int, iInvoiceTenderLineId int);
+ALTER TABLE InvoiceTender ADD COLUMN iDepositId int;
+ALTER TABLE InvoiceTender ADD COLUMN iLineId int;
+ALTER TABLE InvoiceTender ADD COLUMN dtRepl datetime;
+ALTER TABLE TaxSettings ADD COLUMN sDesc nvarchar(100);
+ALTER TABLE TaxSettings ADD COLUMN cTax money;
+ALTER TABLE TaxSettings ADD COLUMN bIncInPrice bit DEFAULT 0;
+ALTER TABLE TaxSettings ADD COLUMN bRoomRate bit DEFAULT 0;
+ALTER TABLE TaxSettings ADD COLUMN bServicies bit DEFAULT 0;
+ALTER TABLE TaxSettings ADD COLUMN dtRepl datetime;
+ALTER TABLE tblStatus ADD COLUMN dtRepl datetime;
+ALTER TABLE tblExpenses ADD COLUMN bHasChilds bit DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN dtCreated datetime;
+ALTER TABLE tblExpenses ADD COLUMN cInputAmount money DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN cAmountNoVat money DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN cVat money DEFAULT 0;
+ALTER TABLE tblExpenses ADD COLUMN dtRepl datetime;
+CREATE TABLE PackageHeader (iItemId smallint, iPackageId smallint, iExtraId smallint, bWithLina bit DEFAULT 0, bActive bit DEFAULT 1, cRoomPrice money, bDynamic bit, bVirtual bit, dtRepl datetime);
+CREATE TABLE PackageLines (iItemId smallint, iPackageId smallint, iIndex smallint, iExtraId smallint, iQty smallint, cPrice money, bActive bit DEFAULT 1, dtRepl datetime);
+CREATE TABLE RoomingList (iItemId smallint, iReservationsLineId int, sClientName nvarchar(100), bStaff bit DEFAULT 0, iNoVat smallint, dtRepl datetime);
 
 -- 8: import, cash register, tax documents, coupons
 ALTER TABLE ResTerms ADD COLUMN iItemBranchId smallint DEFAULT 0;
@@ -153,3 +196,6 @@ ALTER TABLE Orders ADD COLUMN bByeByeMail bit DEFAULT 0;
 -- 9: main window
 ALTER TABLE Orders ADD COLUMN iContactId int DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;
+
+-- 13: exports, settings, replication agent, maintenance
+CREATE TABLE BookKeepingExport (iItemId smallint PRIMARY KEY, iBookKeepingExport smallint DEFAULT 1, iHashFileNumerator int DEFAULT 0, iLastExport_Start int DEFAULT 0, iLastExport_End int DEFAULT 0, dtLastExport_Start datetime, dtLastExport_End datetime, iLastDepositExport_Start int DEFAULT 0, iLastDepositExport_End int DEFAULT 0, dtUpdate datetime);
