@@ -265,6 +265,24 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ALineMovedThroughTheService_ReachesTheOtherStationsByReplication()
+        {
+            using (CTestDb dbA = Station(82))
+            using (CTestDb dbB = Station(82))
+            {
+                Book(dbA, 82, _dtToday.AddDays(3));
+                Assert.True(ReplByLocal(dbA));
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+                new CReplicator(dbA.Token).Replicate();
+
+                // as a client station moves a line (CResActions): through the service, then it replicates
+                Assert.Equal(30, new CWebService(dbA.Token).MoveRoom_ByLineId2(82, 1, 30, 2, 7, _dtToday.AddDays(3), _dtToday.AddDays(6), false));
+                Assert.True(CDoRepl.ReplOnDiferentThread(dbB.Token));
+                Assert.Equal("7", dbB.mdb.ExecuteScaler("SELECT iRoomId FROM Reservations WHERE iItemId = 82 AND iLineId = 30"));
+            }
+        }
+
+        [Fact]
         public void TheService_RefusesSignInAndEveryLicenceRequest()
         {
             using (CTestDb db = Station(75))

@@ -43,6 +43,13 @@ namespace EZdb
         }
 
         #region the reservation lines that a client station moves, splits and joins
+        /// <summary>The line as the service now holds it, into its store of replicated rows, so that the stations bring the change.</summary>
+        private static void Mirror(CStoreResLine oLine)
+        {
+            Put("Reservations", 2, "iItemId,iLineId,iOrderId,iSubItemId,iRoomId,dtStart,dtEnd,iLineStatus",
+                oLine.iItemId, oLine.iLineId, oLine.iOrderId, oLine.iSubItemId, oLine.iRoomId, oLine.dtStart, oLine.dtEnd, (short)(oLine.bActive ? 1 : 0));
+        }
+
         private static CStoreResLine Line(short iItemId, int iLineId)
         {
             return lstResLines.Find(x => x.iItemId == iItemId && x.iLineId == iLineId && x.bActive);
@@ -73,6 +80,7 @@ namespace EZdb
                 oLine.iRoomId = iRoomId;
                 oLine.dtStart = dtStart.Date;
                 oLine.dtEnd = dtLast;
+                Mirror(oLine);
                 return iLineId;
             }
         }
@@ -86,6 +94,7 @@ namespace EZdb
                     return 0;
                 oLine.iSubItemId = iSubItemId;
                 oLine.iRoomId = iRoomId;
+                Mirror(oLine);
                 return iLineId;
             }
         }
@@ -99,6 +108,7 @@ namespace EZdb
                 if (oLine == null)
                     return 0;
                 oLine.iRoomId = 0;
+                Mirror(oLine);
                 return iLineId;
             }
         }
@@ -124,6 +134,8 @@ namespace EZdb
                 oNew.dtEnd = oLine.dtEnd;
                 oLine.dtEnd = dtSplit.Date.AddDays(-1);
                 lstResLines.Add(oNew);
+                Mirror(oLine);
+                Mirror(oNew);
                 return oNew.iLineId;
             }
         }
@@ -143,6 +155,8 @@ namespace EZdb
                 CStoreResLine oFirst = oOther.dtStart < oLine.dtStart ? oOther : oLine, oLast = oFirst == oLine ? oOther : oLine;
                 oFirst.dtEnd = oLast.dtEnd;
                 oLast.bActive = false;
+                Mirror(oFirst);
+                Mirror(oLast);
                 return oFirst.iLineId;
             }
         }
