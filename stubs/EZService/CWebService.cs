@@ -46,8 +46,8 @@ namespace EZdb
         /// <summary>The line as the service now holds it, into its store of replicated rows, so that the stations bring the change.</summary>
         private static void Mirror(CStoreResLine oLine)
         {
-            Put("Reservations", 2, "iItemId,iLineId,iOrderId,iSubItemId,iRoomId,dtStart,dtEnd,iLineStatus",
-                oLine.iItemId, oLine.iLineId, oLine.iOrderId, oLine.iSubItemId, oLine.iRoomId, oLine.dtStart, oLine.dtEnd, (short)(oLine.bActive ? 1 : 0));
+            Put("Reservations", 2, "iItemId,iLineId,iOrderId,iSubItemId,iRoomId,dtStart,dtEnd,iStatus,iLineStatus",
+                oLine.iItemId, oLine.iLineId, oLine.iOrderId, oLine.iSubItemId, oLine.iRoomId, oLine.dtStart, oLine.dtEnd, (short)1, (short)(oLine.bActive ? 1 : 0));
         }
 
         private static CStoreResLine Line(short iItemId, int iLineId)
@@ -338,12 +338,18 @@ namespace EZdb
             DataSet ds = new DataSet();
             lock (_oLock)
             {
-                ds.Tables.Add(Totals("Orders", "dtStart", "cPrice", "cRes", dtFirst, dr => Convert.ToInt16(dr["iStatus"]) == 1));
+                ds.Tables.Add(Totals("Orders", "dtStart", "cPrice", "cRes", dtFirst, dr => Flag(dr, "iStatus") == 1));
                 ds.Tables.Add(Totals("InvoiceHeader", "dtCreated", "cAmount", "cInv", dtFirst, dr => true));
                 ds.Tables.Add(Totals("Reservations", "dtStart", "cPrice", "cRes", dtFirst,
-                    dr => Convert.ToInt16(dr["iStatus"]) == 1 && Convert.ToInt16(dr["iLineStatus"]) == 1));
+                    dr => Flag(dr, "iStatus") == 1 && Flag(dr, "iLineStatus") == 1));
             }
             return ds;
+        }
+
+        /// <summary>A number column of a stored row; 0 where the row has none.</summary>
+        private static int Flag(DataRow dr, string sCol)
+        {
+            return !dr.Table.Columns.Contains(sCol) || dr.IsNull(sCol) ? 0 : Convert.ToInt32(dr[sCol]);
         }
 
         private DataTable Totals(string sTable, string sDateCol, string sSumCol, string sResCol, DateTime dtFirst, Predicate<DataRow> bTake)
@@ -353,6 +359,8 @@ namespace EZdb
             for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
             {
                 DataRow dr = tbl.Rows[i];
+                if (dr.IsNull(sDateCol) || dr.IsNull(sSumCol))
+                    continue;
                 DateTime dtRow = Convert.ToDateTime(dr[sDateCol]);
                 if (dtRow >= dtFirst && dtRow < dtFirst.AddMonths(1) && IsMyItem(dr["iItemId"]) && bTake(dr))
                 {
