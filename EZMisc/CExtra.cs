@@ -61,10 +61,10 @@ namespace EZMisc
         {
             if (_dbi.Service != null)
                 return _dbi.Service.InsUpdExtra(iItemId, (short)iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
-                    iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions);
-            return _dbi.mdb.InsUpdRow("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions,dtRepl",
+                    cPropertyOwnerPercent, iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions);
+            return _dbi.mdb.InsUpdRow("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,cPropertyOwnerPercent,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions,dtRepl",
                 iItemId, iExtraId, (short)eExtraType, sDesc, (short)eDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly,
-                iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions, dt.Now()) ? iExtraId : 0;
+                cPropertyOwnerPercent, iActivityDefaultDuiration, bCPI, bTuristNoVat, sBonCookOptions, dt.Now()) ? iExtraId : 0;
         }
     }
 }

@@ -981,7 +981,7 @@ namespace MidaLia
                     LocalItemExtras.bActive = Convert.ToBoolean(dr1["bActive"]);
                     LocalItemExtras.cCost = Convert.ToDecimal(dr1["cCost"]);
                     LocalItemExtras.bCostOnly = Convert.ToBoolean(dr1["bCostOnly"]);
-                    LocalItemExtras.cCost = Convert.ToDecimal(dr1["cPropertyOwnerPercent"]);
+                    LocalItemExtras.cPropertyOwnerPercent = Convert.ToDecimal(dr1["cPropertyOwnerPercent"]);
                     LocalItemExtras.iActivityDefaultDuiration = Convert.ToInt16(dr1["iActivityDefaultDuiration"]);
                     LocalItemExtras.bCPI = Convert.ToBoolean(dr1["bCPI"]);
                     LocalItemExtras.bTuristNoVat = Convert.ToBoolean(dr1["bTuristNoVat"]);

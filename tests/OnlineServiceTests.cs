@@ -109,7 +109,7 @@ namespace MidaLia.Tests
             {
                 string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 dbA.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId, bActive, dtRepl) VALUES (79, 5, 12, 8001, 1, '" + sNow + "')");
-                dbA.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, dtRepl) VALUES (79, 3, 0, 'Breakfast', 1, 45, 25, '" + sNow + "')");
+                dbA.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, cCost, cPropertyOwnerPercent, dtRepl) VALUES (79, 3, 0, 'Breakfast', 1, 45, 25, 12, 30, '" + sNow + "')");
                 dbA.Exec("INSERT INTO Currencies (iItemId, iCurrencyId, sShortDesc, sCountryName, sCurrencySymbol, dtRepl) VALUES (79, 11, 'EUR', 'Europe', 'E', '" + sNow + "')");
 
                 Assert.True(CReplByLocal.ReplByLocal_OtherTables(dbA.Token, dbA.mdb, _dtToday.AddDays(-1)));
@@ -117,6 +117,8 @@ namespace MidaLia.Tests
                 Assert.Equal(1, dbB.mdb.ExecuteIntScalar("SELECT count(*) FROM tblJoins WHERE iItemId = 79 AND iJoinType = 5 AND iLeftId = 12 AND iRightId = 8001"));
                 Assert.Equal("Breakfast", dbB.mdb.ExecuteScaler("SELECT sDesc FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
                 Assert.Equal("25", dbB.mdb.ExecuteScaler("SELECT cChildPrice FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
+                Assert.Equal("12", dbB.mdb.ExecuteScaler("SELECT cCost FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
+                Assert.Equal("30", dbB.mdb.ExecuteScaler("SELECT cPropertyOwnerPercent FROM ItemExtrasPriceList WHERE iItemId = 79 AND iExtraId = 3"));
                 Assert.Equal("EUR", dbB.mdb.ExecuteScaler("SELECT sShortDesc FROM Currencies WHERE iItemId = 79 AND iCurrencyId = 11"));
             }
         }

@@ -673,10 +673,10 @@ namespace EZdb
         }
 
         public int InsUpdExtra(short iItemId, short iExtraId, short iExtraType, string sDesc, short iDebitType, decimal cPrice, decimal cChildPrice, bool bActive,
-            decimal cCost, bool bCostOnly, short iActivityDefaultDuiration, bool bCPI, bool bTuristNoVat, string sCookOptions)
+            decimal cCost, bool bCostOnly, decimal cPropertyOwnerPercent, short iActivityDefaultDuiration, bool bCPI, bool bTuristNoVat, string sCookOptions)
         {
-            return Put("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions",
-                iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly, iActivityDefaultDuiration, bCPI, bTuristNoVat, sCookOptions);
+            return Put("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,cPropertyOwnerPercent,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions",
+                iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly, cPropertyOwnerPercent, iActivityDefaultDuiration, bCPI, bTuristNoVat, sCookOptions);
         }
 
         public int InsUpdItemBarcode(short iItemId, string sItemInternalCode, string sCode, string sCode2)
