@@ -28,11 +28,30 @@ namespace EZBrain
             return dsIncomeDetails(eFillSource, iItemId, iItemBranchId, sRptName, dtStart, dtEnd, eReportType, b1, b2, b3, b4, 0, -99);
         }
 
-        /// <summary>The lines of the property owners sPropIds (the property owner report).</summary>
+        /// <summary>The property owner report (PropertyOwnerReport): the room lines of the rooms that have an owner (tblJoins 8) whose first night
+        /// is in [dtStart, dtEnd) (iLineSource 0, their price in the country currency cLina) and the extras of those rooms that give the owner
+        /// a part (iLineSource 1, cExtras_PropertyOwner); other reports: as the full overload.</summary>
         public DataSet dsIncomeDetails(eFillSource_t eFillSource, short iItemId, short iItemBranchId, string sPropIds, DateTime dtStart, DateTime dtEnd,
             cStat2_ReportType_e eReportType, bool b1)
         {
-            return dsIncomeDetails(eFillSource, iItemId, iItemBranchId, sPropIds, dtStart, dtEnd, eReportType, b1, false, false, false, 0, -99);
+            if (eReportType != cStat2_ReportType_e.PropertyOwnerReport)
+                return dsIncomeDetails(eFillSource, iItemId, iItemBranchId, sPropIds, dtStart, dtEnd, eReportType, b1, false, false, false, 0, -99);
+            string sStart = dtStart.ToString("yyyy-MM-dd"), sEnd = dtEnd.ToString("yyyy-MM-dd");
+            string sRate = "CASE WHEN O.iCurrency = 1 THEN 1.0 ELSE 1.0 * O.cExchangeRate END";
+            string sOrder = "O.iCurrency, " + sRate + " AS cExchangeRate, isnull(O.iAgentId, 0) AS iAgentId, O.iClientId, isnull(C.sFullName, '') AS sClientName, " +
+                "1.0 * isnull(O.cCommission, 0) AS cAgentFixed, 1.0 * isnull(O.cCommission, 0) AS cAgent";
+            string sJoins = "INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId LEFT JOIN Clients C ON C.iClientId = O.iClientId " +
+                "INNER JOIN tblJoins J ON J.iJoinType = 8 AND J.iRightId = R.iRoomId AND isnull(J.bActive, 1) = 1 ";
+            string sWhere = "R.iItemId = " + iItemId.ToString() + " AND R.iLineType = 0 AND R.iStatus = 1 AND O.iStatus = 1 ";
+            return _mdb.ds("SELECT R.iItemId, R.iSubItemId, R.iLineId AS iReservationLineId, R.iRoomId, R.iOrderId, 0 AS iLineSource, 0 AS iAddsLineId, 0 AS iExtraId, " +
+                "R.dtStart, R.dtEnd, " + sOrder + ", 1.0 * R.cPrice * " + sRate + " AS cLina, 0.0 AS cExtras_PropertyOwner, 1.0 * isnull(R.cPropertyOwnerFixed, 0) AS cPropertyOwnerFixed " +
+                "FROM Reservations R " + sJoins + "WHERE " + sWhere + "AND R.dtStart >= '" + sStart + "' AND R.dtStart < '" + sEnd + "' " +
+                "UNION ALL SELECT R.iItemId, R.iSubItemId, R.iLineId, R.iRoomId, R.iOrderId, 1, A.iLineId, A.iExtraId, isnull(A.dtValue, R.dtStart), isnull(A.dtValue, R.dtStart), " + sOrder + ", " +
+                "0.0, 1.0 * A.iQty * A.cPrice * " + sRate + " * X.cPropertyOwnerPercent / 100, 0.0 " +
+                "FROM Adds A INNER JOIN Reservations R ON R.iItemId = A.iItemId AND R.iLineId = A.iReservationLineId " + sJoins +
+                "INNER JOIN ItemExtrasPriceList X ON X.iItemId = A.iItemId AND X.iExtraId = A.iExtraId " +
+                "WHERE " + sWhere + "AND isnull(X.cPropertyOwnerPercent, 0) > 0 AND isnull(A.iLineStatus, 0) <> 2 " +
+                "AND isnull(A.dtValue, R.dtStart) >= '" + sStart + "' AND isnull(A.dtValue, R.dtStart) < '" + sEnd + "' ORDER BY 4, 9");
         }
 
         /// <summary>The lines from dtStart up to dtEnd (dtEnd itself excluded where it is a later day); of extra iExtraId only where iExtraId > 0.</summary>
