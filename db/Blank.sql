@@ -94,6 +94,7 @@ CREATE TABLE Advertisers (iItemId smallint, iAdvertiserId int, sDesc nvarchar(10
 CREATE TABLE tmpIncomeDetailed (iItemId smallint, iOrderId int, iReservationLineId int, iClientId int, iSalesSegment smallint, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, dtCreated datetime, iCurrency smallint, bCoupon bit, bTurist bit, cVatFactor money, cLocalRate money, iTotalNights int, iNightsInRange int, cLinePrice money, cExtrasPrice money, cLina_NoCoupons money, cLina_CouponsOnly money, cExtras_NoCoupons money, cExtras_CouponsOnly money, cLina_NoCoupons_NoVat money, cLina_CouponsOnly_NoVat money, cExtras_NoCoupons_NoVat money, cExtras_CouponsOnly_NoVat money, cLina_NoCoupons_ForiegnCurrency money, cLina_NoCoupons_ForiegnCurrency_NoVat money);
 ALTER TABLE Reservations ADD COLUMN iTariffType smallint DEFAULT 0;
 ALTER TABLE tblSIRoomsNames ADD COLUMN iRoomGroup smallint DEFAULT 0;
+ALTER TABLE MarketingHeader ADD COLUMN dtTmpMarketingLinesStatus datetime;
 
 -- 5: boards
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
