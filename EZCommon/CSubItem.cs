@@ -27,6 +27,9 @@ namespace EZCommon
         public bool bCoupon;
         public int iClientId;
         public int iChangeLevel;
+        public int iLineId;
+        public int iOrderId;
+        public List<CAdd> lstAdds = new List<CAdd>();
         public string sRemark = "";
         public string sCheckInTime = "";
         public string sCheckOutTime = "";

@@ -39,6 +39,12 @@ namespace EZResMgr
             }
         }
 
+        /// <summary>The name that the property gives its cash register number iCashRegistrNo (Params sCashRegistrName_n); "" where it gives none.</summary>
+        public static string sCashRegistrName(EZCommon.CItem Item, CMdb _mdb, short iCashRegistrNo)
+        {
+            return _mdb.GetParam(Item.iItemId, "sCashRegistrName_" + iCashRegistrNo.ToString()) ?? "";
+        }
+
         /// <summary>
         /// Whether new clients may be given numbers on the online service: the station holds no client of the property that
         /// it made off line and has not yet sent (tmpLineKeys with no new number), whose number a new one would take.
