@@ -285,13 +285,6 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iCurrency) VALUES (1, 1, 1, 1), (1, 2, 1, 1), (1, 3, 1, 1)");
                 db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES " +
                     "(1, 1, 1, 1, 101, '2026-03-05', '2026-03-07', 1000), (1, 2, 2, 1, 102, '2026-03-05', '2026-03-07', 500), (1, 3, 3, 1, 101, '2026-04-02', '2026-04-03', 800)");
-                // the owners' report by room lines (CRptPropertyOwner) gives him 70% of the March line of his room
-                MidaLia.MyClasses.CRptPropertyOwner rpt = new MidaLia.MyClasses.CRptPropertyOwner(db.Token, db.mdb);
-                Assert.True(rpt.Fill(new DateTime(2026, 3, 1), new DateTime(2026, 4, 1)));
-                DataRow[] adr = rpt.ds().Tables[0].Select("iLineType = 0");
-                Assert.Single(adr);
-                Assert.Equal(700m, Convert.ToDecimal(adr[0]["cPropertyOwner_0"]));
-
                 db.Exec("INSERT INTO tblExpenses (iItemId, iExpenseId, iSubItemId, iRoomId, dtDate, cAmount) VALUES (1, 1, 1, 101, '2026-03-10', 120)");
 
                 XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, 5, 0));
@@ -304,6 +297,13 @@ namespace MidaLia.Tests
                 Assert.Equal(700m, Dec(lst[0], "cPropertyOwner"));
                 Assert.Equal(300m, Dec(lst[0], "cManagementFee_ForRpt"));
                 Assert.Equal(120m, Dec(doc.SelectSingleNode("/NewDataSet/TableExpenses"), "cAmount"));
+
+                // the owners' report by lines (CRptPropertyOwner): 70% of the March line of his room, and the room's expense (a line of no nights)
+                MidaLia.MyClasses.CRptPropertyOwner rpt = new MidaLia.MyClasses.CRptPropertyOwner(db.Token, db.mdb);
+                Assert.True(rpt.Fill(new DateTime(2026, 3, 1), new DateTime(2026, 4, 1)));
+                DataTable tbl = rpt.ds().Tables[0];
+                Assert.Equal(700m, Convert.ToDecimal(tbl.Select("iLineType = 0").Single()["cPropertyOwner_0"]));
+                Assert.Single(tbl.Select("iLineType = 2"));
 
 
                 doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 5, 1), new DateTime(2026, 6, 1), eLang_t.English, 5, 0));

@@ -548,8 +548,8 @@ namespace MidaLia.MyClasses
                         dr["cGrossPrice"] = oCRptPropertyOwner_Line.cGrossPrice.ToString("N0");
                         dr["cAgent_1"] = oCRptPropertyOwner_Line.cAgent_1.ToString("N0");
                         dr["cPrice_1"] = oCRptPropertyOwner_Line.cPrice_1.ToString("N0"); ;
-                        dr["cAveragePricePerNight_0"] = (oCRptPropertyOwner_Line.cGrossPrice / oCRptPropertyOwner_Line.iNights).ToString("N0");
-                        dr["cAveragePricePerNight_1"] = (oCRptPropertyOwner_Line.cGrossPrice * oCRptPropertyOwner_Line.cExchangeRate / oCRptPropertyOwner_Line.iNights).ToString("N0");
+                        dr["cAveragePricePerNight_0"] = (oCRptPropertyOwner_Line.cGrossPrice / (oCRptPropertyOwner_Line.iNights == 0 ? 1 : oCRptPropertyOwner_Line.iNights)).ToString("N0");
+                        dr["cAveragePricePerNight_1"] = (oCRptPropertyOwner_Line.cGrossPrice * oCRptPropertyOwner_Line.cExchangeRate / (oCRptPropertyOwner_Line.iNights == 0 ? 1 : oCRptPropertyOwner_Line.iNights)).ToString("N0");
                         dr["cPrice_0"] = oCRptPropertyOwner_Line.cPrice_0.ToString("N0");
                         dr["cPropertyOwner_1"] = oCRptPropertyOwner_Line.cPropOwner_1.ToString("N0");
                         dr["cPropertyOwner_0"] = oCRptPropertyOwner_Line.cPropOwner_0.ToString("N0");
