@@ -273,11 +273,10 @@ namespace MidaLia.Tests
             }
         }
     
-        [Fact]
-        public void PropertyOwner_GetsHisPercentOfHisRoomsLines_AndSeesTheirExpenses()
+        /// <summary>Oren owns room 101 (70% to him); room 102 has no owner. In March each room has a line of 3 nights (1000, 500),
+        /// and 101 an expense of 120; 101 has an April line too.</summary>
+        private static void FillOwner(CTestDb db)
         {
-            using (CTestDb db = new CTestDb())
-            {
                 db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
                 db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 5, 'Oren the owner')");
                 db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName, cPropertyOwnerPercent) VALUES (1, 1, 101, 'Sea view', 70), (1, 1, 102, 'Garden', 100)");
@@ -286,6 +285,14 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES " +
                     "(1, 1, 1, 1, 101, '2026-03-05', '2026-03-07', 1000), (1, 2, 2, 1, 102, '2026-03-05', '2026-03-07', 500), (1, 3, 3, 1, 101, '2026-04-02', '2026-04-03', 800)");
                 db.Exec("INSERT INTO tblExpenses (iItemId, iExpenseId, iSubItemId, iRoomId, dtDate, cAmount) VALUES (1, 1, 1, 101, '2026-03-10', 120)");
+        }
+
+        [Fact]
+        public void PropertyOwner_GetsHisPercentOfHisRoomsLines_AndSeesTheirExpenses()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillOwner(db);
 
                 XmlDocument doc = Xml(CStatRpts.xmlIncome_Detailed_PropertyOwner2(db.Token, false, db.mdb, 1, "Owners", new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), eLang_t.English, 5, 0));
 
@@ -366,6 +373,31 @@ namespace MidaLia.Tests
                 Assert.Equal(new[] { "-", "3", "5" }, Days("Breakfast"));
                 Assert.Equal(new[] { "3", "3", "-" }, Days("Dinner"));
                 Assert.Equal(new[] { "-", "Wedding", "-" }, Days("Remark"));
+            }
+        }
+    
+        [Fact]
+        public void PropertyOwnerStatement_TotalsEachRoomOfTheOwner_LessItsExpenses()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                FillOwner(db);
+                MidaLia.MyClasses.CRptPropOwner_2 rpt = new MidaLia.MyClasses.CRptPropOwner_2(db.Token, false, db.mdb, 1);
+                Assert.True(rpt.Fill(new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), 0));
+
+                MidaLia.MyClasses.CXmlRptPropOwner3_GroupByRoom xml = new MidaLia.MyClasses.CXmlRptPropOwner3_GroupByRoom();
+                xml.mdb = db.mdb;
+                DataView dv = null;
+                string sFilter = "", sSort = "";
+                XmlDocument doc = Xml(xml.sXml(db.Token, "Owners", "Owners", rpt.ds(), null, ref dv, ref sFilter, ref sSort, new bool[0], new string[0], new string[0], new bool[0], false));
+
+                // only Oren's room: its March rent, its expense, and his 70% of the rent less the expense
+                XmlNode room = doc.SelectSingleNode("/NewDataSet/PropOwner[iPropOwnerId=5]/Table");
+                Assert.Equal("101", room.SelectSingleNode("iRoomId").InnerText);
+                Assert.Equal(1000m, Dec(room, "cRent"));
+                Assert.Equal(-120m, Dec(room, "cExpense"));
+                Assert.Equal(580m, Dec(room, "cPropertyOwner"));
+                Assert.Single(doc.SelectNodes("/NewDataSet/PropOwner").Cast<XmlNode>());
             }
         }
     }
