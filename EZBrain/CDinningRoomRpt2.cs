@@ -9,8 +9,9 @@ namespace EZBrain
 {
     /// <summary>
     /// The dining room over a period: day by day, each room's diners at each meal. A reservation line dines by its board base
-    /// (Reservations.iBoardBase), its nights being dtStart to dtEnd: breakfast on the mornings after its nights (1 and up), dinner on the evenings of its nights
-    /// (2 and up), lunch on its whole days (3); its adults and children dine, infants are counted apart.
+    /// (Reservations.iBoardBase, the bits of its meals as the rooms board reads them: 2 breakfast, 4 lunch, 8 dinner; 3 bed and breakfast,
+    /// 11 half board, 15 full board), its nights being dtStart to dtEnd: breakfast on the mornings after its nights, dinner on the evenings
+    /// of its nights, lunch on its whole days; its adults and children dine, infants are counted apart.
     /// </summary>
     public class CDinningRoomRpt2
     {
@@ -68,9 +69,9 @@ namespace EZBrain
                         CDinningRoomRpt2_Line oLine = null;
                         foreach (short iMeal in new short[] { CMealsTypes.Breakfast, CMealsTypes.Lunch, CMealsTypes.Dinner })
                         {
-                            bool bDines = iMeal == CMealsTypes.Breakfast ? oDay.dtDate > dtIn && oDay.dtDate <= dtOut
-                                        : iMeal == CMealsTypes.Dinner ? iBoardBase >= 2 && oDay.dtDate >= dtIn && oDay.dtDate < dtOut
-                                        : iBoardBase >= 3 && oDay.dtDate > dtIn && oDay.dtDate < dtOut;
+                            bool bDines = iMeal == CMealsTypes.Breakfast ? (iBoardBase & 2) != 0 && oDay.dtDate > dtIn && oDay.dtDate <= dtOut
+                                        : iMeal == CMealsTypes.Dinner ? (iBoardBase & 8) != 0 && oDay.dtDate >= dtIn && oDay.dtDate < dtOut
+                                        : (iBoardBase & 4) != 0 && oDay.dtDate > dtIn && oDay.dtDate < dtOut;
                             if (!bDines) continue;
                             if (oLine == null)
                             {

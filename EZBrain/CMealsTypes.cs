@@ -5,7 +5,7 @@ using EZdb;
 
 namespace EZBrain
 {
-    /// <summary>The meals that the board bases give (Reservations.iBoardBase: 1 bed and breakfast, 2 half board, 3 full board), in their order of the day.</summary>
+    /// <summary>The meals that the board bases give (Reservations.iBoardBase: 3 bed and breakfast, 11 half board, 15 full board), in their order of the day.</summary>
     public class CMealsTypes
     {
         public class CMealHeader

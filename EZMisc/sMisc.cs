@@ -6,7 +6,7 @@ namespace EZMisc
         /// <summary>The codes of a reservation line: its board base, its status and its room's status.</summary>
         public static class eMidaLiaMisc
         {
-            public enum eBoardBase_t { RO = 0, BB = 1, HB = 2, FB = 3 }
+            public enum eBoardBase_t { RO = 1, BB = 3, HB = 11, FB = 15 }
             public enum eReservationStatus_t { Active = 1, Canceled = 2 }
             public enum eRoomStatus_t { Reserved = 0, Confirmed = 1, CheckedIn = 2, CheckedOut = 3 }
         }

@@ -141,7 +141,7 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana')");
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, iStatus, dtStart, dtEnd) VALUES (1, 1, 1, 1, '2026-03-01', '2026-03-04')");
                 db.Exec("INSERT INTO Reservations (iItemId, iLineId, iOrderId, iRoomId, iStatus, iBoardBase, iAdults, iChilds, dtStart, dtEnd) VALUES " +
-                    "(1, 1, 1, 101, 1, 2, 2, 1, '2026-03-01', '2026-03-04'), (1, 2, 1, 102, 0, 2, 4, 0, '2026-03-01', '2026-03-04')");
+                    "(1, 1, 1, 101, 1, 11, 2, 1, '2026-03-01', '2026-03-04'), (1, 2, 1, 102, 0, 11, 4, 0, '2026-03-01', '2026-03-04')");
 
                 MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "DailyDinningRoom", true, new DateTime(2026, 3, 2), new DateTime(2026, 3, 2), "", 0);
 

@@ -352,7 +352,7 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO Orders (iItemId, iOrderId) VALUES (1, 1), (1, 2)");
                 // order 1: two nights from Monday 2/3, half board, 2 adults and a child; order 2: one night on Tuesday, bed and breakfast, 2 adults
                 db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, iChilds, iBoardBase) VALUES " +
-                    "(1, 1, 1, 101, '2026-03-02', '2026-03-03', 2, 1, 2), (1, 2, 1, 102, '2026-03-03', '2026-03-03', 2, 0, 1)");
+                    "(1, 1, 1, 101, '2026-03-02', '2026-03-03', 2, 1, 11), (1, 2, 1, 102, '2026-03-03', '2026-03-03', 2, 0, 3)");
                 db.Exec("INSERT INTO tblRemarks (iItemId, iRefType, iRefId, sRemark) VALUES (1, 3, 20260303, 'Wedding')");
 
                 MidaLia.MyClasses.CRptForcast rpt = new MidaLia.MyClasses.CRptForcast(db.Token, db.mdb);
