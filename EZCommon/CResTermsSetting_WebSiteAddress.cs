@@ -5,7 +5,7 @@ namespace EZCommon
     {
         public string sValue = "";
 
-        public override short iType { get { return 4; } }
+        public override short iType { get { return (short)eResTermsSettings_LineType_t.WebSiteAddress_8; } }
 
         public override string sValues { get { return sValue; } }
     }

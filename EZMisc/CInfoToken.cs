@@ -38,6 +38,7 @@ namespace EZMisc
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
         public bool bHeadOffice;
         public bool bHeadOfficeStation;
+        public eHeadOffice_t eHeadOfficeType;
         public short iLoginItemId;
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using EZCommon;
 using EZdb;
@@ -31,6 +32,48 @@ namespace EZResMgr.MyClasses
             DataSet ds = _mdb.ds("SELECT iItemId, iLang, iLineId, sText FROM ResTerms WHERE iItemId = " + iItemId.ToString() + " ORDER BY iLang, iLineId");
             _tblTerms = ds == null ? null : ds.Tables[0];
             return _tblTerms != null;
+        }
+
+        /// <summary>
+        /// The parts of the form's terms of one kind (tblResTerms.iType) for a property (else its parent's): active ones of the branch
+        /// (or all branches), the language, the sales segment and the order kind (All_MinusOne: any), unless the flags widen them.
+        /// </summary>
+        public List<BCResTermsSetting> GetValues(short iItemId, short iItemBranchId, short iParentItemId, short iLang, eResTermsSettings_LineType_t eLineType,
+            int iSalesSegment, eOrderLineType_t eOrderLineType, bool bWithInactive, bool bAllBranches, bool bAllSegments, bool bAllLangs)
+        {
+            List<BCResTermsSetting> lst = new List<BCResTermsSetting>();
+            foreach (short iItem in new short[] { iItemId, iParentItemId })
+            {
+                string sSql = "SELECT iItemId, iItemBranchId, iLineId, iLang, iSort, bActive, iFlag_eOrderLineType, iSalesSegment, sText FROM ResTerms WHERE iItemId = " + iItem.ToString() +
+                    " AND iType = " + ((int)eLineType).ToString() + (bWithInactive ? "" : " AND bActive = 1") +
+                    (bAllBranches ? "" : " AND isnull(iItemBranchId, 0) IN (0, " + iItemBranchId.ToString() + ")") +
+                    (bAllSegments ? "" : " AND isnull(iSalesSegment, 0) IN (0, " + iSalesSegment.ToString() + ")") +
+                    (bAllLangs ? "" : " AND iLang = " + iLang.ToString()) + " ORDER BY iSort, iLineId";
+                DataSet ds = _mdb.ds(sSql);
+                if (ds == null)
+                    continue;
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    int iFlag = Convert.ToInt32(dr["iFlag_eOrderLineType"]);
+                    if (eOrderLineType != eOrderLineType_t.All_MinusOne && iFlag != 0 && (iFlag & (1 << (int)eOrderLineType)) == 0)
+                        continue;
+                    BCResTermsSetting oR = null;
+                    if (eLineType == eResTermsSettings_LineType_t.WebSiteAddress_8)
+                        oR = new CResTermsSetting_WebSiteAddress { sValue = dr["sText"].ToString() };
+                    oR.iItemId = Convert.ToInt16(dr["iItemId"]);
+                    oR.iItemBranchId = Convert.ToInt16(dr["iItemBranchId"]);
+                    oR.iLineId = Convert.ToInt32(dr["iLineId"]);
+                    oR.iLang = Convert.ToInt16(dr["iLang"]);
+                    oR.iSort = Convert.ToInt16(dr["iSort"]);
+                    oR.bActive = Convert.ToBoolean(dr["bActive"]);
+                    oR.iFlag_eOrderLineType = iFlag;
+                    oR.iSalesSegment = Convert.ToInt32(dr["iSalesSegment"]);
+                    lst.Add(oR);
+                }
+                if (lst.Count > 0 || iParentItemId == iItemId)
+                    break;
+            }
+            return lst;
         }
 
         /// <summary>Marks every term of the property as changed, so that the next replication sends them all.</summary>
