@@ -11,7 +11,9 @@ namespace EZMisc
     public class CInfoToken
     {
         public string sDataDir = "";
-        public string sMdbPath = "";
+        // the database: the data folder's EZData.sdf (CMisc's backup copies it as that), unless one is named
+        private string _sMdbPath;
+        public string sMdbPath { get { return _sMdbPath ?? sDataDir + "EZData.sdf"; } set { _sMdbPath = value; } }
         public string sQueriesDir = "";
 
         public short iItemId;
