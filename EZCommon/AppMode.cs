@@ -13,6 +13,9 @@ namespace EZCommon
         Kiosk = 3,
         MOBILE = 4,
         Standalone = 5,
-        Desktop = 6
+        Desktop = 6,
+        // a tablet on the property's local network: it reaches the online service for what it changes (Form1Ext)
+        eTablet_Local = 7,
+        eClient = 1
     }
 }

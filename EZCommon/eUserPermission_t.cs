@@ -7,6 +7,10 @@ namespace EZCommon
         Receptionist = 1,
         Clerk = 2,
         Manager = 3,
-        Admin = 4
+        Admin = 4,
+        // the names that COpenForms and Form1Ext give to the same levels
+        Basic = 1, Intermediate = 2, eClerk = 2, TownManager = 3, SystemFull = 4, eAdministrator = 4,
+        // a head of reception held to the lists: Form1Ext refuses it the changes (adding extras, ...)
+        eHeadReceptionLimited = -2
     }
 }

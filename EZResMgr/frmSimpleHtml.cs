@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -7,6 +9,7 @@ using System.Xml.Xsl;
 using EZCommon;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr
 {
@@ -27,6 +30,61 @@ namespace EZResMgr
         public bool bXlsExport;
         public eSimpleHtml_t eType = eSimpleHtml_t.eNone;
 
+        // the report made from data: XmlRptFactory turns dsData into sXML by the value of each filter in use
+        // (up to five lists of "value,text" options; the chosen value is iDefaultValue, else the first option's)
+        public DataSet dsData;
+        public BCXmlRptFactory XmlRptFactory;
+        public string sRptName = "";
+        public bool bInvoiceHeader;
+        public bool bUseFilter, bUseFilter2, bUseFilter3, bUseFilter4, bUseFilter5;
+        public string sFilterName = "", sFilterName2 = "", sFilterName3 = "", sFilterName4 = "", sFilterName5 = "";
+        public bool bZeroExists1, bZeroExists2, bZeroExists3, bZeroExists4, bZeroExists5;
+        public int iDefaultValue = -1, iDefaultValue5 = -1;
+        public bool bDisabled, bDisabled5;
+        private List<string>[] _alFilterOptions = { new List<string>(), new List<string>(), new List<string>(), new List<string>(), new List<string>() };
+        public string AddFilterOption { set { _alFilterOptions[0].Add(value); } }
+        public string AddFilterOption2 { set { _alFilterOptions[1].Add(value); } }
+        public string AddFilterOption3 { set { _alFilterOptions[2].Add(value); } }
+        public string AddFilterOption4 { set { _alFilterOptions[3].Add(value); } }
+        public string AddFilterOption5 { set { _alFilterOptions[4].Add(value); } }
+
+        // what the screen sends or prints: the mail's addresses, the slip printer's parameters, the order of a reservation form
+        public string sEmailAdd = "";
+        public string sCC = "";
+        public bool bPosPrinter;
+        public string sPosPrintParams = "";
+        public eLang_t eForceLang;
+        public eDir_t eDir;
+        public GuestRegCardData GuestCard;
+        public int iOrderId;
+        public short iOrderItemId, iOrderParentItemId;
+        public eOrderLineType_t eOrderLineType;
+        public bool bReservation;
+
+        public void SetOrder(int a_iOrderId, short a_iItemId, short a_iParentItemId, eOrderLineType_t a_eLineType, bool a_bReservation)
+        {
+            iOrderId = a_iOrderId;
+            iOrderItemId = a_iItemId;
+            iOrderParentItemId = a_iParentItemId;
+            eOrderLineType = a_eLineType;
+            bReservation = a_bReservation;
+        }
+
+        /// <summary>The value of filter i (0..4): iDefaultValue (filters 1 and 5) when set, else the first option's.</summary>
+        public string sFilterValue(int i)
+        {
+            int iDefault = i == 0 ? iDefaultValue : i == 4 ? iDefaultValue5 : -1;
+            if (iDefault >= 0) return iDefault.ToString();
+            if (_alFilterOptions[i].Count == 0) return "0";
+            return _alFilterOptions[i][0].Split(',')[0];
+        }
+
+        public void Print()
+        {
+            try { webBrowser1.Print(); }
+            catch (Exception ex) { CLogger.LogErr("frmSimpleHtml.Print", ex); }
+        }
+
         public frmSimpleHtml(CInfoToken a_Token)
         {
             _Token = a_Token;
@@ -40,6 +98,16 @@ namespace EZResMgr
         {
             Text = sTitle;
             ClientSize = new Size(iWidth, iHeight);
+            if (XmlRptFactory != null && dsData != null)
+            {
+                DataView dvData = null;
+                string sFilter = "", sSort = "";
+                sXML = XmlRptFactory.sXml(_Token, sRptName, sRptName, dsData, null, ref dvData, ref sFilter, ref sSort,
+                    new bool[] { bUseFilter, bUseFilter2, bUseFilter3, bUseFilter4, bUseFilter5 },
+                    new string[] { sFilterName, sFilterName2, sFilterName3, sFilterName4, sFilterName5 },
+                    new string[] { sFilterValue(0), sFilterValue(1), sFilterValue(2), sFilterValue(3), sFilterValue(4) },
+                    new bool[] { bZeroExists1, bZeroExists2, bZeroExists3, bZeroExists4, bZeroExists5 }, false);
+            }
             try
             {
                 XslCompiledTransform xsl = new XslCompiledTransform();
