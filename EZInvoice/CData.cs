@@ -7,7 +7,7 @@ using EZMisc;
 namespace EZInvoice
 {
     /// <summary>The invoices' data that the reports read.</summary>
-    public static class CData
+    public static partial class CData
     {
         /// <summary>The revenue of the invoices (InvoiceHeader, InvoiceLines) dated from dtStart to dtEnd, line by line: iRefType (1 an order, above 1 an item),
         /// bCashReg (issued at a cash register), iItemInternalKey (the item), iQty, cExtras (the line's amount), its taxable, exempt and VAT parts.</summary>

@@ -6,7 +6,7 @@ using EZMisc;
 
 namespace EZResMgr
 {
-    public static class CData
+    public static partial class CData
     {
         /// <summary>
         /// Fills tmpIncomeDetailed, which the Income_Detailed queries read (T), with the income of each reservation line of the

@@ -200,6 +200,7 @@ ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;
 
 -- 9b: main window (Form1Ext, COpenForms)
 CREATE TABLE CashRegHistory (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iCashRegNo smallint, iActionType smallint, dtCreated datetime, cAmount money DEFAULT 0, sData ntext, iInvoiceInternalKey_Start int DEFAULT 0, iInvoiceInternalKey_End int DEFAULT 0, cCashierDeclaration money DEFAULT -1);
+CREATE TABLE KupaRpt (iItemId smallint, iInternalKey INTEGER PRIMARY KEY AUTOINCREMENT, iCashRegNo smallint DEFAULT 0, dtCreated datetime, cAmount money DEFAULT 0, sDetails nvarchar(200), iUserId int DEFAULT 0);
 
 -- 13: exports, settings, replication agent, maintenance
 CREATE TABLE BookKeepingExport (iItemId smallint PRIMARY KEY, iBookKeepingExport smallint DEFAULT 1, iHashFileNumerator int DEFAULT 0, iLastExport_Start int DEFAULT 0, iLastExport_End int DEFAULT 0, dtLastExport_Start datetime, dtLastExport_End datetime, iLastDepositExport_Start int DEFAULT 0, iLastDepositExport_End int DEFAULT 0, dtUpdate datetime);

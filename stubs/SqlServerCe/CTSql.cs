@@ -56,6 +56,9 @@ namespace System.Data.SqlServerCe
             s = Regex.Replace(s, @"\blen\s*\(", "length(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\b(datediff|dateadd)\s*\(\s*(\w+)\s*,", "$1('$2',", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
+            // the identity's next value (CRptZResetList): SQLite keeps it in sqlite_sequence
+            s = Regex.Replace(s, @"\bALTER\s+TABLE\s+(\w+)\s+ALTER\s+COLUMN\s+\w+\s+IDENTITY\s*\(\s*(\d+)\s*,\s*\d+\s*\)",
+                "DELETE FROM sqlite_sequence WHERE name = '$1'; INSERT INTO sqlite_sequence (name, seq) VALUES ('$1', $2 - 1)", RegexOptions.IgnoreCase);
             s = RewriteConvert(s);
             s = RewriteStringPlus(s);
             s = RewriteTop(s);
