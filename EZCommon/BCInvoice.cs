@@ -19,5 +19,10 @@ namespace EZCommon
 
         /// <summary>Writes the document as a new one; a table whose first row holds its iInvoiceInternalKey, null where it failed.</summary>
         public abstract DataSet DBInsert(CItem Item);
+
+        // the document on the screen, on the printer (bSilent: with no dialog) and on the slip printer, in the language of its client
+        public abstract void Show(System.Windows.Forms.IWin32Window Owner, CItem Item, int a_iInvoiceInternalKey);
+        public abstract void Print(System.Windows.Forms.IWin32Window Owner, CItem Item, int a_iInvoiceInternalKey, bool bSilent);
+        public abstract bool PosPrinterPrint(EZResMgr.CDictionary Dictionary, CItem Item, int a_iInvoiceInternalKey, eLang_t eLang);
     }
 }

@@ -3,6 +3,8 @@ using System.Data;
 using EZCommon;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
+using System.Windows.Forms;
 
 namespace EZResMgr
 {
@@ -36,6 +38,81 @@ namespace EZResMgr
             Invoice.dtCreated = dr.IsNull("dtCreated") ? EZMisc.CMisc.dt20000101() : Convert.ToDateTime(dr["dtCreated"]);
             Invoice.sRemark = dr["sRemark"].ToString();
             return true;
+        }
+
+        /// <summary>The document as XML (NewDataSet: the header, its lines and its tenders, with the property's name) for the Invoice sheet.</summary>
+        public string sXml(CItem Item, int a_iInvoiceInternalKey)
+        {
+            short iKeyItemId = iItemId > 0 ? iItemId : Item.iInvoiceItemId;
+            string sKey = " WHERE iItemId = " + iKeyItemId + " AND iInvoiceInternalKey = " + a_iInvoiceInternalKey;
+            DataSet ds = new DataSet("NewDataSet");
+            string[] asTables = { "InvoiceHeader", "InvoiceLines", "InvoiceTender" };
+            foreach (string sTable in asTables)
+            {
+                DataTable tbl = _mdb.ds("SELECT * FROM " + sTable + sKey).Tables[0].Copy();
+                tbl.TableName = sTable;
+                ds.Tables.Add(tbl);
+            }
+            return ds.GetXml().Replace("<NewDataSet>", "<NewDataSet><sItemName>" + System.Security.SecurityElement.Escape(Item.sName ?? "") + "</sItemName>");
+        }
+
+        private frmSimpleHtml frmDoc(CItem Item, int a_iInvoiceInternalKey)
+        {
+            frmSimpleHtml frm = new frmSimpleHtml(_Token);
+            frm.sTitle = _mdb.Translate("Invoice", _Token.eLang);
+            frm.sXslPath = XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "Invoice.xsl");
+            frm.sXML = sXml(Item, a_iInvoiceInternalKey);
+            frm.LoadHtml(600, 700, _mdb);
+            return frm;
+        }
+
+        public override void Show(IWin32Window Owner, CItem Item, int a_iInvoiceInternalKey)
+        {
+            frmSimpleHtml frm = frmDoc(Item, a_iInvoiceInternalKey);
+            frm.bIsNotDialog = true;
+            frm.Show(Owner);
+        }
+
+        public override void Print(IWin32Window Owner, CItem Item, int a_iInvoiceInternalKey, bool bSilent)
+        {
+            frmDoc(Item, a_iInvoiceInternalKey).Print();
+        }
+
+        /// <summary>Prints the document on the slip printer: its title and number, its lines and its total.</summary>
+        public override bool PosPrinterPrint(CDictionary Dictionary, CItem Item, int a_iInvoiceInternalKey, eLang_t eLang)
+        {
+            BCInvoice oInvoice = this;
+            iItemId = iItemId > 0 ? iItemId : Item.iInvoiceItemId;
+            if (!Fill(a_iInvoiceInternalKey, ref oInvoice)) return false;
+            bool bNoPrint = _mdb.GetParam("bNoPrint") == true.ToString();
+            eAlign_t eAlign = eLang == eLang_t._e_ENG ? eAlign_t._e_left : eAlign_t._e_right;
+            BCMyPosPrinter oPrinter = _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY
+                ? (BCMyPosPrinter)new CMyPosPrinter(eAlign)
+                : new CEPosPrinter(eAlign, _Token.PrintSettings.iCharsPerLine, bNoPrint);
+            try
+            {
+                int iCharsPerLine = _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY ? _Token.PrintSettings.iCharSet_OposOnly : _Token.PrintSettings.iPageWidth_EposOnly;
+                if (!oPrinter.Claim(_Token.PrintSettings.sPosPrinterName, iCharsPerLine, 0))
+                    return false;
+                oPrinter.PrintLine_BoldDoubleSize(Item.sName);
+                oPrinter.PrintLine_Simple(_mdb.Translate("Invoice", eLang) + " " + iInvoiceId.ToString() + " " + dtCreated.ToString("dd/MM/yyyy HH:mm"));
+                DataSet ds = _mdb.ds("SELECT sDesc, iQty, cAmount FROM InvoiceLines WHERE iItemId = " + iItemId + " AND iInvoiceInternalKey = " + a_iInvoiceInternalKey);
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                    oPrinter.PrintLine_Simple(dr["sDesc"].ToString() + " " + dr["iQty"].ToString() + " " + EZMisc.CMisc.ToDecimal(dr["cAmount"]).ToString("N2"));
+                oPrinter.PrintLine_BoldDoubleSize(_mdb.Translate("Total", eLang) + " " + (cAmount + cVat).ToString("N2"));
+                oPrinter.FeedLines(3);
+                oPrinter.CutPaper(eCutPaper_t.CUT_NO_FEED);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CInvoice.PosPrinterPrint", ex);
+                return false;
+            }
+            finally
+            {
+                oPrinter.Release();
+            }
         }
 
         public override DataSet DBInsert(CItem Item)
