@@ -16,6 +16,9 @@ namespace EZCommon
         public bool bForeignItem;
         public bool bHeadOffice;
         public string sName = "";
+        // the property's licences (eLicenseType_t bits, Items.iLicenseType) and the client who owns it (Items.iPropertyOwnerId)
+        public int iLicenseType;
+        public int iPropertyOwnerId;
 
         /// <summary>The number that the property's SMS show as the sender (Items.sSMSCallBack); "" where none is set.</summary>
         public static string sGetCallBack(CDBInterface dbIO, short iItemId)

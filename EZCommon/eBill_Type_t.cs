@@ -5,6 +5,8 @@ namespace EZCommon
     {
         Guest = 0,
         CorporateBill = 1,
-        CombinedBill = 2
+        CombinedBill = 2,
+        // the settlement of a monthly account (Form1Ext)
+        eSettlement = 3
     }
 }

@@ -17,6 +17,9 @@ namespace EZMisc
         public int iPageWidth_EposOnly = 300;
         public int iPrnSlipType;
 
+        /// <summary>True where the station prints on a slip printer (Init sets ePosPrinter from its bPosPrinter setting).</summary>
+        public bool bPosPrinter { get { return ePosPrinter != ePosPrinter_t.Standard; } }
+
         public abstract void Init(object a_mdb);
     }
 }

@@ -78,6 +78,11 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
+        // the main window: the kind of head office, the screens open (by their Name), the pages that must redraw after a change
+        public eHeadOffice_t eHeadOfficeType = eHeadOffice_t.Office;
+        public CForms Forms = new CForms();
+        public CMyPages MyPages = new CMyPages();
+
         // the slip printers (the cash register)
         public BCPrintSettings PrintSettings;
 

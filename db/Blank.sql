@@ -200,6 +200,8 @@ ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;
 
 -- 9b: main window (Form1Ext, COpenForms)
 CREATE TABLE CashRegHistory (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iCashRegNo smallint, iActionType smallint, dtCreated datetime, cAmount money DEFAULT 0, sData ntext, iInvoiceInternalKey_Start int DEFAULT 0, iInvoiceInternalKey_End int DEFAULT 0, cCashierDeclaration money DEFAULT -1);
+ALTER TABLE Items ADD COLUMN iLicenseType int DEFAULT 0;
+ALTER TABLE Items ADD COLUMN iPropertyOwnerId int DEFAULT 0;
 CREATE TABLE KupaRpt (iItemId smallint, iInternalKey INTEGER PRIMARY KEY AUTOINCREMENT, iCashRegNo smallint DEFAULT 0, dtCreated datetime, cAmount money DEFAULT 0, sDetails nvarchar(200), iUserId int DEFAULT 0);
 
 -- 13: exports, settings, replication agent, maintenance
