@@ -9,6 +9,29 @@ namespace EZMisc
     /// <summary>Report tables that the program keeps up to date.</summary>
     public static class EZReports
     {
+        /// <summary>
+        /// The coupons' lines (CouponLines) of the property (the head office: of the chain) as XML (NewDataSet/Table, with sRptName):
+        /// of one status where iType > 0, of one client where iClientId > 0, of a serial number that starts with sSerialNum.
+        /// </summary>
+        public static string xmlRptCouponLines(bool bHeadOffice, CInfoToken _Token, CMdb _mdb, short iItemId, int iLang, string sRptName, short iType, int iClientId, string sSerialNum = "")
+        {
+            string sSQL = "SELECT L.iItemId, L.iCouponInternalKey, L.iCouponId, L.iSeriesId, L.sCouponNo, L.cValue, L.iStatus, L.iClientId, isnull(C.sFullName, '') AS sFullName," +
+                " L.iGuestClientId, L.dtCreated, L.dtValidEnd FROM CouponLines L LEFT JOIN Clients C ON C.iClientId = L.iClientId" +
+                " WHERE " + (bHeadOffice ? "L.iItemId IN (SELECT iItemId FROM Items WHERE iItemId = " + iItemId + " OR iParentItemId = " + iItemId + ")" : "L.iItemId = " + iItemId) +
+                (iType > 0 ? " AND L.iStatus = " + iType : "") + (iClientId > 0 ? " AND (L.iClientId = " + iClientId + " OR L.iGuestClientId = " + iClientId + ")" : "") +
+                (!string.IsNullOrEmpty(sSerialNum) ? " AND L.sCouponNo LIKE '" + sSerialNum.Replace("'", "''") + "%'" : "") + " ORDER BY L.iCouponInternalKey";
+            DataSet ds = mdbDs(_mdb, sSQL);
+            return ds.GetXml().Replace("<NewDataSet>", "<NewDataSet><sRptName>" + System.Security.SecurityElement.Escape(sRptName ?? "") + "</sRptName><iLang>" + iLang + "</iLang>")
+                .Replace("<NewDataSet />", "<NewDataSet><sRptName>" + System.Security.SecurityElement.Escape(sRptName ?? "") + "</sRptName><iLang>" + iLang + "</iLang></NewDataSet>");
+        }
+
+        private static DataSet mdbDs(CMdb _mdb, string sSQL)
+        {
+            DataSet ds = _mdb.ds(sSQL);
+            ds.DataSetName = "NewDataSet";
+            return ds;
+        }
+
         /// <summary>Rebuilds tblStatistics of the property: for each night, the rooms booked and their price (each line's price spread over its nights).</summary>
         public static bool Upd_tblStatistics(short iItemId, CInfoToken Token, CMdb mdb)
         {

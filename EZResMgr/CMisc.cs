@@ -3,11 +3,20 @@ using System.Globalization;
 using EZBrain;
 using EZdb;
 using EZMisc;
+using EZCommon;
 
 namespace EZResMgr
 {
     public static class CMisc
     {
+        /// <summary>The mail address of the client who owns the property of the order (Items.iPropertyOwnerId); "" where it has none.</summary>
+        public static string GetPropertyOwner_EMailAdd(CMdb _mdb, EZCommon.CItem Item, short iItemId, int iOrderId, eOrderLineType_t eLineType)
+        {
+            int iOwnerId = _mdb.ExecuteIntScalar("SELECT isnull(iPropertyOwnerId, 0) FROM Items WHERE iItemId = " + iItemId);
+            if (iOwnerId <= 0) return "";
+            return _mdb.ExecuteScaler("SELECT sEmailAdd FROM Clients WHERE iClientId = " + iOwnerId) ?? "";
+        }
+
         /// <summary>
         /// Works out again the paid marks of the order after a change: a line (Reservations.bPaid) is paid where what was paid on it
         /// (tblResLines_Paid) covers its price and its extras; the order (Orders.bPaid) where its invoices (iInvoiceItemId) cover

@@ -17,5 +17,13 @@ namespace EZResMgr
                 && _mdb.ExecuteSQL("UPDATE Reservations SET iStatus = 0, dtUpdate = getdate()" + sWhere)
                 && _mdb.ExecuteSQL("DELETE FROM Cleanings WHERE iItemId = " + iItemId.ToString() + " AND iOrderId = " + iOrderId.ToString() + " AND iLineStatus = 0");
         }
+
+        /// <summary>Brings a cancelled order back: it and its cancelled lines get status 1 again.</summary>
+        public static bool RevivedReservation(short iItemId, CInfoToken _Token, CMdb _mdb, eOrderLineType_t eLineType, int iOrderId)
+        {
+            string sWhere = " WHERE iItemId = " + iItemId.ToString() + " AND iOrderId = " + iOrderId.ToString() + " AND iLineType = " + ((int)eLineType).ToString();
+            return _mdb.ExecuteSQL("UPDATE Orders SET iStatus = 1, dtUpdate = getdate()" + sWhere)
+                && _mdb.ExecuteSQL("UPDATE Reservations SET iStatus = 1, dtUpdate = getdate()" + sWhere + " AND iStatus = 0");
+        }
     }
 }
