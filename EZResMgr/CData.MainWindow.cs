@@ -92,6 +92,12 @@ namespace EZResMgr
                 "</iLang><iCopyType>" + oData.iCopyType + "</iCopyType>");
         }
 
+        /// <summary>The registration card of the order's line and client, read and made at once (GetGuestRegCardData, then the XML above).</summary>
+        public static string xmlGuestRegCard(CInfoToken _Token, CMdb _mdb, CItem Item, int iOrderId, int iLineId, int iClientId, short iLang, short iCopyType)
+        {
+            return xmlGuestRegCard(GetGuestRegCardData(_Token, _mdb, Item, iOrderId, iLineId, iClientId, iLang, iCopyType), _Token, _mdb, Item, iLang);
+        }
+
         private static void AddRow(DataSet ds, string sName, DataRow dr)
         {
             if (dr == null) return;

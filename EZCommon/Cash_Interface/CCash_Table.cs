@@ -46,6 +46,12 @@ namespace EZCommon.Cash_Interface
                 .Replace("@dtEnd", dtDate.Date.AddDays(1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
         }
 
+        /// <summary>A row of the table changed (an activity's timing): the rows read so far are read again.</summary>
+        public void MarkDirty(short iItemId, int iKey, short iIndex, DateTime dtDate)
+        {
+            _dicRead.Clear();
+        }
+
         protected List<T> Rows(string sWhere)
         {
             string sSQL = "SELECT * FROM " + _sFrom + " WHERE " + sWhere;
