@@ -8,10 +8,10 @@ namespace EZCommon
     public enum AppMode
     {
         Server = 0, Local = 0, OffLine = 0, eClientOffLine = 0,
-        Client = 1, OnLine = 1, eClientOnLine = 1,
+        Client = 1, OnLine = 1, eClientOnLine = 1, Online = 1, Edit = 1,
         WebApp = 2, Web = 2,
         Kiosk = 3,
-        MOBILE = 4,
+        MOBILE = 4, Mobile = 4,
         Standalone = 5,
         Desktop = 6
     }

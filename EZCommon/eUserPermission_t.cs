@@ -4,6 +4,8 @@ namespace EZCommon
     public enum eUserPermission_t
     {
         NoCancel = 0, eNone = 0,
+        // the rooms board: a user who only looks (no status change, no new reservation)
+        Guest = -1, ReadOnly = -1,
         Receptionist = 1,
         Clerk = 2,
         Manager = 3,
