@@ -14,6 +14,11 @@ namespace EZBrain
         private short _iItemId;
         public List<CExtra> lstExtras = new List<CExtra>();
 
+        public CExtrasList(CDBInterface a_dbi)
+        {
+            _dbi = a_dbi;
+        }
+
         public CExtrasList(CDBInterface a_dbi, short iItemId, short iParentItemId, eLang_t eLang)
         {
             _dbi = a_dbi;
@@ -30,6 +35,13 @@ namespace EZBrain
             foreach (DataRow dr in ds.Tables[0].Rows)
                 lstExtras.Add(new CExtra(_dbi, dr));
             return true;
+        }
+
+        /// <summary>Reads the list of property iItemId.</summary>
+        public bool LoadFromDB(short iItemId, eLang_t eLang)
+        {
+            _iItemId = iItemId;
+            return LoadFromDB();
         }
 
         /// <summary>Reads the one extra iExtraId of property iItemId into the list (the list of a property that lacked it).</summary>

@@ -2,10 +2,15 @@ using System;
 
 namespace EZCommon
 {
-    /// <summary>A day that can be moved to the first of its month or to the start of its week (Sunday or Monday, on or before it).</summary>
+    /// <summary>A day that can be moved to the first of its month or to the start of its week (Sunday or Monday, on or before it); sDate is the day as the service takes it (yyyy-MM-dd).</summary>
     public class CDateTime
     {
         public DateTime dtDate;
+
+        public string sDate
+        {
+            get { return dtDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture); }
+        }
 
         public void SetDate(DateTime a_dtDate)
         {

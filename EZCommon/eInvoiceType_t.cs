@@ -1,8 +1,12 @@
 namespace EZCommon
 {
-    /// <summary>The kinds of tax document (InvoiceHeader.iInvoiceType).</summary>
+    /// <summary>The kinds of tax document (InvoiceHeader.iInvoiceType; the first numbers of 0-3 are the params FirstInvoiceType_n).</summary>
     public enum eInvoiceType_t
     {
+        InvoiceFS = 0,
+        CashSale = 1,
+        T = 2,
+        CreditNote = 3,
         ServiceInvoice = 5
     }
 }

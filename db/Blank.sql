@@ -113,3 +113,20 @@ CREATE TABLE ResTerms (iItemId smallint, iLang smallint, iLineId smallint, sText
 CREATE TABLE RestaurantTblsStatus (iItemId smallint, iTableId smallint, sValue ntext, dtRepl datetime);
 
 -- 8: import, cash register, tax documents, coupons
+ALTER TABLE ResTerms ADD COLUMN iItemBranchId smallint DEFAULT 0;
+ALTER TABLE ResTerms ADD COLUMN iType smallint DEFAULT 1;
+ALTER TABLE ResTerms ADD COLUMN iSort smallint DEFAULT 0;
+ALTER TABLE ResTerms ADD COLUMN bActive bit DEFAULT 1;
+ALTER TABLE ResTerms ADD COLUMN iFlag_eOrderLineType int DEFAULT 0;
+ALTER TABLE ResTerms ADD COLUMN iFlag_eOrderType2 int DEFAULT 0;
+ALTER TABLE ResTerms ADD COLUMN iSalesSegment int DEFAULT 0;
+ALTER TABLE ResTerms ADD COLUMN iSelfCustField_0 int DEFAULT 0;
+ALTER TABLE ResTerms ADD COLUMN lstSIs ntext;
+CREATE TABLE CouponLinesLines (iItemId smallint, iCouponInternalKey int, iIndex smallint, iExtraItemId smallint, iExtraId smallint, iQty smallint, dtUpdate datetime, bIsPackageHeader bit DEFAULT 0, bPackageWithLina bit DEFAULT 0, bIsPackageLine bit DEFAULT 0);
+CREATE TABLE ItemBranches (iItemId smallint, iItemBranchId smallint, sName nvarchar(100));
+ALTER TABLE Adds ADD COLUMN bBonPrinted bit DEFAULT 0;
+ALTER TABLE InvoiceHeader ADD COLUMN cVatPercent money DEFAULT 0;
+ALTER TABLE InvoiceHeader ADD COLUMN iLineStatus smallint DEFAULT 1;
+ALTER TABLE InvoiceLines ADD COLUMN iExtraId smallint DEFAULT 0;
+ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
+ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);

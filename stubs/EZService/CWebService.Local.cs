@@ -70,11 +70,5 @@ namespace EZdb
             return true;
         }
 
-        public int InsUpdCouponLines(short iItemId, int iCouponId, int iSeriesId, int iCouponInternalKey, string sCouponNo, short iStatus, int iClientId, int iGuestClientId,
-            DateTime dtValidEnd, DateTime dtCreated, int iCreatedBy)
-        {
-            return Store("CouponLines", iItemId, iCouponInternalKey, iCouponId, iSeriesId, sCouponNo, iStatus, iClientId, iGuestClientId, dtValidEnd, dtCreated, iCreatedBy);
-        }
-
     }
 }
