@@ -13,6 +13,9 @@ namespace EZBrain
             public short iExtraType;
             public short iExtraId;
             public string sDesc = "";
+            // the day's totals of the meal, as the rooms board sums its rooms
+            public int iTotalAdults;
+            public int iTotalChilds;
         }
 
         public const short Breakfast = 1, Lunch = 2, Dinner = 3;

@@ -6,7 +6,7 @@ using EZMisc;
 
 namespace EZResMgr
 {
-    public static class CData
+    public static partial class CData
     {
         /// <summary>
         /// Fills tmpIncomeDetailed, which the Income_Detailed queries read (T), with the income of each reservation line of the
@@ -107,6 +107,31 @@ namespace EZResMgr
             if (eStatus == eRoomReceptionStatus_t.CHECKOUT)
                 return _mdb.ExecuteSQL("UPDATE Reservations SET sCheckOutTime = '" + sNow + "'" + sKey);
             return true;
+        }
+        /// <summary>
+        /// Where the property marks its rooms' cleanliness (its bMarkCleanRooms setting), the rooms whose guests have checked
+        /// out (room status 9) since the last mark become not clean, once a day (dtLastMarkCleanRooms).
+        /// </summary>
+        public static bool MarkCleanRooms(CInfoToken _Token, CMdb _mdb, short iItemId)
+        {
+            try
+            {
+                if (_mdb.GetParam(iItemId, "bMarkCleanRooms") != true.ToString())
+                    return true;
+                DateTime dtToday = EZCommon.dt.Now().Date;
+                DateTime dtLast = _mdb.GetdtParam(iItemId, "dtLastMarkCleanRooms");
+                if (dtLast.Date >= dtToday)
+                    return true;
+                string sItem = iItemId.ToString();
+                bool bOk = _mdb.ExecuteSQL("UPDATE tblSIRoomsNames SET bClean = 0 WHERE iItemId = " + sItem + " AND iRoomId IN (SELECT iRoomId FROM Reservations WHERE iItemId = " + sItem
+                    + " AND iStatus = 1 AND iLineType = 0 AND iRoomStatus = 9 AND dtEnd >= '" + (dtLast.Year < 2001 ? dtToday.AddDays(-1) : dtLast.Date).ToString("yyyy-MM-dd") + "' AND dtEnd < '" + dtToday.ToString("yyyy-MM-dd") + "')");
+                return bOk && _mdb.SetParam(iItemId, "dtLastMarkCleanRooms", dtToday.ToString("yyyy-MM-dd"));
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("CData.MarkCleanRooms", ex);
+                return false;
+            }
         }
     }
 }

@@ -8,9 +8,139 @@ using EZResMgr.MyClasses;
 
 namespace EZResMgr
 {
-    /// <summary>The order screen; here, the credit cards kept with an order (OrderCreditCards) beside the one on the order itself (Orders.sCCard).</summary>
+    /// <summary>The order screen: a reservation (its client, dates, nights and persons) for a kind of room and a room; and the credit cards kept with an order (OrderCreditCards) beside the one on the order itself (Orders.sCCard).</summary>
     public class frmOrder : Form
     {
+        // the reservation itself: a new one for a kind of room (and a room) from a date, or an order that is there
+        CInfoToken _Token;
+        CMdb _mdb;
+        public short iItemId;
+        public int iSubItemId;
+        public short iRoomId;
+        public int iOrderId;
+        public eOrderLineType_t eLineType = eOrderLineType_t.Res;
+        public bool bIsNotDialog;
+        public EventArgs Args;
+        TextBox txtClientName = new TextBox();
+        DateTimePicker dtpStart = new DateTimePicker();
+        NumericUpDown numNights = new NumericUpDown();
+        NumericUpDown numAdults = new NumericUpDown();
+        NumericUpDown numChilds = new NumericUpDown();
+        Button btSave = new Button();
+
+        public frmOrder()
+        {
+        }
+
+        public frmOrder(short a_iItemId, int a_iSubItemId, DateTime dtStart, CInfoToken a_Token, CMdb a_mdb)
+            : this(a_iItemId, a_iSubItemId, 0, dtStart, a_Token, a_mdb)
+        {
+        }
+
+        public frmOrder(short a_iItemId, int a_iSubItemId, short a_iRoomId, DateTime dtStart, CInfoToken a_Token, CMdb a_mdb)
+        {
+            _Token = a_Token;
+            _mdb = a_mdb;
+            iItemId = a_iItemId;
+            iSubItemId = a_iSubItemId;
+            iRoomId = a_iRoomId;
+            Init(dtStart.Date, 1, 2);
+        }
+
+        public frmOrder(short a_iItemId, eOrderLineType_t a_eLineType, int a_iOrderId, CInfoToken a_Token, CMdb a_mdb)
+        {
+            _Token = a_Token;
+            _mdb = a_mdb;
+            iItemId = a_iItemId;
+            eLineType = a_eLineType;
+            iOrderId = a_iOrderId;
+            DateTime dtStart = DateTime.Now.Date;
+            int iNights = 1, iAdults = 2;
+            DataSet ds = _mdb.ds("SELECT R.iSubItemId, R.iRoomId, R.dtStart, R.dtEnd, R.iAdults, R.iChilds, C.sFullName FROM Reservations AS R LEFT JOIN Clients AS C ON C.iClientId = R.iClientId"
+                + " WHERE R.iItemId = " + iItemId.ToString() + " AND R.iOrderId = " + iOrderId.ToString() + " AND R.iLineType = " + ((int)eLineType).ToString() + " AND R.iStatus = 1 ORDER BY R.iResLineId");
+            if (ds != null && ds.Tables[0].Rows.Count > 0)
+            {
+                DataRow dr = ds.Tables[0].Rows[0];
+                iSubItemId = Convert.ToInt32(dr["iSubItemId"]);
+                iRoomId = Convert.ToInt16(dr["iRoomId"]);
+                dtStart = Convert.ToDateTime(dr["dtStart"]);
+                iNights = Math.Max(1, (Convert.ToDateTime(dr["dtEnd"]) - dtStart).Days + 1);
+                iAdults = Convert.ToInt32(dr["iAdults"]);
+                numChilds.Value = Convert.ToInt32(dr["iChilds"]);
+                txtClientName.Text = dr["sFullName"].ToString();
+            }
+            Init(dtStart, iNights, iAdults);
+        }
+
+        void Init(DateTime dtStart, int iNights, int iAdults)
+        {
+            Text = _mdb.Translate("Reservation", _Token.eLang) + (iOrderId > 0 ? " " + iOrderId.ToString() : "");
+            dtpStart.Format = DateTimePickerFormat.Short;
+            dtpStart.Value = dtStart;
+            numNights.Minimum = 1; numNights.Maximum = 365; numNights.Value = iNights;
+            numAdults.Maximum = 99; numAdults.Value = iAdults;
+            numChilds.Maximum = 99;
+            btSave.Text = _mdb.Translate("Save", _Token.eLang);
+            btSave.Click += new EventHandler(btSave_Click);
+            FlowLayoutPanel pnl = new FlowLayoutPanel();
+            pnl.Dock = DockStyle.Fill;
+            pnl.FlowDirection = FlowDirection.TopDown;
+            pnl.Controls.AddRange(new Control[] { txtClientName, dtpStart, numNights, numAdults, numChilds, btSave });
+            Controls.Add(pnl);
+            AcceptButton = btSave;
+        }
+
+        public DateTime dtStart { get { return dtpStart.Value.Date; } set { dtpStart.Value = value.Date; } }
+        public int iNights { get { return (int)numNights.Value; } set { numNights.Value = value; } }
+        public string sClientName { get { return txtClientName.Text; } set { txtClientName.Text = value; } }
+
+        private void btSave_Click(object sender, EventArgs e)
+        {
+            if (Save())
+            {
+                DialogResult = DialogResult.OK;
+                Close();
+            }
+        }
+
+        /// <summary>
+        /// Keeps the reservation: a new order (and its client, by name) with one line for the kind of room and room, from
+        /// dtStart for iNights nights (Reservations.dtEnd is the last night); an order that is there gets its dates and persons.
+        /// </summary>
+        public bool Save()
+        {
+            try
+            {
+                DateTime dtEnd = dtStart.AddDays(iNights - 1);
+                string sStart = dtStart.ToString("yyyy-MM-dd"), sEnd = dtEnd.ToString("yyyy-MM-dd");
+                string sItem = iItemId.ToString();
+                if (iOrderId > 0)
+                    return _mdb.ExecuteSQL("UPDATE Reservations SET dtStart = '" + sStart + "', dtEnd = '" + sEnd + "', iAdults = " + numAdults.Value.ToString() + ", iChilds = " + numChilds.Value.ToString()
+                        + " WHERE iItemId = " + sItem + " AND iOrderId = " + iOrderId.ToString() + " AND iLineType = " + ((int)eLineType).ToString())
+                        && _mdb.ExecuteSQL("UPDATE Orders SET dtStart = '" + sStart + "', dtEnd = '" + sEnd + "', iNights = " + iNights.ToString()
+                        + " WHERE iItemId = " + sItem + " AND iOrderId = " + iOrderId.ToString() + " AND iLineType = " + ((int)eLineType).ToString());
+                int iClientId = 0;
+                if (sClientName.Trim().Length > 0)
+                {
+                    _mdb.ExecuteNonQuery("INSERT INTO Clients (iItemId, sFullName, dtCreated) VALUES (" + sItem + ", @sName, getdate())",
+                        new EzSqlParam(SqlDbType.NVarChar, sClientName.Trim(), "@sName"));
+                    iClientId = _mdb.ExecuteIntScalar("SELECT max(iClientId) FROM Clients");
+                }
+                if (!_mdb.ExecuteSQL("INSERT INTO Orders (iItemId, iLineType, iClientId, iStatus, dtCreated, dtUpdate, dtStart, dtEnd, iNights) VALUES (" + sItem + ", "
+                    + ((int)eLineType).ToString() + ", " + iClientId.ToString() + ", 1, getdate(), getdate(), '" + sStart + "', '" + sEnd + "', " + iNights.ToString() + ")"))
+                    return false;
+                iOrderId = _mdb.ExecuteIntScalar("SELECT max(iOrderId) FROM Orders WHERE iItemId = " + sItem);
+                return _mdb.ExecuteSQL("INSERT INTO Reservations (iItemId, iOrderId, iLineType, iSubItemId, iRoomId, dtStart, dtEnd, iStatus, iLineStatus, iAdults, iChilds, iClientId, iResLineId, dtCreated, dtUpdate) VALUES ("
+                    + sItem + ", " + iOrderId.ToString() + ", " + ((int)eLineType).ToString() + ", " + iSubItemId.ToString() + ", " + iRoomId.ToString() + ", '" + sStart + "', '" + sEnd + "', 1, 1, "
+                    + numAdults.Value.ToString() + ", " + numChilds.Value.ToString() + ", " + iClientId.ToString() + ", 1, getdate(), getdate())");
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("frmOrder.Save", ex);
+                return false;
+            }
+        }
+
         public static CreditCards QueryCreditCards(CMdb _mdb, int iLicenseType, short iItemId, int iOrderId, int iLineType)
         {
             CreditCards lstCards = new CreditCards();

@@ -130,3 +130,22 @@ ALTER TABLE InvoiceHeader ADD COLUMN iLineStatus smallint DEFAULT 1;
 ALTER TABLE InvoiceLines ADD COLUMN iExtraId smallint DEFAULT 0;
 ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
 ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);
+
+-- 10: room calendar
+ALTER TABLE CleaningsManual ADD COLUMN iCleaningId smallint DEFAULT 0;
+ALTER TABLE CleaningsManual ADD COLUMN iOrderId int DEFAULT 0;
+ALTER TABLE CleaningsManual ADD COLUMN iResLineId smallint DEFAULT 0;
+ALTER TABLE CleaningsManual ADD COLUMN bActive bit DEFAULT 1;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iRoomsGroup int DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iCategories int DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN sCategories nvarchar(200);
+ALTER TABLE tblSIRoomsNames ADD COLUMN bClean bit DEFAULT 1;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iCleanId smallint DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iSonRoomId smallint DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN bExcStat bit DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN bHide bit DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN sColor nvarchar(20);
+ALTER TABLE Items ADD COLUMN iSort smallint;
+ALTER TABLE CleanTypes ADD COLUMN iItemId smallint DEFAULT 0;
+ALTER TABLE CleanTypes ADD COLUMN sShortDesc nvarchar(20);
+ALTER TABLE RoomsCleanTime ADD COLUMN dTime money DEFAULT 0;

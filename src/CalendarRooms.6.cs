@@ -521,7 +521,7 @@ namespace MidaLia
                     {
                         short newRoomId = 0;
                         int iIsAdded = 0;
-                        if (CResActions.btBlockRoom(_Settings.Token, _mdb, iItemId, iOrderId, iResLineIdGRC, iReservationsLineId
+                        if (CResActions.btBlockRoom(_Settings.Token, _mdb, iItemId, iOrderId, (short)iResLineIdGRC, iReservationsLineId
                             , eOrderLineType_t.Res, out newRoomId, out iIsAdded))
                         {
                             if (iIsAdded == 0)

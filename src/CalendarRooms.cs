@@ -198,7 +198,7 @@ namespace MidaLia
             }
         }
 
-        private void LoadCal(bool bHighlight, bool bRepl)
+        private void LoadCal(bool bHighlight = false, bool bRepl = false)
         {
             this.Cursor = Cursors.WaitCursor;
             StringWriter _StringWriter = new StringWriter(new StringBuilder());

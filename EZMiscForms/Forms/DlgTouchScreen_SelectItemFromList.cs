@@ -16,6 +16,8 @@ namespace EZMiscForms.Forms
         public string sCaption = "";
         public ArrayList Lst = new ArrayList();
         public bool bMultiLineSelection;
+        /// <summary>Big lines for a finger (the default); false: the list as a mouse uses it.</summary>
+        public bool bIsTouchScreen = true;
         public Array aRetVal = new CListItemPlusDefValue[0];
 
         /// <summary>The (first) line taken; null where none was.</summary>
@@ -46,6 +48,8 @@ namespace EZMiscForms.Forms
             {
                 Text = sCaption;
                 lstItems.SelectionMode = bMultiLineSelection ? SelectionMode.MultiExtended : SelectionMode.One;
+                if (bIsTouchScreen)
+                    lstItems.Font = new Font(lstItems.Font.FontFamily, 14F);
                 lstItems.DisplayMember = "sText";
                 foreach (object o in Lst)
                     lstItems.Items.Add(new ListLine((EZCommon.CListItem)o));
