@@ -1,0 +1,5 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- The header of the cleanings, meals and night cleaning boards (CRoomCalendar.GetXml_Header): the rooms board's header -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:import href="CalendarRooms_Header.xsl" />
+</xsl:stylesheet>
