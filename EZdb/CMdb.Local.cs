@@ -21,7 +21,7 @@ namespace EZdb
         /// <summary>The room types of the property (iItemId, iSubItemId, sName, iQty), of one branch where iItemBranchId > 0.</summary>
         public DataSet dsSubItemList(bool bHeadOffice, short iItemId, short iItemBranchId)
         {
-            return ds("SELECT iItemId, iSubItemId, sName, iQty, iStandardPersons, iItemBranchId FROM SubItems WHERE iItemId IN " + ItemsIn(bHeadOffice, iItemId) +
+            return ds("SELECT iItemId, iSubItemId, sName, iQty, iStandardPersons, iItemBranchId, isnull(bHide, 0) AS bHide FROM SubItems WHERE iItemId IN " + ItemsIn(bHeadOffice, iItemId) +
                 (iItemBranchId > 0 ? " AND iItemBranchId = " + iItemBranchId.ToString() : "") + " ORDER BY iItemId, iSubItemId");
         }
 
