@@ -6,7 +6,7 @@ using EZdb;
 namespace EZBrain
 {
     /// <summary>The meals that the board bases give (Reservations.iBoardBase: 1 bed and breakfast, 2 half board, 3 full board), in their order of the day.</summary>
-    public class CMealsTypes
+    public partial class CMealsTypes
     {
         public class CMealHeader
         {
