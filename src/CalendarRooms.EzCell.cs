@@ -109,12 +109,12 @@ namespace MidaLia
 
                 // the guest's own check-in/out times against the property's (CheckInTime / CheckOutTime)
                 DateTime dt;
-                if (RoomDay.MoreData != null && DateTime.TryParse("2001-01-01 " + RoomDay.MoreData.sCheckInTime, out dt))
+                if (RoomDay.MoreData != null && !string.IsNullOrEmpty(RoomDay.MoreData.sCheckInTime) && DateTime.TryParse("2001-01-01 " + RoomDay.MoreData.sCheckInTime, out dt))
                 {
                     EarlyCheckIn = dt < dtInTime;
                     LateCheckIn = dt > dtInTime;
                 }
-                if (RoomDay.MoreData != null && DateTime.TryParse("2001-01-01 " + RoomDay.MoreData.sCheckOutTime, out dt))
+                if (RoomDay.MoreData != null && !string.IsNullOrEmpty(RoomDay.MoreData.sCheckOutTime) && DateTime.TryParse("2001-01-01 " + RoomDay.MoreData.sCheckOutTime, out dt))
                 {
                     EarlyCheckOut = dt < dtOutTime;
                     LateCheckOut = dt > dtOutTime;
