@@ -5,7 +5,7 @@
   <xsl:output method="html" indent="no" encoding="utf-8" />
   <xsl:template match="/NewDataSet">
     <table class="Board" cellspacing="0" cellpadding="2" border="1">
-      <xsl:for-each select="Room[/NewDataSet/iPreFilter = '0' or not(/NewDataSet/iPreFilter)
+      <xsl:for-each select="Room[not(bHide = '1')][/NewDataSet/iPreFilter = '0' or not(/NewDataSet/iPreFilter)
                               or (/NewDataSet/iPreFilter = '1' and Day[Vacancy = '0' and iOrderId &gt; 0])
                               or (/NewDataSet/iPreFilter = '2' and Day[iOrderId = /NewDataSet/iFilterOrderId])]">
         <tr>

@@ -1,5 +1,5 @@
 <?xml version="1.0" encoding="utf-8"?>
-<!-- The rooms board (CRoomCalendar.GetXml): a row a room, a cell a night (id Cell[room][night]); a reservation's nights show its guest, a room out of order
+<!-- The rooms board (CRoomCalendar.GetXml): a row a room (hidden where the room is filtered out: bHide), a cell a night (id Cell[room][night]); a reservation's nights show its guest, a room out of order
      its cause, a free night nothing; a cell is clicked (Cell_Click), and a reservation's cell is dragged onto another (DragFromCell, DropOnCell);
      the totals of each night (OccKey, NoRmKey, PosKey) under the rooms -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
@@ -8,6 +8,9 @@
     <table id="tblBoard" class="Board" cellspacing="0" cellpadding="0">
       <xsl:for-each select="Room">
         <tr iItemId="{iItemId}" iSubItemId="{iSubItemId}" iRoomId="{iRoomId}">
+          <xsl:if test="bHide = '1'">
+            <xsl:attribute name="style">display:none</xsl:attribute>
+          </xsl:if>
           <td style="width:{/NewDataSet/iRoomNameColWidth}px" title="{sRoomType}">
             <xsl:attribute name="class">
               <xsl:choose>
