@@ -20,6 +20,14 @@
             </xsl:attribute>
             <xsl:value-of select="sName" />
           </td>
+          <xsl:if test="not(Day)">
+            <!-- a day's board (its nights are painted into the cells by the board itself): a cell for each night of the period -->
+            <xsl:call-template name="EmptyCells">
+              <xsl:with-param name="iRoom" select="position() - 1" />
+              <xsl:with-param name="iDay" select="0" />
+              <xsl:with-param name="iDays" select="count(/NewDataSet/Totals/Day) + 1" />
+            </xsl:call-template>
+          </xsl:if>
           <xsl:for-each select="Day">
             <td id="{CellKey}" name="DragDrop" iItemId="{../iItemId}" iSubItemId="{../iSubItemId}" iRoomId="{../iRoomId}" dtDate="{dtDate}"
                 iOrderId="{iOrderId}" iResLineId="{iResLineId}" iReservationsLineId="{iReservationsLineId}" iRoomStatus="{iRoomStatus}"
@@ -63,5 +71,19 @@
         </tr>
       </xsl:for-each>
     </table>
+  </xsl:template>
+  <xsl:template name="EmptyCells">
+    <xsl:param name="iRoom" />
+    <xsl:param name="iDay" />
+    <xsl:param name="iDays" />
+    <xsl:if test="$iDay &lt; $iDays">
+      <td id="Cell[{$iRoom}][{$iDay}]" name="DragDrop" iItemId="{iItemId}" iSubItemId="{iSubItemId}" iRoomId="{iRoomId}" class="BoardCell_Free"
+          onclick="Cell_Click(this.id)" ondragover="return false" ondrop="return DropOnCell(this)"></td>
+      <xsl:call-template name="EmptyCells">
+        <xsl:with-param name="iRoom" select="$iRoom" />
+        <xsl:with-param name="iDay" select="$iDay + 1" />
+        <xsl:with-param name="iDays" select="$iDays" />
+      </xsl:call-template>
+    </xsl:if>
   </xsl:template>
 </xsl:stylesheet>
