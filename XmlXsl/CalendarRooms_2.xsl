@@ -32,7 +32,7 @@
             <td id="{CellKey}" name="DragDrop" iItemId="{../iItemId}" iSubItemId="{../iSubItemId}" iRoomId="{../iRoomId}" dtDate="{dtDate}"
                 iOrderId="{iOrderId}" iResLineId="{iResLineId}" iReservationsLineId="{iReservationsLineId}" iRoomStatus="{iRoomStatus}"
                 bPaid="{bPaid}" bCoupon="{bCoupon}" bCouponRecieved="{bCouponRecieved}"
-                onclick="Cell_Click(this.id)" ondragover="return false" ondrop="return DropOnCell(this)">
+                onclick="Cell_Click(this.id)" ondragenter="return false" ondragover="return false" ondrop="return DropOnCell(this)">
               <xsl:attribute name="class">
                 <xsl:choose>
                   <xsl:when test="Vacancy = '1'">BoardCell_Free</xsl:when>
@@ -78,7 +78,7 @@
     <xsl:param name="iDays" />
     <xsl:if test="$iDay &lt; $iDays">
       <td id="Cell[{$iRoom}][{$iDay}]" name="DragDrop" iItemId="{iItemId}" iSubItemId="{iSubItemId}" iRoomId="{iRoomId}" class="BoardCell_Free"
-          onclick="Cell_Click(this.id)" ondragover="return false" ondrop="return DropOnCell(this)"></td>
+          onclick="Cell_Click(this.id)" ondragenter="return false" ondragover="return false" ondrop="return DropOnCell(this)"></td>
       <xsl:call-template name="EmptyCells">
         <xsl:with-param name="iRoom" select="$iRoom" />
         <xsl:with-param name="iDay" select="$iDay + 1" />
