@@ -94,6 +94,7 @@ CREATE TABLE Advertisers (iItemId smallint, iAdvertiserId int, sDesc nvarchar(10
 CREATE TABLE tmpIncomeDetailed (iItemId smallint, iOrderId int, iReservationLineId int, iClientId int, iSalesSegment smallint, iSubItemId int, iRoomId smallint, dtStart datetime, dtEnd datetime, dtCreated datetime, iCurrency smallint, bCoupon bit, bTurist bit, cVatFactor money, cLocalRate money, iTotalNights int, iNightsInRange int, cLinePrice money, cExtrasPrice money, cLina_NoCoupons money, cLina_CouponsOnly money, cExtras_NoCoupons money, cExtras_CouponsOnly money, cLina_NoCoupons_NoVat money, cLina_CouponsOnly_NoVat money, cExtras_NoCoupons_NoVat money, cExtras_CouponsOnly_NoVat money, cLina_NoCoupons_ForiegnCurrency money, cLina_NoCoupons_ForiegnCurrency_NoVat money);
 ALTER TABLE Reservations ADD COLUMN iTariffType smallint DEFAULT 0;
 ALTER TABLE tblSIRoomsNames ADD COLUMN iRoomGroup smallint DEFAULT 0;
+ALTER TABLE MarketingHeader ADD COLUMN dtTmpMarketingLinesStatus datetime;
 
 -- 5: boards
 CREATE TABLE WorkersScheduler (iItemId smallint, iLineId int, iWorkerId int, bActive bit DEFAULT 1, dtStart datetime, dtEnd datetime, dtRepl datetime);
@@ -211,6 +212,10 @@ ALTER TABLE Clients ADD COLUMN dtLast_FreeTextMail datetime;
 ALTER TABLE Clients ADD COLUMN CalcDtLastOrder datetime;
 ALTER TABLE Orders ADD COLUMN bWelcomeMail bit DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN bByeByeMail bit DEFAULT 0;
+
+-- 9: main window
+ALTER TABLE Orders ADD COLUMN iContactId int DEFAULT 0;
+ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;
 
 -- 13: exports, settings, replication agent, maintenance
 CREATE TABLE BookKeepingExport (iItemId smallint PRIMARY KEY, iBookKeepingExport smallint DEFAULT 1, iHashFileNumerator int DEFAULT 0, iLastExport_Start int DEFAULT 0, iLastExport_End int DEFAULT 0, dtLastExport_Start datetime, dtLastExport_End datetime, iLastDepositExport_Start int DEFAULT 0, iLastDepositExport_End int DEFAULT 0, dtUpdate datetime);

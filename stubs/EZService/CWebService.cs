@@ -43,6 +43,13 @@ namespace EZdb
         }
 
         #region the reservation lines that a client station moves, splits and joins
+        /// <summary>The line as the service now holds it, into its store of replicated rows, so that the stations bring the change.</summary>
+        private static void Mirror(CStoreResLine oLine)
+        {
+            Put("Reservations", 2, "iItemId,iLineId,iOrderId,iSubItemId,iRoomId,dtStart,dtEnd,iStatus,iLineStatus",
+                oLine.iItemId, oLine.iLineId, oLine.iOrderId, oLine.iSubItemId, oLine.iRoomId, oLine.dtStart, oLine.dtEnd, (short)1, (short)(oLine.bActive ? 1 : 0));
+        }
+
         private static CStoreResLine Line(short iItemId, int iLineId)
         {
             return lstResLines.Find(x => x.iItemId == iItemId && x.iLineId == iLineId && x.bActive);
@@ -73,6 +80,7 @@ namespace EZdb
                 oLine.iRoomId = iRoomId;
                 oLine.dtStart = dtStart.Date;
                 oLine.dtEnd = dtLast;
+                Mirror(oLine);
                 return iLineId;
             }
         }
@@ -86,6 +94,7 @@ namespace EZdb
                     return 0;
                 oLine.iSubItemId = iSubItemId;
                 oLine.iRoomId = iRoomId;
+                Mirror(oLine);
                 return iLineId;
             }
         }
@@ -99,6 +108,7 @@ namespace EZdb
                 if (oLine == null)
                     return 0;
                 oLine.iRoomId = 0;
+                Mirror(oLine);
                 return iLineId;
             }
         }
@@ -124,6 +134,8 @@ namespace EZdb
                 oNew.dtEnd = oLine.dtEnd;
                 oLine.dtEnd = dtSplit.Date.AddDays(-1);
                 lstResLines.Add(oNew);
+                Mirror(oLine);
+                Mirror(oNew);
                 return oNew.iLineId;
             }
         }
@@ -143,6 +155,8 @@ namespace EZdb
                 CStoreResLine oFirst = oOther.dtStart < oLine.dtStart ? oOther : oLine, oLast = oFirst == oLine ? oOther : oLine;
                 oFirst.dtEnd = oLast.dtEnd;
                 oLast.bActive = false;
+                Mirror(oFirst);
+                Mirror(oLast);
                 return oFirst.iLineId;
             }
         }
@@ -324,12 +338,18 @@ namespace EZdb
             DataSet ds = new DataSet();
             lock (_oLock)
             {
-                ds.Tables.Add(Totals("Orders", "dtStart", "cPrice", "cRes", dtFirst, dr => Convert.ToInt16(dr["iStatus"]) == 1));
+                ds.Tables.Add(Totals("Orders", "dtStart", "cPrice", "cRes", dtFirst, dr => Flag(dr, "iStatus") == 1));
                 ds.Tables.Add(Totals("InvoiceHeader", "dtCreated", "cAmount", "cInv", dtFirst, dr => true));
                 ds.Tables.Add(Totals("Reservations", "dtStart", "cPrice", "cRes", dtFirst,
-                    dr => Convert.ToInt16(dr["iStatus"]) == 1 && Convert.ToInt16(dr["iLineStatus"]) == 1));
+                    dr => Flag(dr, "iStatus") == 1 && Flag(dr, "iLineStatus") == 1));
             }
             return ds;
+        }
+
+        /// <summary>A number column of a stored row; 0 where the row has none.</summary>
+        private static int Flag(DataRow dr, string sCol)
+        {
+            return !dr.Table.Columns.Contains(sCol) || dr.IsNull(sCol) ? 0 : Convert.ToInt32(dr[sCol]);
         }
 
         private DataTable Totals(string sTable, string sDateCol, string sSumCol, string sResCol, DateTime dtFirst, Predicate<DataRow> bTake)
@@ -339,6 +359,8 @@ namespace EZdb
             for (int i = 0; tbl != null && i < tbl.Rows.Count; i++)
             {
                 DataRow dr = tbl.Rows[i];
+                if (dr.IsNull(sDateCol) || dr.IsNull(sSumCol))
+                    continue;
                 DateTime dtRow = Convert.ToDateTime(dr[sDateCol]);
                 if (dtRow >= dtFirst && dtRow < dtFirst.AddMonths(1) && IsMyItem(dr["iItemId"]) && bTake(dr))
                 {
@@ -651,10 +673,10 @@ namespace EZdb
         }
 
         public int InsUpdExtra(short iItemId, short iExtraId, short iExtraType, string sDesc, short iDebitType, decimal cPrice, decimal cChildPrice, bool bActive,
-            decimal cCost, bool bCostOnly, short iActivityDefaultDuiration, bool bCPI, bool bTuristNoVat, string sCookOptions)
+            decimal cCost, bool bCostOnly, decimal cPropertyOwnerPercent, short iActivityDefaultDuiration, bool bCPI, bool bTuristNoVat, string sCookOptions)
         {
-            return Put("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions",
-                iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly, iActivityDefaultDuiration, bCPI, bTuristNoVat, sCookOptions);
+            return Put("ItemExtrasPriceList", 2, "iItemId,iExtraId,iExtraType,sDesc,iDebitType,cPrice,cChildPrice,bActive,cCost,bCostOnly,cPropertyOwnerPercent,iActivityDefaultDuiration,bCPI,bTuristNoVat,sCookOptions",
+                iItemId, iExtraId, iExtraType, sDesc, iDebitType, cPrice, cChildPrice, bActive, cCost, bCostOnly, cPropertyOwnerPercent, iActivityDefaultDuiration, bCPI, bTuristNoVat, sCookOptions);
         }
 
         public int InsUpdItemBarcode(short iItemId, string sItemInternalCode, string sCode, string sCode2)
