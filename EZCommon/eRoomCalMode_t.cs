@@ -4,15 +4,14 @@ namespace EZCommon
     public enum eRoomCalMode_t
     {
         Normal = 0,
-        Calender = 1,
+        // the board of the reservations: the main window opens it as eOcp; the board shows its rooms and nights as Attendance,
+        // and acts on their clicks as Client (and prints its day's rooming list as Calender)
+        eOcp = 1, Calender = 1, Client = 1, Attendance = 1,
         ByCategories = 2,
-        eOcp = 3,
-        Client = 4,
         Cleanings = 5,
         CleaningSchedule = 6,
         NightCleaning = 7,
         Dinner = 8,
-        KitchenOrders = 9,
-        Attendance = 10
+        KitchenOrders = 9
     }
 }
