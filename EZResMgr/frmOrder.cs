@@ -94,10 +94,28 @@ namespace EZResMgr
         public int iNights { get { return (int)numNights.Value; } set { numNights.Value = value; } }
         public string sClientName { get { return txtClientName.Text; } set { txtClientName.Text = value; } }
 
+        // the main window's openings: a new order of a property owner's room, for a client there is; the check-in of a line (iResLineId) of the order
+        public short iPropertyOwner_ConnectedRoomId { get { return iRoomId; } set { iRoomId = value; } }
+        public int iOpenArgs_ClientId
+        {
+            get { return _iOpenArgs_ClientId; }
+            set { _iOpenArgs_ClientId = value; sClientName = _mdb.ExecuteScaler("SELECT sFullName FROM Clients WHERE iClientId = " + value) ?? ""; }
+        }
+        int _iOpenArgs_ClientId;
+        public short iRoomCheckIn_ResLineId = -1;
+
+        /// <summary>Checks the line iRoomCheckIn_ResLineId of the order in (Reservations.sCheckInTime, now).</summary>
+        public bool CheckIn()
+        {
+            return _mdb.ExecuteSQL("UPDATE Reservations SET sCheckInTime = '" + dt.Now().ToString("HH:mm") + "' WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId +
+                " AND iLineType = " + (int)eLineType + " AND iResLineId = " + iRoomCheckIn_ResLineId);
+        }
+
         private void btSave_Click(object sender, EventArgs e)
         {
             if (Save())
             {
+                if (iRoomCheckIn_ResLineId > 0) CheckIn();
                 DialogResult = DialogResult.OK;
                 Close();
             }
@@ -119,8 +137,8 @@ namespace EZResMgr
                         + " WHERE iItemId = " + sItem + " AND iOrderId = " + iOrderId.ToString() + " AND iLineType = " + ((int)eLineType).ToString())
                         && _mdb.ExecuteSQL("UPDATE Orders SET dtStart = '" + sStart + "', dtEnd = '" + sEnd + "', iNights = " + iNights.ToString()
                         + " WHERE iItemId = " + sItem + " AND iOrderId = " + iOrderId.ToString() + " AND iLineType = " + ((int)eLineType).ToString());
-                int iClientId = 0;
-                if (sClientName.Trim().Length > 0)
+                int iClientId = _iOpenArgs_ClientId;
+                if (iClientId == 0 && sClientName.Trim().Length > 0)
                 {
                     _mdb.ExecuteNonQuery("INSERT INTO Clients (iItemId, sFullName, dtCreated) VALUES (" + sItem + ", @sName, getdate())",
                         new EzSqlParam(SqlDbType.NVarChar, sClientName.Trim(), "@sName"));
