@@ -16,7 +16,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>The station as CSettings sets it up: its property in lstItems and the tables' cache on its database.</summary>
-        private static void Station(CTestDb db)
+        internal static void Station(CTestDb db)
         {
             db.Token.lstItems.Add(new EZCommon.CItem { iItemId = 1, iParentItemId = 1 });
             db.Token.iLoginItemId = 1;
@@ -25,7 +25,7 @@ namespace MidaLia.Tests
 
         /// <summary>Two activities (massage: 2 places, with a worker; jacuzzi: 1 place), a worker, and Dana's order of a massage 12:00-14:00
         /// with Rina and a jacuzzi 16:00-17:00 on D; a cancelled order's massage at 12:00.</summary>
-        private static void Activities(CTestDb db, DateTime dtDay)
+        internal static void Activities(CTestDb db, DateTime dtDay)
         {
             Station(db);
             db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iSort, iType, iDeptId) VALUES (1, 1, 'Massage', 2, 1, 4, 3), (1, 2, 'Jacuzzi', 1, 2, 0, 3)");
@@ -154,7 +154,7 @@ namespace MidaLia.Tests
 
         /// <summary>Tickets of D: Dana's order has 2 pool entries and 3 sauna entries (both of department 1, at 10:00) and a massage for 2
         /// in two sessions; a cancelled order has 4 pool entries.</summary>
-        private static void Attractions(CTestDb db)
+        internal static void Attractions(CTestDb db)
         {
             Station(db);
             db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, iExtraType, bTiming) VALUES (1, 50, 'Pool', 1, 1), (1, 51, 'Sauna', 1, 1), (1, 52, 'Massage', 3, 0)");
@@ -331,7 +331,7 @@ namespace MidaLia.Tests
             }
         }
 
-        private static void Rooms(CTestDb db)
+        internal static void Rooms(CTestDb db)
         {
             db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sDesc) VALUES (1, 10, 'Suite')");
             foreach (int iRoom in new[] { 101, 102, 103 })
