@@ -48,6 +48,15 @@ namespace MidaLia
             _Board.dtDate = dtpDate.Value;
             dtpDate.ValueChanged += delegate { dtDate = dtpDate.Value; RefreshDisplay(); };
             Load += delegate { RefreshDisplay(); };
+            Activated += delegate
+            {
+                // marked by the main window when the board's data changed (a timing, a replication)
+                if (_Token.MyPages.ActivityBoard.bNeedRefreshDisply)
+                {
+                    _Token.MyPages.ActivityBoard.bNeedRefreshDisply = false;
+                    RefreshDisplay(true);
+                }
+            };
         }
 
         public DateTime dtDate

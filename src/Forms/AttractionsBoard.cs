@@ -51,6 +51,15 @@ namespace MidaLia
             _Board = new CAttravtionsBoard_InMemoryList(_Token, _mdb, dtpDate.Value);
             dtpDate.ValueChanged += delegate { RefreshDisplay(); };
             Load += delegate { RefreshDisplay(); };
+            Activated += delegate
+            {
+                // marked by the main window when the board's data changed (a timing, a replication)
+                if (_Token.MyPages.AttractionsBoard.bNeedRefreshDisply)
+                {
+                    _Token.MyPages.AttractionsBoard.bNeedRefreshDisply = false;
+                    RefreshDisplay();
+                }
+            };
         }
 
         public DateTime dtDate
