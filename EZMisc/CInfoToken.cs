@@ -79,8 +79,7 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
-        // the main window: the kind of head office, the screens open (by their Name), the pages that must redraw after a change
-        public eHeadOffice_t eHeadOfficeType = eHeadOffice_t.Office;
+        // the main window: the screens open (by their Name), the pages that must redraw after a change
         public CForms Forms = new CForms();
         public CMyPages MyPages = new CMyPages();
 
