@@ -38,6 +38,7 @@ namespace EZMisc
         // the boards: the head office (all properties at once), the station's login property, the language's direction, the tables' cache
         public bool bHeadOffice;
         public bool bHeadOfficeStation;
+        public eHeadOffice_t eHeadOfficeType;
         public short iLoginItemId;
         public eDir_t eLangDir = eDir_t.HR;
         public BCCash Cash;
@@ -78,8 +79,7 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
-        // the main window: the kind of head office, the screens open (by their Name), the pages that must redraw after a change
-        public eHeadOffice_t eHeadOfficeType = eHeadOffice_t.Office;
+        // the main window: the screens open (by their Name), the pages that must redraw after a change
         public CForms Forms = new CForms();
         public CMyPages MyPages = new CMyPages();
 
