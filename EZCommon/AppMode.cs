@@ -8,11 +8,14 @@ namespace EZCommon
     public enum AppMode
     {
         Server = 0, Local = 0, OffLine = 0, eClientOffLine = 0, _Main = 0,
-        Client = 1, OnLine = 1, eClientOnLine = 1,
+        Client = 1, OnLine = 1, eClientOnLine = 1, Online = 1, Edit = 1,
         WebApp = 2, Web = 2,
         Kiosk = 3,
-        MOBILE = 4,
+        MOBILE = 4, Mobile = 4,
         Standalone = 5,
-        Desktop = 6
+        Desktop = 6,
+        // a tablet on the property's local network: it reaches the online service for what it changes (Form1Ext)
+        eTablet_Local = 7,
+        eClient = 1
     }
 }

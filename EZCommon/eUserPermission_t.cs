@@ -4,9 +4,15 @@ namespace EZCommon
     public enum eUserPermission_t
     {
         NoCancel = 0, eNone = 0,
+        // the rooms board: a user who only looks (no status change, no new reservation)
+        Guest = -1, ReadOnly = -1,
         Receptionist = 1,
         Clerk = 2,
         Manager = 3,
-        Admin = 4
+        Admin = 4,
+        // the names that COpenForms and Form1Ext give to the same levels
+        Basic = 1, Intermediate = 2, eClerk = 2, TownManager = 3, SystemFull = 4, eAdministrator = 4,
+        // a head of reception held to the lists: Form1Ext refuses it the changes (adding extras, ...)
+        eHeadReceptionLimited = -2
     }
 }

@@ -81,6 +81,10 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
+        // the main window: the screens open (by their Name), the pages that must redraw after a change
+        public CForms Forms = new CForms();
+        public CMyPages MyPages = new CMyPages();
+
         // the slip printers (the cash register)
         public BCPrintSettings PrintSettings;
 

@@ -184,6 +184,25 @@ ALTER TABLE InvoiceLines ADD COLUMN iExtraId smallint DEFAULT 0;
 ALTER TABLE CouponTypes ADD COLUMN iCouponId smallint;
 ALTER TABLE Orders ADD COLUMN sGroupName nvarchar(100);
 
+-- 10: room calendar
+ALTER TABLE CleaningsManual ADD COLUMN iCleaningId smallint DEFAULT 0;
+ALTER TABLE CleaningsManual ADD COLUMN iOrderId int DEFAULT 0;
+ALTER TABLE CleaningsManual ADD COLUMN iResLineId smallint DEFAULT 0;
+ALTER TABLE CleaningsManual ADD COLUMN bActive bit DEFAULT 1;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iRoomsGroup int DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iCategories int DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN sCategories nvarchar(200);
+ALTER TABLE tblSIRoomsNames ADD COLUMN bClean bit DEFAULT 1;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iCleanId smallint DEFAULT 0;
+ALTER TABLE tblSIRoomsNames ADD COLUMN iSonRoomId smallint DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN bExcStat bit DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN bHide bit DEFAULT 0;
+ALTER TABLE SubItems ADD COLUMN sColor nvarchar(20);
+ALTER TABLE Items ADD COLUMN iSort smallint;
+ALTER TABLE CleanTypes ADD COLUMN iItemId smallint DEFAULT 0;
+ALTER TABLE CleanTypes ADD COLUMN sShortDesc nvarchar(20);
+ALTER TABLE RoomsCleanTime ADD COLUMN dTime money DEFAULT 0;
+
 -- 12: clients, CRM, greetings, mail
 ALTER TABLE Clients ADD COLUMN dtBirthMail datetime;
 ALTER TABLE Clients ADD COLUMN dtMarriageMail datetime;
@@ -197,6 +216,12 @@ ALTER TABLE Orders ADD COLUMN bByeByeMail bit DEFAULT 0;
 -- 9: main window
 ALTER TABLE Orders ADD COLUMN iContactId int DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;
+
+-- 9b: main window (Form1Ext, COpenForms)
+CREATE TABLE CashRegHistory (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iCashRegNo smallint, iActionType smallint, dtCreated datetime, cAmount money DEFAULT 0, sData ntext, iInvoiceInternalKey_Start int DEFAULT 0, iInvoiceInternalKey_End int DEFAULT 0, cCashierDeclaration money DEFAULT -1);
+ALTER TABLE Items ADD COLUMN iLicenseType int DEFAULT 0;
+ALTER TABLE Items ADD COLUMN iPropertyOwnerId int DEFAULT 0;
+CREATE TABLE KupaRpt (iItemId smallint, iInternalKey INTEGER PRIMARY KEY AUTOINCREMENT, iCashRegNo smallint DEFAULT 0, dtCreated datetime, cAmount money DEFAULT 0, sDetails nvarchar(200), iUserId int DEFAULT 0);
 
 -- 13: exports, settings, replication agent, maintenance
 CREATE TABLE BookKeepingExport (iItemId smallint PRIMARY KEY, iBookKeepingExport smallint DEFAULT 1, iHashFileNumerator int DEFAULT 0, iLastExport_Start int DEFAULT 0, iLastExport_End int DEFAULT 0, dtLastExport_Start datetime, dtLastExport_End datetime, iLastDepositExport_Start int DEFAULT 0, iLastDepositExport_End int DEFAULT 0, dtUpdate datetime);
