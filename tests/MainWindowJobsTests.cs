@@ -26,7 +26,6 @@ namespace MidaLia.Tests
             db.Token.iItemId = iItemId;
             db.Token.iParentItemId = iItemId;
             db.Token.iInvoiceItemId = iItemId;
-            db.Token.Forms = new FormsCollection();
             db.Token.AddItem(new CItem { iItemId = iItemId, iParentItemId = iItemId, iInvoiceItemId = iItemId, iMailItemId = iItemId });
             return new CSettings { Token = db.Token, mdb = db.mdb };
         }
