@@ -13,6 +13,8 @@ namespace EZCommon
         Kiosk = 3,
         MOBILE = 4,
         Standalone = 5,
-        Desktop = 6
+        Desktop = 6,
+        // the main window's names: off line, on line, a station that replicates with the service (REPL, Hm, Backoffice)
+        off_line = 0, on_line = 1, REPL = 1, Hm = 1, Backoffice = 1
     }
 }

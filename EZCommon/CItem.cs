@@ -17,6 +17,12 @@ namespace EZCommon
         public bool bHeadOffice;
         public string sName = "";
 
+        // the sign-in (CSettings.Load): the chain's status, hotel or agent, the licence; the branches (Form1's list)
+        public int iChainStatus;
+        public eItemType_t eItemType;
+        public int iLicenseType;
+        public CItemBranchs ItemBranchs = new CItemBranchs();
+
         /// <summary>The number that the property's SMS show as the sender (Items.sSMSCallBack); "" where none is set.</summary>
         public static string sGetCallBack(CDBInterface dbIO, short iItemId)
         {
