@@ -18,6 +18,14 @@ namespace EZBrain
             _DB = (CDBInterface)a_DB;
         }
 
+        /// <summary>The text kept in the local database (sText; "" where there is none).</summary>
+        public bool LoadFromDB()
+        {
+            sText = _DB.mdb.ExecuteScaler("SELECT sText FROM tblTexts WHERE iItemId = " + iItemId.ToString() + " AND iRefType = " +
+                ((short)etblTextRefType).ToString() + " AND iRefId = " + iRefId.ToString()) ?? "";
+            return sText.Length > 0;
+        }
+
         public bool InsUpd()
         {
             if (_DB.Service != null)

@@ -10,7 +10,7 @@ namespace EZCommon
         Admin = 4,
         // the main window's names: the basic user, the front desk, the restaurant's and the house-keeping's users, the hotel's manager, the chain's administrator
         eUserBasic = 0, Front_Desk = 1, RestaurantAmid = 1, HouseKeeping = -2,
-        Hotel = 3, eManager = 3, ePermission_High = 3, eAdmin = 4, eAdministrator = 4,
+        Hotel = 3, eManager = 3, ePermission_High = 3, eAdmin = 4,
         SuperAdmin = 5, Administrator = 5, ePermission_VeryHigh = 5
     }
 }

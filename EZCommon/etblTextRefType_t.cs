@@ -6,6 +6,7 @@ namespace EZCommon
         CancellationReason = 1,
         brnSysParams = 2,
         Day = 3,
-        DatesTxts = 4
+        DatesTxts = 4,
+        ePosTerminalLocation = 5
     }
 }

@@ -92,7 +92,6 @@ namespace EZMisc
         public string sCssDir = "";
         public string sDataDir_LocalNetwork = "";
         public eStationMode_t eStationMode = eStationMode_t.Station;
-        public eHeadOffice_t eHeadOfficeType;
         public int iCurrItem_Index;
         public string sTranslation_OK = "OK";
         public string sTranslation_Cancel = "Cancel";

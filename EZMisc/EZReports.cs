@@ -10,6 +10,15 @@ namespace EZMisc
     public static class EZReports
     {
         /// <summary>Rebuilds tblStatistics of the property: for each night, the rooms booked and their price (each line's price spread over its nights).</summary>
+        /// <summary>The same, from the main window (frmParent), which shows it is busy while bShowProgress.</summary>
+        public static bool Upd_tblStatistics(short iItemId, CInfoToken Token, CMdb mdb, bool bShowProgress, System.Windows.Forms.Form frmParent)
+        {
+            System.Windows.Forms.Cursor crPrev = frmParent.Cursor;
+            if (bShowProgress) frmParent.Cursor = System.Windows.Forms.Cursors.WaitCursor;
+            try { return Upd_tblStatistics(iItemId, Token, mdb); }
+            finally { frmParent.Cursor = crPrev; }
+        }
+
         public static bool Upd_tblStatistics(short iItemId, CInfoToken Token, CMdb mdb)
         {
             DataSet ds = mdb.ds("SELECT dtStart, dtEnd, cPrice FROM Reservations WHERE iItemId = " + iItemId.ToString() + " AND iStatus = 1 AND dtEnd > dtStart");

@@ -21,6 +21,12 @@ namespace EZResMgr
             _eLang = a_eLang;
         }
 
+        /// <summary>The words read again (after a replication brought new ones).</summary>
+        public void ReInit()
+        {
+            Init();
+        }
+
         public void Init()
         {
             _lstWords.Clear();

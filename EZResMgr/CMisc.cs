@@ -56,5 +56,28 @@ namespace EZResMgr
             return _mdb.ExecuteScaler("SELECT count(*) FROM tmpLineKeys WHERE iItemId = " + iItemId.ToString() + " AND iKeyType = " + ((int)EZCommon.eLineKeyType_t.Clients).ToString() +
                 " AND iNewVal IS NULL") == "0";
         }
+
+        /// <summary>Whether the service holds as many orders and reservations of iItemId as the local database (before the station goes on line).</summary>
+        public static bool bResIntegrityOk(CWebService ws, CMdb _mdb, short iItemId)
+        {
+            return bSameCounts(ws, _mdb, iItemId, "Orders", "Reservations");
+        }
+
+        /// <summary>Whether the service holds as many invoices (headers and lines) of iInvoiceItemId as the local database.</summary>
+        public static bool bInvIntegrityOk(CWebService ws, CMdb _mdb, short iInvoiceItemId)
+        {
+            return bSameCounts(ws, _mdb, iInvoiceItemId, "InvoiceHeader", "InvoiceLines");
+        }
+
+        private static bool bSameCounts(CWebService ws, CMdb _mdb, short iItemId, params string[] asTables)
+        {
+            System.Data.DataSet ds = ws.dstblRepl("CheckDbIntegrity", "01/01/2001", 0);
+            if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
+                return false;
+            foreach (string sTable in asTables)
+                if (Convert.ToInt32(ds.Tables[0].Rows[0]["i" + sTable]) != _mdb.ExecuteIntScalar("SELECT count(*) FROM " + sTable + " WHERE iItemId = " + iItemId.ToString()))
+                    return false;
+            return true;
+        }
     }
 }

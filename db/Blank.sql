@@ -197,6 +197,7 @@ ALTER TABLE Orders ADD COLUMN bByeByeMail bit DEFAULT 0;
 -- 9: main window
 ALTER TABLE Orders ADD COLUMN iContactId int DEFAULT 0;
 ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;
+ALTER TABLE Users ADD COLUMN dtUpdate datetime;
 
 -- 13: exports, settings, replication agent, maintenance
 CREATE TABLE BookKeepingExport (iItemId smallint PRIMARY KEY, iBookKeepingExport smallint DEFAULT 1, iHashFileNumerator int DEFAULT 0, iLastExport_Start int DEFAULT 0, iLastExport_End int DEFAULT 0, dtLastExport_Start datetime, dtLastExport_End datetime, iLastDepositExport_Start int DEFAULT 0, iLastDepositExport_End int DEFAULT 0, dtUpdate datetime);

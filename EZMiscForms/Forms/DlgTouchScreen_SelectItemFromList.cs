@@ -19,9 +19,9 @@ namespace EZMiscForms.Forms
         public Array aRetVal = new CListItemPlusDefValue[0];
 
         /// <summary>The (first) line taken; null where none was.</summary>
-        public object RetVal
+        public CListItemPlusDefValue RetVal
         {
-            get { return aRetVal.Length > 0 ? aRetVal.GetValue(0) : null; }
+            get { return aRetVal.Length > 0 ? (CListItemPlusDefValue)aRetVal.GetValue(0) : null; }
         }
 
         private CInfoToken _Token;

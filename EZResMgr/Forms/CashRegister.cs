@@ -20,6 +20,9 @@ namespace EZResMgr.Forms
         public bool bAddNewExtrasToExistingReservation_PriceWithNoVat;
         public eItemsType_t eItemsType;
         public short iPriceLevel;
+        // the main window: the department whose extras it sells (param iCashRegistr_TopLevelDept; -1: all), and its own showing (no refresh)
+        public short iTopLevelDept = -1;
+        public bool bFalseAlarm;
         public List<CCashRegItem> RetVal_ItemsList = new List<CCashRegItem>();
 
         private CMdb _mdb;
@@ -56,12 +59,20 @@ namespace EZResMgr.Forms
             Load += delegate { FillExtras(); };
         }
 
+        /// <summary>The main window shows the register again: its price list afresh.</summary>
+        public void MyActivate()
+        {
+            lstExtras.Items.Clear();
+            FillExtras();
+            Activate();
+        }
+
         private void FillExtras()
         {
             decimal cVatPercent = (bAddNewExtrasToExistingReservation_ClientNoVat || bAddNewExtrasToExistingReservation_PriceWithNoVat)
                 ? EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT cVatPercent FROM TaxSettings WHERE iItemId = " + _iItemId.ToString() + " ORDER BY iLineId DESC")) : 0;
             DataSet ds = _mdb.ds("SELECT iExtraId, sDesc, cPrice FROM ItemExtrasPriceList WHERE iItemId = " + _iItemId.ToString() +
-                " AND isnull(iPriceLevel, 0) = " + iPriceLevel.ToString() + " ORDER BY iExtraId");
+                " AND isnull(iPriceLevel, 0) = " + iPriceLevel.ToString() + (iTopLevelDept > 0 ? " AND iDeptId = " + iTopLevelDept.ToString() : "") + " ORDER BY iExtraId");
             for (int i = 0; ds != null && i < ds.Tables[0].Rows.Count; i++)
             {
                 DataRow dr = ds.Tables[0].Rows[i];
