@@ -24,5 +24,16 @@ namespace EZCommon
         public CCash_Table<bxSubItems> SubItems;
         public CCash_Table<bxtblSIRoomsNames> tblSIRoomsNames;
         public CCash_Table<bxWorkersScheduler> WorkersScheduler;
+        public CCash_Items Items;
+        public CCash_Params Params;
+        public CCash_Dictionary Dictionary;
+        public CCash_Table<bxItemBranches> ItemBranches;
+
+        /// <summary>Forgets the rows of the property iItemId kept in every table.</summary>
+        public void Clear(short iItemId)
+        {
+            foreach (BCCash_Table tbl in lstCashTables)
+                tbl.Clear(iItemId);
+        }
     }
 }

@@ -4,5 +4,8 @@ namespace EZCommon
     public abstract class BCCash_Table
     {
         public bool bTrustCash;
+
+        /// <summary>Forgets the rows kept of the property iItemId.</summary>
+        public abstract void Clear(short iItemId);
     }
 }

@@ -11,6 +11,7 @@ namespace EZCommon
         public short iExpYear;
         public string sID = "";
         public string sAouthorizationNo = "";
+        public decimal cAouthorization;   // the amount authorised under sAouthorizationNo (Form1: cleared with it)
         public string sCVV = "";
         public bool bEzToken;
 

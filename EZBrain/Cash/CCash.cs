@@ -33,6 +33,10 @@ namespace EZBrain.Cash
             ServiceWorkers = Add(new CCash_Table<bxServiceWorkers>(mdb, "ServiceWorkers", "iWorkerId", "1 = 1"));
             SubItems = Add(new CCash_Table<bxSubItems>(mdb, "(SELECT iItemId, iSubItemId, sDesc AS sName FROM SubItems) SI", "iSubItemId", "1 = 1"));
             tblSIRoomsNames = Add(new CCash_Table<bxtblSIRoomsNames>(mdb, "tblSIRoomsNames", "iRoomId", "1 = 1"));
+            Items = Add(new CCash_Items(mdb));
+            Params = Add(new CCash_Params(mdb));
+            Dictionary = Add(new CCash_Dictionary(mdb));
+            ItemBranches = Add(new CCash_Table<bxItemBranches>(mdb, "ItemBranches", "iItemBranchId", "1 = 1"));
             WorkersScheduler = Add(new CCash_Table<bxWorkersScheduler>(mdb, "WorkersScheduler", "iLineId", DAY_SPAN));
         }
 

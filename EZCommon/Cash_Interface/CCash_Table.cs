@@ -46,6 +46,23 @@ namespace EZCommon.Cash_Interface
                 .Replace("@dtEnd", dtDate.Date.AddDays(1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
         }
 
+        /// <summary>The rows of the days dtStart to dtEnd (sDayFilter).</summary>
+        public List<T> Get(short iItemId, DateTime dtStart, DateTime dtEnd)
+        {
+            return Rows("iItemId = " + iItemId.ToString() + " AND " + _sDayFilter
+                .Replace("@dtStart", dtStart.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture))
+                .Replace("@dtEnd", dtEnd.Date.AddDays(1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
+        }
+
+        /// <summary>Forgets the rows kept of iItemId: the next call reads them again.</summary>
+        public override void Clear(short iItemId)
+        {
+            List<string> lstSQL = new List<string>(_dicRead.Keys);
+            foreach (string sSQL in lstSQL)
+                if (sSQL.Contains("iItemId = " + iItemId.ToString() + " ") || sSQL.EndsWith("iItemId = " + iItemId.ToString()))
+                    _dicRead.Remove(sSQL);
+        }
+
         protected List<T> Rows(string sWhere)
         {
             string sSQL = "SELECT * FROM " + _sFrom + " WHERE " + sWhere;

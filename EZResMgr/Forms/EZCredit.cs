@@ -17,6 +17,9 @@ namespace EZResMgr.Forms
         public string sAthorizedNumber = "";
         public string sCardNumber = "";
         public decimal cAmount;
+        // the order whose card is charged or credited (Form1's manual credit clears the card's authorisation there)
+        public short iItemId;
+        public int iOrderId;
 
         private Label lblCharge = new Label();
 
