@@ -17,10 +17,9 @@ namespace EZCommon
         public bool bHeadOffice;
         public string sName = "";
 
-        // the sign-in (CSettings.Load): the chain's status, hotel or agent, the licence; the branches (Form1's list)
+        // the sign-in (CSettings.Load): the chain's status, hotel or agent; the branches (Form1's list)
         public int iChainStatus;
         public eItemType_t eItemType;
-        public int iLicenseType;
         public CItemBranchs ItemBranchs = new CItemBranchs();
 
         /// <summary>The number that the property's SMS show as the sender (Items.sSMSCallBack); "" where none is set.</summary>

@@ -11,7 +11,13 @@ namespace EZMisc
     public class CInfoToken
     {
         public string sDataDir = "";
-        public string sMdbPath = "";
+        /// <summary>The station's database: EZData.sdf in the data directory (CMisc's backup keeps it as Backup\EZData.sdf), unless set.</summary>
+        public string sMdbPath
+        {
+            get { return _sMdbPath.Length > 0 ? _sMdbPath : sDataDir + "EZData.sdf"; }
+            set { _sMdbPath = value ?? ""; }
+        }
+        private string _sMdbPath = "";
         public string sQueriesDir = "";
 
         public short iItemId;

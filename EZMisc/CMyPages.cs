@@ -1,18 +1,13 @@
 namespace EZMisc
 {
-    /// <summary>The main window's boards (CInfoToken.MyPages): each marked when its data changed, to be shown afresh when it is next displayed.</summary>
+    /// <summary>The pages of the main window that a change elsewhere marks for redrawing (CMyPage.bNeedRefreshDisply).</summary>
     public class CMyPages
     {
-        public class CPage
-        {
-            public bool bNeedRefreshDisply;
-        }
-
-        public CPage Reservations = new CPage();
-        public CPage CalendarRooms = new CPage();
-        public CPage ActivityBoard = new CPage();
-        public CPage DayUseBoard = new CPage();
-        public CPage ActvAirPortBoard = new CPage();
-        public CPage AttractionsBoard = new CPage();
+        public CMyPage Reservations = new CMyPage();
+        public CMyPage CalendarRooms = new CMyPage();
+        public CMyPage ActivityBoard = new CMyPage();
+        public CMyPage DayUseBoard = new CMyPage();
+        public CMyPage ActvAirPortBoard = new CMyPage();
+        public CMyPage AttractionsBoard = new CMyPage();
     }
 }

@@ -141,7 +141,13 @@ namespace EZResMgr
             }
         }
 
-        public static CreditCards QueryCreditCards(CMdb _mdb, int iLicenseType, short iItemId, int iOrderId, int iLineType)
+        /// <summary>The kind under which the cards of an order of that kind of line are kept: the one of the line type's number (QueryCreditCards' iLineType).</summary>
+        public static eJoinType_t LineToJoin(eOrderLineType_t eLineType)
+        {
+            return (eJoinType_t)(int)eLineType;
+        }
+
+        public static CreditCards QueryCreditCards(CMdb _mdb, int iLicenseType, int iItemId, int iOrderId, int iLineType)
         {
             CreditCards lstCards = new CreditCards();
             DataSet ds = _mdb.ds("SELECT sCCard FROM OrderCreditCards WHERE iItemId = " + iItemId.ToString() + " AND iOrderId = " + iOrderId.ToString() + " AND iLineType = " + iLineType.ToString());
