@@ -16,6 +16,9 @@ namespace EZCommon
         public bool bForeignItem;
         public bool bHeadOffice;
         public string sName = "";
+        // the property's licences (eLicenseType_t bits, Items.iLicenseType) and the client who owns it (Items.iPropertyOwnerId)
+        public int iLicenseType;
+        public int iPropertyOwnerId;
 
         // the sign-in (CSettings.Load): the chain's status, hotel or agent; the branches (Form1's list)
         public int iChainStatus;
