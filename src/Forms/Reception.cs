@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 
 namespace MidaLia
@@ -15,6 +16,7 @@ namespace MidaLia
         }
 
         public bool bFalseAlarm;
+        public DateTime dtDate = DateTime.Today;   // the day it shows (the main window: today, while the user isn't on it)
 
         public void RefreshLists()
         {

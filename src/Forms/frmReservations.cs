@@ -15,5 +15,11 @@ namespace MidaLia
         }
 
         public bool bFalseAlarm;
+
+        /// <summary>A replication brought data: the screen shows it afresh.</summary>
+        public void RefreshDisplay()
+        {
+            Refresh();
+        }
     }
 }
