@@ -11,7 +11,7 @@ namespace EZCommon
         Manager = 3,
         Admin = 4,
         // the main window's names: the basic user, the front desk, the restaurant's and the house-keeping's users, the hotel's manager, the chain's administrator
-        eUserBasic = 0, Front_Desk = 1, RestaurantAmid = 1, HouseKeeping = -2,
+        eUserBasic = 0, Front_Desk = 1, RestaurantAmid = 1, HouseKeeping = -3,
         Hotel = 3, eManager = 3, ePermission_High = 3, eAdmin = 4,
         SuperAdmin = 5, Administrator = 5, ePermission_VeryHigh = 5,
         // the names that COpenForms and Form1Ext give to the same levels
