@@ -14,6 +14,8 @@ namespace EZCommon
         MOBILE = 4, Mobile = 4,
         Standalone = 5,
         Desktop = 6,
+        // the main window's names: off line, on line, a station that replicates with the service (REPL, Hm, Backoffice)
+        off_line = 0, on_line = 1, REPL = 1, Hm = 1, Backoffice = 1,
         // a tablet on the property's local network: it reaches the online service for what it changes (Form1Ext)
         eTablet_Local = 7,
         eClient = 1
