@@ -20,6 +20,11 @@ namespace EZCommon
         public int iLicenseType;
         public int iPropertyOwnerId;
 
+        // the sign-in (CSettings.Load): the chain's status, hotel or agent; the branches (Form1's list)
+        public int iChainStatus;
+        public eItemType_t eItemType;
+        public CItemBranchs ItemBranchs = new CItemBranchs();
+
         /// <summary>The number that the property's SMS show as the sender (Items.sSMSCallBack); "" where none is set.</summary>
         public static string sGetCallBack(CDBInterface dbIO, short iItemId)
         {

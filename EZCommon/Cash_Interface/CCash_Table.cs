@@ -46,6 +46,23 @@ namespace EZCommon.Cash_Interface
                 .Replace("@dtEnd", dtDate.Date.AddDays(1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
         }
 
+        /// <summary>The rows of the days dtStart to dtEnd (sDayFilter).</summary>
+        public List<T> Get(short iItemId, DateTime dtStart, DateTime dtEnd)
+        {
+            return Rows("iItemId = " + iItemId.ToString() + " AND " + _sDayFilter
+                .Replace("@dtStart", dtStart.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture))
+                .Replace("@dtEnd", dtEnd.Date.AddDays(1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
+        }
+
+        /// <summary>Forgets the rows kept of iItemId: the next call reads them again.</summary>
+        public override void Clear(short iItemId)
+        {
+            List<string> lstSQL = new List<string>(_dicRead.Keys);
+            foreach (string sSQL in lstSQL)
+                if (sSQL.Contains("iItemId = " + iItemId.ToString() + " ") || sSQL.EndsWith("iItemId = " + iItemId.ToString()))
+                    _dicRead.Remove(sSQL);
+        }
+
         /// <summary>A row of the table changed (an activity's timing): the rows read so far are read again.</summary>
         public void MarkDirty(short iItemId, int iKey, short iIndex, DateTime dtDate)
         {
