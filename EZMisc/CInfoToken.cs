@@ -81,9 +81,44 @@ namespace EZMisc
                 lstItems.Add(Item);
         }
 
-        // the main window: the screens open (by their Name), the pages that must redraw after a change
+        // the start (CSettings, Form1): the signed-in user, the station's files and folders, its mode, the translated buttons, the open screens and the program's events
+        public string sUsrName = "";
+        public string sPwd = "";
+        public bool bFirstRun;
+        public bool bNewVer;
+        public bool bDevFlag;
+        public bool bBeta;
+        public bool bTempOffLine;
+        public bool bSuspendRepl;
+        public bool bStationIsSuspended;
+        public string sXmlXslDir = "";
+        public string sCssDir = "";
+        public string sDataDir_LocalNetwork = "";
+        public eStationMode_t eStationMode = eStationMode_t.Station;
+        public int iCurrItem_Index;
+        public string sTranslation_OK = "OK";
+        public string sTranslation_Cancel = "Cancel";
+        public string sTranslation_TryAgain = "Retry";
+        public string sTranslation_Yes = "Yes";
+        public string sTranslation_No = "No";
+        public CProxyDetails ProxyDetails;
+        public EZResMgr.CMsgs Msgs;
         public CForms Forms = new CForms();
+        public CResChangedEvent ResChangedEvent = new CResChangedEvent();
+        public CDisplayConnectToServer_Event DisplayConnectToServer_Event = new CDisplayConnectToServer_Event();
         public CMyPages MyPages = new CMyPages();
+
+        /// <summary>The sign-in and licence kept between starts (CSettings.SerializeToFile / LoadFromFile).</summary>
+        public string sSettingsDatPath
+        {
+            get { return sDataDir + "Settings.dat"; }
+        }
+
+        /// <summary>The XSL sheets of a language: a folder of its own under sXmlXslDir.</summary>
+        public string sXmlXsl_Dir(eLang_t eLang)
+        {
+            return sXmlXslDir + eLang.ToString() + "\\";
+        }
 
         // the slip printers (the cash register)
         public BCPrintSettings PrintSettings;
