@@ -107,7 +107,7 @@ namespace EZMisc
         public string sTranslation_No = "No";
         public CProxyDetails ProxyDetails;
         public EZResMgr.CMsgs Msgs;
-        public CForms Forms = new CForms();
+        public FormsCollection Forms = new FormsCollection();
         public CResChangedEvent ResChangedEvent = new CResChangedEvent();
         public CDisplayConnectToServer_Event DisplayConnectToServer_Event = new CDisplayConnectToServer_Event();
         public CMyPages MyPages = new CMyPages();
