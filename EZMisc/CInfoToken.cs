@@ -11,13 +11,9 @@ namespace EZMisc
     public class CInfoToken
     {
         public string sDataDir = "";
-        /// <summary>The station's database: EZData.sdf in the data directory (CMisc's backup keeps it as Backup\EZData.sdf), unless set.</summary>
-        public string sMdbPath
-        {
-            get { return _sMdbPath.Length > 0 ? _sMdbPath : sDataDir + "EZData.sdf"; }
-            set { _sMdbPath = value ?? ""; }
-        }
-        private string _sMdbPath = "";
+        // the database: the data folder's EZData.sdf (CMisc's backup copies it as that), unless one is named
+        private string _sMdbPath;
+        public string sMdbPath { get { return _sMdbPath ?? sDataDir + "EZData.sdf"; } set { _sMdbPath = value; } }
         public string sQueriesDir = "";
 
         public short iItemId;
