@@ -11,9 +11,13 @@ namespace EZMisc
     public class CInfoToken
     {
         public string sDataDir = "";
-        // the database: the data folder's EZData.sdf (CMisc's backup copies it as that), unless one is named
-        private string _sMdbPath;
-        public string sMdbPath { get { return _sMdbPath ?? sDataDir + "EZData.sdf"; } set { _sMdbPath = value; } }
+        /// <summary>The station's database: EZData.sdf in the data directory (CMisc's backup keeps it as Backup\EZData.sdf), unless set.</summary>
+        public string sMdbPath
+        {
+            get { return _sMdbPath.Length > 0 ? _sMdbPath : sDataDir + "EZData.sdf"; }
+            set { _sMdbPath = value ?? ""; }
+        }
+        private string _sMdbPath = "";
         public string sQueriesDir = "";
 
         public short iItemId;
@@ -103,7 +107,7 @@ namespace EZMisc
         public string sTranslation_No = "No";
         public CProxyDetails ProxyDetails;
         public EZResMgr.CMsgs Msgs;
-        public FormsCollection Forms = new FormsCollection();
+        public CForms Forms = new CForms();
         public CResChangedEvent ResChangedEvent = new CResChangedEvent();
         public CDisplayConnectToServer_Event DisplayConnectToServer_Event = new CDisplayConnectToServer_Event();
         public CMyPages MyPages = new CMyPages();
