@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Xml;
+using System.Xml.Xsl;
 using EZCommon;
 using EZdb;
 using EZMisc;
@@ -15,6 +17,20 @@ namespace EZMiscForms
             string sDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XmlXsl");
             string sLangPath = Path.Combine(Path.Combine(sDir, eLang.ToString()), sFileName);
             return File.Exists(sLangPath) ? sLangPath : Path.Combine(sDir, sFileName);
+        }
+
+        /// <summary>The XML turned into HTML by the XSL sheet at sXslPath.</summary>
+        public static string Transform(string sXml, string sXslPath)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(sXml);
+            XslCompiledTransform xsl = new XslCompiledTransform();
+            xsl.Load(sXslPath);
+            using (StringWriter sw = new StringWriter())
+            {
+                xsl.Transform(doc, null, sw);
+                return sw.ToString();
+            }
         }
     }
 }

@@ -110,15 +110,7 @@ namespace EZResMgr
             }
             try
             {
-                XslCompiledTransform xsl = new XslCompiledTransform();
-                xsl.Load(sXslPath);
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(sXML);
-                using (StringWriter sw = new StringWriter())
-                {
-                    xsl.Transform(doc, null, sw);
-                    sHtml = sw.ToString();
-                }
+                sHtml = EZMiscForms.XslFactory.Transform(sXML, sXslPath);
             }
             catch (Exception ex)
             {

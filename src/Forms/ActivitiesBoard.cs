@@ -80,15 +80,7 @@ namespace MidaLia
         {
             try
             {
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(_Board.sXml(iDeptId, true, 27, false, 0, eActvBoardDisplay_t.Draft, bForce));
-                XslCompiledTransform xsl = new XslCompiledTransform();
-                xsl.Load(XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "ActivitiesBoard.xsl"));
-                using (StringWriter sw = new StringWriter())
-                {
-                    xsl.Transform(doc, null, sw);
-                    sHtml = sw.ToString();
-                }
+                sHtml = XslFactory.Transform(_Board.sXml(iDeptId, true, 27, false, 0, eActvBoardDisplay_t.Draft, bForce), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "ActivitiesBoard.xsl"));
                 webBrowser1.DocumentText = sHtml;
             }
             catch (Exception ex)

@@ -55,15 +55,7 @@ namespace MidaLia.Forms
         public string sHtml()
         {
             _Board.Fill(iWalkInCustomer, DateTime.Now, iActvInterval, true);
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(_Board.GetXml(eDisplayMode_t.Normal, eActvBoard_List_Mode_t.BOTH));
-            XslCompiledTransform xsl = new XslCompiledTransform();
-            xsl.Load(XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "ActvAirPortBoard.xsl"));
-            using (StringWriter sw = new StringWriter())
-            {
-                xsl.Transform(doc, null, sw);
-                return sw.ToString();
-            }
+            return XslFactory.Transform(_Board.GetXml(eDisplayMode_t.Normal, eActvBoard_List_Mode_t.BOTH), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "ActvAirPortBoard.xsl"));
         }
 
         #region window.external: the page's clicks

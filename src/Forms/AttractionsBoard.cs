@@ -99,15 +99,7 @@ namespace MidaLia
         {
             try
             {
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(sXml());
-                XslCompiledTransform xsl = new XslCompiledTransform();
-                xsl.Load(XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "AttractionsBoard.xsl"));
-                using (StringWriter sw = new StringWriter())
-                {
-                    xsl.Transform(doc, null, sw);
-                    sHtml = sw.ToString();
-                }
+                sHtml = XslFactory.Transform(sXml(), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "AttractionsBoard.xsl"));
                 webBrowser1.DocumentText = sHtml;
             }
             catch (Exception ex)

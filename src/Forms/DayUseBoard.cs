@@ -72,15 +72,7 @@ namespace MidaLia
         {
             try
             {
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(_Board.sXml());
-                XslCompiledTransform xsl = new XslCompiledTransform();
-                xsl.Load(XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "DayUseBoard.xsl"));
-                using (StringWriter sw = new StringWriter())
-                {
-                    xsl.Transform(doc, null, sw);
-                    sHtml = sw.ToString();
-                }
+                sHtml = XslFactory.Transform(_Board.sXml(), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "DayUseBoard.xsl"));
                 webBrowser1.DocumentText = sHtml;
             }
             catch (Exception ex)

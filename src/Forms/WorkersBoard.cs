@@ -60,15 +60,7 @@ namespace MidaLia.Forms
         {
             try
             {
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(_Board.sXml(iDeptId, false, 27, true));
-                XslCompiledTransform xsl = new XslCompiledTransform();
-                xsl.Load(XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "WorkersBoard.xsl"));
-                using (StringWriter sw = new StringWriter())
-                {
-                    xsl.Transform(doc, null, sw);
-                    sHtml = sw.ToString();
-                }
+                sHtml = XslFactory.Transform(_Board.sXml(iDeptId, false, 27, true), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "WorkersBoard.xsl"));
                 webBrowser1.DocumentText = sHtml;
             }
             catch (Exception ex)

@@ -93,15 +93,7 @@ namespace MidaLia
                 _Board.iActvInterval = iActvInterval;
                 _Board.iWorkerItemId = _Token.iItemId;
                 _Board.iWorkerId = iWorkerId;
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(_Board.sXml());
-                XslCompiledTransform xsl = new XslCompiledTransform();
-                xsl.Load(XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "WorkersSchedulerBoard.xsl"));
-                using (StringWriter sw = new StringWriter())
-                {
-                    xsl.Transform(doc, null, sw);
-                    sHtml = sw.ToString();
-                }
+                sHtml = XslFactory.Transform(_Board.sXml(), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "WorkersSchedulerBoard.xsl"));
                 webBrowser1.DocumentText = sHtml;
             }
             catch (Exception ex)
