@@ -8,7 +8,7 @@ namespace EZMisc
         {
             public enum eBoardBase_t { RO = 1, BB = 3, HB = 11, FB = 15 }
             public enum eReservationStatus_t { Active = 1, Canceled = 2 }
-            public enum eRoomStatus_t { Reserved = 0, Confirmed = 1, CheckedIn = 2, CheckedOut = 3 }
+            public enum eRoomStatus_t { Reserved = 0, Confirmed = 5, CheckedIn = 8, CheckedOut = 9 }
         }
     }
 }

@@ -26,6 +26,7 @@ namespace EZResMgr
         NumericUpDown numNights = new NumericUpDown();
         NumericUpDown numAdults = new NumericUpDown();
         NumericUpDown numChilds = new NumericUpDown();
+        NumericUpDown numPrice = new NumericUpDown { Maximum = decimal.MaxValue, DecimalPlaces = 2 };
         Button btSave = new Button();
 
         public frmOrder()
@@ -85,7 +86,7 @@ namespace EZResMgr
             FlowLayoutPanel pnl = new FlowLayoutPanel();
             pnl.Dock = DockStyle.Fill;
             pnl.FlowDirection = FlowDirection.TopDown;
-            pnl.Controls.AddRange(new Control[] { txtClientName, dtpStart, numNights, numAdults, numChilds, btSave });
+            pnl.Controls.AddRange(new Control[] { txtClientName, dtpStart, numNights, numAdults, numChilds, numPrice, btSave });
             Controls.Add(pnl);
             AcceptButton = btSave;
         }
@@ -93,6 +94,7 @@ namespace EZResMgr
         public DateTime dtStart { get { return dtpStart.Value.Date; } set { dtpStart.Value = value.Date; } }
         public int iNights { get { return (int)numNights.Value; } set { numNights.Value = value; } }
         public string sClientName { get { return txtClientName.Text; } set { txtClientName.Text = value; } }
+        public decimal cPrice { get { return numPrice.Value; } set { numPrice.Value = value; } }
 
         // the main window's openings: a new order of a property owner's room, for a client there is; the check-in of a line (iResLineId) of the order
         public short iPropertyOwner_ConnectedRoomId { get { return iRoomId; } set { iRoomId = value; } }
@@ -104,10 +106,10 @@ namespace EZResMgr
         int _iOpenArgs_ClientId;
         public short iRoomCheckIn_ResLineId = -1;
 
-        /// <summary>Checks the line iRoomCheckIn_ResLineId of the order in (Reservations.sCheckInTime, now).</summary>
+        /// <summary>Checks the line iRoomCheckIn_ResLineId of the order in (Reservations.sCheckInTime, now, and its room status).</summary>
         public bool CheckIn()
         {
-            return _mdb.ExecuteSQL("UPDATE Reservations SET sCheckInTime = '" + dt.Now().ToString("HH:mm") + "' WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId +
+            return _mdb.ExecuteSQL("UPDATE Reservations SET sCheckInTime = '" + dt.Now().ToString("HH:mm") + "', iRoomStatus = " + (int)eRoomReceptionStatus_t.CHECKIN + " WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId +
                 " AND iLineType = " + (int)eLineType + " AND iResLineId = " + iRoomCheckIn_ResLineId);
         }
 
@@ -123,7 +125,7 @@ namespace EZResMgr
 
         /// <summary>
         /// Keeps the reservation: a new order (and its client, by name) with one line for the kind of room and room, from
-        /// dtStart for iNights nights (Reservations.dtEnd is the last night); an order that is there gets its dates and persons.
+        /// dtStart for iNights nights (Reservations.dtEnd is the last night) at cPrice; an order that is there gets its dates and persons.
         /// </summary>
         public bool Save()
         {
@@ -131,7 +133,7 @@ namespace EZResMgr
             {
                 DateTime dtEnd = dtStart.AddDays(iNights - 1);
                 string sStart = dtStart.ToString("yyyy-MM-dd"), sEnd = dtEnd.ToString("yyyy-MM-dd");
-                string sItem = iItemId.ToString();
+                string sItem = iItemId.ToString(), sPrice = cPrice.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 if (iOrderId > 0)
                     return _mdb.ExecuteSQL("UPDATE Reservations SET dtStart = '" + sStart + "', dtEnd = '" + sEnd + "', iAdults = " + numAdults.Value.ToString() + ", iChilds = " + numChilds.Value.ToString()
                         + " WHERE iItemId = " + sItem + " AND iOrderId = " + iOrderId.ToString() + " AND iLineType = " + ((int)eLineType).ToString())
@@ -144,13 +146,13 @@ namespace EZResMgr
                         new EzSqlParam(SqlDbType.NVarChar, sClientName.Trim(), "@sName"));
                     iClientId = _mdb.ExecuteIntScalar("SELECT max(iClientId) FROM Clients");
                 }
-                if (!_mdb.ExecuteSQL("INSERT INTO Orders (iItemId, iLineType, iClientId, iStatus, dtCreated, dtUpdate, dtStart, dtEnd, iNights) VALUES (" + sItem + ", "
-                    + ((int)eLineType).ToString() + ", " + iClientId.ToString() + ", 1, getdate(), getdate(), '" + sStart + "', '" + sEnd + "', " + iNights.ToString() + ")"))
+                if (!_mdb.ExecuteSQL("INSERT INTO Orders (iItemId, iLineType, iClientId, iStatus, dtCreated, dtUpdate, dtStart, dtEnd, iNights, cPrice) VALUES (" + sItem + ", "
+                    + ((int)eLineType).ToString() + ", " + iClientId.ToString() + ", 1, getdate(), getdate(), '" + sStart + "', '" + sEnd + "', " + iNights.ToString() + ", " + sPrice + ")"))
                     return false;
                 iOrderId = _mdb.ExecuteIntScalar("SELECT max(iOrderId) FROM Orders WHERE iItemId = " + sItem);
-                return _mdb.ExecuteSQL("INSERT INTO Reservations (iItemId, iOrderId, iLineType, iSubItemId, iRoomId, dtStart, dtEnd, iStatus, iLineStatus, iAdults, iChilds, iClientId, iResLineId, dtCreated, dtUpdate) VALUES ("
+                return _mdb.ExecuteSQL("INSERT INTO Reservations (iItemId, iOrderId, iLineType, iSubItemId, iRoomId, dtStart, dtEnd, iStatus, iLineStatus, iAdults, iChilds, iClientId, iResLineId, cPrice, dtCreated, dtUpdate) VALUES ("
                     + sItem + ", " + iOrderId.ToString() + ", " + ((int)eLineType).ToString() + ", " + iSubItemId.ToString() + ", " + iRoomId.ToString() + ", '" + sStart + "', '" + sEnd + "', 1, 1, "
-                    + numAdults.Value.ToString() + ", " + numChilds.Value.ToString() + ", " + iClientId.ToString() + ", 1, getdate(), getdate())");
+                    + numAdults.Value.ToString() + ", " + numChilds.Value.ToString() + ", " + iClientId.ToString() + ", 1, " + sPrice + ", getdate(), getdate())");
             }
             catch (Exception ex)
             {

@@ -2733,7 +2733,7 @@ namespace MidaLia
                     try { iResLineId_CheckIn = Convert.ToInt16(asParam[3]); }
                     catch { }
 
-                    sDesc0 = "select iClientId from Resertavions where iItemId = @iItemId and iOrderId = @iOrderId and iLineType = 0 and iResLineId = @iResLineId";
+                    sDesc0 = "select iClientId from Reservations where iItemId = @iItemId and iOrderId = @iOrderId and iLineType = 0 and iResLineId = @iResLineId";
                     sDesc0 = sDesc0.Replace("@iItemId", iItemId_CheckIn.ToString());
                     sDesc0 = sDesc0.Replace("@iOrderId", iOrderId_CheckIn.ToString());
                     sDesc0 = sDesc0.Replace("@iResLineId", iResLineId_CheckIn.ToString());

@@ -344,6 +344,71 @@ namespace MidaLia.Tests
                 Assert.Equal(iLineId, dr["iReservationLineId"]);
             }
         }
+#if MAINWINDOW
+        /// <summary>An event of the program (sDesc, sParam) as the main window, behind the licence check, hands it on (Form1.GeneralEvent_GeneralEvent_Event).</summary>
+        private static void Raise(CTestDb db, string sDesc, string sParam)
+        {
+            CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
+            oSettings.dtLicense = DateTime.Today.AddYears(1);
+            using (Form1 frmMain = new Form1(oSettings, new frmPre(oSettings)))
+                Form1Ext.GeneralEvent_Event(frmMain, oSettings, db.Token, db.mdb, sDesc, sParam);
+        }
+
+        [Fact]
+        public void NewReservation_OfAPropertyOwnersRoom_LandsInOrdersAndReservationsWithItsNightsAndPrice()
+        {
+            using (CTestDb db = Hotel())
+            {
+                WhenShown<EZResMgr.frmOrder>(frm =>
+                {
+                    frm.sClientName = "Dana Levi";
+                    frm.iNights = 3;
+                    frm.cPrice = 600;
+                    ((Button)frm.AcceptButton).PerformClick();
+                });
+
+                Raise(db, "btEdtReservation_AptMng", "0;1;0;101;0");
+
+                DataRow drOrder = db.mdb.ds("SELECT iOrderId, dtStart, dtEnd, iNights, cPrice FROM Orders").Tables[0].Rows[0];
+                Assert.Equal(dtToday, drOrder["dtStart"]);
+                Assert.Equal(dtToday.AddDays(2), drOrder["dtEnd"]);
+                Assert.Equal((short)3, drOrder["iNights"]);
+                Assert.Equal(600m, drOrder["cPrice"]);
+                int iOrderId = Convert.ToInt32(drOrder["iOrderId"]);
+                DataRow drLine = Lines(db, iOrderId).Rows[0];
+                Assert.Equal((short)101, drLine["iRoomId"]);
+                Assert.Equal(dtToday, drLine["dtStart"]);
+                Assert.Equal(dtToday.AddDays(2), drLine["dtEnd"]);
+                Assert.Equal(600m, drLine["cPrice"]);
+                Assert.Equal("Dana Levi", db.mdb.ExecuteScaler("SELECT sFullName FROM Clients"));
+                // the order is joined to the owner's room
+                Assert.Equal(101, db.mdb.ExecuteIntScalar("SELECT iLeftId FROM tblJoins WHERE bActive = 1 AND iJoinType = " + (int)eJoinType_t.ePropertyOwnerRoom + " AND iRightId = " + iOrderId));
+            }
+        }
+
+        [Fact]
+        public void CheckIn_FromTheMainWindow_ChecksTheLineInWithItsTime()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 101, 0, 1, 450);
+                Booking(db, 8, 102, 0, 1, 300);
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                WhenShown<EZResMgr.frmEdtClient>(frmClient =>
+                {
+                    frmClient.DialogResult = DialogResult.Cancel;
+                    WhenShown<EZResMgr.frmOrder>(frm => ((Button)frm.AcceptButton).PerformClick());
+                });
+
+                Raise(db, "btCheckIn", "1;7;0;1");
+
+                Assert.Equal((short)eRoomReceptionStatus_t.CHECKIN, Lines(db, 7).Rows[0]["iRoomStatus"]);
+                Assert.NotEqual("", db.mdb.ExecuteScaler("SELECT sCheckInTime FROM Reservations WHERE iLineId = " + iLineId));
+                Assert.Equal((short)0, Lines(db, 8).Rows[0]["iRoomStatus"]);
+            }
+        }
+#endif
+
         [Fact]
         public void Balagan_InnerHTML_TranslatesATemplate_ButNotOneWrittenInTheLanguage()
         {
