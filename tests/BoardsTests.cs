@@ -109,7 +109,7 @@ namespace MidaLia.Tests
 
         /// <summary>The pool activity 3 (jet skis 11, 12, 13; 11 and 12 sent out on lines 1 and 2): Dana's ski runs till in 30 minutes,
         /// Avi's was due back a minute ago, Noa waits for 2.</summary>
-        private static void AirPort(CTestDb db, DateTime dtNow)
+        internal static void AirPort(CTestDb db, DateTime dtNow)
         {
             Station(db);
             db.Exec("INSERT INTO ActivitiesTypes (iItemId, iActivityId, sDesc, iQty, iType, iDuration) VALUES (1, 3, 'Jet ski', 3, 8, 30)");
