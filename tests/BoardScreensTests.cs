@@ -178,14 +178,16 @@ namespace MidaLia.Tests
                 BoardsTests.AirPort(db, DateTime.Now);
                 OnMainWindow<MidaLia.Forms.ActvAirPortBoard>(db, "ActvAirPortBoard", (frmMain, s) => frmMain.bt_Click("ActvAirPortBoard"), frm =>
                 {
-                    XElement xBoard = XDocument.Parse(frm.sHtml()).Root;
+                    frm.RefreshDisplay();
+                    XElement xBoard = XDocument.Parse(frm.sHtml).Root;
                     Func<string, XElement> Row = sId => xBoard.Descendants("tr").SingleOrDefault(tr => (string)tr.Attribute("id") == sId);
                     Assert.Contains("Noa Bar (3)", (string)Row("Waiting_1_3_0"));
                     Assert.Contains("Avi Cohen (2)", (string)Row("Late_12"));
                     Assert.Equal("window.external.ReturnResource(3, 12)", (string)Row("Late_12").Attribute("onclick"));
 
                     frm.ReturnResource(3, 12);
-                    xBoard = XDocument.Parse(frm.sHtml()).Root;
+                    Assert.Contains("12;1;1;3;0;0", db.mdb.GetParamLong(1, "sResourcesPool"));
+                    xBoard = XDocument.Parse(frm.sHtml).Root;
                     Assert.Null(Row("Late_12"));
                     Assert.NotNull(Row("InUse_11"));
                 });

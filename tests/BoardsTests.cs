@@ -201,27 +201,6 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void AirPortBoardScreen_ShowsTheBoardThroughItsSheet_AndAReturnedResourceLeavesIt()
-        {
-            using (CTestDb db = new CTestDb())
-            {
-                AirPort(db, DateTime.Now);
-                using (MidaLia.Forms.ActvAirPortBoard frm = new MidaLia.Forms.ActvAirPortBoard(db.Token, db.mdb))
-                {
-                    XElement xBody = XDocument.Parse(frm.sHtml()).Root.Element("body");
-                    Assert.Equal(2, xBody.Descendants("tr").Count(tr => ((string)tr.Attribute("id") ?? "").StartsWith("Waiting_1_3_")));
-                    Assert.Contains("Avi Cohen", (string)xBody.Descendants("tr").Single(tr => (string)tr.Attribute("id") == "Late_12"));
-                    Assert.Equal("window.external.ReturnResource(3, 12)", (string)xBody.Descendants("tr").Single(tr => (string)tr.Attribute("id") == "InUse_12").Attribute("onclick"));
-
-                    frm.ReturnResource(3, 12);
-                    Assert.Contains("12;1;1;3;0;0", db.mdb.GetParamLong(1, "sResourcesPool"));
-                    xBody = XDocument.Parse(frm.sHtml()).Root.Element("body");
-                    Assert.DoesNotContain(xBody.Descendants("tr"), tr => (string)tr.Attribute("id") == "Late_12" || (string)tr.Attribute("id") == "InUse_12");
-                }
-            }
-        }
-
-        [Fact]
         public void ActivitiesBoard_ForAMonth_CountsEachDaysOrdersAndPersons_AndTheQuotations()
         {
             using (CTestDb db = new CTestDb())

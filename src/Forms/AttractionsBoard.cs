@@ -1,75 +1,35 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
-using System.Xml;
-using System.Xml.Xsl;
 using EZBrain;
 using EZCommon;
 using EZdb;
 using EZMisc;
-using EZMiscForms;
 using MidaLia.MyClasses;
 
 namespace MidaLia
 {
     /// <summary>
     /// The attractions board's screen: a day's orders with their persons and their tickets and sessions (CAttravtionsBoard_InMemoryList),
-    /// as XmlXsl\AttractionsBoard.xsl shows them in a WebBrowser; the page calls back through window.external (ObjectForScripting).
-    /// sHtml keeps the page last made.
+    /// as XmlXsl\AttractionsBoard.xsl shows them (BCBoardForm).
     /// </summary>
     [ComVisible(true)]
-    public class AttractionsBoard : Form
+    public class AttractionsBoard : BCBoardForm
     {
-        private CSettings _Settings;
-        private CInfoToken _Token;
-        private CMdb _mdb;
         private CAttravtionsBoard_InMemoryList _Board;
-        private DateTimePicker dtpDate;
-        private WebBrowser webBrowser1;
         public short iDeptId = -1;
         public eAttrBoard_CalcPersonsToOrderBy_t eCalcPersons = eAttrBoard_CalcPersonsToOrderBy_t.Count;
-        public string sHtml = "";
 
         public AttractionsBoard(CSettings a_Settings, CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, "AttractionsBoard", true)
         {
-            _Settings = a_Settings;
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Name = "AttractionsBoard";
-            webBrowser1 = new WebBrowser();
-            webBrowser1.Dock = DockStyle.Fill;
-            webBrowser1.ObjectForScripting = this;
-            dtpDate = new DateTimePicker();
-            dtpDate.Dock = DockStyle.Top;
-            dtpDate.Format = DateTimePickerFormat.Short;
-            dtpDate.Value = dt.Now().Date;
-            Controls.Add(webBrowser1);
-            Controls.Add(dtpDate);
-            _Board = new CAttravtionsBoard_InMemoryList(_Token, _mdb, dtpDate.Value);
-            dtpDate.ValueChanged += delegate { RefreshDisplay(); };
-            Load += delegate { RefreshDisplay(); };
-            Activated += delegate
-            {
-                // marked by the main window when the board's data changed (a timing, a replication)
-                if (_Token.MyPages.AttractionsBoard.bNeedRefreshDisply)
-                {
-                    _Token.MyPages.AttractionsBoard.bNeedRefreshDisply = false;
-                    RefreshDisplay();
-                }
-            };
-        }
-
-        public DateTime dtDate
-        {
-            get { return dtpDate.Value.Date; }
-            set { dtpDate.Value = value.Date; }
+            _Board = new CAttravtionsBoard_InMemoryList(_Token, _mdb, dtDate);
+            RefreshWhenActivated(_Token.MyPages.AttractionsBoard);
         }
 
         /// <summary>The day's orders (Order) and their tickets and sessions (Extra), as XML.</summary>
-        private string sXml()
+        protected override string sXml(bool bForce)
         {
             DataTable dtOrders = _Board.dvOneDay(_Token.bHeadOffice, _Token.iItemId, dtDate, iDeptId, "", "", eCalcPersons).ToTable("Order");
             foreach (DataRow dr in dtOrders.Rows)
@@ -94,19 +54,7 @@ namespace MidaLia
             return ds.GetXml();
         }
 
-        /// <summary>Asks the board for the day again and shows it.</summary>
-        public void RefreshDisplay()
-        {
-            try
-            {
-                sHtml = XslFactory.Transform(sXml(), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "AttractionsBoard.xsl"));
-                webBrowser1.DocumentText = sHtml;
-            }
-            catch (Exception ex)
-            {
-                CLogger.LogErr("AttractionsBoard.RefreshDisplay", ex);
-            }
-        }
+        protected override string sXslName { get { return "AttractionsBoard.xsl"; } }
 
         #region window.external: the page's clicks
         /// <summary>An order's line: its reservation form (Form1's general event).</summary>

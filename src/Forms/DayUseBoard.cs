@@ -1,85 +1,37 @@
 using System;
-using System.IO;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
-using System.Xml;
-using System.Xml.Xsl;
 using EZCommon;
 using EZdb;
-using EZMisc;
-using EZMiscForms;
 
 namespace MidaLia
 {
     /// <summary>
-    /// The day use board's screen: a day's guests in their rooms and hours (CDayUseBoard) as XmlXsl\DayUseBoard.xsl shows them in a
-    /// WebBrowser; the page calls back through window.external (ObjectForScripting). sHtml keeps the page last made.
+    /// The day use board's screen: a day's guests in their rooms and hours (CDayUseBoard) as XmlXsl\DayUseBoard.xsl shows them (BCBoardForm).
     /// </summary>
     [ComVisible(true)]
-    public class DayUseBoard : Form
+    public class DayUseBoard : BCBoardForm
     {
-        private CSettings _Settings;
-        private CInfoToken _Token;
-        private CMdb _mdb;
         private CDayUseBoard _Board;
-        private DateTimePicker dtpDate;
-        private WebBrowser webBrowser1;
-        public string sHtml = "";
 
         public DayUseBoard(CSettings a_Settings, CMdb a_mdb)
+            : base(a_Settings.Token, a_mdb, "DayUseBoard", true)
         {
-            _Settings = a_Settings;
-            _Token = a_Settings.Token;
-            _mdb = a_mdb;
             _Board = new CDayUseBoard(_Token, _mdb);
-            Name = "DayUseBoard";
-            webBrowser1 = new WebBrowser();
-            webBrowser1.Dock = DockStyle.Fill;
-            webBrowser1.ObjectForScripting = this;
-            dtpDate = new DateTimePicker();
-            dtpDate.Dock = DockStyle.Top;
-            dtpDate.Format = DateTimePickerFormat.Short;
-            dtpDate.Value = dt.Now().Date;
-            Controls.Add(webBrowser1);
-            Controls.Add(dtpDate);
-            _Board.dtDate = dtpDate.Value;
-            dtpDate.ValueChanged += delegate { dtDate = dtpDate.Value; RefreshDisplay(); };
-            Load += delegate { RefreshDisplay(); };
-            Activated += delegate
-            {
-                // marked by the main window when the board's data changed (a timing, a replication)
-                if (_Token.MyPages.DayUseBoard.bNeedRefreshDisply)
-                {
-                    _Token.MyPages.DayUseBoard.bNeedRefreshDisply = false;
-                    RefreshDisplay();
-                }
-            };
+            _Board.dtDate = dtDate;
+            RefreshWhenActivated(_Token.MyPages.DayUseBoard);
         }
 
-        public DateTime dtDate
+        protected override void OnDateChanged()
         {
-            get { return dtpDate.Value.Date; }
-            set
-            {
-                if (dtpDate.Value.Date != value.Date)
-                    dtpDate.Value = value.Date;
-                _Board.dtDate = value.Date;
-            }
+            _Board.dtDate = dtDate;
         }
 
-        /// <summary>Asks the board for the day again and shows it.</summary>
-        public void RefreshDisplay()
+        protected override string sXml(bool bForce)
         {
-            try
-            {
-                sHtml = XslFactory.Transform(_Board.sXml(), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, "DayUseBoard.xsl"));
-                webBrowser1.DocumentText = sHtml;
-            }
-            catch (Exception ex)
-            {
-                CLogger.LogErr("DayUseBoard.RefreshDisplay", ex);
-            }
+            return _Board.sXml();
         }
+
+        protected override string sXslName { get { return "DayUseBoard.xsl"; } }
 
         #region window.external: the page's clicks
         /// <summary>A booked cell: its order's reservation form, at its room line (Form1's general event).</summary>
@@ -91,7 +43,6 @@ namespace MidaLia
         public void ChangeDate(int iDays)
         {
             dtDate = dtDate.AddDays(iDays);
-            RefreshDisplay();
         }
         #endregion
     }

@@ -1,0 +1,94 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using EZCommon;
+using EZdb;
+using EZMisc;
+using EZMiscForms;
+
+namespace MidaLia
+{
+    /// <summary>
+    /// What the board screens share: the board's XML (sXml) shown through its XSL sheet (sXslName) in a WebBrowser whose page calls back
+    /// through window.external (ObjectForScripting); the day shown (dtDate), on a date picker at the top where the screen has one;
+    /// sHtml keeps the page last made.
+    /// </summary>
+    [ComVisible(true)]
+    public abstract class BCBoardForm : Form
+    {
+        protected CInfoToken _Token;
+        protected CMdb _mdb;
+        protected DateTimePicker dtpDate;
+        protected WebBrowser webBrowser1;
+        public string sHtml = "";
+
+        protected BCBoardForm(CInfoToken a_Token, CMdb a_mdb, string sName, bool bDatePicker)
+        {
+            _Token = a_Token;
+            _mdb = a_mdb;
+            Name = sName;
+            webBrowser1 = new WebBrowser();
+            webBrowser1.Dock = DockStyle.Fill;
+            webBrowser1.ObjectForScripting = this;
+            Controls.Add(webBrowser1);
+            if (bDatePicker)
+            {
+                dtpDate = new DateTimePicker();
+                dtpDate.Dock = DockStyle.Top;
+                dtpDate.Format = DateTimePickerFormat.Short;
+                dtpDate.Value = dt.Now().Date;
+                Controls.Add(dtpDate);
+                dtpDate.ValueChanged += delegate { OnDateChanged(); RefreshDisplay(); };
+            }
+            Load += delegate { RefreshDisplay(); };
+        }
+
+        /// <summary>The board is shown anew when its window comes back after the main window marked its page (a timing, a replication).</summary>
+        protected void RefreshWhenActivated(CMyPage oPage)
+        {
+            Activated += delegate
+            {
+                if (oPage.bNeedRefreshDisply)
+                {
+                    oPage.bNeedRefreshDisply = false;
+                    RefreshDisplay(true);
+                }
+            };
+        }
+
+        public virtual DateTime dtDate
+        {
+            get { return dtpDate.Value.Date; }
+            set { dtpDate.Value = value.Date; }
+        }
+
+        /// <summary>The board takes the day of the date picker.</summary>
+        protected virtual void OnDateChanged()
+        {
+        }
+
+        /// <summary>The board's data as XML (bForce: read anew where the board keeps it).</summary>
+        protected abstract string sXml(bool bForce);
+
+        protected abstract string sXslName { get; }
+
+        public void RefreshDisplay()
+        {
+            RefreshDisplay(false);
+        }
+
+        /// <summary>Asks the board for its data again and shows it.</summary>
+        public void RefreshDisplay(bool bForce)
+        {
+            try
+            {
+                sHtml = XslFactory.Transform(sXml(bForce), XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, sXslName));
+                webBrowser1.DocumentText = sHtml;
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr(GetType().Name + ".RefreshDisplay", ex);
+            }
+        }
+    }
+}
