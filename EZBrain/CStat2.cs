@@ -82,19 +82,7 @@ namespace EZBrain
             lstDataAsIs.Clear();
             if (ds == null)
                 return ds;
-            foreach (DataRow dr in ds.Tables[0].Rows)
-            {
-                CStatLine oLine = new CStatLine();
-                oLine.iItemId = Convert.ToInt16(dr["iItemId"]);
-                oLine.iOrderId = Convert.ToInt32(dr["iOrderId"]);
-                oLine.iExtraId = Convert.ToInt32(dr["iExtraId"]);
-                oLine.iDeptId = Convert.ToInt16(dr["iDeptId"]);
-                oLine.iQty = Convert.ToInt32(dr["iQty"]);
-                oLine.cExtras = CMisc.ToDecimal(dr["cExtras"]);
-                oLine.dtStart = Convert.ToDateTime(dr["dtStart"]);
-                oLine.iRoomStatus = Convert.ToInt16(dr["iRoomStatus"]);
-                lstDataAsIs.Add(oLine);
-            }
+            AddStatLines(ds);
             return ds;
         }
 
@@ -120,6 +108,13 @@ namespace EZBrain
             DataSet ds = _mdb.ds(sSQL + " ORDER BY 9, 2");
             if (ds == null)
                 return false;
+            AddStatLines(ds);
+            return true;
+        }
+
+        /// <summary>Adds the lines of ds to lstDataAsIs, each on its day, with its iResMode where ds has one.</summary>
+        private void AddStatLines(DataSet ds)
+        {
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 CStatLine oLine = new CStatLine();
@@ -130,11 +125,11 @@ namespace EZBrain
                 oLine.iQty = Convert.ToInt32(dr["iQty"]);
                 oLine.cExtras = CMisc.ToDecimal(dr["cExtras"]);
                 oLine.dtStart = Convert.ToDateTime(dr["dtStart"]).Date;
-                oLine.iResMode = Convert.ToInt16(dr["iResMode"]);
+                if (ds.Tables[0].Columns.Contains("iResMode"))
+                    oLine.iResMode = Convert.ToInt16(dr["iResMode"]);
                 oLine.iRoomStatus = Convert.ToInt16(dr["iRoomStatus"]);
                 lstDataAsIs.Add(oLine);
             }
-            return true;
         }
     }
 }
