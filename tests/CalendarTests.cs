@@ -20,32 +20,6 @@ namespace MidaLia.Tests
     {
         private static readonly DateTime dtToday = DateTime.Today;
 
-        private static string Day(int iDays)
-        {
-            return dtToday.AddDays(iDays).ToString("yyyy-MM-dd");
-        }
-
-        /// <summary>A hotel of one room type with rooms 101 and 102 (102 in rooms group 2).</summary>
-        private static CTestDb Hotel()
-        {
-            CTestDb db = new CTestDb();
-            db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
-            db.Token.eAppMode = AppMode.Server;
-            db.Exec("INSERT INTO Items (iItemId, iParentItemId, sName) VALUES (1, 1, 'Hotel')");
-            db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sDesc, iQty) VALUES (1, 10, 'Double', 2)");
-            db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 101, '101')");
-            db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName, iRoomsGroup) VALUES (1, 10, 102, '102', 2)");
-            return db;
-        }
-
-        /// <summary>Order iOrderId in room iRoomId, nights iFirst to iLast days from today.</summary>
-        private static void Booking(CTestDb db, int iOrderId, short iRoomId, int iFirst, int iLast)
-        {
-            db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice) VALUES (1, " + iOrderId + ", 1, '" + Day(iFirst) + "', 100)");
-            db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iResLineId, iLineStatus, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, cPrice) VALUES (1, " + iOrderId + ", 1, 1, 10, " + iRoomId +
-                ", '" + Day(iFirst) + "', '" + Day(iLast) + "', 2, 100)");
-        }
-
         /// <summary>The board as the main window computes it (CRoomCalendar), for the period from today.</summary>
         private static CRoomCalendar Calendar(CTestDb db, ePeriod_t ePeriod, CRoomsBoardFilter Filter)
         {
@@ -85,15 +59,15 @@ namespace MidaLia.Tests
                     Assert.Equal(td.GetAttribute("iOrderId") == "0", td.GetAttribute("class") == "BoardCell_Free");
                     return Convert.ToInt32(td.GetAttribute("iOrderId"));
                 }
-            throw new Exception("no cell of room " + iRoomId + " on " + Day(iDays));
+            throw new Exception("no cell of room " + iRoomId + " on " + ReservationTests.Day(iDays));
         }
 
         [Fact]
         public void Week_ShowsEachBookedRoomOnItsNights_AndTheFreeRoomsFree()
         {
-            using (CTestDb db = Hotel())
+            using (CTestDb db = ReservationTests.Hotel())
             {
-                Booking(db, 7, 101, 1, 3);
+                ReservationTests.Booking(db, 7, 101, 1, 3, 100);
                 XmlDocument docHtml = Html(db, Calendar(db, ePeriod_t.Week, null), ePeriod_t.Week);
 
                 Assert.Equal(7, Row(docHtml, 101).SelectNodes("td[@name='DragDrop']").Count);
@@ -107,9 +81,9 @@ namespace MidaLia.Tests
         [Fact]
         public void PeriodAndRoomsGroup_ChangeTheNightsAndTheRoomsShown()
         {
-            using (CTestDb db = Hotel())
+            using (CTestDb db = ReservationTests.Hotel())
             {
-                Booking(db, 7, 101, 1, 3);
+                ReservationTests.Booking(db, 7, 101, 1, 3, 100);
                 XmlDocument docMonth = Html(db, Calendar(db, ePeriod_t.Month, null), ePeriod_t.Month);
                 Assert.Equal(DateTime.DaysInMonth(dtToday.Year, dtToday.Month), Row(docMonth, 101).SelectNodes("td[@name='DragDrop']").Count);
 
@@ -141,9 +115,9 @@ namespace MidaLia.Tests
         [Fact]
         public void DragDrop_OntoAFreeRoom_MovesTheReservation_AndTheBoardShowsItThere()
         {
-            using (CTestDb db = Hotel())
+            using (CTestDb db = ReservationTests.Hotel())
             {
-                Booking(db, 7, 101, 1, 3);
+                ReservationTests.Booking(db, 7, 101, 1, 3, 100);
                 CRoomCalendar RoomCal = Calendar(db, ePeriod_t.Week, null);
                 using (CalendarRooms frm = Board(db, RoomCal))
                     Assert.True(frm.OnDragDrop(CellId(RoomCal, 101, 1), CellId(RoomCal, 102, 2)));
@@ -160,10 +134,10 @@ namespace MidaLia.Tests
         [Fact]
         public void DragDrop_OntoARoomHeldOnOneOfTheNights_IsRefused()
         {
-            using (CTestDb db = Hotel())
+            using (CTestDb db = ReservationTests.Hotel())
             {
-                Booking(db, 7, 101, 1, 3);
-                Booking(db, 8, 102, 3, 3);
+                ReservationTests.Booking(db, 7, 101, 1, 3, 100);
+                ReservationTests.Booking(db, 8, 102, 3, 3, 100);
                 CRoomCalendar RoomCal = Calendar(db, ePeriod_t.Week, null);
                 string sMsg = null;
                 Timer tm = new Timer();

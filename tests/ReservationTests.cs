@@ -11,13 +11,13 @@ namespace MidaLia.Tests
     {
         private static readonly DateTime dtToday = DateTime.Today;
 
-        private static string Day(int iDays)
+        internal static string Day(int iDays)
         {
             return dtToday.AddDays(iDays).ToString("yyyy-MM-dd");
         }
 
-        /// <summary>A property (item 1) with rooms 101 and 102 of type 10 and room 201 of type 20, a cleaning on the departure day, and a server station.</summary>
-        private static CTestDb Hotel()
+        /// <summary>A property (item 1) with rooms 101 and 102 (102 in rooms group 2) of type 10 and room 201 of type 20, a cleaning on the departure day, and a server station.</summary>
+        internal static CTestDb Hotel()
         {
             CTestDb db = new CTestDb();
             db.Token.lstItems.Add(new CItem { iItemId = 1, iParentItemId = 1, iInvoiceItemId = 1 });
@@ -26,14 +26,14 @@ namespace MidaLia.Tests
             db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sDesc, iQty) VALUES (1, 10, 'Double', 2)");
             db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sDesc, iQty) VALUES (1, 20, 'Suite', 1)");
             db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 101, '101')");
-            db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 102, '102')");
+            db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName, iRoomsGroup) VALUES (1, 10, 102, '102', 2)");
             db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 20, 201, '201')");
             db.Exec("INSERT INTO CleanTypes (iCleanId, sDesc, bCheckOut) VALUES (1, 'Departure', 1)");
             return db;
         }
 
         /// <summary>Order iOrderId with its line 1 in room iRoomId, nights iFirst to iLast days from today; answers the line's iLineId.</summary>
-        private static int Booking(CTestDb db, int iOrderId, short iRoomId, int iFirst, int iLast, decimal cPrice)
+        internal static int Booking(CTestDb db, int iOrderId, short iRoomId, int iFirst, int iLast, decimal cPrice)
         {
             db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart, cPrice) VALUES (1, " + iOrderId + ", 1, '" + Day(iFirst) + "', " + cPrice + ")");
             db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iResLineId, iLineStatus, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, cPrice) VALUES (1, " + iOrderId + ", 1, 1, 10, " + iRoomId +
