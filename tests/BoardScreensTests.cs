@@ -34,7 +34,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>A click on the item sItem of the main window's actions menu.</summary>
-        private static void Menu(Form1 frmMain, string sItem)
+        internal static void Menu(Form1 frmMain, string sItem)
         {
             ((ToolStripMenuItem)((MenuStrip)frmMain.Controls.Find("menuStrip1", true)[0]).Items["actionsToolStripMenuItem"]).DropDownItems[sItem].PerformClick();
         }
