@@ -63,8 +63,6 @@ namespace EZInvoice
                                   .Append(sNode("cAmount", cAmount.ToString("0.00"))).Append(sNode("cAmount2", cAmount.ToString("N2"))).Append("</Table>");
                             i++;
                         }
-                        if (!bDetailedList)
-                            sb.Append("<Table>").Append(sNode("dtCreated", "")).Append(sNode("cAmount", cSum.ToString("0.00"))).Append(sNode("cAmount2", cSum.ToString("N2"))).Append("</Table>");
                         sb.Append("</CCType>").Append(sNode("cSum", cSum.ToString("0.00"))).Append("</Currency>");
                     }
                     sb.Append("</Tender>");

@@ -9,7 +9,7 @@ namespace MidaLia.Tests
     public class CashRegisterTests
     {
         /// <summary>The station's slip printer as its settings name it: the OPOS printer "demo", that is the simulator (CPrintSettings.Init).</summary>
-        private static void UseDemoPosPrinter(CTestDb db)
+        internal static void UseDemoPosPrinter(CTestDb db)
         {
             db.mdb.SetParam("bPosPrinter", true.ToString());
             db.mdb.SetParam("sPosPrinter", "demo");
@@ -17,7 +17,7 @@ namespace MidaLia.Tests
             db.Token.PrintSettings.Init(db.mdb);
         }
 
-        private static string[] Printed(CTestDb db)
+        internal static string[] Printed(CTestDb db)
         {
             string sPath = Path.Combine(db.sDataDir, "PosPrinter.txt");
             return File.Exists(sPath) ? File.ReadAllLines(sPath) : new string[0];

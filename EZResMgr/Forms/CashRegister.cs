@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using EZCommon;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
@@ -13,6 +14,9 @@ namespace EZResMgr.Forms
     /// The cash register: the extras of the property's price list (ItemExtrasPriceList, price level iPriceLevel) are taken with
     /// a quantity; OK gives the lines in RetVal_ItemsList. A client who pays no VAT, or an order priced without VAT, is charged
     /// the price less the VAT of the property (TaxSettings).
+    /// Opened by the main window (eSingleOpInitial) it also offers its register's actions (param iCashRegistrNo of the station):
+    /// the paid-out and the opening of the day (BOD) kept in CashRegHistory, the X and Z reports and the drawer, each raised on the
+    /// program's bus for the main window to print.
     /// </summary>
     public class CashRegister : Form
     {
@@ -26,6 +30,7 @@ namespace EZResMgr.Forms
         public List<CCashRegItem> RetVal_ItemsList = new List<CCashRegItem>();
 
         private CMdb _mdb;
+        private CInfoToken _Token;
         private short _iItemId;
         private ListBox lstExtras = new ListBox();
         private NumericUpDown numQty = new NumericUpDown();
@@ -36,7 +41,9 @@ namespace EZResMgr.Forms
         public CashRegister(CInfoToken _Token, short iItemId, CMdb a_mdb, eCashRegisterForm_t eForm)
         {
             _mdb = a_mdb;
+            this._Token = _Token;
             _iItemId = iItemId;
+            Name = "CashRegister";
             Text = _Token.Dictionary.Translate("Extras");
             ClientSize = new Size(520, 330);
             lstExtras.Name = "lstExtras";
@@ -56,6 +63,19 @@ namespace EZResMgr.Forms
             btOK.SetBounds(5, 295, 100, 28);
             btOK.Click += delegate { DialogResult = DialogResult.OK; };
             Controls.AddRange(new Control[] { lstExtras, numQty, btAdd, lstTaken, btOK });
+            if (eForm == eCashRegisterForm_t.eSingleOpInitial)
+            {
+                string[] asActions = { "PaidOut", "BOD", "RptX", "RptZ", "OpenDrawer" };
+                for (int i = 0; i < asActions.Length; i++)
+                {
+                    Button bt = new Button();
+                    bt.Name = "bt" + asActions[i];
+                    bt.Text = _Token.Dictionary.Translate(asActions[i]);
+                    bt.SetBounds(110 + i * 82, 295, 80, 28);
+                    bt.Click += btAction_Click;
+                    Controls.Add(bt);
+                }
+            }
             Load += delegate { FillExtras(); };
         }
 
@@ -82,6 +102,54 @@ namespace EZResMgr.Forms
                 oItem.cPrice = Math.Round(EZMisc.CMisc.ToDecimal(dr["cPrice"]) * 100 / (100 + cVatPercent), 2);
                 lstExtras.Items.Add(oItem);
             }
+        }
+
+        private void btAction_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                short iCashRegNo = 0;
+                short.TryParse(_mdb.GetParam("iCashRegistrNo"), out iCashRegNo);
+                string sCashRegNo = iCashRegNo.ToString();
+                string sAction = ((Button)sender).Name.Substring(2);
+                string sSQL = "INSERT INTO CashRegHistory (iItemId, iCashRegNo, iActionType, dtCreated, cAmount, sData, iInvoiceInternalKey_Start, iInvoiceInternalKey_End) VALUES (" +
+                    _Token.iInvoiceItemId + ", " + sCashRegNo + ", ";
+                switch (sAction)
+                {
+                    case "PaidOut":
+                    case "BOD":
+                        DlgCalculator frmCalc = new DlgCalculator(eDlgDigits_t.Digits);
+                        frmCalc.Name = _Token.Dictionary.Translate(sAction);
+                        if (frmCalc.ShowDialog(this) != DialogResult.OK || frmCalc.iResult <= 0)
+                            return;
+                        eCashRegHistory_ActionType_t eAction = sAction == "BOD" ? eCashRegHistory_ActionType_t.BOD : eCashRegHistory_ActionType_t.PaidOut;
+                        _mdb.ExecuteNonQuery(sSQL + (int)eAction + ", getdate(), " + frmCalc.iResult + ", '0^" + frmCalc.iResult + "', 0, 0)");
+                        _Token.GeneralEvent.RaiseEvent(sAction == "BOD" ? "CashRegBOD" : "CashRegPaidOut", sCashRegNo);
+                        break;
+                    case "RptZ":
+                        // the register's invoices since its last Z report; none: no sales to close
+                        CCashRegHistory_sValue2Ints_1Decimal oLastZ = new CCashRegHistory_sValue2Ints_1Decimal();
+                        oLastZ.FillLastAction(_mdb, _Token.iInvoiceItemId, iCashRegNo, eCashRegHistory_ActionType_t.RptZ);
+                        string sWhere = " FROM InvoiceHeader WHERE iItemId = " + _Token.iInvoiceItemId + " AND isnull(iCashRegistrNo, 0) = " + sCashRegNo +
+                            " AND iInvoiceInternalKey > " + oLastZ.iInvoiceInternalKey_End;
+                        if (_mdb.ExecuteIntScalar("SELECT count(*)" + sWhere) == 0)
+                        {
+                            CMsg.Show(this, _Token, _Token.Dictionary.Translate("No sales since the last Z report"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                            return;
+                        }
+                        _mdb.ExecuteNonQuery(sSQL + (int)eCashRegHistory_ActionType_t.RptZ + ", getdate(), 0, '', " + (oLastZ.iInvoiceInternalKey_End + 1) + ", " +
+                            _mdb.ExecuteIntScalar("SELECT max(iInvoiceInternalKey)" + sWhere) + ")");
+                        _Token.GeneralEvent.RaiseEvent("CashRegRptZ", sCashRegNo + ";;" + (_Token.PrintSettings.bPosPrinter ? "PosPrinter;PrintOnly" : ";"));
+                        break;
+                    case "RptX":
+                        _Token.GeneralEvent.RaiseEvent("CashRegRptX", sCashRegNo + ";;" + (_Token.PrintSettings.bPosPrinter ? "PosPrinter;PrintOnly" : ";"));
+                        break;
+                    default:
+                        _Token.GeneralEvent.RaiseEvent("OpenDrawer", "");
+                        break;
+                }
+            }
+            catch (Exception ex) { CLogger.LogErr("CashRegister.btAction_Click", ex); }
         }
 
         private void btAdd_Click(object sender, EventArgs e)

@@ -1,0 +1,79 @@
+#if MAINWINDOW
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using EZCommon;
+using EZMiscForms.Forms;
+using EZResMgr.Forms;
+using Xunit;
+using static MidaLia.Tests.ReservationTests;
+
+namespace MidaLia.Tests
+{
+    /// <summary>
+    /// The names that Form1Ext handles (issue 22), raised from the screens where a user does what they name, with the main window
+    /// behind the licence check listening on the program's bus.
+    /// </summary>
+    public class EventsTests
+    {
+        /// <summary>Form1 behind the licence check (kept till next year) on the test's database, listening on the program's bus as its Load
+        /// does, opening the screen sId as its button does.</summary>
+        private static void OnScreen(CTestDb db, string sId, Action<Form> fnUser)
+        {
+            CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
+            oSettings.dtLicense = DateTime.Today.AddYears(1);
+            using (Form1 frmMain = new Form1(oSettings, new frmPre(oSettings)))
+            {
+                CGeneralEvent.GeneralEvent_Delegate fnListen = (sDesc, sParam) => Form1Ext.GeneralEvent_Event(frmMain, oSettings, db.Token, db.mdb, sDesc, sParam);
+                db.Token.GeneralEvent.GeneralEvent_Event += fnListen;
+                frmMain.bt_Click(sId);
+                using (Form frm = frmMain.IsFormOpen(sId))
+                    fnUser(frm);
+                db.Token.GeneralEvent.GeneralEvent_Event -= fnListen;
+            }
+        }
+
+        /// <summary>The text of the next message box, once taken.</summary>
+        private static Func<string> NextMsg()
+        {
+            string sMsg = null;
+            WhenShown<Form>(frm => { sMsg = frm.Controls.OfType<Label>().First().Text; Ctl<Button>(frm, "bt1").PerformClick(); }, "frmMsg");
+            return () => sMsg;
+        }
+
+        [Fact]
+        public void CashRegister_TakesAPaidOut_RefusesAZReportWithNoSales_AndClosesItsSalesWithOne()
+        {
+            using (CTestDb db = Hotel())
+            {
+                CashRegisterTests.UseDemoPosPrinter(db);
+                db.Token.eLang = eLang_t.English;
+                db.Token.iInvoiceItemId = 1;
+                db.mdb.SetParam("iCashRegistrNo", "2");
+                db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
+                db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel Dan Ltd");
+                db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
+                OnScreen(db, "CashRegister", frm =>
+                {
+                    Func<string> fnMsg = NextMsg();
+                    Ctl<Button>(frm, "btRptZ").PerformClick();
+                    Assert.Equal("No sales since the last Z report", fnMsg());
+
+                    WhenShown<DlgCalculator>(frmCalc => { Ctl<NumericUpDown>(frmCalc, "numValue").Value = 150; Ctl<Button>(frmCalc, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btPaidOut").PerformClick();
+                    Assert.Contains(CashRegisterTests.Printed(db), s => s.StartsWith("Cash ") && s.EndsWith(" " + 150m.ToString("N2")));
+
+                    db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iCashRegistrNo, bCashReg) VALUES (1, 5, 2, 1)");
+                    db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, cAmount, iTenderId, iCurrency) VALUES (1, 5, 350.5, 1, 1)");
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btRptZ").PerformClick();
+                });
+
+                Assert.Equal("2;3;1;5", string.Join(";", db.mdb.ds("SELECT iCashRegNo, iActionType, iInvoiceInternalKey_Start, iInvoiceInternalKey_End FROM CashRegHistory WHERE iActionType = 3")
+                    .Tables[0].Rows[0].ItemArray));
+                Assert.Contains(CashRegisterTests.Printed(db), s => s.EndsWith(" " + 350.5m.ToString("N2")));
+            }
+        }
+    }
+}
+#endif
