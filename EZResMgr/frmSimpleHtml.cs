@@ -15,8 +15,10 @@ namespace EZResMgr
 {
     /// <summary>
     /// The report screen: the report's XML (sXML) turned into HTML by its XSL sheet (sXslPath) and shown in a browser.
-    /// The HTML stays in sHtml (Mono's WebBrowser has no engine to show it).
+    /// The HTML stays in sHtml (Mono's WebBrowser has no engine to show it). The sheet's links (drill-downs, "more") raise their
+    /// names on the program's bus through window.external.RaiseEvent.
     /// </summary>
+    [System.Runtime.InteropServices.ComVisible(true)]
     public class frmSimpleHtml : Form
     {
         private CInfoToken _Token;
@@ -90,7 +92,14 @@ namespace EZResMgr
             _Token = a_Token;
             webBrowser1 = new WebBrowser();
             webBrowser1.Dock = DockStyle.Fill;
+            webBrowser1.ObjectForScripting = this;
             Controls.Add(webBrowser1);
+        }
+
+        /// <summary>A link of the report (window.external): its name and the row's keys (sParam) on the program's bus, for the main window to open.</summary>
+        public void RaiseEvent(string sDesc, string sParam)
+        {
+            _Token.GeneralEvent.RaiseEvent(sDesc, sParam);
         }
 
         /// <summary>Turns sXML into HTML with the sheet sXslPath and shows it in a window of that size.</summary>
