@@ -1,6 +1,7 @@
 #if MAINWINDOW
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using EZCommon;
 using EZMiscForms.Forms;
@@ -17,8 +18,8 @@ namespace MidaLia.Tests
     public class EventsTests
     {
         /// <summary>Form1 behind the licence check (kept till next year) on the test's database, listening on the program's bus as its Load
-        /// does, opening the screen sId as its button does.</summary>
-        private static void OnScreen(CTestDb db, string sId, Action<Form> fnUser)
+        /// does, opening the screen sName as fnOpen does.</summary>
+        private static void OnScreen(CTestDb db, string sName, Action<Form1> fnOpen, Action<Form> fnUser)
         {
             CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
             oSettings.dtLicense = DateTime.Today.AddYears(1);
@@ -26,8 +27,8 @@ namespace MidaLia.Tests
             {
                 CGeneralEvent.GeneralEvent_Delegate fnListen = (sDesc, sParam) => Form1Ext.GeneralEvent_Event(frmMain, oSettings, db.Token, db.mdb, sDesc, sParam);
                 db.Token.GeneralEvent.GeneralEvent_Event += fnListen;
-                frmMain.bt_Click(sId);
-                using (Form frm = frmMain.IsFormOpen(sId))
+                fnOpen(frmMain);
+                using (Form frm = frmMain.IsFormOpen(sName))
                     fnUser(frm);
                 db.Token.GeneralEvent.GeneralEvent_Event -= fnListen;
             }
@@ -39,6 +40,35 @@ namespace MidaLia.Tests
             string sMsg = null;
             WhenShown<Form>(frm => { sMsg = frm.Controls.OfType<Label>().First().Text; Ctl<Button>(frm, "bt1").PerformClick(); }, "frmMsg");
             return () => sMsg;
+        }
+
+        private static void DoubleClick(DataGridView gv, int iRow)
+        {
+            typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gv, new object[] { new DataGridViewCellEventArgs(0, iRow) });
+        }
+
+        [Fact]
+        public void CheckInOutBoard_ChecksAnArrivalIn_AndRefusesItOnceCheckedIn()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Booking(db, 7, 101, 0, 1, 450);
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                OnScreen(db, "CheckInOutBoard", frmMain => BoardScreensTests.Menu(frmMain, "checkInOutBoardToolStripMenuItem"), frm =>
+                {
+                    WhenShown<EZResMgr.frmEdtClient>(frmClient =>
+                    {
+                        frmClient.DialogResult = DialogResult.Cancel;
+                        WhenShown<EZResMgr.frmOrder>(frmOrder => ((Button)frmOrder.AcceptButton).PerformClick());
+                    });
+                    DoubleClick(Ctl<DataGridView>(frm, "gvCheckIn"), 0);
+                    Assert.Equal((short)eRoomReceptionStatus_t.CHECKIN, db.mdb.ds("SELECT iRoomStatus FROM Reservations WHERE iOrderId = 7").Tables[0].Rows[0][0]);
+
+                    Func<string> fnMsg = NextMsg();
+                    DoubleClick(Ctl<DataGridView>(frm, "gvCheckIn"), 0);
+                    Assert.Equal("Already checked in", fnMsg());
+                });
+            }
         }
 
         [Fact]
@@ -53,7 +83,7 @@ namespace MidaLia.Tests
                 db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
                 db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel Dan Ltd");
                 db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
-                OnScreen(db, "CashRegister", frm =>
+                OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
                 {
                     Func<string> fnMsg = NextMsg();
                     Ctl<Button>(frm, "btRptZ").PerformClick();
