@@ -42,7 +42,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>When a screen of type T opens (the program's own ShowDialog), does what a user would do on it.</summary>
-        private static void WhenShown<T>(Action<T> fnUser, string sName = null) where T : Form
+        internal static void WhenShown<T>(Action<T> fnUser, string sName = null) where T : Form
         {
             Timer tm = new Timer();
             tm.Interval = 50;

@@ -1,15 +1,19 @@
+using System;
+using System.Data;
 using System.Windows.Forms;
 using EZdb;
 using EZMisc;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The restaurant of a property; RefreshLists shows again what replication brought.</summary>
+    /// <summary>The restaurant of a property: its tables and their status (RestaurantTblsStatus, as CRestTable keeps them); RefreshLists shows again what replication brought.</summary>
     public class Restaurant : Form
     {
         private CInfoToken _Token;
         private CMdb _mdb;
         private short _iItemId;
+        private DataGridView gvTables = new DataGridView();
+        private Button btSave = new Button();
 
         public Restaurant(CInfoToken a_Token, CMdb a_mdb, short a_iItemId)
         {
@@ -18,12 +22,42 @@ namespace EZResMgr.Forms
             _iItemId = a_iItemId;
             Name = "Restaurant";
             Text = _Token.Dictionary.Translate("Restaurant");
+            gvTables.Name = "gvTables";
+            gvTables.Dock = DockStyle.Fill;
+            btSave.Name = "btSave";
+            btSave.Text = _Token.Dictionary.Translate("Save");
+            btSave.Dock = DockStyle.Bottom;
+            btSave.Click += delegate { Save(); };
+            Controls.Add(gvTables);
+            Controls.Add(btSave);
+            RefreshLists();
         }
 
-        /// <summary>Redraws the screen with the data as they are now.</summary>
+        /// <summary>Reads the tables and their status again.</summary>
         public void RefreshLists()
         {
-            Refresh();
+            DataSet ds = _mdb.ds("SELECT iTableId, sValue FROM RestaurantTblsStatus WHERE iItemId = " + _iItemId.ToString() + " ORDER BY iTableId");
+            gvTables.DataSource = ds != null && ds.Tables.Count > 0 ? ds.Tables[0] : null;
+        }
+
+        /// <summary>Keeps each table added or changed through CRestTable (to the online service on a client station).</summary>
+        public void Save()
+        {
+            gvTables.EndEdit();
+            DataTable tbl = gvTables.DataSource as DataTable;
+            DataTable tblChanged = tbl == null ? null : tbl.GetChanges(DataRowState.Added | DataRowState.Modified);
+            for (int i = 0; tblChanged != null && i < tblChanged.Rows.Count; i++)
+            {
+                DataRow dr = tblChanged.Rows[i];
+                if (dr["iTableId"] == DBNull.Value) continue;
+                CRestTable oTable = new CRestTable(_Token, _mdb, _Token.eAppMode == EZCommon.AppMode.Client ? new CWebService(_Token) : null);
+                oTable.iItemId = _iItemId;
+                oTable.iTableId = Convert.ToInt16(dr["iTableId"]);
+                oTable.Table_Info.FromString(dr["sValue"].ToString());
+                if (!oTable.InsUpd())
+                    CLogger.LogErr("Restaurant.Save: table " + oTable.iTableId.ToString() + " not kept");
+            }
+            RefreshLists();
         }
     }
 }
