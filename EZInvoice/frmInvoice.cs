@@ -1,14 +1,21 @@
 using System;
 using System.Collections;
+using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
 using EZCommon;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 using EZResMgr;
 
 namespace EZInvoice
 {
-    /// <summary>The invoice screen of an order (or of a service invoice, iServiceInvoiceBasedOn), for the lines and the bill that check-out gives it.</summary>
+    /// <summary>
+    /// The invoice screen of an order (or of a service invoice, iServiceInvoiceBasedOn), for the lines and the bill that check-out gives it:
+    /// shows the order's active room lines and extras (only iReservationsLineId's, or lstReservationLines', where given) and their total,
+    /// takes the payment, and Save issues the invoice (InvoiceHeader, InvoiceLines, InvoiceTender) and answers DialogResult.OK.
+    /// </summary>
     public class frmInvoice : Form
     {
         public int iServiceInvoiceBasedOn;
@@ -33,6 +40,13 @@ namespace EZInvoice
         protected int _iClientId;
         protected decimal _cCommission;
         protected eAttribution_t _eAttribution;
+        private DataGridView gvLines = new DataGridView();
+        private Label lblTotal = new Label();
+        private ComboBox cmbTender = new ComboBox();
+        private TextBox txtPaid = new TextBox();
+        private Button btSave = new Button();
+        private DataTable _tblLines;
+        private decimal _cTotal;
 
         public frmInvoice(bool bKeepInvoiceHdrBalCurrent, CInfoToken a_Token, CMdb a_mdb, bool bDesk, short iItemId, eAttribution_t eAttribution)
             : this(bKeepInvoiceHdrBalCurrent, a_Token, a_mdb, iItemId, 0, eAttribution)
@@ -48,6 +62,110 @@ namespace EZInvoice
             _iOrderId = iOrderId;
             _eAttribution = eAttribution;
             Text = a_Token.Dictionary.Translate("Invoice");
+            ClientSize = new Size(500, 330);
+            gvLines.Name = "gvLines";
+            gvLines.ReadOnly = true;
+            gvLines.AllowUserToAddRows = false;
+            gvLines.SetBounds(5, 5, 490, 230);
+            lblTotal.Name = "lblTotal";
+            lblTotal.SetBounds(5, 240, 490, 24);
+            cmbTender.Name = "cmbTender";
+            cmbTender.DropDownStyle = ComboBoxStyle.DropDownList;
+            cmbTender.Items.AddRange(new object[] { eTenderType_t.Cash, eTenderType_t.Cheque, eTenderType_t.Card, eTenderType_t.Credit });
+            cmbTender.SelectedIndex = 0;
+            cmbTender.SetBounds(5, 268, 150, 24);
+            txtPaid.Name = "txtPaid";
+            txtPaid.SetBounds(160, 268, 120, 24);
+            btSave.Name = "btSave";
+            btSave.Text = a_Token.Dictionary.Translate("Save");
+            btSave.SetBounds(5, 297, 100, 28);
+            btSave.Click += delegate { if (Save()) { DialogResult = DialogResult.OK; Close(); } };
+            Controls.AddRange(new Control[] { gvLines, lblTotal, cmbTender, txtPaid, btSave });
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            FillLines();
+            base.OnLoad(e);
+        }
+
+        /// <summary>The order's active room lines (iRefType 1) and extras (2), each at its full price.</summary>
+        private void FillLines()
+        {
+            string sKey = " WHERE iItemId = " + _iItemId.ToString() + " AND iOrderId = " + _iOrderId.ToString() + " AND iLineType = 0 AND iLineStatus = 1";
+            string sResLines = iReservationsLineId > 0 ? iReservationsLineId.ToString() : string.Join(",", lstReservationLines.lst.ConvertAll(i => i.ToString()).ToArray());
+            _tblLines = _mdb.ds("SELECT CAST(isnull(iRoomId, 0) AS nvarchar(10)) AS sDesc, 1 AS iQty, cPrice, 1 AS iRefType, iLineId AS iRefId, 0 AS iExtraId FROM Reservations" + sKey +
+                (sResLines.Length > 0 ? " AND iLineId IN (" + sResLines + ")" : "") +
+                " UNION ALL SELECT isnull(A.sAdds, P.sDesc), A.iQty, A.cPrice * A.iQty, 2, A.iLineId, A.iExtraId FROM Adds A LEFT JOIN ItemExtrasPriceList P ON P.iItemId = A.iItemId AND P.iExtraId = A.iExtraId" +
+                sKey.Replace("iItemId", "A.iItemId").Replace("iOrderId", "A.iOrderId").Replace("iLineType", "A.iLineType").Replace("iLineStatus", "A.iLineStatus") +
+                (sResLines.Length > 0 ? " AND A.iReservationLineId IN (" + sResLines + ")" : "")).Tables[0];
+            gvLines.DataSource = _tblLines;
+            _cTotal = 0;
+            foreach (DataRow dr in _tblLines.Rows)
+            {
+                _cTotal += EZMisc.CMisc.ToDecimal(dr["cPrice"]);
+                if (dr["iRefType"].ToString() == "1")
+                    dr["sDesc"] = _mdb.Translate("Room", _Token.eLang) + " " + dr["sDesc"];
+            }
+            lblTotal.Text = _mdb.Translate("Total", _Token.eLang) + " " + _cTotal.ToString("N2");
+            txtPaid.Text = _cTotal.ToString("0.00");
+        }
+
+        /// <summary>Issues the invoice of the lines shown with its payment, through the station's invoice class; false (and why) where it can't.</summary>
+        private bool Save()
+        {
+            decimal cPaid;
+            if (_tblLines == null || _tblLines.Rows.Count == 0)
+            {
+                CMsg.Show(this, _Token, _mdb.Translate("There are no lines to invoice", _Token.eLang), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return false;
+            }
+            if (!decimal.TryParse(txtPaid.Text, out cPaid) || cPaid < 0)
+            {
+                CMsg.Show(this, _Token, _mdb.Translate("Wrong amount", _Token.eLang), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return false;
+            }
+            try
+            {
+                CItem Item = _Token.GetItem(_iItemId) ?? _mdb.GetItem(_iItemId);
+                CInvoice oInvoice;
+                if (_Token.eAppMode == AppMode.Client)
+                    oInvoice = new CInvoiceOnLine(_Token, _mdb) { Service = new CWebService(_Token) };
+                else
+                    oInvoice = new CInvoiceOffLine(_Token, _mdb);
+                oInvoice.iItemId = Item.iInvoiceItemId > 0 ? Item.iInvoiceItemId : _iItemId;
+                oInvoice.iResItemId = _iItemId;
+                oInvoice.iOrderId = _iOrderId;
+                oInvoice.iClientId = _iClientId > 0 ? _iClientId : _mdb.ExecuteIntScalar("SELECT CASE WHEN isnull(iPayClientId, 0) > 0 THEN iPayClientId ELSE isnull(iClientId, 0) END FROM Orders WHERE iItemId = " +
+                    _iItemId.ToString() + " AND iOrderId = " + _iOrderId.ToString());
+                oInvoice.InvoiceType = eInvoiceType_t.InvoiceFS;
+                int iLastId = _mdb.ExecuteIntScalar("SELECT isnull(max(iInvoiceId), 0) FROM InvoiceHeader WHERE iItemId = " + oInvoice.iItemId.ToString() + " AND iInvoiceType = " + ((int)oInvoice.InvoiceType).ToString());
+                oInvoice.iInvoiceId = iLastId > 0 ? iLastId + 1 : Convert.ToInt32(_mdb.GetParam(oInvoice.iItemId, "FirstInvoiceType_0") ?? _mdb.GetParam("FirstInvoiceType_0"));
+                bool bNoVat = _mdb.ExecuteScaler("SELECT bNoVat FROM Clients WHERE iClientId = " + oInvoice.iClientId.ToString()) == true.ToString();
+                decimal cVatPercent = bNoVat ? 0 : EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT max(cVatPercent) FROM TaxSettings WHERE iItemId = " + _iItemId.ToString()));
+                oInvoice.cVat = Math.Round(_cTotal * cVatPercent / (100 + cVatPercent), 2);
+                oInvoice.cAmount = _cTotal - oInvoice.cVat;
+                oInvoice.dtCreated = dt.Now();
+                DataSet ds = oInvoice.DBInsert(Item);
+                int iKey = Convert.ToInt32(ds.Tables[0].Rows[0]["iInvoiceInternalKey"]);
+                short iIndex = 0;
+                bool bOk = true;
+                foreach (DataRow dr in _tblLines.Rows)
+                {
+                    decimal cPrice = EZMisc.CMisc.ToDecimal(dr["cPrice"]);
+                    bOk = bOk && oInvoice.DBInsertLine(iKey, ++iIndex, dr["sDesc"].ToString(), Convert.ToInt16(dr["iQty"]), cPrice, Math.Round(cPrice * cVatPercent / (100 + cVatPercent), 2),
+                        Convert.ToInt16(dr["iRefType"]), Convert.ToInt32(dr["iRefId"]), Convert.ToInt32(dr["iExtraId"]));
+                }
+                if (cPaid > 0)
+                    bOk = bOk && oInvoice.DBInsertTender(iKey, 1, (short)(eTenderType_t)cmbTender.SelectedItem, cPaid, "");
+                EZResMgr.CMisc.Upd_Paid_Marks(_mdb, oInvoice is CInvoiceOnLine ? ((CInvoiceOnLine)oInvoice).Service : null, oInvoice.iItemId, _iItemId, _iOrderId, EZBrain.eResPaidMark_WhatChanged_t.HasInvoices);
+                return bOk;
+            }
+            catch (Exception ex)
+            {
+                CLogger.LogErr("frmInvoice.Save", ex);
+                return false;
+            }
         }
 
         public frmInvoice(bool bKeepInvoiceHdrBalCurrent, CInfoToken a_Token, CMdb a_mdb, short iItemId, int iOrderId, short iCallCntrItemId, int iClientId, decimal cCommission, eAttribution_t eAttribution)

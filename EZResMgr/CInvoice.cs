@@ -122,11 +122,31 @@ namespace EZResMgr
                 new EzSqlParam(SqlDbType.SmallInt, (short)InvoiceType, "@iInvoiceType"), new EzSqlParam(SqlDbType.SmallInt, iResItemId, "@iResItemId"),
                 new EzSqlParam(SqlDbType.Int, iClientId, "@iClientId"), new EzSqlParam(SqlDbType.Int, iOrderId, "@iOrderId"),
                 new EzSqlParam(SqlDbType.Money, cAmount, "@cAmount"), new EzSqlParam(SqlDbType.Money, cVat, "@cVat"),
-                new EzSqlParam(SqlDbType.DateTime, dtCreated, "@dtCreated"), new EzSqlParam(SqlDbType.NText, sRemark, "@sRemark") };
-            if (!_mdb.ExecuteNonQuery("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, iInvoiceType, iResItemId, iClientId, iOrderId, cAmount, cVat, dtCreated, sRemark) " +
-                "VALUES (@iItemId, @iInvoiceId, @iInvoiceType, @iResItemId, @iClientId, @iOrderId, @cAmount, @cVat, @dtCreated, @sRemark)", aParams))
+                new EzSqlParam(SqlDbType.DateTime, dtCreated, "@dtCreated"), new EzSqlParam(SqlDbType.NText, sRemark, "@sRemark"), new EzSqlParam(SqlDbType.Money, cAmount + cVat, "@cTotal") };
+            if (!_mdb.ExecuteNonQuery("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, iInvoiceType, iResItemId, iClientId, iOrderId, cAmount, cVat, dtCreated, sRemark, dtDate, cTotal, cVatPercent) " +
+                "VALUES (@iItemId, @iInvoiceId, @iInvoiceType, @iResItemId, @iClientId, @iOrderId, @cAmount, @cVat, @dtCreated, @sRemark, @dtCreated, @cTotal, " +
+                (cAmount == 0 ? "0" : Math.Round(cVat * 100 / cAmount, 2).ToString(System.Globalization.CultureInfo.InvariantCulture)) + ")", aParams))
                 return null;
             return _mdb.ds("SELECT max(iInvoiceInternalKey) AS iInvoiceInternalKey FROM InvoiceHeader WHERE iItemId = " + iItemId.ToString());
+        }
+
+        /// <summary>Writes line iIndex of document iInvoiceInternalKey (cPrice with its VAT cVat; iRefType 1 a room line iRefId, 2 an extra iItemInternalKey).</summary>
+        public virtual bool DBInsertLine(int a_iInvoiceInternalKey, short iIndex, string sDesc, short iQty, decimal cPrice, decimal cLineVat, short iRefType, int iRefId, int iItemInternalKey)
+        {
+            return _mdb.ExecuteNonQuery("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iIndex, iResItemId, sDesc, iQty, cUnitPrice, cPrice, cAmount, cVat, iRefType, iRefId, iItemInternalKey, iExtraId) " +
+                "VALUES (@iItemId, @iKey, @iIndex, @iResItemId, @sDesc, @iQty, @cUnitPrice, @cPrice, @cPrice, @cVat, @iRefType, @iRefId, @iItemInternalKey, @iItemInternalKey)",
+                new EzSqlParam(SqlDbType.SmallInt, iItemId, "@iItemId"), new EzSqlParam(SqlDbType.Int, a_iInvoiceInternalKey, "@iKey"), new EzSqlParam(SqlDbType.SmallInt, iIndex, "@iIndex"),
+                new EzSqlParam(SqlDbType.SmallInt, iResItemId, "@iResItemId"), new EzSqlParam(SqlDbType.NVarChar, sDesc, "@sDesc"), new EzSqlParam(SqlDbType.SmallInt, iQty, "@iQty"),
+                new EzSqlParam(SqlDbType.Money, cPrice, "@cPrice"), new EzSqlParam(SqlDbType.Money, cPrice / iQty, "@cUnitPrice"), new EzSqlParam(SqlDbType.Money, cLineVat, "@cVat"), new EzSqlParam(SqlDbType.SmallInt, iRefType, "@iRefType"),
+                new EzSqlParam(SqlDbType.Int, iRefId, "@iRefId"), new EzSqlParam(SqlDbType.Int, iItemInternalKey, "@iItemInternalKey"));
+        }
+
+        /// <summary>Writes payment iIndex of document iInvoiceInternalKey (iTenderId an eTenderType_t).</summary>
+        public virtual bool DBInsertTender(int a_iInvoiceInternalKey, short iIndex, short iTenderId, decimal cPaid, string sDetails)
+        {
+            return _mdb.ExecuteNonQuery("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iIndex, iTenderId, cAmount, sDetails, iCurrency, cExchangeRate) VALUES (@iItemId, @iKey, @iIndex, @iTenderId, @cAmount, @sDetails, 1, 1)",
+                new EzSqlParam(SqlDbType.SmallInt, iItemId, "@iItemId"), new EzSqlParam(SqlDbType.Int, a_iInvoiceInternalKey, "@iKey"), new EzSqlParam(SqlDbType.SmallInt, iIndex, "@iIndex"),
+                new EzSqlParam(SqlDbType.SmallInt, iTenderId, "@iTenderId"), new EzSqlParam(SqlDbType.Money, cPaid, "@cAmount"), new EzSqlParam(SqlDbType.NVarChar, sDetails, "@sDetails"));
         }
     }
 }

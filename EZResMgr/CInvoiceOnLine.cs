@@ -28,5 +28,15 @@ namespace EZResMgr
             ds.Tables.Add(tbl);
             return ds;
         }
+
+        public override bool DBInsertLine(int a_iInvoiceInternalKey, short iIndex, string sDesc, short iQty, decimal cPrice, decimal cLineVat, short iRefType, int iRefId, int iItemInternalKey)
+        {
+            return Service.InsInvoiceLines(iItemId, iResItemId, a_iInvoiceInternalKey, iIndex, sDesc, cPrice, iQty, cPrice / iQty, 0, iRefId, 0, iRefType, 0, 0, 0, 0, iItemInternalKey, 1, 1, cLineVat);
+        }
+
+        public override bool DBInsertTender(int a_iInvoiceInternalKey, short iIndex, short iTenderId, decimal cPaid, string sDetails)
+        {
+            return Service.InsInvoiceTender(iItemId, a_iInvoiceInternalKey, iIndex, iTenderId, cPaid, sDetails, 1, 1);
+        }
     }
 }

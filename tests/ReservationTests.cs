@@ -42,7 +42,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>When a screen of type T opens (the program's own ShowDialog), does what a user would do on it.</summary>
-        private static void WhenShown<T>(Action<T> fnUser, string sName = null) where T : Form
+        internal static void WhenShown<T>(Action<T> fnUser, string sName = null) where T : Form
         {
             Timer tm = new Timer();
             tm.Interval = 50;
@@ -60,7 +60,7 @@ namespace MidaLia.Tests
             tm.Start();
         }
 
-        private static TCtl Ctl<TCtl>(Form frm, string sName) where TCtl : Control
+        internal static TCtl Ctl<TCtl>(Form frm, string sName) where TCtl : Control
         {
             return (TCtl)frm.Controls.Find(sName, true)[0];
         }
@@ -78,7 +78,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>Takes the first button of the next message box (OK, Yes).</summary>
-        private static void AnswerFirst()
+        internal static void AnswerFirst()
         {
             WhenShown<Form>(frm => Ctl<Button>(frm, "bt1").PerformClick(), "frmMsg");
         }
@@ -346,7 +346,7 @@ namespace MidaLia.Tests
         }
 #if MAINWINDOW
         /// <summary>An event of the program (sDesc, sParam) as the main window, behind the licence check, hands it on (Form1.GeneralEvent_GeneralEvent_Event).</summary>
-        private static void Raise(CTestDb db, string sDesc, string sParam)
+        internal static void Raise(CTestDb db, string sDesc, string sParam)
         {
             CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
             oSettings.dtLicense = DateTime.Today.AddYears(1);
