@@ -363,7 +363,7 @@ namespace MidaLia
             return bSuccess;
         }
 
-        private bool UpdNewKey_ClientId(short iItemId, int iOldKey, int iNewKey)
+        internal bool UpdNewKey_ClientId(short iItemId, int iOldKey, int iNewKey)
         {
             bool bSuccess = true;
             try

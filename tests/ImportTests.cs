@@ -10,7 +10,7 @@ namespace MidaLia.Tests
         private static readonly string[] _asCols = { "sForignOrderId", "iAgentId", "sClientName", "sTel1", "sFax", "CCNo", "CCExp", "dtStart", "dtCheckOut", "ארוח", "iAdults", "iChilds", "iSubItemId" };
 
         /// <summary>Writes the sheet as the import reads it: the rows in the second table of the file, beside its schema (.xsd).</summary>
-        private static string WriteSheet(CTestDb db, params string[][] aRows)
+        internal static string WriteSheet(CTestDb db, params string[][] aRows)
         {
             DataSet ds = new DataSet("Import");
             ds.Tables.Add("Sheet").Columns.Add("sName");

@@ -1,20 +1,86 @@
+using System;
+using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
+using MidaLia;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the sale of a series of coupons; the caller opens it and reads nothing back.</summary>
+    /// <summary>
+    /// The screen of the sale of coupons of a series to a client: CCouponHeaderLine marks the series' first free coupons
+    /// (CouponLines, iStatus 0) sold (1) to the client; no more can be sold than the series has free.
+    /// </summary>
     public class Coupons_SaleSeries : Form
     {
         private CInfoToken _Token;
         private CMdb _mdb;
+        private ComboBox cbSeries = new ComboBox();
+        private ComboBox cbClient = new ComboBox();
+        private NumericUpDown nudQty = new NumericUpDown();
+        private Button btSale = new Button();
 
         public Coupons_SaleSeries(CInfoToken a_Token, CMdb a_mdb)
         {
             _Token = a_Token;
             _mdb = a_mdb;
+            Name = "Coupons_SaleSeries";
             Text = _Token.Dictionary.Translate("Coupons_SaleSeries");
+            ClientSize = new Size(300, 150);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            cbSeries.Name = "cbSeries";
+            cbSeries.DropDownStyle = cbClient.DropDownStyle = ComboBoxStyle.DropDownList;
+            cbSeries.DisplayMember = "sDesc";
+            cbSeries.ValueMember = "iSeriesId";
+            cbSeries.SelectedIndexChanged += delegate { SetQty(); };
+            cbSeries.DataSource = tblSeries();
+            cbSeries.SetBounds(10, 10, 280, 24);
+            cbClient.Name = "cbClient";
+            cbClient.DisplayMember = "sFullName";
+            cbClient.ValueMember = "iClientId";
+            cbClient.DataSource = _mdb.ds("SELECT iClientId, sFullName FROM Clients WHERE iItemId = " + _Token.iParentItemId.ToString() + " ORDER BY sFullName").Tables[0];
+            cbClient.SetBounds(10, 45, 280, 24);
+            nudQty.Name = "nudQty";
+            nudQty.SetBounds(10, 80, 130, 24);
+            btSale.Name = "btSale";
+            btSale.Text = Text;
+            btSale.SetBounds(10, 115, 130, 28);
+            btSale.Click += delegate { Sale(); };
+            Controls.AddRange(new Control[] { cbSeries, cbClient, nudQty, btSale });
+            SetQty();
+        }
+
+        /// <summary>The series of the property, each by its number, first coupon and the coupons it has free.</summary>
+        private DataTable tblSeries()
+        {
+            DataTable tbl = _mdb.ds("SELECT H.iSeriesId, H.iCouponId, H.sCouponSerialNoStart, (SELECT count(*) FROM CouponLines L WHERE L.iItemId = H.iItemId AND L.iSeriesId = H.iSeriesId AND L.iStatus = 0) AS iFree" +
+                " FROM CouponHeader H WHERE H.iItemId = " + _Token.iItemId.ToString() + " ORDER BY H.iSeriesId").Tables[0];
+            tbl.Columns.Add("sDesc", typeof(string), "Convert(iSeriesId, 'System.String') + '  ' + IsNull(sCouponSerialNoStart, '') + '  (' + Convert(iFree, 'System.String') + ')'");
+            return tbl;
+        }
+
+        private void SetQty()
+        {
+            DataRowView dr = cbSeries.SelectedItem as DataRowView;
+            nudQty.Maximum = dr == null ? 0 : Convert.ToDecimal(dr["iFree"]);
+            nudQty.Value = Math.Min(1, nudQty.Maximum);
+        }
+
+        private void Sale()
+        {
+            DataRowView dr = cbSeries.SelectedItem as DataRowView;
+            if (dr == null || nudQty.Value == 0)
+                return;
+            CCouponHeaderLine Series = new CCouponHeaderLine();
+            Series.mdb = _mdb;
+            Series.iSeriesId = Convert.ToInt16(dr["iSeriesId"]);
+            Series.iCouponId = Convert.ToInt16(dr["iCouponId"]);
+            Series.iQty = Convert.ToInt32(nudQty.Value);
+            Series.iUpdateBy = _Token.iCurrUserId;
+            Series.InsUpd(_Token.iItemId, Convert.ToInt32(cbClient.SelectedValue ?? 0), 1);
+            DialogResult = DialogResult.OK;
         }
     }
 }
