@@ -83,7 +83,6 @@ namespace MidaLia.Tests
                 {
                     db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart) VALUES (1, 11, 2, '2026-03-05')");
                     db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iClientId, dtStart) VALUES (1, 11, 2, '2026-03-05')");
-                    db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart) VALUES (1, 12, 1, '2026-04-05')");
                     WhenShown(f => f is MergeClients, f =>
                     {
                         Ctl<ComboBox>(f, "cbFrom").SelectedValue = 2;

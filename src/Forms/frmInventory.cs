@@ -67,9 +67,9 @@ namespace MidaLia
         private void Fill()
         {
             DataTable tbl = _Settings.mdb.ds("SELECT iExtraId, sDesc, isnull(iStock, 0) AS iStock FROM ItemExtrasPriceList WHERE iItemId = " + _Settings.Token.iItemId.ToString() + " AND bInventory = 1 ORDER BY sDesc").Tables[0];
+            tbl.Columns["iExtraId"].ReadOnly = tbl.Columns["sDesc"].ReadOnly = true;
+            gvStock.ReadOnly = (_eFormInventory != eFormInventory_t.Inv_Stocktaking);
             gvStock.DataSource = tbl;
-            for (int i = 0; i < gvStock.Columns.Count; i++)
-                gvStock.Columns[i].ReadOnly = (_eFormInventory != eFormInventory_t.Inv_Stocktaking || tbl.Columns[i].ColumnName != "iStock");
             cbExtra.DataSource = tbl.Copy();
         }
 
