@@ -78,7 +78,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>Takes the first button of the next message box (OK, Yes).</summary>
-        private static void AnswerFirst()
+        internal static void AnswerFirst()
         {
             WhenShown<Form>(frm => Ctl<Button>(frm, "bt1").PerformClick(), "frmMsg");
         }
