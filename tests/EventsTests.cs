@@ -1,7 +1,6 @@
 #if MAINWINDOW
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using EZCommon;
 using EZMiscForms.Forms;
@@ -42,31 +41,62 @@ namespace MidaLia.Tests
             return () => sMsg;
         }
 
-        private static void DoubleClick(DataGridView gv, int iRow)
+        /// <summary>The row iRow of the grid sGrid is made current (the screen's buttons act on it; a screen not shown takes no click).</summary>
+        private static void Select(Form frm, string sGrid, int iRow)
         {
-            typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gv, new object[] { new DataGridViewCellEventArgs(0, iRow) });
+            DataGridView gv = Ctl<DataGridView>(frm, sGrid);
+            gv.CurrentCell = gv.Rows[iRow].Cells[1];
+        }
+
+        private static string Status(CTestDb db, int iOrderId)
+        {
+            return db.mdb.ExecuteScaler("SELECT iStatus FROM Orders WHERE iOrderId = " + iOrderId) + ";" +
+                db.mdb.ExecuteScaler("SELECT iStatus || ';' || isnull(iRoomStatus, 0) FROM Reservations WHERE iOrderId = " + iOrderId);
         }
 
         [Fact]
-        public void CheckInOutBoard_ChecksAnArrivalIn_AndRefusesItOnceCheckedIn()
+        public void Reservation_CheckedInFromTheReception_OnceOnly_CancelledAndRevivedFromTheList()
         {
             using (CTestDb db = Hotel())
             {
-                Booking(db, 7, 101, 0, 1, 450);
                 db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
-                OnScreen(db, "CheckInOutBoard", frmMain => BoardScreensTests.Menu(frmMain, "checkInOutBoardToolStripMenuItem"), frm =>
+                Booking(db, 7, 101, 0, 1, 450);
+                db.Exec("UPDATE Orders SET iStatus = 1");
+                OnScreen(db, "Reception", frmMain => frmMain.bt_Click("Reception"), frm =>
                 {
                     WhenShown<EZResMgr.frmEdtClient>(frmClient =>
                     {
                         frmClient.DialogResult = DialogResult.Cancel;
                         WhenShown<EZResMgr.frmOrder>(frmOrder => ((Button)frmOrder.AcceptButton).PerformClick());
                     });
-                    DoubleClick(Ctl<DataGridView>(frm, "gvCheckIn"), 0);
-                    Assert.Equal((short)eRoomReceptionStatus_t.CHECKIN, db.mdb.ds("SELECT iRoomStatus FROM Reservations WHERE iOrderId = 7").Tables[0].Rows[0][0]);
+                    Select(frm, "gvCheckIn", 0);
+                    ((Reception)frm).CheckIn();
+                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
 
                     Func<string> fnMsg = NextMsg();
-                    DoubleClick(Ctl<DataGridView>(frm, "gvCheckIn"), 0);
+                    Select(frm, "gvCheckIn", 0);
+                    ((Reception)frm).CheckIn();
                     Assert.Equal("Already checked in", fnMsg());
+                });
+                OnScreen(db, "frmReservations", frmMain => frmMain.bt_Click("frmReservations"), frm =>
+                {
+                    // a user who may not cancel is refused
+                    Func<string> fnMsg = NextMsg();
+                    Select(frm, "gvReservations", 0);
+                    ((frmReservations)frm).OpenOrder("btCancelReservation");
+                    Assert.Equal("Access denied", fnMsg());
+                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
+
+                    db.Token.eUserPermission = eUserPermission_t.Manager;
+                    WhenShown<Remark>(frmRemark => Ctl<Button>(frmRemark, "btOK").PerformClick());
+                    ((frmReservations)frm).OpenOrder("btCancelReservation");
+                    Assert.Equal("0;0;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
+
+                    Ctl<CheckBox>(frm, "chkCancelled").Checked = true;
+                    WhenShown<Form>(frmMsg => Ctl<Button>(frmMsg, "bt1").PerformClick(), "frmMsg");
+                    Select(frm, "gvReservations", 0);
+                    ((frmReservations)frm).OpenOrder("btRevivedReservation");
+                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
                 });
             }
         }

@@ -8,9 +8,8 @@ using EZMisc;
 namespace EZResMgr.Forms
 {
     /// <summary>
-    /// Today's arrivals and departures: the reservation lines that start or end today, with their clients. A double click on an
-    /// arrival checks it in (btCheckIn on the program's bus; one already checked in is refused); the labels of the day's arrivals
-    /// are printed from btCheckInLabels.
+    /// Today's arrivals and departures: the reservation lines that start or end today, with their clients; the labels of the day's
+    /// arrivals are printed from btCheckInLabels.
     /// </summary>
     public class CheckInOutBoard : Form
     {
@@ -35,7 +34,6 @@ namespace EZResMgr.Forms
             }
             gvCheckIn.SetBounds(5, 5, 590, 190);
             gvCheckOut.SetBounds(5, 205, 590, 190);
-            gvCheckIn.CellDoubleClick += gvCheckIn_CellDoubleClick;
             Button btCheckInLabels = new Button();
             btCheckInLabels.Name = "btCheckInLabels";
             btCheckInLabels.Text = _Token.Dictionary.Translate("CheckInLabes");
@@ -57,24 +55,10 @@ namespace EZResMgr.Forms
             gvCheckOut.DataSource = Lines("dtEnd");
         }
 
-        private void gvCheckIn_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
-        {
-            if (e.RowIndex < 0)
-                return;
-            DataRow dr = ((DataTable)gvCheckIn.DataSource).Rows[e.RowIndex];
-            if (dr["iRoomStatus"] != DBNull.Value && Convert.ToInt32(dr["iRoomStatus"]) == (int)EZCommon.eRoomReceptionStatus_t.CHECKIN)
-            {
-                EZMiscForms.CMsg.Show(this, _Token, _Token.Dictionary.Translate("Already checked in"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                return;
-            }
-            _Token.GeneralEvent.RaiseEvent("btCheckIn", _Token.iItemId + ";" + dr["iOrderId"] + ";" + dr["iLineType"] + ";" + dr["iResLineId"]);
-            RefreshDisplay();
-        }
-
         private DataTable Lines(string sDateCol)
         {
             DateTime dtToday = EZCommon.dt.Now().Date;
-            DataSet ds = _mdb.ds("SELECT r.iOrderId, r.iResLineId, r.iLineType, r.iRoomStatus, r.iRoomId, c.sFullName, r.dtStart, r.dtEnd, r.iAdults, r.iChilds FROM Reservations r LEFT JOIN Clients c ON c.iItemId = r.iItemId AND c.iClientId = r.iClientId"
+            DataSet ds = _mdb.ds("SELECT r.iOrderId, r.iRoomId, c.sFullName, r.dtStart, r.dtEnd, r.iAdults, r.iChilds FROM Reservations r LEFT JOIN Clients c ON c.iItemId = r.iItemId AND c.iClientId = r.iClientId"
                 + " WHERE r.iItemId = " + _Token.iItemId.ToString()
                 + " AND r." + sDateCol + " >= '" + dtToday.ToString("yyyy-MM-dd") + "' AND r." + sDateCol + " < '" + dtToday.AddDays(1).ToString("yyyy-MM-dd") + "' ORDER BY r.iRoomId");
             return ds.Tables.Count > 0 ? ds.Tables[0] : null;

@@ -103,11 +103,16 @@ namespace MidaLia
             return gv.CurrentRow == null ? null : ((DataRowView)gv.CurrentRow.DataBoundItem).Row;
         }
 
-        /// <summary>The arrival selected is checked in by the main window (btCheckIn: iItemId;iOrderId;iLineType;iResLineId).</summary>
+        /// <summary>The arrival selected is checked in by the main window (btCheckIn: iItemId;iOrderId;iLineType;iResLineId); one already checked in is refused.</summary>
         public void CheckIn()
         {
             DataRow dr = drCurrent(gvCheckIn);
             if (dr == null) return;
+            if (dr["iCheckInOut"].ToString() == ((int)eRoomReceptionStatus_t.CHECKIN).ToString())
+            {
+                EZMiscForms.CMsg.Show(this, _Settings.Token, _Settings.mdb.Translate("Already checked in", _Settings.Token.eLang), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
             _Settings.Token.GeneralEvent.RaiseEvent("btCheckIn", dr["iItemId"].ToString() + ";" + dr["iOrderId"].ToString() + ";" + dr["iLineType"].ToString() + ";" + dr["iResLineId"].ToString());
             RefreshLists();
         }
