@@ -94,6 +94,15 @@ namespace EZInvoice
         {
             string sKey = " WHERE iItemId = " + _iItemId.ToString() + " AND iOrderId = " + _iOrderId.ToString() + " AND iLineType = 0 AND iLineStatus = 1";
             string sResLines = iReservationsLineId > 0 ? iReservationsLineId.ToString() : string.Join(",", lstReservationLines.lst.ConvertAll(i => i.ToString()).ToArray());
+            if (iInvoiceCreditBasedOn > 0)
+            {
+                // a credit invoice of document iInvoiceCreditBasedOn: its lines at minus their price, for its order and client
+                string sBase = " WHERE iItemId = " + _iItemId.ToString() + " AND iInvoiceInternalKey = " + iInvoiceCreditBasedOn.ToString();
+                _iOrderId = _mdb.ExecuteIntScalar("SELECT isnull(iOrderId, 0) FROM InvoiceHeader" + sBase);
+                _iClientId = _mdb.ExecuteIntScalar("SELECT isnull(iClientId, 0) FROM InvoiceHeader" + sBase);
+                _tblLines = _mdb.ds("SELECT sDesc, iQty, -cPrice AS cPrice, iRefType, iRefId, isnull(iItemInternalKey, 0) AS iExtraId FROM InvoiceLines" + sBase + " ORDER BY iIndex").Tables[0];
+            }
+            else
             _tblLines = _mdb.ds("SELECT CAST(isnull(iRoomId, 0) AS nvarchar(10)) AS sDesc, 1 AS iQty, cPrice, 1 AS iRefType, iLineId AS iRefId, 0 AS iExtraId FROM Reservations" + sKey +
                 (sResLines.Length > 0 ? " AND iLineId IN (" + sResLines + ")" : "") +
                 " UNION ALL SELECT isnull(A.sAdds, P.sDesc), A.iQty, A.cPrice * A.iQty, 2, A.iLineId, A.iExtraId FROM Adds A LEFT JOIN ItemExtrasPriceList P ON P.iItemId = A.iItemId AND P.iExtraId = A.iExtraId" +
@@ -104,11 +113,11 @@ namespace EZInvoice
             foreach (DataRow dr in _tblLines.Rows)
             {
                 _cTotal += EZMisc.CMisc.ToDecimal(dr["cPrice"]);
-                if (dr["iRefType"].ToString() == "1")
+                if (dr["iRefType"].ToString() == "1" && iInvoiceCreditBasedOn == 0)
                     dr["sDesc"] = _mdb.Translate("Room", _Token.eLang) + " " + dr["sDesc"];
             }
             lblTotal.Text = _mdb.Translate("Total", _Token.eLang) + " " + _cTotal.ToString("N2");
-            txtPaid.Text = _cTotal.ToString("0.00");
+            txtPaid.Text = iInvoiceCreditBasedOn > 0 ? "0" : _cTotal.ToString("0.00");
         }
 
         /// <summary>Issues the invoice of the lines shown with its payment, through the station's invoice class; false (and why) where it can't.</summary>
@@ -138,7 +147,7 @@ namespace EZInvoice
                 oInvoice.iOrderId = _iOrderId;
                 oInvoice.iClientId = _iClientId > 0 ? _iClientId : _mdb.ExecuteIntScalar("SELECT CASE WHEN isnull(iPayClientId, 0) > 0 THEN iPayClientId ELSE isnull(iClientId, 0) END FROM Orders WHERE iItemId = " +
                     _iItemId.ToString() + " AND iOrderId = " + _iOrderId.ToString());
-                oInvoice.InvoiceType = eInvoiceType_t.InvoiceFS;
+                oInvoice.InvoiceType = iInvoiceCreditBasedOn > 0 ? eInvoiceType_t.CreditNote : eInvoiceType_t.InvoiceFS;
                 int iLastId = _mdb.ExecuteIntScalar("SELECT isnull(max(iInvoiceId), 0) FROM InvoiceHeader WHERE iItemId = " + oInvoice.iItemId.ToString() + " AND iInvoiceType = " + ((int)oInvoice.InvoiceType).ToString());
                 oInvoice.iInvoiceId = iLastId > 0 ? iLastId + 1 : Convert.ToInt32(_mdb.GetParam(oInvoice.iItemId, "FirstInvoiceType_0") ?? _mdb.GetParam("FirstInvoiceType_0"));
                 bool bNoVat = _mdb.ExecuteScaler("SELECT bNoVat FROM Clients WHERE iClientId = " + oInvoice.iClientId.ToString()) == true.ToString();

@@ -11,7 +11,8 @@ namespace EZInvoice
 {
     /// <summary>
     /// The screen of the invoice books: the invoices issued (the invoices' report, EZResMgr.CData.dsInvoiceRpt) of the last month, or those
-    /// found by their number, their client's name or their date; the chosen one's lines and payments below.
+    /// found by their number, their client's name or their date; the chosen one's lines and payments below. The chosen one is printed
+    /// (btPrintInvoice; on the slip printer where the station has one) or credited (MakeCreditInvoice) by the main window.
     /// </summary>
     public class frmInvoiceBooks : Form
     {
@@ -19,6 +20,8 @@ namespace EZInvoice
         private CMdb _mdb;
         private TextBox txtFind = new TextBox();
         private Button btFind = new Button();
+        private Button btPrint = new Button();
+        private Button btCredit = new Button();
         private DataGridView gvInvoices = new DataGridView();
         private DataGridView gvLines = new DataGridView();
         private DataGridView gvTenders = new DataGridView();
@@ -36,6 +39,14 @@ namespace EZInvoice
             btFind.SetBounds(310, 4, 105, 26);
             btFind.Click += delegate { Find(txtFind.Text.Trim()); };
             AcceptButton = btFind;
+            btPrint.Name = "btPrint";
+            btPrint.Text = _Token.Dictionary.Translate("Print");
+            btPrint.SetBounds(420, 4, 105, 26);
+            btPrint.Click += delegate { Print(); };
+            btCredit.Name = "btCredit";
+            btCredit.Text = _Token.Dictionary.Translate("CreditInvoice");
+            btCredit.SetBounds(530, 4, 105, 26);
+            btCredit.Click += delegate { CreditInvoice(); };
             int iTop = 35;
             foreach (DataGridView gv in new DataGridView[] { gvInvoices, gvLines, gvTenders })
             {
@@ -50,7 +61,7 @@ namespace EZInvoice
             gvLines.Name = "gvLines";
             gvTenders.Name = "gvTenders";
             gvInvoices.SelectionChanged += delegate { FillDetails(); };
-            Controls.AddRange(new Control[] { txtFind, btFind, gvInvoices, gvLines, gvTenders });
+            Controls.AddRange(new Control[] { txtFind, btFind, btPrint, btCredit, gvInvoices, gvLines, gvTenders });
             Fill(DateTime.Today.AddMonths(-1), DateTime.Today, 0, "");
         }
 
@@ -81,6 +92,25 @@ namespace EZInvoice
             {
                 CLogger.LogErr("frmInvoiceBooks.Fill", ex);
             }
+        }
+
+        /// <summary>The invoice chosen is printed by the main window (btPrintInvoice: iItemId;iInvoiceInternalKey[;POSPRINT]).</summary>
+        public void Print()
+        {
+            RaiseOnInvoice("btPrintInvoice", _Token.PrintSettings.bPosPrinter ? ";POSPRINT" : "");
+        }
+
+        /// <summary>A credit invoice of the invoice chosen is made by the main window (MakeCreditInvoice: iItemId;iInvoiceInternalKey).</summary>
+        public void CreditInvoice()
+        {
+            RaiseOnInvoice("MakeCreditInvoice", "");
+        }
+
+        private void RaiseOnInvoice(string sDesc, string sMore)
+        {
+            DataGridViewRow row = gvInvoices.CurrentRow;
+            if (row != null)
+                _Token.GeneralEvent.RaiseEvent(sDesc, row.Cells["iItemId"].Value + ";" + row.Cells["iInvoiceInternalKey"].Value + sMore);
         }
 
         private void FillDetails()

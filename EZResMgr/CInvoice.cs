@@ -86,7 +86,9 @@ namespace EZResMgr
             if (!Fill(a_iInvoiceInternalKey, ref oInvoice)) return false;
             bool bNoPrint = _mdb.GetParam("bNoPrint") == true.ToString();
             eAlign_t eAlign = eLang == eLang_t._e_ENG ? eAlign_t._e_left : eAlign_t._e_right;
-            BCMyPosPrinter oPrinter = _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY
+            // the printer "demo" is the simulator, as the main window's slips take it (CProcs)
+            BCMyPosPrinter oPrinter = (_Token.PrintSettings.sPosPrinterName ?? "").ToLower() == "demo" ? new CMyPosPrinterSimulator(eAlign, _Token, _mdb)
+                : _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY
                 ? (BCMyPosPrinter)new CMyPosPrinter(eAlign)
                 : new CEPosPrinter(eAlign, _Token.PrintSettings.iCharsPerLine, bNoPrint);
             try

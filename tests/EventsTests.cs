@@ -102,6 +102,37 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void Invoice_IssuedAtCheckOut_IsPrintedOnTheSlipPrinter_AndCreditedFromTheInvoiceBooks()
+        {
+            using (CTestDb db = Hotel())
+            {
+                CashRegisterTests.UseDemoPosPrinter(db);
+                db.Token.eLang = eLang_t.English;
+                db.Token.iInvoiceItemId = 1;
+                db.Token.iLicenseType = (int)eLicenseType_t.Bronze;
+                Booking(db, 7, 101, -2, -1, 450);
+                WhenShown<EZInvoice.frmInvoice>(frm => Ctl<Button>(frm, "btSave").PerformClick());
+                Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
+                OnScreen(db, "frmInvoices", frmMain => frmMain.bt_Click("frmInvoices"), frm =>
+                {
+                    Select(frm, "gvInvoices", 0);
+                    ((EZInvoice.frmInvoiceBooks)frm).Print();
+                    Assert.Contains(CashRegisterTests.Printed(db), s => s.Contains("Invoice 8001"));
+                    Assert.Contains(CashRegisterTests.Printed(db), s => s.Contains("Total " + 450m.ToString("N2")));
+
+                    ((EZInvoice.frmInvoiceBooks)frm).CreditInvoice();
+                    using (EZInvoice.frmInvoice frmCredit = Application.OpenForms.OfType<EZInvoice.frmInvoice>().Single())
+                    {
+                        Assert.EndsWith((-450m).ToString("N2"), Ctl<Label>(frmCredit, "lblTotal").Text);
+                        Ctl<Button>(frmCredit, "btSave").PerformClick();
+                    }
+                });
+                Assert.Equal("7;-450", string.Join(";", db.mdb.ds("SELECT iOrderId, cTotal FROM InvoiceHeader WHERE iInvoiceType = " + (int)eInvoiceType_t.CreditNote)
+                    .Tables[0].Rows[0].ItemArray.Select(o => Convert.ToInt32(o))));
+            }
+        }
+
+        [Fact]
         public void CashRegister_TakesAPaidOut_RefusesAZReportWithNoSales_AndClosesItsSalesWithOne()
         {
             using (CTestDb db = Hotel())
