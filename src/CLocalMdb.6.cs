@@ -583,7 +583,7 @@ namespace MidaLia
         DateTime dtStart, DateTime dtEnd)
 
         {
-            return "";
+            return ToXml(_Token, _mdb, sRpt, sRptName, dsRptRoomingList(_Token, _mdb, bHeadOffice, iItemId, sRpt, sRptName, dtStart, dtEnd));
         }
 
         #endregion

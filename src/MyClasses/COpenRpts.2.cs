@@ -21,12 +21,14 @@ namespace MidaLia.MyClasses
                 if (!bHasDates)
                     dtEnd = dtStart;
                 string sTitle = _mdb.Translate(a_sRpt, _Token.eLang);
-                string sXml = xmlRpt(_Token, _mdb, a_sRpt, sTitle, dtStart.Date, dtEnd.Date);
+                string sXml = xmlRpt(_Token, _mdb, a_sRpt, sTitle, dtStart.Date, dtEnd.Date, sOpenArgs, iAddsLineId);
                 if (sXml == null)
                 {
                     CLogger.LogErr("COpenRpts.OpenRpt: no such report " + a_sRpt);
                     return;
                 }
+                if (sXml == "")
+                    sXml = xmlJoin(sTitle, new string[0]);
                 frmSimpleHtml frm = new frmSimpleHtml(_Token);
                 frm.sTitle = sTitle;
                 string sSheet = a_sRpt == "DailyDinningRoom" || a_sRpt == "kitchen" ? "dinningRoom" : a_sRpt;
@@ -44,11 +46,86 @@ namespace MidaLia.MyClasses
             }
         }
 
-        /// <summary>The XML of the report; null where there is no such report.</summary>
-        private static string xmlRpt(CInfoToken _Token, CMdb _mdb, string a_sRpt, string sTitle, DateTime dtStart, DateTime dtEnd)
+        /// <summary>The XML of the report; null where there is no such report. sOpenArgs: the drill-down's keys (';'), a key left out or 0: all.</summary>
+        private static string xmlRpt(CInfoToken _Token, CMdb _mdb, string a_sRpt, string sTitle, DateTime dtStart, DateTime dtEnd, string sOpenArgs, int iAddsLineId)
         {
+            string sItemId = _Token.iItemId.ToString();
             switch (a_sRpt)
             {
+            case "AptMng":
+                return CLocalMdb.xmlAptMng(_Token, _mdb, false, _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd);
+            case "RptExtraOrders":
+                // the drill-down of the services report: the extra's orders and cash register sales
+                return CLocalMdb.xmlRptExtraOrders(_Token, _mdb, (short)Arg(sOpenArgs, 0), false, _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd);
+            case "RptServices":
+            case "DailyServices":
+                return xmlTable(sTitle, CLocalMdb.dsRptServices(_Token, _mdb, false, _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd)) ?? "";
+            case "RoomingList":
+                return CLocalMdb.xmlRptRoomingList(_Token, _mdb, false, Arg(sOpenArgs, 0) > 0 ? (short)Arg(sOpenArgs, 0) : _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd.AddDays(1));
+            case "RptResSummary":
+                // the order of sOpenArgs (client;order); without one, each order that starts in the period
+                System.Collections.Generic.List<string> lstXml = new System.Collections.Generic.List<string>();
+                foreach (int iOrderId in Keys(_mdb, Arg(sOpenArgs, 1), "SELECT iOrderId FROM Orders WHERE iItemId = " + sItemId + " AND iLineType = 0 AND iStatus <> 0" + Period("dtStart", dtStart, dtEnd) + " ORDER BY dtStart, iOrderId"))
+                    lstXml.Add(CStatRpts.xmlRptResSummary(_Token, _mdb, _Token.iItemId, iOrderId, EZCommon.eOrderLineType_t.Reservation, sTitle));
+                return xmlJoin(sTitle, lstXml);
+            case "RptActivities_GroupTiming":
+                // the timing of the activity line that the board hands on; without one, the activities of the period
+                return CStatRpts.xmlRptActivities(_Token, 0, true, false, _mdb, _Token.iItemId, sTitle, dtStart, dtEnd.AddDays(1), _Token.eLang, iAddsLineId, iAddsLineId > 0 ? a_sRpt : "RptActivities");
+            case "kremmer":
+                // the income of each room month by month (the RptKremmer query)
+                return CStatRpts.xmlIncomeRptGroupBy(false, _mdb, _Token.iItemId, CStatRpts.eGroupBy_t.PerRoom, sTitle, dtStart.AddDays(1 - dtStart.Day), dtEnd.AddDays(1 - dtEnd.Day).AddMonths(1), _Token.eLang);
+            case "ActionsInquiriesToNextStatus":
+                // the inquiries closed in the period, by their reason
+                return xmlTable(sTitle, CLocalMdb.dsRptCloseInquirySum(_mdb, _Token, dtStart, dtEnd));
+            case "Bills":
+                // the bills of the orders that start in the period: their rooms, extras, what was paid and what is left
+                return xmlTable(_mdb, sTitle, "SELECT O.iOrderId, O.dtStart, O.dtEnd, isnull(C.sFullName, '') AS sClientName, O.cPrice, " +
+                    "isnull((SELECT sum(A.iQty * A.cPrice) FROM Adds A WHERE A.iItemId = O.iItemId AND A.iOrderId = O.iOrderId AND isnull(A.iLineStatus, 0) <> 2), 0) AS cExtras, " +
+                    "isnull((SELECT sum(I.cTotal) FROM InvoiceHeader I WHERE I.iItemId = O.iItemId AND I.iOrderId = O.iOrderId), 0) AS cPaid FROM Orders O LEFT JOIN Clients C ON C.iClientId = O.iClientId " +
+                    "WHERE O.iItemId = " + sItemId + " AND O.iLineType = 0 AND O.iStatus <> 0" + Period("O.dtStart", dtStart, dtEnd) + " ORDER BY O.dtStart, O.iOrderId");
+            case "CashRegRibbon":
+                // the cash register's documents of the period, as its ribbon prints them
+                return xmlTable(_mdb, sTitle, "SELECT dtDate, iCashRegistrNo, iInvoiceId, iInvoiceType, iOrderId, cTotal FROM InvoiceHeader WHERE iItemId = " + sItemId +
+                    " AND bCashReg = 1" + Period("dtDate", dtStart, dtEnd) + " ORDER BY dtDate, iInvoiceInternalKey");
+            case "EZCredit":
+                // the payments of the period's documents by credit card
+                return xmlTable(_mdb, sTitle, "SELECT I.dtDate, I.iInvoiceId, I.iOrderId, T.iTenderId, T.sDetails, T.cAmount FROM InvoiceTender T INNER JOIN InvoiceHeader I ON I.iItemId = T.iItemId " +
+                    "AND I.iInvoiceInternalKey = T.iInvoiceInternalKey WHERE T.iItemId = " + sItemId + " AND isnull(T.sDetails, '') <> ''" + Period("I.dtDate", dtStart, dtEnd) + " ORDER BY I.dtDate");
+            case "LMS":
+            case "RptMarketingLines":
+                // the inquiries' updates of the period (of the campaign and channel of sOpenArgs)
+                return xmlTable(_mdb, sTitle, "SELECT L.dtStatus, H.iLineId, isnull(C.sFullName, '') AS sClientName, H.sDesc, L.iStatus, L.iNextStatus, L.dtNextStatus, L.sSummary FROM MarketingLines L " +
+                    "INNER JOIN MarketingHeader H ON H.iItemId = L.iItemId AND H.iLineId = L.iHeaderLineId LEFT JOIN Clients C ON C.iClientId = H.iClientId WHERE L.iItemId = " + sItemId +
+                    " AND isnull(H.bDeleted, 0) = 0" + (Arg(sOpenArgs, 0) > 0 ? " AND H.iAdvertiserId = " + Arg(sOpenArgs, 0).ToString() : "") +
+                    (Arg(sOpenArgs, 1) > 0 ? " AND H.iContactId = " + Arg(sOpenArgs, 1).ToString() : "") + Period("L.dtStatus", dtStart, dtEnd) + " ORDER BY L.dtStatus");
+            case "MonthStatistics":
+                // the orders, nights and room income of each month of the period
+                return xmlTable(_mdb, sTitle, "SELECT dateadd(m, datediff(m, '2000-01-01', R.dtStart), '2000-01-01') AS dtMonth, count(DISTINCT R.iOrderId) AS iOrders, " +
+                    "sum(datediff(d, R.dtStart, R.dtEnd) + 1) AS iNights, sum(R.cPrice) AS cPrice FROM Reservations R INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId " +
+                    "WHERE R.iItemId = " + sItemId + " AND R.iLineType = 0 AND R.iStatus <> 0 AND O.iStatus <> 0" + Period("R.dtStart", dtStart, dtEnd) +
+                    " GROUP BY datediff(m, '2000-01-01', R.dtStart) ORDER BY dtMonth");
+            case "RestRptExceptions":
+            case "btDrillDown_RestStatItem":
+            case "btDrillDown_RestStatSubDept":
+                // the extras sold on the orders of the period (the exceptions: those cancelled or discounted), of the department and extra (sub-department) of sOpenArgs
+                return xmlTable(_mdb, sTitle, "SELECT A.dtCreated, A.iOrderId, X.iDeptId, X.iSubDeptId, A.iExtraId, isnull(X.sDesc, '') AS sDesc, A.iQty, A.cPrice, A.cDiscount, A.iLineStatus FROM Adds A " +
+                    "INNER JOIN Orders O ON O.iItemId = A.iItemId AND O.iOrderId = A.iOrderId LEFT JOIN ItemExtrasPriceList X ON X.iItemId = A.iItemId AND X.iExtraId = A.iExtraId WHERE A.iItemId = " + sItemId +
+                    (a_sRpt == "RestRptExceptions" ? " AND (isnull(A.iLineStatus, 0) = 2 OR isnull(A.cDiscount, 0) <> 0)" : " AND isnull(A.iLineStatus, 0) <> 2") +
+                    (Arg(sOpenArgs, 0) > 0 ? " AND X.iDeptId = " + Arg(sOpenArgs, 0).ToString() : "") +
+                    (Arg(sOpenArgs, 1) > 0 ? (a_sRpt == "btDrillDown_RestStatItem" ? " AND A.iExtraId = " : " AND X.iSubDeptId = ") + Arg(sOpenArgs, 1).ToString() : "") +
+                    Period("isnull(A.dtValue, O.dtStart)", dtStart, dtEnd) + " ORDER BY A.iOrderId, A.iLineId");
+            case "RptResLines_AsIs":
+                // the lines of the order of sOpenArgs (item;order;line type) as they are; without one, the lines that start in the period
+                return xmlTable(_mdb, sTitle, "SELECT R.iOrderId, R.iLineId, R.iLineType, R.iSubItemId, R.iRoomId, R.dtStart, R.dtEnd, isnull(C.sFullName, '') AS sClientName, R.iAdults, R.iChilds, R.cPrice, R.iStatus, R.iLineStatus " +
+                    "FROM Reservations R INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE R.iItemId = " +
+                    (Arg(sOpenArgs, 0) > 0 ? Arg(sOpenArgs, 0).ToString() : sItemId) + (Arg(sOpenArgs, 1) > 0 ? " AND R.iOrderId = " + Arg(sOpenArgs, 1).ToString() + " AND R.iLineType = " + Arg(sOpenArgs, 2).ToString() :
+                    Period("R.dtStart", dtStart, dtEnd)) + " ORDER BY R.dtStart, R.iOrderId, R.iLineId");
+            case "RptServiceWorkers":
+                // the workers (of the kind of sOpenArgs) and the activities they give in the period
+                return xmlTable(_mdb, sTitle, "SELECT W.iWorkerId, W.sName, W.iWorkerType, count(ACT.iLineId) AS iActivities, isnull(sum(ACT.iQty), 0) AS iQty FROM ServiceWorkers W " +
+                    "LEFT JOIN Activities ACT ON ACT.iItemId = W.iItemId AND ACT.iWorkerId = W.iWorkerId AND ACT.iStatus = 1" + Period("ACT.dtStart", dtStart, dtEnd) +
+                    " WHERE W.iItemId = " + sItemId + " AND isnull(W.bActive, 1) = 1" + (Arg(sOpenArgs, 0) > 0 ? " AND W.iWorkerType = " + Arg(sOpenArgs, 0).ToString() : "") +
+                    " GROUP BY W.iWorkerId, W.sName, W.iWorkerType ORDER BY W.sName");
             case "dinningRoom":
             case "DailyDinningRoom":
             case "kitchen":
@@ -91,18 +168,18 @@ namespace MidaLia.MyClasses
                     " WHERE O.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus <> 0" + Period("O.dtStart", dtStart, dtEnd) +
                     " GROUP BY CL.iCountryId, CN.sDesc ORDER BY iPersons DESC");
             case "CheckInLabes":
-                // the guests who arrive in the period, a label each: the room, the client and the stay
-                return xmlTable(_mdb, sTitle, "SELECT R.dtStart, R.dtEnd, R.iRoomId, isnull(C.sFullName, '') AS sClientName, R.iAdults, R.iChilds FROM Reservations R " +
-                    "INNER JOIN Orders O ON O.iItemId = R.iItemId AND O.iOrderId = R.iOrderId LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE R.iItemId = " + _Token.iItemId.ToString() +
-                    " AND R.iLineType = 0 AND R.iStatus <> 0 AND O.iStatus <> 0" + Period("R.dtStart", dtStart, dtEnd) + " ORDER BY R.dtStart, R.iRoomId");
+                // the labels of the guests who arrive on each day of the period, a sheet of labels a page
+                System.Collections.Generic.List<string> lstLabels = new System.Collections.Generic.List<string>();
+                for (DateTime dtDay = dtStart; dtDay <= dtEnd; dtDay = dtDay.AddDays(1))
+                    lstLabels.AddRange(CStatRpts.RptCheckInLabels(false, _mdb, _Token.iItemId, _Token.iItemBranchId, sTitle, dtDay, _Token.eLang));
+                return xmlJoin(sTitle, lstLabels);
             case "Coupons":
                 // the coupons made in the period, their value and status
                 return xmlTable(_mdb, sTitle, "SELECT dtCreated, sCouponNo, iSeriesId, cValue, iStatus, dtValidEnd FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() +
                     Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo");
             case "RptOffLineToOnLine":
-                // what the station moved on to the online service in the period: each entity's old and new key
-                return xmlTable(_mdb, sTitle, "SELECT dtUpdate, iEntityType, iOldKey, iNewKey, iLineType FROM OffLineToOnLineLog WHERE iItemId = " + _Token.iItemId.ToString() +
-                    Period("dtUpdate", dtStart, dtEnd) + " ORDER BY dtUpdate");
+                // what the station moved on to the online service in the period: each transfer's entities, their old and new keys
+                return CLocalMdb.XmlRptOffLineToOnLine(_Token, _mdb, dtStart, dtEnd.AddDays(1));
             }
             return null;
         }
@@ -114,12 +191,54 @@ namespace MidaLia.MyClasses
 
         private static string xmlTable(CMdb _mdb, string sTitle, string sSQL)
         {
-            System.Data.DataSet ds = _mdb.ds(sSQL);
+            return xmlTable(sTitle, _mdb.ds(sSQL));
+        }
+
+        private static string xmlTable(string sTitle, System.Data.DataSet ds)
+        {
             if (ds == null)
                 return null;
             ds.DataSetName = "NewDataSet";
+            if (ds.Tables.Count > 0)
+                ds.Tables[0].TableName = "Table";
             string sXml = ds.GetXml();
             return sXml.Replace("<NewDataSet>", "<NewDataSet><sRptName>" + EZCommon.CStr.ParseXmlCompitible(sTitle) + "</sRptName>").Replace("<NewDataSet />", "<NewDataSet><sRptName>" + EZCommon.CStr.ParseXmlCompitible(sTitle) + "</sRptName></NewDataSet>");
+        }
+
+        /// <summary>The key of sOpenArgs at iIndex; 0 where it has none.</summary>
+        private static int Arg(string sOpenArgs, int iIndex)
+        {
+            int iArg = 0;
+            string[] asArgs = (sOpenArgs ?? "").Split(';');
+            if (iIndex < asArgs.Length)
+                int.TryParse(asArgs[iIndex], out iArg);
+            return iArg;
+        }
+
+        /// <summary>iKey where it is given, else the keys that sSQL reads.</summary>
+        private static System.Collections.Generic.List<int> Keys(CMdb _mdb, int iKey, string sSQL)
+        {
+            System.Collections.Generic.List<int> lst = new System.Collections.Generic.List<int>();
+            if (iKey > 0)
+                lst.Add(iKey);
+            else
+                foreach (System.Data.DataRow dr in _mdb.ds(sSQL).Tables[0].Rows)
+                    lst.Add(Convert.ToInt32(dr[0]));
+            return lst;
+        }
+
+        /// <summary>One NewDataSet of the report's name and the root of each of the XMLs (an order's summary, a sheet of labels), "" ones left out.</summary>
+        private static string xmlJoin(string sTitle, System.Collections.Generic.IEnumerable<string> asXml)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder("<NewDataSet><sRptName>" + EZCommon.CStr.ParseXmlCompitible(sTitle) + "</sRptName>");
+            foreach (string sXml in asXml)
+                if (!string.IsNullOrEmpty(sXml))
+                {
+                    System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+                    doc.LoadXml(sXml);
+                    sb.Append(doc.DocumentElement.OuterXml);
+                }
+            return sb.Append("</NewDataSet>").ToString();
         }
     }
 }
