@@ -78,6 +78,9 @@ namespace MidaLia.Tests
                 Assert.Contains("<td>Dana Levi</td><td>500</td><td>0</td><td>200</td>", sBills);
                 Assert.DoesNotContain("Eli Bar", sBills);
                 Assert.Contains("<td>2</td><td>3</td><td>800</td>", Report(db, "MonthStatistics"));
+                string sOrders = Report(db, "OrdersByDtStart");
+                Assert.Equal(2, Lines(sOrders));
+                Assert.DoesNotContain("Eli Bar", sOrders);
                 Assert.Contains("Dana Levi", Report(db, "RoomingList"));
                 // kremmer: room 101's income in March
                 Assert.Contains("<td>Double - 101</td><td>0</td><td>0</td><td>500</td>", Report(db, "kremmer"));
@@ -136,6 +139,9 @@ namespace MidaLia.Tests
                 string sCampaign = Event(db, "btMoreMarketingMgr", "x;x;7;2026-03-01;2026-03-31");
                 Assert.Equal(1, Lines(sCampaign));
                 Assert.Contains("Wedding", sCampaign);
+                // the inquiries closed in the period, by their reason
+                db.Exec("INSERT INTO tblStatus (iStatusId, sTblName, sDesc) VALUES (3, 'MarketingLines.Reasons', 'Too dear')");
+                Assert.Contains("<td>Too dear</td><td>1</td><td>3</td>", Event(db, "btClosedInquiries", "x;1;2026-03-01;2026-03-31"));
             }
         }
 

@@ -134,9 +134,12 @@ namespace MidaLia.MyClasses
                 Rpt.Init(_Token.iItemId, _Token.eLang, eDinningRoomGroupBy_t.Day, dtStart, a_sRpt == "dinningRoom" ? dtEnd.AddDays(1) : dtStart.AddDays(1));
                 Rpt.Fill(false, 0, false, 0, a_sRpt);
                 return Rpt.GetXml(sTitle, _Token.eLang);
-            case "CanceledOrders":
             case "OrdersByDtCreated":
             case "OrdersByDtStart":
+                // the active orders made, or that start, in the period, with the report's columns
+                return xmlTable(sTitle, CLocalMdb.dsRptOrders_AllCols(_Token, _mdb, false, _Token.iItemId, a_sRpt, sTitle,
+                    a_sRpt == "OrdersByDtStart" ? EZCommon.RptOrders_ByWhat_e.ByDtStart : EZCommon.RptOrders_ByWhat_e.ByCreationDate, dtStart, dtEnd)) ?? "";
+            case "CanceledOrders":
                 // the orders made (cancelled ones: iStatus 0), or that start, in the period
                 string sDate = a_sRpt == "OrdersByDtStart" ? "O.dtStart" : "O.dtCreated";
                 return xmlTable(_mdb, sTitle, "SELECT O.iOrderId, O.dtCreated, O.dtStart, O.dtEnd, isnull(C.sFullName, '') AS sClientName, O.cPrice FROM Orders O " +
@@ -179,7 +182,7 @@ namespace MidaLia.MyClasses
                     Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo");
             case "RptOffLineToOnLine":
                 // what the station moved on to the online service in the period: each transfer's entities, their old and new keys
-                return CLocalMdb.XmlRptOffLineToOnLine(_Token, _mdb, dtStart, dtEnd.AddDays(1));
+                return CLocalMdb.XmlRptOffLineToOnLine(_Token, _mdb, dtStart, dtEnd);
             }
             return null;
         }
