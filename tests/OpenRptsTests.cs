@@ -136,7 +136,7 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO MarketingHeader (iItemId, iLineId, iAdvertiserId, iClientId, iMarketingStatus, sDesc) VALUES (1, 1, 7, 1, 255, 'Wedding'), (1, 2, 8, 2, 1, 'Trip')");
                 db.Exec("INSERT INTO MarketingLines (iItemId, iLineId, iHeaderLineId, iStatus, iNextStatus, dtStatus) VALUES (1, 1, 1, 255, 3, '2026-03-10'), (1, 2, 2, 1, 0, '2026-03-10')");
                 Assert.Equal(2, Lines(Report(db, "LMS")));
-                string sCampaign = Event(db, "btMoreMarketingMgr", "x;x;7;2026-03-01;2026-03-31");
+                string sCampaign = Event(db, "btMoreMarketingMgr", "x;1;255;7;2026-03-01;2026-03-31");
                 Assert.Equal(1, Lines(sCampaign));
                 Assert.Contains("Wedding", sCampaign);
                 // the inquiries closed in the period, by their reason

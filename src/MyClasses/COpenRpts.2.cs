@@ -93,11 +93,11 @@ namespace MidaLia.MyClasses
                     "AND I.iInvoiceInternalKey = T.iInvoiceInternalKey WHERE T.iItemId = " + sItemId + " AND isnull(T.sDetails, '') <> ''" + Period("I.dtDate", dtStart, dtEnd) + " ORDER BY I.dtDate");
             case "LMS":
             case "RptMarketingLines":
-                // the inquiries' updates of the period (of the campaign and channel of sOpenArgs)
+                // the inquiries' updates of the period (the marketing reports' drill-down: of the status and advertiser of sOpenArgs)
                 return xmlTable(_mdb, sTitle, "SELECT L.dtStatus, H.iLineId, isnull(C.sFullName, '') AS sClientName, H.sDesc, L.iStatus, L.iNextStatus, L.dtNextStatus, L.sSummary FROM MarketingLines L " +
                     "INNER JOIN MarketingHeader H ON H.iItemId = L.iItemId AND H.iLineId = L.iHeaderLineId LEFT JOIN Clients C ON C.iClientId = H.iClientId WHERE L.iItemId = " + sItemId +
-                    " AND isnull(H.bDeleted, 0) = 0" + (Arg(sOpenArgs, 0) > 0 ? " AND H.iAdvertiserId = " + Arg(sOpenArgs, 0).ToString() : "") +
-                    (Arg(sOpenArgs, 1) > 0 ? " AND H.iContactId = " + Arg(sOpenArgs, 1).ToString() : "") + Period("L.dtStatus", dtStart, dtEnd) + " ORDER BY L.dtStatus");
+                    " AND isnull(H.bDeleted, 0) = 0" + (Arg(sOpenArgs, 0) > 0 ? " AND H.iMarketingStatus = " + Arg(sOpenArgs, 0).ToString() : "") +
+                    (Arg(sOpenArgs, 1) > 0 ? " AND H.iAdvertiserId = " + Arg(sOpenArgs, 1).ToString() : "") + Period("L.dtStatus", dtStart, dtEnd) + " ORDER BY L.dtStatus");
             case "MonthStatistics":
                 // the orders, nights and room income of each month of the period
                 return xmlTable(_mdb, sTitle, "SELECT dateadd(m, datediff(m, '2000-01-01', R.dtStart), '2000-01-01') AS dtMonth, count(DISTINCT R.iOrderId) AS iOrders, " +
