@@ -11,7 +11,7 @@ namespace EZInvoice
 {
     /// <summary>
     /// The screen of the invoice books: the invoices issued (the invoices' report, EZResMgr.CData.dsInvoiceRpt) of the last month, or those
-    /// found by their number, their client's name or their date; the chosen one's lines and payments below.
+    /// found by their number, their client's name or their date; the chosen one's lines and payments below, and the actions on it (Act).
     /// </summary>
     public class frmInvoiceBooks : Form
     {
@@ -28,7 +28,7 @@ namespace EZInvoice
             _Token = a_Token;
             _mdb = a_mdb;
             Text = _Token.Dictionary.Translate("InvoiceBooks");
-            ClientSize = new Size(640, 480);
+            ClientSize = new Size(640, 545);
             txtFind.Name = "txtFind";
             txtFind.SetBounds(5, 5, 300, 24);
             btFind.Name = "btFind";
@@ -51,6 +51,21 @@ namespace EZInvoice
             gvTenders.Name = "gvTenders";
             gvInvoices.SelectionChanged += delegate { FillDetails(); };
             Controls.AddRange(new Control[] { txtFind, btFind, gvInvoices, gvLines, gvTenders });
+            // the actions on the chosen invoice (the button's name, the name raised, its caption)
+            string[,] asActions = { { "btPrint", "btPrintInvoice", "Print" }, { "btPosPrint", "btPrintInvoice", "Slip" }, { "btPrintAll", "btPrintInvoice_All", "Print all" },
+                { "btCredit", "MakeCreditInvoice", "Credit Invoice" }, { "btByServiceInvoice", "MakeInvoiceByServiceInvoice", "Invoice" }, { "btCancelServiceInvoice", "CancelServiceInvoice", "Cancel" },
+                { "btOrderInvoices", "btInvoices_ByOrder", "Order's invoices" }, { "btOrderPayments", "btOrderInvoices", "Payments" }, { "btClientInvoices", "btClientInvoices", "Client's invoices" },
+                { "btSend", "SendInvoice_DigitalSignature", "Send" }, { "btDelJoin", "btDelJoin", "Cancel join" } };
+            for (int i = 0; i < asActions.GetLength(0); i++)
+            {
+                Button bt = new Button();
+                string sName = asActions[i, 0], sDesc = asActions[i, 1];
+                bt.Name = sName;
+                bt.Text = _mdb.Translate(asActions[i, 2], _Token.eLang);
+                bt.SetBounds(5 + (i % 6) * 105, iTop + (i / 6) * 31, 100, 28);
+                bt.Click += delegate { Act(sDesc, sName == "btPosPrint"); };
+                Controls.Add(bt);
+            }
             Fill(DateTime.Today.AddMonths(-1), DateTime.Today, 0, "");
         }
 
@@ -81,6 +96,36 @@ namespace EZInvoice
             {
                 CLogger.LogErr("frmInvoiceBooks.Fill", ex);
             }
+        }
+
+        /// <summary>Raises sDesc (Form1Ext) on the chosen invoice: with its property and key (bPosPrint: on the slip printer), its order, its client, or the keys of all shown.</summary>
+        public void Act(string sDesc, bool bPosPrint)
+        {
+            DataGridViewRow row = gvInvoices.CurrentRow;
+            if (row == null)
+                return;
+            string sItemId = row.Cells["iItemId"].Value.ToString(), sKey = sItemId + ";" + row.Cells["iInvoiceInternalKey"].Value;
+            string sResItemId = row.Cells["iResItemId"].Value.ToString(), sOrderId = row.Cells["iOrderId"].Value.ToString(), sClientId = row.Cells["iClientId"].Value.ToString();
+            string sParam = sKey + (bPosPrint ? ";POSPRINT" : "");
+            if (sDesc == "btPrintInvoice_All")
+            {
+                string sItemIds = "", sKeys = "";
+                foreach (DataGridViewRow r in gvInvoices.Rows)
+                {
+                    sItemIds += (sItemIds.Length > 0 ? "~" : "") + r.Cells["iItemId"].Value;
+                    sKeys += (sKeys.Length > 0 ? "~" : "") + r.Cells["iInvoiceInternalKey"].Value;
+                }
+                sParam = sItemIds + ";" + sKeys;
+            }
+            else if (sDesc == "btInvoices_ByOrder")
+                sParam = "0;" + sResItemId + ";" + sOrderId;
+            else if (sDesc == "btOrderInvoices")
+                sParam = sResItemId + ";" + sOrderId;
+            else if (sDesc == "btClientInvoices")
+                sParam = sItemId + ";" + sClientId;
+            else if (sDesc == "SendInvoice_DigitalSignature")
+                sParam = sKey + ";" + _mdb.ExecuteScaler("SELECT sEmailAdd FROM Clients WHERE iClientId = " + (sClientId.Length > 0 ? sClientId : "0")) + ";";
+            _Token.GeneralEvent.RaiseEvent(sDesc, sParam);
         }
 
         private void FillDetails()

@@ -89,6 +89,8 @@ namespace EZResMgr
             BCMyPosPrinter oPrinter = _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY
                 ? (BCMyPosPrinter)new CMyPosPrinter(eAlign)
                 : new CEPosPrinter(eAlign, _Token.PrintSettings.iCharsPerLine, bNoPrint);
+            if ((_Token.PrintSettings.sPosPrinterName ?? "").ToLower() == "demo" && _Token.PrintSettings.ePosPrinter != ePosPrinter_t._e_EPSON_ONLY)
+                oPrinter = new CMyPosPrinterSimulator(eAlign, _Token, _mdb);   // the demo printer, as CProcs takes it
             try
             {
                 int iCharsPerLine = _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY ? _Token.PrintSettings.iCharSet_OposOnly : _Token.PrintSettings.iPageWidth_EposOnly;

@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using EZCommon;
 using EZInvoice;
@@ -140,6 +142,100 @@ namespace MidaLia.Tests
                 });
                 Assert.Equal(255, db.mdb.ExecuteIntScalar("SELECT iMarketingStatus FROM MarketingHeader WHERE iLineId = 1"));
                 Assert.Equal(2, db.Count("MarketingLines"));
+            }
+        }
+
+        /// <summary>The invoice of order iOrderId (a night in room 101 at cPrice), issued at check-out.</summary>
+        private static void Issue(CTestDb db, int iOrderId, decimal cPrice)
+        {
+            db.Token.iInvoiceItemId = 1;
+            Booking(db, iOrderId, 101, -2, -1, cPrice);
+            using (frmInvoice frm = new frmInvoice(false, db.Token, db.mdb, 1, iOrderId, EZResMgr.eAttribution_t.Corporate))
+            {
+                frm.Show();
+                Ctl<Button>(frm, "btSave").PerformClick();
+            }
+        }
+
+        /// <summary>Saves the invoice screen that fnOpen opened (Show), as a user would.</summary>
+        private static void SaveShown(Action fnOpen)
+        {
+            fnOpen();
+            frmInvoice frm = Application.OpenForms.OfType<frmInvoice>().Single();
+            Ctl<Button>(frm, "btSave").PerformClick();
+            Assert.Equal(DialogResult.OK, frm.DialogResult);
+        }
+
+        /// <summary>The invoice books from the main window, with the bus joined to Form1Ext as Form1_Load joins them.</summary>
+        private static void OpenBooks(Form1 frmMain, CSettings s)
+        {
+            s.Token.GeneralEvent.GeneralEvent_Event += (sDesc, sParam) => Form1Ext.GeneralEvent_Event(frmMain, s, s.Token, s.mdb, sDesc, sParam);
+            frmMain.bt_Click("frmInvoices");
+        }
+
+        [Fact]
+        public void InvoiceBooks_PrintTheChosenInvoiceOnTheSlipPrinter()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Issue(db, 7, 450);
+                db.mdb.SetParam("bPosPrinter", true.ToString());
+                db.mdb.SetParam("sPosPrinter", "demo");
+                db.Token.PrintSettings = new CPrintSettings();
+                db.Token.PrintSettings.Init(db.mdb);
+                BoardScreensTests.OnMainWindow<frmInvoiceBooks>(db, "frmInvoices", OpenBooks, frm => frm.Act("btPrintInvoice", true));
+                string sSlip = File.ReadAllText(Path.Combine(db.sDataDir, "PosPrinter.txt"));
+                Assert.Contains("8001", sSlip);
+                Assert.Contains("Room 101 1 450.00", sSlip);
+            }
+        }
+
+        [Fact]
+        public void InvoiceBooks_CreditTheChosenInvoice_AndRefuseCancellingAJoinToALimitedUser()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Issue(db, 7, 450);
+                string sMsg = null;
+                BoardScreensTests.OnMainWindow<frmInvoiceBooks>(db, "frmInvoices", OpenBooks, frm =>
+                {
+                    SaveShown(() => frm.Act("MakeCreditInvoice", false));
+                    db.Token.eUserPermission = eUserPermission_t.eHeadReceptionLimited;
+                    WhenShown<Form>(frmMsg => { sMsg = frmMsg.Controls[0].Text; Ctl<Button>(frmMsg, "bt1").PerformClick(); }, "frmMsg");
+                    frm.Act("btDelJoin", false);
+                });
+                DataRow drCredit = One(db.mdb.ds("SELECT * FROM InvoiceHeader WHERE iInvoiceType = 3").Tables[0]);
+                Assert.Equal(6001, drCredit["iInvoiceId"]);
+                Assert.Equal(-450m, EZMisc.CMisc.ToDecimal(drCredit["cTotal"]));
+                Assert.Equal(-450m, EZMisc.CMisc.ToDecimal(db.mdb.ExecuteScaler("SELECT cPrice FROM InvoiceLines WHERE iInvoiceInternalKey = " + drCredit["iInvoiceInternalKey"])));
+                Assert.Equal(1, db.mdb.ExecuteIntScalar("SELECT iBaseInvInternalKey FROM InvoiceJoin WHERE iLineStatus = 1 AND iInvInternalKey = " + drCredit["iInvoiceInternalKey"]));
+                Assert.Equal("False", db.mdb.ExecuteScaler("SELECT bPaid FROM Orders WHERE iOrderId = 7"));
+                string sSQL = db.mdb.SQLQuery("OpenFrmt").Replace("@iInvoiceItemId", "1").Replace("@iHPIndex", "0").Replace("@dtStart", Day(0)).Replace("@dtEnd", Day(1));
+                Assert.Equal(2, db.mdb.ds(sSQL.Split('~')[0]).Tables[0].Rows.Count);
+                Assert.Equal("Access denied", sMsg);
+            }
+        }
+
+        [Fact]
+        public void InvoiceScreen_ItsOtherModes_InvoiceCoupons_AnOwnersMonth_AnAgentsOrder_AndAServiceInvoice()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Issue(db, 7, 450);
+                db.Token.iLicenseType = (int)eLicenseType_t.eLicenseInvoice;
+                db.Exec("UPDATE InvoiceHeader SET iInvoiceType = 5");
+                db.Exec("INSERT INTO CouponLines (iItemId, sCouponNo, cValue) VALUES (1, 'C-17', 100)");
+                WhenShown<frmInvoice>(frm => Ctl<Button>(frm, "btSave").PerformClick());
+                Raise(db, "btCoupons_CreateInvoice", "1^1;2");
+                SaveShown(() => Raise(db, "btMonthlyPropertyOwner_CreateInvoice", "1^7^1^300^May~1^8^2^200^Cleaning;5"));
+                Booking(db, 9, 102, -3, -1, 800);
+                db.Exec("INSERT INTO Agents (iItemId, iAgentId, iClientId) VALUES (1, 4, 6)");
+                db.Exec("UPDATE Orders SET iAgentId = 4 WHERE iOrderId = 9");
+                SaveShown(() => Raise(db, "btCheckOut_Agent", "1;9"));
+                SaveShown(() => Raise(db, "MakeInvoiceByServiceInvoice", "1;1"));
+                Assert.Equal(new[] { "2 100", "5 500", "6 800", "1 450" }, db.mdb.ds("SELECT iClientId, cTotal FROM InvoiceHeader WHERE iInvoiceType = 0 ORDER BY iInvoiceInternalKey").Tables[0]
+                    .Rows.Cast<DataRow>().Select(dr => dr["iClientId"] + " " + EZMisc.CMisc.ToDecimal(dr["cTotal"]).ToString("0")).ToArray());
+                Assert.Equal("Coupon C-17", db.mdb.ExecuteScaler("SELECT sDesc FROM InvoiceLines WHERE iInvoiceInternalKey = 2"));
             }
         }
 #endif
