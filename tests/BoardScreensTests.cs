@@ -19,7 +19,7 @@ namespace MidaLia.Tests
 
         /// <summary>Form1 behind the licence check (kept till next year) on the test's database; fnOpen opens a screen from it as the program
         /// does, fnTest is run on the screen named sName that Form1 then finds open. Both are disposed after.</summary>
-        private static void OnMainWindow<T>(CTestDb db, string sName, Action<Form1, CSettings> fnOpen, Action<T> fnTest) where T : Form
+        internal static void OnMainWindow<T>(CTestDb db, string sName, Action<Form1, CSettings> fnOpen, Action<T> fnTest) where T : Form
         {
             CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
             oSettings.dtLicense = DateTime.Today.AddYears(1);
