@@ -232,10 +232,11 @@ namespace EZdb
         }
         #endregion
 
-        /// <summary>Message number iMsgId in that language (Msgs); "Msg iMsgId" where the table lacks it.</summary>
+        /// <summary>Message number iMsgId in that language (Msgs), else in English; "Msg iMsgId" where the table lacks it.</summary>
         public string Msg(int iMsgId, eLang_t eLang)
         {
             return ExecuteScaler("SELECT sMsg FROM Msgs WHERE iMsgId = " + iMsgId.ToString() + " AND iLang = " + ((int)eLang).ToString())
+                ?? ExecuteScaler("SELECT sMsg FROM Msgs WHERE iMsgId = " + iMsgId.ToString() + " AND iLang = " + ((int)eLang_t.English).ToString())
                 ?? "Msg " + iMsgId.ToString();
         }
 

@@ -9,6 +9,7 @@ namespace MidaLia
         public bool AddCol(string sVer, Form1 Frm)
         {
             bool bRetVal = FillUpSomeData(sVer, Frm);
+            Frm.DisplaySimpleProgressMsg("", false);
             if (!bRetVal)
                 EZMisc.CLogger.LogErr("CMaintenance.AddCol " + sVer + ": FillUpSomeData failed");
             return bRetVal;
