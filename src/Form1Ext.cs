@@ -736,8 +736,8 @@ namespace MidaLia
                             }
                             frmRptZ.XmlRptFactory = rep_RptZ;
                             frmRptZ.eType = eSimpleHtml_t.eSimpleHtml_Print;
-                            frmRptZ.LoadHtml(0, 0, _mdb);
                             frmRptZ.sXML = sXmlRpt_RptZ;
+                            frmRptZ.LoadHtml(0, 0, _mdb);
                             frmRptZ.bIsNotDialog = true;
                             frmRptZ.Show();
 
