@@ -80,7 +80,7 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void CashRegisterSheets_TheZReportsTendersAndTotal_TheCashCount_AndAnExtrasSlip()
+        public void CashRegisterSheets_TheZReportsTendersAndTotal_TheCashCount_AnExtrasSlip_AndACardSlip()
         {
             using (CTestDb db = Hotel())
             {
@@ -110,6 +110,9 @@ namespace MidaLia.Tests
                 string sBon = Html(db, "PrintBon", "1;1;40;0");
                 Assert.Contains("<td>sDesc</td><td>Massage</td>", sBon);
                 Assert.Contains("<td>sRemark</td><td>at noon</td>", sBon);
+                string sSlip = Html(db, "CCSlipDefaultPrint", "x;<root><Slip><sBussinessName>Hotel Dan Ltd</sBussinessName><sCCNumber>****4580</sCCNumber><cAmount>1200</cAmount></Slip></root>");
+                Assert.Contains("<td>sCCNumber</td><td>****4580</td>", sSlip);
+                Assert.Contains("<td>cAmount</td><td>1,200.00</td>", sSlip);
                 NoSheetMissing(iErrLog);
             }
         }
@@ -137,6 +140,27 @@ namespace MidaLia.Tests
                 Assert.Contains("Spa voucher C-17", sCoupon);
                 Assert.Contains("<td>Massage</td><td>2</td>", sCoupon);
                 Assert.Contains("Dana Levi", sCoupon);
+                NoSheetMissing(iErrLog);
+            }
+        }
+
+        [Fact]
+        public void ReservationSheets_TheRegistrationCard_TheLinesHistory_AndTheOrdersOfAStatus()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iErrLog = ErrLogLength();
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName, sTel1) VALUES (1, 1, 'Dana Levi', '050-1234567')");
+                int iLineId = Booking(db, 7, 101, 0, 2, 450);
+                db.Exec("UPDATE Reservations SET iStatus = 1");
+                db.Exec("INSERT INTO ResLinesHistory (iItemId, iLineId, dtUpdate) VALUES (1, " + iLineId + ", '" + Day(-1) + "')");
+                db.Token.iLicenseType = (int)eLicenseType_t.eLicenseInvoice;
+
+                string sCard = Html(db, "GuestRegCard", "1;7;0;" + iLineId);
+                Assert.Contains("<td>sFullName</td><td>Dana Levi</td>", sCard);
+                Assert.Contains("<td>iRoomId</td><td>101</td>", sCard);
+                Assert.Contains("<td>7</td><td>1</td><td>10</td><td>101</td>", Html(db, "btShowResHistory", "1;7;0;1"));
+                Assert.Contains("<td>7</td><td>0</td><td>1</td><td>1</td><td>Dana Levi</td>", Html(db, "btMoreOrdersMarketingMgr", "x;1;90;" + Day(-1) + ";" + Day(3)));
                 NoSheetMissing(iErrLog);
             }
         }
