@@ -7,7 +7,10 @@ using EZMisc;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>Today's arrivals and departures: the reservation lines that start or end today, with their clients.</summary>
+    /// <summary>
+    /// Today's arrivals and departures: the reservation lines that start or end today, with their clients; the labels of the day's
+    /// arrivals are printed from btCheckInLabels.
+    /// </summary>
     public class CheckInOutBoard : Form
     {
         private CInfoToken _Token;
@@ -21,7 +24,7 @@ namespace EZResMgr.Forms
             _mdb = a_mdb;
             Name = "CheckInOutBoard";
             Text = _Token.Dictionary.Translate("CheckInOutBoard");
-            ClientSize = new Size(600, 400);
+            ClientSize = new Size(600, 433);
             gvCheckIn.Name = "gvCheckIn";
             gvCheckOut.Name = "gvCheckOut";
             foreach (DataGridView gv in new DataGridView[] { gvCheckIn, gvCheckOut })
@@ -31,7 +34,12 @@ namespace EZResMgr.Forms
             }
             gvCheckIn.SetBounds(5, 5, 590, 190);
             gvCheckOut.SetBounds(5, 205, 590, 190);
-            Controls.AddRange(new Control[] { gvCheckIn, gvCheckOut });
+            Button btCheckInLabels = new Button();
+            btCheckInLabels.Name = "btCheckInLabels";
+            btCheckInLabels.Text = _Token.Dictionary.Translate("CheckInLabes");
+            btCheckInLabels.SetBounds(5, 400, 120, 28);
+            btCheckInLabels.Click += delegate { _Token.GeneralEvent.RaiseEvent("btCheckInLabels", _Token.iItemId + ";0;" + EZCommon.dt.Now().ToString("yyyy-MM-dd")); };
+            Controls.AddRange(new Control[] { gvCheckIn, gvCheckOut, btCheckInLabels });
         }
 
         protected override void OnLoad(EventArgs e)

@@ -1,0 +1,139 @@
+#if MAINWINDOW
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using EZCommon;
+using EZMiscForms.Forms;
+using EZResMgr.Forms;
+using Xunit;
+using static MidaLia.Tests.ReservationTests;
+
+namespace MidaLia.Tests
+{
+    /// <summary>
+    /// The names that Form1Ext handles (issue 22), raised from the screens where a user does what they name, with the main window
+    /// behind the licence check listening on the program's bus.
+    /// </summary>
+    public class EventsTests
+    {
+        /// <summary>Form1 behind the licence check (kept till next year) on the test's database, listening on the program's bus as its Load
+        /// does, opening the screen sName as fnOpen does.</summary>
+        private static void OnScreen(CTestDb db, string sName, Action<Form1> fnOpen, Action<Form> fnUser)
+        {
+            CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
+            oSettings.dtLicense = DateTime.Today.AddYears(1);
+            using (Form1 frmMain = new Form1(oSettings, new frmPre(oSettings)))
+            {
+                CGeneralEvent.GeneralEvent_Delegate fnListen = (sDesc, sParam) => Form1Ext.GeneralEvent_Event(frmMain, oSettings, db.Token, db.mdb, sDesc, sParam);
+                db.Token.GeneralEvent.GeneralEvent_Event += fnListen;
+                fnOpen(frmMain);
+                using (Form frm = frmMain.IsFormOpen(sName))
+                    fnUser(frm);
+                db.Token.GeneralEvent.GeneralEvent_Event -= fnListen;
+            }
+        }
+
+        /// <summary>The text of the next message box, once taken.</summary>
+        private static Func<string> NextMsg()
+        {
+            string sMsg = null;
+            WhenShown<Form>(frm => { sMsg = frm.Controls.OfType<Label>().First().Text; Ctl<Button>(frm, "bt1").PerformClick(); }, "frmMsg");
+            return () => sMsg;
+        }
+
+        /// <summary>The row iRow of the grid sGrid is made current (the screen's buttons act on it; a screen not shown takes no click).</summary>
+        private static void Select(Form frm, string sGrid, int iRow)
+        {
+            DataGridView gv = Ctl<DataGridView>(frm, sGrid);
+            gv.CurrentCell = gv.Rows[iRow].Cells[1];
+        }
+
+        private static string Status(CTestDb db, int iOrderId)
+        {
+            return db.mdb.ExecuteScaler("SELECT iStatus FROM Orders WHERE iOrderId = " + iOrderId) + ";" +
+                db.mdb.ExecuteScaler("SELECT iStatus || ';' || isnull(iRoomStatus, 0) FROM Reservations WHERE iOrderId = " + iOrderId);
+        }
+
+        [Fact]
+        public void Reservation_CheckedInFromTheReception_OnceOnly_CancelledAndRevivedFromTheList()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                Booking(db, 7, 101, 0, 1, 450);
+                db.Exec("UPDATE Orders SET iStatus = 1");
+                OnScreen(db, "Reception", frmMain => frmMain.bt_Click("Reception"), frm =>
+                {
+                    WhenShown<EZResMgr.frmEdtClient>(frmClient =>
+                    {
+                        frmClient.DialogResult = DialogResult.Cancel;
+                        WhenShown<EZResMgr.frmOrder>(frmOrder => ((Button)frmOrder.AcceptButton).PerformClick());
+                    });
+                    Select(frm, "gvCheckIn", 0);
+                    ((Reception)frm).CheckIn();
+                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
+
+                    Func<string> fnMsg = NextMsg();
+                    Select(frm, "gvCheckIn", 0);
+                    ((Reception)frm).CheckIn();
+                    Assert.Equal("Already checked in", fnMsg());
+                });
+                OnScreen(db, "frmReservations", frmMain => frmMain.bt_Click("frmReservations"), frm =>
+                {
+                    // a user who may not cancel is refused
+                    Func<string> fnMsg = NextMsg();
+                    Select(frm, "gvReservations", 0);
+                    ((frmReservations)frm).OpenOrder("btCancelReservation");
+                    Assert.Equal("Access denied", fnMsg());
+                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
+
+                    db.Token.eUserPermission = eUserPermission_t.Manager;
+                    WhenShown<Remark>(frmRemark => Ctl<Button>(frmRemark, "btOK").PerformClick());
+                    ((frmReservations)frm).OpenOrder("btCancelReservation");
+                    Assert.Equal("0;0;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
+
+                    Ctl<CheckBox>(frm, "chkCancelled").Checked = true;
+                    WhenShown<Form>(frmMsg => Ctl<Button>(frmMsg, "bt1").PerformClick(), "frmMsg");
+                    Select(frm, "gvReservations", 0);
+                    ((frmReservations)frm).OpenOrder("btRevivedReservation");
+                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
+                });
+            }
+        }
+
+        [Fact]
+        public void CashRegister_TakesAPaidOut_RefusesAZReportWithNoSales_AndClosesItsSalesWithOne()
+        {
+            using (CTestDb db = Hotel())
+            {
+                CashRegisterTests.UseDemoPosPrinter(db);
+                db.Token.eLang = eLang_t.English;
+                db.Token.iInvoiceItemId = 1;
+                db.mdb.SetParam("iCashRegistrNo", "2");
+                db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
+                db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel Dan Ltd");
+                db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
+                OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
+                {
+                    Func<string> fnMsg = NextMsg();
+                    Ctl<Button>(frm, "btRptZ").PerformClick();
+                    Assert.Equal("No sales since the last Z report", fnMsg());
+
+                    WhenShown<DlgCalculator>(frmCalc => { Ctl<NumericUpDown>(frmCalc, "numValue").Value = 150; Ctl<Button>(frmCalc, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btPaidOut").PerformClick();
+                    Assert.Contains(CashRegisterTests.Printed(db), s => s.StartsWith("Cash ") && s.EndsWith(" " + 150m.ToString("N2")));
+
+                    db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iCashRegistrNo, bCashReg) VALUES (1, 5, 2, 1)");
+                    db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, cAmount, iTenderId, iCurrency) VALUES (1, 5, 350.5, 1, 1)");
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btRptZ").PerformClick();
+                });
+
+                Assert.Equal("2;3;1;5", string.Join(";", db.mdb.ds("SELECT iCashRegNo, iActionType, iInvoiceInternalKey_Start, iInvoiceInternalKey_End FROM CashRegHistory WHERE iActionType = 3")
+                    .Tables[0].Rows[0].ItemArray));
+                Assert.Contains(CashRegisterTests.Printed(db), s => s.EndsWith(" " + 350.5m.ToString("N2")));
+            }
+        }
+    }
+}
+#endif
