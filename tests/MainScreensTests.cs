@@ -95,6 +95,90 @@ namespace MidaLia.Tests
             }
         }
 
+        /// <summary>The report screens (frmSimpleHtml) that opened since: their HTML, and they are closed.</summary>
+        private static string[] Closed_Html()
+        {
+            EZResMgr.frmSimpleHtml[] afrm = Application.OpenForms.OfType<EZResMgr.frmSimpleHtml>().ToArray();
+            foreach (Form frm in afrm) frm.Close();
+            return afrm.Select(frm => frm.sHtml).ToArray();
+        }
+
+        [Fact]
+        public void ReservationsScreen_CancelsTheOrderOfALine_NotForAUserWhoMayNot_ShowsItAmongTheCancelled_RevivesIt_AndShowsItsFormWithWhatIsPaid()
+        {
+            using (CTestDb db = ReservationTests.Hotel())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                ReservationTests.Booking(db, 7, 101, 1, 3, 450);
+                db.Exec("UPDATE Orders SET bPaid = 1");
+                BoardScreensTests.OnMainWindow<frmReservations>(db, "frmReservations", (frmMain, s) => Open(frmMain, s, "frmReservations"), frm =>
+                {
+                    string sMsg = null;
+                    ReservationTests.WhenShown<Form>(frmMsg => { sMsg = frmMsg.Controls.OfType<Label>().Single().Text; ReservationTests.Ctl<Button>(frmMsg, "bt1").PerformClick(); }, "frmMsg");
+                    Select(frm, "gvReservations", 0);
+                    frm.OnOrder("btCancelReservation");
+                    Assert.Equal("Access denied", sMsg);
+                    Assert.Equal(1, db.mdb.iResStatus(1, 7, eOrderLineType_t.Res));
+
+                    db.Token.eUserPermission = eUserPermission_t.Clerk;
+                    ReservationTests.WhenShown<EZResMgr.Forms.Remark>(frmRemark => ReservationTests.Ctl<Button>(frmRemark, "btOK").PerformClick());
+                    Select(frm, "gvReservations", 0);
+                    frm.OnOrder("btCancelReservation");
+
+                    Assert.Equal(0, db.mdb.iResStatus(1, 7, eOrderLineType_t.Res));
+                    Assert.Equal(0, db.mdb.ExecuteIntScalar("SELECT count(*) FROM Reservations WHERE iOrderId = 7 AND iStatus = 1"));
+                    Assert.Contains("(cancelled)", Closed_Html().Single());
+                    Assert.Empty(Col(BoardScreensTests.Grid(frm, "gvReservations"), "iOrderId"));
+                    ReservationTests.Ctl<CheckBox>(frm, "chkCancelled").Checked = true;
+                    Assert.Equal(new[] { "7" }, Col(BoardScreensTests.Grid(frm, "gvReservations"), "iOrderId"));
+
+                    ReservationTests.AnswerFirst();
+                    Select(frm, "gvReservations", 0);
+                    frm.OnOrder("btRevivedReservation");
+
+                    Assert.Equal(1, db.mdb.iResStatus(1, 7, eOrderLineType_t.Res));
+                    Assert.Equal(1, db.mdb.ExecuteIntScalar("SELECT count(*) FROM Reservations WHERE iOrderId = 7 AND iStatus = 1"));
+                    Assert.Empty(Col(BoardScreensTests.Grid(frm, "gvReservations"), "iOrderId"));
+                    ReservationTests.Ctl<CheckBox>(frm, "chkCancelled").Checked = false;
+                    Select(frm, "gvReservations", 0);
+                    frm.OnOrder("btShowReservationForm_WithShowPaid");
+                    string sHtml = Closed_Html().Single();
+                    Assert.Contains("Dana Levi", sHtml);
+                    Assert.Matches(@"Paid</td>\s*<td>450", sHtml);
+                });
+            }
+        }
+
+        [Fact]
+        public void ReceptionScreen_ChecksTheSelectedLinesOfAnOrderOutTogether_AndPrintsTheArrivalsCards()
+        {
+            using (CTestDb db = ReservationTests.Hotel())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                int iLineId = ReservationTests.Booking(db, 7, 101, -2, -1, 450);
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iResLineId, iLineStatus, iSubItemId, iRoomId, dtStart, dtEnd, cPrice) VALUES (1, 7, 2, 1, 10, 102, '" + ReservationTests.Day(-2) + "', '" + ReservationTests.Day(-1) + "', 300)");
+                ReservationTests.Booking(db, 8, 201, 0, 1, 200);
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 2, 'Avi Cohen')");
+                db.Exec("UPDATE Orders SET iClientId = 2 WHERE iOrderId = 8");
+                db.Token.eUserPermission = eUserPermission_t.Clerk;
+                db.Token.iLicenseType = (int)eLicenseType_t.Bronze;
+                BoardScreensTests.OnMainWindow<Reception>(db, "Reception", (frmMain, s) => Open(frmMain, s, "Reception"), frm =>
+                {
+                    int[] aiLines = null;
+                    ReservationTests.WhenShown<EZInvoice.frmInvoice>(frmInv => { aiLines = frmInv.lstReservationLines.lst.ToArray(); frmInv.Close(); });
+                    Select(frm, "gvCheckOut", 0);
+                    ReservationTests.Ctl<DataGridView>(frm, "gvCheckOut").Rows[1].Selected = true;
+                    frm.CheckOut_MultiLine();
+                    Assert.Equal(new[] { iLineId, iLineId + 1 }, aiLines.OrderBy(i => i));
+
+                    string sHtml = null;
+                    ReservationTests.WhenShown<EZResMgr.frmSimpleHtml>(frmCard => { sHtml = frmCard.sHtml; frmCard.Close(); });
+                    frm.PrintAll_GuestRegCard();
+                    Assert.Contains("Avi Cohen", sHtml);
+                });
+            }
+        }
+
         [Fact]
         public void RestaurantScreen_ShowsTheTablesStatus_AndKeepsAChangedOne()
         {

@@ -9,7 +9,7 @@ namespace EZResMgr.Forms
 {
     /// <summary>
     /// Picks a locker of the property's ranges and what to do with it; OK gives Locker and Action
-    /// (0 card with a fee, 1 card with no locker, 2 activate the locker, 3 deactivate it).
+    /// (0 card with a fee, 1 card with no locker, 2 activate the locker, 3 deactivate it), and its slip is printed (the main window's PrintLocker: iItemId;Action;Locker).
     /// </summary>
     public class frmLockers : Form
     {
@@ -47,6 +47,7 @@ namespace EZResMgr.Forms
                     return;
                 Locker = cmbLocker.SelectedIndex < 0 ? 0 : (int)cmbLocker.SelectedItem;
                 Action = cmbAction.SelectedIndex;
+                _Token.GeneralEvent.RaiseEvent("PrintLocker", iItemId + ";" + Action + ";" + Locker);
                 DialogResult = DialogResult.OK;
             };
             Controls.AddRange(new Control[] { cmbLocker, cmbAction, btOK });

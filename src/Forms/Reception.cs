@@ -9,7 +9,9 @@ namespace MidaLia
     /// <summary>
     /// The reception screen of the main window (an MDI child): the daily report's lists of dtDate, its arrivals (ReservationList [2]),
     /// its departures (dsDailyRpt_CheckOutList) and the guests in house (CheckOutList [1]); the line selected is checked in or out
-    /// through the main window's own check-in and check-out (btCheckIn, btCheckOut). The main window refreshes its lists when it comes back to it.
+    /// through the main window's own check-in and check-out (btCheckIn, btCheckOut; the departure lines selected of one order: btCheckOut_MultiLine);
+    /// an arrival's card is coded (btKeyCoding), and the day's arrivals get their registration cards (btPrintAll_GuestRegCard) and labels (btCheckInLabels).
+    /// The main window refreshes its lists when it comes back to it.
     /// </summary>
     public class Reception : Form
     {
@@ -37,7 +39,8 @@ namespace MidaLia
             btCheckOut.Click += delegate { CheckOut(); };
             FlowLayoutPanel pnlTop = new FlowLayoutPanel();
             pnlTop.AutoSize = true;
-            pnlTop.Controls.AddRange(new Control[] { dtpDate, btCheckIn, btCheckOut });
+            pnlTop.Controls.AddRange(new Control[] { dtpDate, btCheckIn, NewButton("btKeyCoding", "KeyCoding", KeyCoding), NewButton("btPrintAll_GuestRegCard", "GuestRegCard", PrintAll_GuestRegCard),
+                NewButton("btCheckInLabels", "CheckInLabels", CheckInLabels), btCheckOut, NewButton("btCheckOut_MultiLine", "CheckOutLines", CheckOut_MultiLine) });
             TableLayoutPanel pnl = new TableLayoutPanel();
             pnl.Dock = DockStyle.Fill;
             pnl.Controls.Add(pnlTop);
@@ -98,6 +101,15 @@ namespace MidaLia
             }
         }
 
+        private Button NewButton(string sName, string sKey, Action fnClick)
+        {
+            Button bt = new Button();
+            bt.Name = sName;
+            bt.Text = _Settings.mdb.Translate(sKey, _Settings.Token.eLang);
+            bt.Click += delegate { fnClick(); };
+            return bt;
+        }
+
         private static DataRow drCurrent(DataGridView gv)
         {
             return gv.CurrentRow == null ? null : ((DataRowView)gv.CurrentRow.DataBoundItem).Row;
@@ -119,6 +131,49 @@ namespace MidaLia
             if (dr == null) return;
             _Settings.Token.GeneralEvent.RaiseEvent("btCheckOut", dr["iItemId"].ToString() + ";" + dr["iOrderId"].ToString() + ";" + ((int)eOrderLineType_t.eReservation).ToString() + ";" + dr["iReservationsLineId"].ToString() + ";0;0");
             RefreshLists();
+        }
+
+        /// <summary>The lines selected of the order of the departure (or guest in house) selected are checked out together by the main window
+        /// (btCheckOut_MultiLine: iItemId;iOrderId;iLineType;iReservationsLineId,iReservationsLineId...).</summary>
+        public void CheckOut_MultiLine()
+        {
+            DataRow dr = drCurrent(gvLeaving);
+            if (dr == null) return;
+            string sLines = "";
+            foreach (DataGridViewRow gvr in gvLeaving.SelectedRows)
+            {
+                DataRow drLine = ((DataRowView)gvr.DataBoundItem).Row;
+                if (drLine["iItemId"].Equals(dr["iItemId"]) && drLine["iOrderId"].Equals(dr["iOrderId"]))
+                    sLines += (sLines.Length > 0 ? "," : "") + drLine["iReservationsLineId"].ToString();
+            }
+            _Settings.Token.GeneralEvent.RaiseEvent("btCheckOut_MultiLine", dr["iItemId"].ToString() + ";" + dr["iOrderId"].ToString() + ";" + ((int)eOrderLineType_t.eReservation).ToString() + ";" + sLines);
+            RefreshLists();
+        }
+
+        /// <summary>The arrival selected gets its room's card coded (btKeyCoding: iItemId;iOrderId;iLineType;iResLineId;;iReservationsLineId).</summary>
+        public void KeyCoding()
+        {
+            DataRow dr = drCurrent(gvCheckIn);
+            if (dr == null) return;
+            _Settings.Token.GeneralEvent.RaiseEvent("btKeyCoding", dr["iItemId"].ToString() + ";" + dr["iOrderId"].ToString() + ";" + dr["iLineType"].ToString() + ";" + dr["iResLineId"].ToString() + ";;" + dr["iLineId"].ToString());
+        }
+
+        /// <summary>The registration cards of all the day's arrivals (btPrintAll_GuestRegCard: iItemId^iOrderId^iResLineId^iReservationsLineId, one a line, split by ~).</summary>
+        public void PrintAll_GuestRegCard()
+        {
+            string sLines = "";
+            foreach (DataGridViewRow gvr in gvCheckIn.Rows)
+            {
+                DataRow dr = ((DataRowView)gvr.DataBoundItem).Row;
+                sLines += (sLines.Length > 0 ? "~" : "") + dr["iItemId"].ToString() + "^" + dr["iOrderId"].ToString() + "^" + dr["iResLineId"].ToString() + "^" + dr["iLineId"].ToString();
+            }
+            if (sLines.Length > 0) _Settings.Token.GeneralEvent.RaiseEvent("btPrintAll_GuestRegCard", sLines);
+        }
+
+        /// <summary>The labels of the day's arrivals (btCheckInLabels: ;iMashov;dtDate).</summary>
+        public void CheckInLabels()
+        {
+            _Settings.Token.GeneralEvent.RaiseEvent("btCheckInLabels", "0;0;" + dtDate.ToString("yyyy-MM-dd"));
         }
     }
 }
