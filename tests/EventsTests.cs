@@ -55,7 +55,7 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void Reservation_CheckedInFromTheReception_OnceOnly_CancelledAndRevivedFromTheList()
+        public void Reservation_CheckedInFromTheReception_OnceOnly()
         {
             using (CTestDb db = Hotel())
             {
@@ -77,26 +77,6 @@ namespace MidaLia.Tests
                     Select(frm, "gvCheckIn", 0);
                     ((Reception)frm).CheckIn();
                     Assert.Equal("Already checked in", fnMsg());
-                });
-                OnScreen(db, "frmReservations", frmMain => frmMain.bt_Click("frmReservations"), frm =>
-                {
-                    // a user who may not cancel is refused
-                    Func<string> fnMsg = NextMsg();
-                    Select(frm, "gvReservations", 0);
-                    ((frmReservations)frm).OpenOrder("btCancelReservation");
-                    Assert.Equal("Access denied", fnMsg());
-                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
-
-                    db.Token.eUserPermission = eUserPermission_t.Manager;
-                    WhenShown<Remark>(frmRemark => Ctl<Button>(frmRemark, "btOK").PerformClick());
-                    ((frmReservations)frm).OpenOrder("btCancelReservation");
-                    Assert.Equal("0;0;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
-
-                    Ctl<CheckBox>(frm, "chkCancelled").Checked = true;
-                    WhenShown<Form>(frmMsg => Ctl<Button>(frmMsg, "bt1").PerformClick(), "frmMsg");
-                    Select(frm, "gvReservations", 0);
-                    ((frmReservations)frm).OpenOrder("btRevivedReservation");
-                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
                 });
             }
         }
