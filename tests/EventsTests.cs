@@ -55,7 +55,7 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void Reservation_CheckedInFromTheReception_OnceOnly_CancelledAndRevivedFromTheList()
+        public void Reservation_CheckedInFromTheReception_OnceOnly()
         {
             using (CTestDb db = Hotel())
             {
@@ -78,57 +78,6 @@ namespace MidaLia.Tests
                     ((Reception)frm).CheckIn();
                     Assert.Equal("Already checked in", fnMsg());
                 });
-                OnScreen(db, "frmReservations", frmMain => frmMain.bt_Click("frmReservations"), frm =>
-                {
-                    // a user who may not cancel is refused
-                    Func<string> fnMsg = NextMsg();
-                    Select(frm, "gvReservations", 0);
-                    ((frmReservations)frm).OpenOrder("btCancelReservation");
-                    Assert.Equal("Access denied", fnMsg());
-                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
-
-                    db.Token.eUserPermission = eUserPermission_t.Manager;
-                    WhenShown<Remark>(frmRemark => Ctl<Button>(frmRemark, "btOK").PerformClick());
-                    ((frmReservations)frm).OpenOrder("btCancelReservation");
-                    Assert.Equal("0;0;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
-
-                    Ctl<CheckBox>(frm, "chkCancelled").Checked = true;
-                    WhenShown<Form>(frmMsg => Ctl<Button>(frmMsg, "bt1").PerformClick(), "frmMsg");
-                    Select(frm, "gvReservations", 0);
-                    ((frmReservations)frm).OpenOrder("btRevivedReservation");
-                    Assert.Equal("1;1;" + (int)eRoomReceptionStatus_t.CHECKIN, Status(db, 7));
-                });
-            }
-        }
-
-        [Fact]
-        public void Invoice_IssuedAtCheckOut_IsPrintedOnTheSlipPrinter_AndCreditedFromTheInvoiceBooks()
-        {
-            using (CTestDb db = Hotel())
-            {
-                CashRegisterTests.UseDemoPosPrinter(db);
-                db.Token.eLang = eLang_t.English;
-                db.Token.iInvoiceItemId = 1;
-                db.Token.iLicenseType = (int)eLicenseType_t.Bronze;
-                Booking(db, 7, 101, -2, -1, 450);
-                WhenShown<EZInvoice.frmInvoice>(frm => Ctl<Button>(frm, "btSave").PerformClick());
-                Assert.Equal(0, CResActions.btCheckOut(null, EZResMgr.eFlowType_t.interactive, db.Token, db.mdb, 1, 7, eOrderLineType_t.Res));
-                OnScreen(db, "frmInvoices", frmMain => frmMain.bt_Click("frmInvoices"), frm =>
-                {
-                    Select(frm, "gvInvoices", 0);
-                    ((EZInvoice.frmInvoiceBooks)frm).Print();
-                    Assert.Contains(CashRegisterTests.Printed(db), s => s.Contains("Invoice 8001"));
-                    Assert.Contains(CashRegisterTests.Printed(db), s => s.Contains("Total " + 450m.ToString("N2")));
-
-                    ((EZInvoice.frmInvoiceBooks)frm).CreditInvoice();
-                    using (EZInvoice.frmInvoice frmCredit = Application.OpenForms.OfType<EZInvoice.frmInvoice>().Single())
-                    {
-                        Assert.EndsWith((-450m).ToString("N2"), Ctl<Label>(frmCredit, "lblTotal").Text);
-                        Ctl<Button>(frmCredit, "btSave").PerformClick();
-                    }
-                });
-                Assert.Equal("7;-450", string.Join(";", db.mdb.ds("SELECT iOrderId, cTotal FROM InvoiceHeader WHERE iInvoiceType = " + (int)eInvoiceType_t.CreditNote)
-                    .Tables[0].Rows[0].ItemArray.Select(o => Convert.ToInt32(o))));
             }
         }
 

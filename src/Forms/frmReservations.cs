@@ -8,8 +8,8 @@ namespace MidaLia
 {
     /// <summary>
     /// The reservations screen of the main window (an MDI child): the property's reservation lines that stay between two dates
-    /// (ReservationList [0]); opening one opens its order (the main window's btEdtReservation). The main window marks its activation as a false alarm.
-    /// The order of the line selected is cancelled (btCancelReservation) or, among the cancelled ones (chkCancelled), revived (btRevivedReservation).
+    /// (ReservationList [0]; the cancelled ones where chkCancelled is checked); opening one opens its order (the main window's btEdtReservation), and its order
+    /// is cancelled, revived or its reservation form shown (with what is paid) through the main window's own paths. The main window marks its activation as a false alarm.
     /// </summary>
     public class frmReservations : Form
     {
@@ -18,8 +18,6 @@ namespace MidaLia
         private DateTimePicker dtpEnd = new DateTimePicker();
         private DataGridView gvReservations = new DataGridView();
         private Button btOpen = new Button();
-        private Button btCancel = new Button();
-        private Button btRevive = new Button();
         private CheckBox chkCancelled = new CheckBox();
 
         public frmReservations(CSettings a_Settings)
@@ -33,15 +31,8 @@ namespace MidaLia
             btOpen.Name = "btOpen";
             btOpen.Text = _Settings.mdb.Translate("Open", _Settings.Token.eLang);
             btOpen.Click += delegate { OpenOrder(); };
-            btCancel.Name = "btCancel";
-            btCancel.Text = _Settings.mdb.Translate("Cancel", _Settings.Token.eLang);
-            btCancel.Click += delegate { OpenOrder("btCancelReservation"); RefreshDisplay(); };
-            btRevive.Name = "btRevive";
-            btRevive.Text = _Settings.mdb.Translate("Revive", _Settings.Token.eLang);
-            btRevive.Click += delegate { OpenOrder("btRevivedReservation"); RefreshDisplay(); };
             chkCancelled.Name = "chkCancelled";
             chkCancelled.Text = _Settings.mdb.Translate("Cancelled", _Settings.Token.eLang);
-            chkCancelled.CheckedChanged += delegate { RefreshDisplay(); };
             gvReservations.Name = "gvReservations";
             gvReservations.ReadOnly = true;
             gvReservations.AllowUserToAddRows = false;
@@ -51,12 +42,22 @@ namespace MidaLia
             FlowLayoutPanel pnlTop = new FlowLayoutPanel();
             pnlTop.Dock = DockStyle.Top;
             pnlTop.AutoSize = true;
-            pnlTop.Controls.AddRange(new Control[] { dtpStart, dtpEnd, btOpen, btCancel, chkCancelled, btRevive });
+            pnlTop.Controls.AddRange(new Control[] { dtpStart, dtpEnd, chkCancelled, btOpen });
+            string[,] asActions = { { "btCancelReservation", "Cancel" }, { "btRevivedReservation", "Revive" }, { "btShowReservationForm_WithShowPaid", "ReservationForm" } };
+            for (int i = 0; i < asActions.GetLength(0); i++)
+            {
+                Button bt = new Button();
+                bt.Name = asActions[i, 0];
+                bt.Text = _Settings.mdb.Translate(asActions[i, 1], _Settings.Token.eLang);
+                bt.Click += delegate { OnOrder(bt.Name); };
+                pnlTop.Controls.Add(bt);
+            }
             Controls.Add(gvReservations);
             Controls.Add(pnlTop);
             RefreshDisplay();
             dtpStart.ValueChanged += delegate { RefreshDisplay(); };
             dtpEnd.ValueChanged += delegate { RefreshDisplay(); };
+            chkCancelled.CheckedChanged += delegate { RefreshDisplay(); };
         }
 
         public bool bFalseAlarm;
@@ -71,7 +72,7 @@ namespace MidaLia
                 sQuery = sQuery.Replace("@iItemId", _Settings.Token.iItemId.ToString());
                 sQuery = sQuery.Replace("@dtStart", dtpStart.Value.ToString("yyyy-MM-dd"));
                 sQuery = sQuery.Replace("@dtEnd", dtpEnd.Value.ToString("yyyy-MM-dd"));
-                if (chkCancelled.Checked) sQuery = sQuery.Replace("R.iStatus = 1 AND O.iStatus = 1", "O.iStatus = 0");
+                sQuery = sQuery.Replace("@iStatus", chkCancelled.Checked ? "0" : "1");
                 gvReservations.DataSource = _Settings.mdb.ds(sQuery).Tables[0];
             }
             catch (Exception ex)
@@ -80,12 +81,19 @@ namespace MidaLia
             }
         }
 
-        /// <summary>The order of the line selected opens on the main window (btEdtReservation: iItemId;iOrderId;iLineType), or is cancelled or revived there (sDesc).</summary>
-        public void OpenOrder(string sDesc = "btEdtReservation")
+        /// <summary>The order of the line selected opens on the main window (btEdtReservation: iItemId;iOrderId;iLineType).</summary>
+        public void OpenOrder()
+        {
+            OnOrder("btEdtReservation");
+        }
+
+        /// <summary>The main window does sDesc (btEdtReservation, btCancelReservation, ...: iItemId;iOrderId;iLineType) to the order of the line selected; the lines are read again.</summary>
+        public void OnOrder(string sDesc)
         {
             if (gvReservations.CurrentRow == null) return;
             DataRow dr = ((DataRowView)gvReservations.CurrentRow.DataBoundItem).Row;
             _Settings.Token.GeneralEvent.RaiseEvent(sDesc, dr["iItemId"].ToString() + ";" + dr["iOrderId"].ToString() + ";" + dr["iLineType"].ToString());
+            RefreshDisplay();
         }
     }
 }
