@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using EZCommon;
 using EZMiscForms.Forms;
+using EZResMgr;
 using EZResMgr.Forms;
 using Xunit;
 using static MidaLia.Tests.ReservationTests;
@@ -17,7 +18,7 @@ namespace MidaLia.Tests
     public class EventsTests
     {
         /// <summary>Form1 behind the licence check (kept till next year) on the test's database, listening on the program's bus as its Load
-        /// does, opening the screen sName as fnOpen does.</summary>
+        /// does, opening the screen sName (null: the report screen) as fnOpen does.</summary>
         private static void OnScreen(CTestDb db, string sName, Action<Form1> fnOpen, Action<Form> fnUser)
         {
             CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
@@ -27,7 +28,7 @@ namespace MidaLia.Tests
                 CGeneralEvent.GeneralEvent_Delegate fnListen = (sDesc, sParam) => Form1Ext.GeneralEvent_Event(frmMain, oSettings, db.Token, db.mdb, sDesc, sParam);
                 db.Token.GeneralEvent.GeneralEvent_Event += fnListen;
                 fnOpen(frmMain);
-                using (Form frm = frmMain.IsFormOpen(sName))
+                using (Form frm = sName == null ? Application.OpenForms.OfType<frmSimpleHtml>().Last() : frmMain.IsFormOpen(sName))
                     fnUser(frm);
                 db.Token.GeneralEvent.GeneralEvent_Event -= fnListen;
             }
@@ -77,6 +78,29 @@ namespace MidaLia.Tests
                     Select(frm, "gvCheckIn", 0);
                     ((Reception)frm).CheckIn();
                     Assert.Equal("Already checked in", fnMsg());
+                });
+            }
+        }
+
+        [Fact]
+        public void ServicesReport_ItsMoreOnAnExtra_OpensThatExtrasOrders()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                OpenRptsTests.Orders(db);
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, iDeptId, iSubDeptId, cPrice) VALUES (1, 30, 'Wine', 4, 41, 80), (1, 31, 'Cake', 4, 42, 20)");
+                db.Exec("INSERT INTO Adds (iItemId, iOrderId, iReservationLineId, iExtraId, iQty, cPrice, iLineStatus) VALUES (1, 1, 1, 30, 2, 80, 1), (1, 2, 2, 31, 1, 20, 1)");
+                DateTime D = new DateTime(2026, 3, 10);
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "RptServices", D, D), frm =>
+                {
+                    Assert.Contains("window.external.RaiseEvent('btMoreRptServices', ';30;0;2026-03-10;2026-03-10')", ((frmSimpleHtml)frm).sHtml);
+                    ((frmSimpleHtml)frm).RaiseEvent("btMoreRptServices", ";30;0;2026-03-10;2026-03-10");
+                    using (frmSimpleHtml frmOrders = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                    {
+                        Assert.NotSame(frm, frmOrders);
+                        Assert.Contains("<td>Wine</td>", frmOrders.sHtml);
+                        Assert.DoesNotContain("Cake", frmOrders.sHtml);
+                    }
                 });
             }
         }

@@ -53,7 +53,7 @@ namespace MidaLia.Tests
 
         /// <summary>Dana's order 1 (room 101, 2 nights from D at 500, a cancelled extra and a paid invoice of 200) and Avi's order 2
         /// (room 102, a night from D at 300), and Eli's cancelled order 3.</summary>
-        private static void Orders(CTestDb db)
+        internal static void Orders(CTestDb db)
         {
             Station(db);
             db.Exec("INSERT INTO Items (iItemId, iParentItemId, sName) VALUES (1, 1, 'Hotel')");

@@ -59,7 +59,9 @@ namespace MidaLia.MyClasses
                 return CLocalMdb.xmlRptExtraOrders(_Token, _mdb, (short)Arg(sOpenArgs, 0), false, _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd);
             case "RptServices":
             case "DailyServices":
-                return xmlTable(sTitle, CLocalMdb.dsRptServices(_Token, _mdb, false, _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd)) ?? "";
+                // with its period, that each extra's "more" hands on (btMoreRptServices)
+                return (xmlTable(sTitle, CLocalMdb.dsRptServices(_Token, _mdb, false, _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd)) ?? "")
+                    .Replace("<sRptName>", "<dtStart>" + dtStart.ToString("yyyy-MM-dd") + "</dtStart><dtEnd>" + dtEnd.ToString("yyyy-MM-dd") + "</dtEnd><sRptName>");
             case "RoomingList":
                 return CLocalMdb.xmlRptRoomingList(_Token, _mdb, false, Arg(sOpenArgs, 0) > 0 ? (short)Arg(sOpenArgs, 0) : _Token.iItemId, a_sRpt, sTitle, dtStart, dtEnd.AddDays(1));
             case "RptResSummary":
