@@ -1,6 +1,24 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- The orders report (COpenForms FindReservation, ResHistory: CMdb.xmlOrdersRpt; Form1Ext btMoreOrdersMarketingMgr: CXmlRpt_RptOrders;
-     btCouponDuplicates): a row an order (NewDataSet/Table), as the plain table shows it -->
+     btCouponDuplicates): a row an order (NewDataSet/Table), as the plain table shows it, with its summary (btRptResSummary: ;client;order)
+     and its rooming list (RptRoomingList: item;order;line type) -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
-  <xsl:import href="Table.xsl"/>
+  <xsl:output method="html" encoding="utf-8"/>
+  <xsl:template match="/*">
+    <html>
+      <body dir="rtl">
+        <h2><xsl:value-of select="sRptName"/></h2>
+        <table border="1" cellspacing="0">
+          <tr><xsl:for-each select="Table[1]/*"><th><xsl:value-of select="name()"/></th></xsl:for-each><th/><th/></tr>
+          <xsl:for-each select="Table">
+            <tr class="Line">
+              <xsl:for-each select="*"><td><xsl:value-of select="."/></td></xsl:for-each>
+              <td><a href="#" onclick="window.external.RaiseEvent('btRptResSummary', ';{iClientId};{iOrderId}'); return false;">summary</a></td>
+              <td><a href="#" onclick="window.external.RaiseEvent('RptRoomingList', '{iItemId};{iOrderId};{iLineType}'); return false;">rooming list</a></td>
+            </tr>
+          </xsl:for-each>
+        </table>
+      </body>
+    </html>
+  </xsl:template>
 </xsl:stylesheet>

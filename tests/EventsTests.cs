@@ -82,8 +82,20 @@ namespace MidaLia.Tests
             }
         }
 
+        /// <summary>The report opened last by its row's link, as a click on it raises (window.external.RaiseEvent sDesc, sParam): its HTML.</summary>
+        private static string DrillDown(frmSimpleHtml frm, string sDesc, string sParam)
+        {
+            Assert.Contains("window.external.RaiseEvent('" + sDesc + "', '" + sParam + "')", frm.sHtml);
+            frm.RaiseEvent(sDesc, sParam);
+            using (frmSimpleHtml frmRpt = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+            {
+                Assert.NotSame(frm, frmRpt);
+                return frmRpt.sHtml;
+            }
+        }
+
         [Fact]
-        public void ServicesReport_ItsMoreOnAnExtra_OpensThatExtrasOrders()
+        public void Reports_TheirRowsLinks_OpenTheReportTheyNameComputedForThatRow()
         {
             using (CTestDb db = new CTestDb())
             {
@@ -91,16 +103,26 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, iDeptId, iSubDeptId, cPrice) VALUES (1, 30, 'Wine', 4, 41, 80), (1, 31, 'Cake', 4, 42, 20)");
                 db.Exec("INSERT INTO Adds (iItemId, iOrderId, iReservationLineId, iExtraId, iQty, cPrice, iLineStatus) VALUES (1, 1, 1, 30, 2, 80, 1), (1, 2, 2, 31, 1, 20, 1)");
                 DateTime D = new DateTime(2026, 3, 10);
+                // the services report's "more" on an extra: its orders
                 OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "RptServices", D, D), frm =>
                 {
-                    Assert.Contains("window.external.RaiseEvent('btMoreRptServices', ';30;0;2026-03-10;2026-03-10')", ((frmSimpleHtml)frm).sHtml);
-                    ((frmSimpleHtml)frm).RaiseEvent("btMoreRptServices", ";30;0;2026-03-10;2026-03-10");
-                    using (frmSimpleHtml frmOrders = Application.OpenForms.OfType<frmSimpleHtml>().Last())
-                    {
-                        Assert.NotSame(frm, frmOrders);
-                        Assert.Contains("<td>Wine</td>", frmOrders.sHtml);
-                        Assert.DoesNotContain("Cake", frmOrders.sHtml);
-                    }
+                    string sOrders = DrillDown((frmSimpleHtml)frm, "btMoreRptServices", ";30;0;2026-03-10;2026-03-10");
+                    Assert.Contains("<td>Wine</td>", sOrders);
+                    Assert.DoesNotContain("Cake", sOrders);
+                });
+                // the orders report's summary of an order
+                OnScreen(db, null, frmMain =>
+                {
+                    frmSimpleHtml frmOrders = new frmSimpleHtml(db.Token);
+                    frmOrders.sXslPath = EZMiscForms.XslFactory.XmlXslPath(db.Token, db.mdb, db.Token.eLang, "RptOrders.xsl");
+                    frmOrders.sXML = db.mdb.xmlOrdersRpt(false, 1, 1, "RptOrders", "RptOrders", 2, 1, eOrderLineType_t.All);
+                    frmOrders.LoadHtml(0, 0, db.mdb);
+                    frmOrders.Show();
+                }, frm =>
+                {
+                    string sSummary = DrillDown((frmSimpleHtml)frm, "btRptResSummary", ";2;2");
+                    Assert.Contains("2 - Avi Cohen", sSummary);
+                    Assert.DoesNotContain("Dana Levi", sSummary);
                 });
             }
         }
