@@ -96,6 +96,11 @@ namespace EZResMgr
             Controls.Add(webBrowser1);
         }
 
+        public void PosPrint()
+        {
+            _Token.GeneralEvent.RaiseEvent("PosPrint", sPosPrintParams);
+        }
+
         /// <summary>A link of the report (window.external): its name and the row's keys (sParam) on the program's bus, for the main window to open.</summary>
         public void RaiseEvent(string sDesc, string sParam)
         {
@@ -106,6 +111,16 @@ namespace EZResMgr
         public bool LoadHtml(int iWidth, int iHeight, CMdb mdb)
         {
             Text = sTitle;
+            if (bPosPrinter && Controls.Find("btPosPrint", false).Length == 0)
+            {
+                // the station's slip printer: the report printed there by the main window (PosPrint: what it is~its XML)
+                Button btPosPrint = new Button();
+                btPosPrint.Name = "btPosPrint";
+                btPosPrint.Text = _Token.Dictionary.Translate("PosPrint");
+                btPosPrint.Dock = DockStyle.Top;
+                btPosPrint.Click += delegate { PosPrint(); };
+                Controls.Add(btPosPrint);
+            }
             ClientSize = new Size(iWidth, iHeight);
             if (XmlRptFactory != null && dsData != null)
             {

@@ -153,6 +153,9 @@ namespace MidaLia.Tests
                     db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, cAmount, iTenderId, iCurrency) VALUES (1, 5, 350.5, 1, 1)");
                     WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
                     Ctl<Button>(frm, "btRptZ").PerformClick();
+                    // the Z report's screen prints it on the slip printer
+                    using (frmSimpleHtml frmRptZ = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                        Ctl<Button>(frmRptZ, "btPosPrint").PerformClick();
                 });
 
                 Assert.Equal("2;3;1;5", string.Join(";", db.mdb.ds("SELECT iCashRegNo, iActionType, iInvoiceInternalKey_Start, iInvoiceInternalKey_End FROM CashRegHistory WHERE iActionType = 3")

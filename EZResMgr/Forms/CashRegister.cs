@@ -139,10 +139,10 @@ namespace EZResMgr.Forms
                         }
                         _mdb.ExecuteNonQuery(sSQL + (int)eCashRegHistory_ActionType_t.RptZ + ", getdate(), 0, '', " + (oLastZ.iInvoiceInternalKey_End + 1) + ", " +
                             _mdb.ExecuteIntScalar("SELECT max(iInvoiceInternalKey)" + sWhere) + ")");
-                        _Token.GeneralEvent.RaiseEvent("CashRegRptZ", sCashRegNo + ";;" + (_Token.PrintSettings.bPosPrinter ? "PosPrinter;PrintOnly" : ";"));
+                        _Token.GeneralEvent.RaiseEvent("CashRegRptZ", sCashRegNo);
                         break;
                     case "RptX":
-                        _Token.GeneralEvent.RaiseEvent("CashRegRptX", sCashRegNo + ";;" + (_Token.PrintSettings.bPosPrinter ? "PosPrinter;PrintOnly" : ";"));
+                        _Token.GeneralEvent.RaiseEvent("CashRegRptX", sCashRegNo);
                         break;
                     default:
                         _Token.GeneralEvent.RaiseEvent("OpenDrawer", "");
