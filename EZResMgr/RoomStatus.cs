@@ -1,23 +1,31 @@
 using System;
-using System.Windows.Forms;
 using EZCommon;
 using EZdb;
 
 namespace EZResMgr
 {
-    /// <summary>The reception status of the guests of a reservation line (Reservations.iRoomStatus: checked in, checked out).</summary>
-    public class RoomStatus : Form
+    /// <summary>
+    /// The reception status of the guests of a reservation line (Reservations.iRoomStatus: checked in, checked out);
+    /// as a screen, the room statuses of the chain (RoomStatus).
+    /// </summary>
+    public class RoomStatus : EZMiscForms.BCTblGridForm
     {
         private CDBInterface _DB;
 
         public RoomStatus(CDBInterface a_DB)
+            : this(null, a_DB)
+        {
+        }
+
+        private RoomStatus(EZMisc.CInfoToken a_Token, CDBInterface a_DB)
+            : base(a_Token, a_DB.mdb, a_Token == null ? (short)0 : a_Token.iParentItemId, "", "RoomStatus", "iStatusId", "sDesc", "sDesc")
         {
             _DB = a_DB;
         }
 
         /// <summary>The screen of the room statuses, as the settings menu opens it.</summary>
         public RoomStatus(EZMisc.CInfoToken a_Token, CMdb a_mdb)
-            : this(new CDBInterface(a_mdb))
+            : this(a_Token, new CDBInterface(a_mdb))
         {
             Text = a_Token.Dictionary.Translate("RoomStatus");
         }

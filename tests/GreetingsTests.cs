@@ -22,7 +22,7 @@ namespace MidaLia.Tests
     public class GreetingsTests
     {
         /// <summary>An SMTP server on 127.0.0.1 that takes every mail and keeps the recipients of each.</summary>
-        private sealed class CSmtpSink : IDisposable
+        internal sealed class CSmtpSink : IDisposable
         {
             private readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly List<string[]> lstRecipients = new List<string[]>();

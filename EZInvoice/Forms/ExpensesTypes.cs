@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZInvoice.Forms
 {
-    /// <summary>The screen of the expenses' types; the caller opens it and reads nothing back.</summary>
-    public class ExpensesTypes : Form
+    /// <summary>The expenses' types of the property (ExpensesTypes), as the replication sends them.</summary>
+    public class ExpensesTypes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ExpensesTypes(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ExpensesTypes"), "ExpensesTypes", "iExpenseId", "sDesc,iExpenseType,cPartiality,cDepreciation,cVatPartiality", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ExpensesTypes");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZInvoice.Forms
 {
-    /// <summary>The screen of the book keeping export's settings; the caller opens it and reads nothing back.</summary>
-    public class HashExport_Settings : Form
+    /// <summary>The settings of the book keeping export that CBookKeepingExport and the main window read (Params of the invoices' property).</summary>
+    public class HashExport_Settings : BCParamsForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public HashExport_Settings(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iInvoiceItemId, a_Token.Dictionary.Translate("HashExport"), "sHashExportDir,iExportType_ByLineId,EveryTwoMonth,iLastExport_End,iLastDapositExport_End")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("HashExport");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZInvoice.Forms
 {
-    /// <summary>The screen of the items' barcodes; the caller opens it and reads nothing back.</summary>
-    public class frmItemBarcodes : Form
+    /// <summary>The barcodes of the extras (ItemExtrasPriceList.sBarcode), which the replication's ItemBarcodes query sends.</summary>
+    public class frmItemBarcodes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public frmItemBarcodes(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ItemBarcodes"), "ItemExtrasPriceList", "iExtraId", "sDesc,sBarcode", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ItemBarcodes");
         }
     }
 }

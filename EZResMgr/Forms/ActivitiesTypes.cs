@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the activities' types; the caller opens it and reads nothing back.</summary>
-    public class ActivitiesTypes : Form
+    /// <summary>The activities of the property (ActivitiesTypes): the activities board lists the active ones by iActivityId.</summary>
+    public class ActivitiesTypes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ActivitiesTypes(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ActivitiesTypes"), "ActivitiesTypes", "iActivityId", "sDesc,iType,iQty,iDuration,iDeptId,bActive", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ActivitiesTypes");
         }
     }
 }

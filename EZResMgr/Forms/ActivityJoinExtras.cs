@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the extras joined to the activities; the caller opens it and reads nothing back.</summary>
-    public class ActivityJoinExtras : Form
+    /// <summary>The extras joined to the activities (ActivitiesJoinExtras): an extra is an activity's where bStatus.</summary>
+    public class ActivityJoinExtras : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ActivityJoinExtras(CInfoToken a_Token, CMdb a_mdb, int iActivityId, int iExtraId)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("frmActivityJoinExtras"), "ActivitiesJoinExtras", "iActivityTypeId", "iActivityItemId,iActivityId,iExtraItemId,iExtraId,bStatus", "iActivityItemId,iActivityId,iExtraItemId,iExtraId")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("frmActivityJoinExtras");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the beginners' activity settings; the caller opens it and reads nothing back.</summary>
-    public class ActivitySettings_Beginners : Form
+    /// <summary>The first activities of a new property (ActivitiesTypes), opened once it is registered without rooms.</summary>
+    public class ActivitySettings_Beginners : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ActivitySettings_Beginners(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ActivitySettings_Beginners"), "ActivitiesTypes", "iActivityId", "sDesc,iQty,iDuration,bActive", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ActivitySettings_Beginners");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the activities' treatment types; the caller opens it and reads nothing back.</summary>
-    public class ActvTreatTypes : Form
+    /// <summary>The treatments of the activities (ActvTreatTypes, by iTreatId).</summary>
+    public class ActvTreatTypes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ActvTreatTypes(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ActvTreatTypes"), "ActvTreatTypes", "iTreatId", "sDesc,sColor,iDeptId,bActive", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ActvTreatTypes");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the advertisers; the caller opens it and reads nothing back.</summary>
-    public class Advertisers : Form
+    /// <summary>The advertisers of the property (Advertisers).</summary>
+    public class Advertisers : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public Advertisers(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("Advertisers"), "Advertisers", "iAdvertiserId", "sDesc", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("Advertisers");
         }
     }
 }

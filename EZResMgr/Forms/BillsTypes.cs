@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the bills' types; the caller opens it and reads nothing back.</summary>
-    public class BillsTypes : Form
+    /// <summary>The bills' types of the property (BillsTypes).</summary>
+    public class BillsTypes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public BillsTypes(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("Bills"), "BillsTypes", "iBillTypeId", "sDesc", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("Bills");
         }
     }
 }

@@ -1,20 +1,17 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the checks; the caller opens it and reads nothing back.</summary>
-    public class CheckManuy : Form
+    /// <summary>The cheques received (InvoiceTender lines of tender Cheque), as the open-format export and the invoices read them.</summary>
+    public class CheckManuy : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public CheckManuy(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iInvoiceItemId, a_Token.Dictionary.Translate("CheckManuy"), "InvoiceTender", "iLineId", "iInvoiceInternalKey,iDepositId,cAmount,sDetails", "cAmount")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("CheckManuy");
+            Name = "CheckManuy";
+            Fix("iTenderId", (short)EZCommon.eTenderType_t.Cheque);
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the cleaning types; the caller opens it and reads nothing back.</summary>
-    public class CleanTypes : Form
+    /// <summary>The cleaning types of the property (CleanTypes): on check-in, daily, on check-out.</summary>
+    public class CleanTypes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public CleanTypes(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("CleanTypes"), "CleanTypes", "iCleanId", "sDesc,sShortDesc,bCheckIn,bDaily,bCheckOut", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("CleanTypes");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the clients' opening credits; the caller opens it and reads nothing back.</summary>
-    public class ClientOpenningCredit : Form
+    /// <summary>The clients' opening credits (ClientOpeningCredits, by client).</summary>
+    public class ClientOpenningCredit : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ClientOpenningCredit(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("OpeningCredits"), "ClientOpeningCredits", "iClientId", "cCredit", "cCredit")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("OpeningCredits");
         }
     }
 }

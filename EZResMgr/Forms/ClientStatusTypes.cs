@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the clients' status types; the caller opens it and reads nothing back.</summary>
-    public class ClientStatusTypes : Form
+    /// <summary>The clients' status types of the property (ClientStatusTypes).</summary>
+    public class ClientStatusTypes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ClientStatusTypes(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ClientStatusTypes"), "ClientStatusTypes", "iStatusId", "sDesc", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ClientStatusTypes");
         }
     }
 }

@@ -1,27 +1,19 @@
-using System.Windows.Forms;
 using EZCommon;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The types of coupons (or of vouchers) of a property, or only the property's own ones (bMyCoupons); the caller reads nothing back.</summary>
-    public class CouponTypes : Form
+    /// <summary>The types of coupons (or of vouchers) of a property (CouponTypes, by iCouponId, as the replication sends them), or only the property's own ones (bMyCoupons).</summary>
+    public class CouponTypes : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private short _iItemId;
-        private CMdb _mdb;
-        private bool _bMyCoupons;
-        private eFormCouponTypes_t _eFormCouponTypes;
-
         public CouponTypes(CInfoToken a_Token, short a_iItemId, CMdb a_mdb, bool a_bMyCoupons, eFormCouponTypes_t a_eFormCouponTypes)
+            : base(a_Token, a_mdb, a_iItemId, a_Token.Dictionary.Translate(a_eFormCouponTypes == eFormCouponTypes_t.Vouchers ? "Vouchers" : "CouponTypes"), "CouponTypes", "iCouponId",
+                "sDesc,cCouponValue,iCouponType" + (a_bMyCoupons ? "" : ",bMyCoupon"), "sDesc,cCouponValue")
         {
-            _Token = a_Token;
-            _iItemId = a_iItemId;
-            _mdb = a_mdb;
-            _bMyCoupons = a_bMyCoupons;
-            _eFormCouponTypes = a_eFormCouponTypes;
-            Text = _Token.Dictionary.Translate(_eFormCouponTypes == eFormCouponTypes_t.Vouchers ? "Vouchers" : "CouponTypes");
+            if (a_bMyCoupons)
+                Fix("bMyCoupon", true);
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the day use price list; the caller opens it and reads nothing back.</summary>
-    public class DayUsePriceList : Form
+    /// <summary>The day use prices of the room types (ItemPrice: cDailyRes, cDailyRes_Single).</summary>
+    public class DayUsePriceList : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public DayUsePriceList(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("DayUsePriceList"), "ItemPrice", "iLineId", "iSubItemId,iPriceLevel,cDailyRes,cDailyRes_Single", "iSubItemId,cDailyRes")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("DayUsePriceList");
         }
     }
 }

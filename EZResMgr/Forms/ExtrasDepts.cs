@@ -1,20 +1,16 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the extras' departments; the caller opens it and reads nothing back.</summary>
-    public class ExtrasDepts : Form
+    /// <summary>The extras' departments under iDeptId (ExtrasDepartments; -1: the top ones).</summary>
+    public class ExtrasDepts : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ExtrasDepts(CInfoToken a_Token, CMdb a_mdb, int iDeptId)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("frmDepts"), "ExtrasDepartments", "iDeptId", "sDesc,bActive", "sDesc")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("frmDepts");
+            Fix("iParentDeptId", iDeptId);
         }
     }
 }

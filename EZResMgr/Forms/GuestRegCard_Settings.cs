@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the guest registration card's settings; the caller opens it and reads nothing back.</summary>
-    public class GuestRegCard_Settings : Form
+    /// <summary>The term lines of the guest registration card (ParamsLong), as the reservation form keeps its own.</summary>
+    public class GuestRegCard_Settings : BCParamsForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public GuestRegCard_Settings(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("GuestRegCard"), "GuestRegCard_sTermLines_0,GuestRegCard_sTermLines_1,GuestRegCard_sTermLines_2", true)
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("GuestRegCard");
         }
     }
 }

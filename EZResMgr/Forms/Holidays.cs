@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the holidays; the caller opens it and reads nothing back.</summary>
-    public class Holidays : Form
+    /// <summary>The holidays of the property (Holidays), as the boards and the replication read them.</summary>
+    public class Holidays : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public Holidays(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("Holidays"), "Holidays", "iLineId", "sDesc,dtStart,dtEnd,bHoliday,iPriceLevel", "sDesc,dtStart,dtEnd")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("Holidays");
         }
     }
 }

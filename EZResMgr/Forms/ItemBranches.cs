@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the property's branches; the caller opens it and reads nothing back.</summary>
-    public class ItemBranches : Form
+    /// <summary>The branches of the property (ItemBranches).</summary>
+    public class ItemBranches : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ItemBranches(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ItemBranches"), "ItemBranches", "iItemBranchId", "sName", "sName")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ItemBranches");
         }
     }
 }

@@ -1,20 +1,16 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the properties (items); the caller opens it and reads nothing back.</summary>
-    public class Items : Form
+    /// <summary>The properties of the chain (Items under iParentItemId).</summary>
+    public class Items : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public Items(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iParentItemId, a_Token.Dictionary.Translate("Items"), "Items", "iItemId", "sName,sEmailAdd,sTels,sWebSite", "sName")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("Items");
+            _sItemCol = "iParentItemId";
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the reservation form's settings; the caller opens it and reads nothing back.</summary>
-    public class ResForm_Settings : Form
+    /// <summary>The term lines of the reservation form (ResTerms), by language.</summary>
+    public class ResForm_Settings : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public ResForm_Settings(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("ResFormSettings"), "ResTerms", "iLineId", "iLang,sText,iSort,bActive", "sText")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("ResFormSettings");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the restaurant's tables; the caller opens it and reads nothing back.</summary>
-    public class Restaurant_TableSettings : Form
+    /// <summary>The restaurant's tables (RestaurantTblsStatus), as the replication sends them.</summary>
+    public class Restaurant_TableSettings : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public Restaurant_TableSettings(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("Restaurant"), "RestaurantTblsStatus", "iTableId", "sValue", "")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("Restaurant");
         }
     }
 }

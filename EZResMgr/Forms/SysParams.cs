@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>The screen of the general parameters; the caller opens it and reads nothing back.</summary>
-    public class SysParams : Form
+    /// <summary>The general parameters that the main window reads at the sign-in of the clerks (Params of the chain).</summary>
+    public class SysParams : BCParamsForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public SysParams(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iRealParentItemId, a_Token.Dictionary.Translate("GeneralParams"), "bUserMustLogin,sAdminUserName,sAdminPassword")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("GeneralParams");
         }
     }
 }

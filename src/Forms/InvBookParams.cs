@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace MidaLia.Forms
 {
-    /// <summary>The screen of the invoice books' parameters; the caller opens it and reads nothing back.</summary>
-    public class InvBookParams : Form
+    /// <summary>The parameters of the invoice books that the replication sends (Params of the invoices' property).</summary>
+    public class InvBookParams : BCParamsForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public InvBookParams(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iInvoiceItemId, a_Token.Dictionary.Translate("InvoiceBooks"), "sHPNumber,InvoiceBusinessName,InvoiceSelfAddress,cVat,EveryTwoMonth,bForceBarcode,FirstInvoiceType_0,FirstInvoiceType_1,FirstInvoiceType_2,FirstInvoiceType_3")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("InvoiceBooks");
         }
     }
 }

@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The rooms management screen; the caller opens it and reads nothing back.</summary>
-    public class MngRooms : Form
+    /// <summary>The rooms of the property (tblSIRoomsNames): each room's type, name, order and rooms group, as the room calendar shows them.</summary>
+    public class MngRooms : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public MngRooms(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("MngRooms", a_Settings.Token.eLang), "tblSIRoomsNames", "iRoomId", "iSubItemId,sRoomName,iSort,iRoomsGroup,sBarcode", "iSubItemId,sRoomName")
         {
-            _Settings = a_Settings;
             Name = "MngRooms";
-            Text = _Settings.mdb.Translate("MngRooms", _Settings.Token.eLang);
         }
     }
 }

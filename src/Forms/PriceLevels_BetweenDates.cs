@@ -1,19 +1,14 @@
-using System.Windows.Forms;
-using EZdb;
-using EZMisc;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The price levels between dates screen; the caller opens it and reads nothing back.</summary>
-    public class PriceLevels_BetweenDates : Form
+    /// <summary>The price levels in force between dates (PriceLevels_BetweenDates).</summary>
+    public class PriceLevels_BetweenDates : BCTblGridForm
     {
-        private CSettings _Settings;
-
-        public PriceLevels_BetweenDates(CSettings a_Settings, CInfoToken a_Token, CMdb a_mdb)
+        public PriceLevels_BetweenDates(CSettings a_Settings, EZMisc.CInfoToken a_Token, EZdb.CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_mdb.Translate("PriceLevels_BetweenDates", a_Token.eLang), "PriceLevels_BetweenDates", "iLineId", "iPriceLevel,dtStart,dtEnd,bActive", "iPriceLevel,dtStart,dtEnd")
         {
-            _Settings = a_Settings;
             Name = "PriceLevels_BetweenDates";
-            Text = _Settings.mdb.Translate("PriceLevels_BetweenDates", _Settings.Token.eLang);
         }
     }
 }

@@ -1,19 +1,14 @@
-using System.Windows.Forms;
-using EZdb;
-using EZMisc;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The price list of the chain's hotels; the caller opens it and reads nothing back.</summary>
-    public class PriceList_Hotels : Form
+    /// <summary>The price lists of the chain (ItemPrice of the parent property), which the replication sends with the property's own.</summary>
+    public class PriceList_Hotels : BCTblGridForm
     {
-        private CSettings _Settings;
-
-        public PriceList_Hotels(CSettings a_Settings, CInfoToken a_Token, CMdb a_mdb)
+        public PriceList_Hotels(CSettings a_Settings, EZMisc.CInfoToken a_Token, EZdb.CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iParentItemId, a_mdb.Translate("PriceList_Hotels", a_Token.eLang), "ItemPrice", "iLineId", "iSubItemId,iPriceLevel,dtStart,dtEnd,cMidWeek,cWeekEnd,bActive", "iSubItemId,cMidWeek")
         {
-            _Settings = a_Settings;
             Name = "PriceList_Hotels";
-            Text = _Settings.mdb.Translate("PriceList_Hotels", _Settings.Token.eLang);
         }
     }
 }

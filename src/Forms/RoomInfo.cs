@@ -1,17 +1,15 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The information of the rooms (0) or of the activities (1); the caller opens it and reads nothing back.</summary>
-    public class RoomInfo : Form
+    /// <summary>The information lines of the rooms (0) or of the activities (1) (RoomInfo of that iLineType).</summary>
+    public class RoomInfo : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public RoomInfo(CSettings a_Settings, int a_iType)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("RoomsInfo", a_Settings.Token.eLang), "RoomInfo", "iLineId", "iRoomId,sValue,bBold", "iRoomId,sValue")
         {
-            _Settings = a_Settings;
             Name = "RoomInfo";
-            Text = _Settings.mdb.Translate("RoomsInfo", _Settings.Token.eLang);
+            Fix("iLineType", a_iType);
         }
     }
 }

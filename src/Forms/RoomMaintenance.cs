@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The rooms' maintenance screen; the caller opens it and reads nothing back.</summary>
-    public class RoomMaintenance : Form
+    /// <summary>The rooms' maintenance (RoomMaintenance): a room out of use between dates, as the boards hold it taken.</summary>
+    public class RoomMaintenance : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public RoomMaintenance(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("RoomMaintenance", a_Settings.Token.eLang), "RoomMaintenance", "iLineId", "iRoomId,dtStart,dtEnd,sDesc,cAmount,bPaid", "iRoomId,dtStart,dtEnd")
         {
-            _Settings = a_Settings;
             Name = "RoomMaintenance";
-            Text = _Settings.mdb.Translate("RoomMaintenance", _Settings.Token.eLang);
         }
     }
 }

@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The information of the room types; the caller opens it and reads nothing back.</summary>
-    public class SubItemsInfo : Form
+    /// <summary>The room types of the property (SubItems).</summary>
+    public class SubItemsInfo : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public SubItemsInfo(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("SubItemsInfo", a_Settings.Token.eLang), "SubItems", "iSubItemId", "sDesc,iQty,iStandardPersons,iSort,bDorm,sBarcode", "sDesc")
         {
-            _Settings = a_Settings;
             Name = "SubItemsInfo";
-            Text = _Settings.mdb.Translate("SubItemsInfo", _Settings.Token.eLang);
         }
     }
 }

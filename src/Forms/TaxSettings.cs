@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The tax settings screen; the caller opens it and reads nothing back.</summary>
-    public class TaxSettings : Form
+    /// <summary>The taxes of the property (TaxSettings): the last line's cVatPercent is the VAT.</summary>
+    public class TaxSettings : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public TaxSettings(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("TaxSettings", a_Settings.Token.eLang), "TaxSettings", "iLineId", "sDesc,cVatPercent,cTax,bIncInPrice", "cVatPercent")
         {
-            _Settings = a_Settings;
             Name = "TaxSettings";
-            Text = _Settings.mdb.Translate("TaxSettings", _Settings.Token.eLang);
         }
     }
 }

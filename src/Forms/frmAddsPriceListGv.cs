@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The extras price list screen; the caller opens it and reads nothing back.</summary>
-    public class frmAddsPriceListGv : Form
+    /// <summary>The extras and their prices (ItemExtrasPriceList).</summary>
+    public class frmAddsPriceListGv : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public frmAddsPriceListGv(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("frmAddsPriceList", a_Settings.Token.eLang), "ItemExtrasPriceList", "iExtraId", "sDesc,cPrice,iDeptId,iSubDeptId,sBarcode,bActive", "sDesc")
         {
-            _Settings = a_Settings;
             Name = "frmAddsPriceListGv";
-            Text = _Settings.mdb.Translate("frmAddsPriceList", _Settings.Token.eLang);
         }
     }
 }

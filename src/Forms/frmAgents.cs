@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The agents screen; the caller opens it and reads nothing back.</summary>
-    public class frmAgents : Form
+    /// <summary>The agents of the property (Agents).</summary>
+    public class frmAgents : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public frmAgents(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("frmAgents", a_Settings.Token.eLang), "Agents", "iAgentId", "sDesc,sName,iAgentType,cCommissionPercent,iPriceLevel", "sDesc")
         {
-            _Settings = a_Settings;
             Name = "frmAgents";
-            Text = _Settings.mdb.Translate("frmAgents", _Settings.Token.eLang);
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace MidaLia.Forms
 {
-    /// <summary>The screen of the clients' accounts of the book keeping export; the caller opens it and reads nothing back.</summary>
-    public class frmHashExport_AccClient : Form
+    /// <summary>The clients' accounts of the book keeping export (Clients.sHashClientId).</summary>
+    public class frmHashExport_AccClient : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public frmHashExport_AccClient(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("HashExport"), "Clients", "iClientId", "sFullName,sHashClientId", "sFullName")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("HashExport");
         }
     }
 }

@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace MidaLia.Forms
 {
-    /// <summary>The screen of the mail (SMTP) parameters; the caller opens it and reads nothing back.</summary>
-    public class frmParams : Form
+    /// <summary>The mail (SMTP) parameters that CMailing sends through (Params of the mail property).</summary>
+    public class frmParams : BCParamsForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public frmParams(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iMailItemId, a_Token.Dictionary.Translate("SMTPSettings"), "SMTPServer,iSmtpPort,sMailUsrName,sMailPwd,bEnableSSL")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("SMTPSettings");
         }
     }
 }

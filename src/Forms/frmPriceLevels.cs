@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The price levels screen; the caller opens it and reads nothing back.</summary>
-    public class frmPriceLevels : Form
+    /// <summary>The price levels of the property (PriceLevels).</summary>
+    public class frmPriceLevels : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public frmPriceLevels(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("frmPriceLevels", a_Settings.Token.eLang), "PriceLevels", "iPriceLevel", "sDesc,iPriceLevel_Extras,bBreakFastInclude,bLunchInclude,bDinnerInclude,bActive", "sDesc")
         {
-            _Settings = a_Settings;
             Name = "frmPriceLevels";
-            Text = _Settings.mdb.Translate("frmPriceLevels", _Settings.Token.eLang);
         }
     }
 }

@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The settings of the reservation form (its term lines); the main window opens it when they are empty.</summary>
-    public class frmReservationForm_Settings : Form
+    /// <summary>The headers and term lines of the reservation form (ParamsLong ResForm_sTermHeader_n, ResForm_sTermLines_n); the main window opens it while they are empty.</summary>
+    public class frmReservationForm_Settings : BCParamsForm
     {
-        private CSettings _Settings;
-
         public frmReservationForm_Settings(CSettings a_Settings, bool a_bFromMenu)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("ResFormSettings", a_Settings.Token.eLang), "ResForm_sTermHeader_0,ResForm_sTermLines_0,ResForm_sTermHeader_1,ResForm_sTermLines_1,ResForm_sTermHeader_2,ResForm_sTermLines_2", true)
         {
-            _Settings = a_Settings;
             Name = "frmReservationForm_Settings";
-            Text = _Settings.mdb.Translate("ResFormSettings", _Settings.Token.eLang);
         }
     }
 }

@@ -1,17 +1,14 @@
-using System.Windows.Forms;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The names of the rooms of each room type; the main window opens it while rooms have no name.</summary>
-    public class frmSIRoomsNames : Form
+    /// <summary>The names of the rooms of each room type (tblSIRoomsNames); the main window opens it while rooms have no name.</summary>
+    public class frmSIRoomsNames : BCTblGridForm
     {
-        private CSettings _Settings;
-
         public frmSIRoomsNames(CSettings a_Settings)
+            : base(a_Settings.Token, a_Settings.mdb, a_Settings.Token.iItemId, a_Settings.mdb.Translate("frmSIRoomsNames", a_Settings.Token.eLang), "tblSIRoomsNames", "iRoomId", "iSubItemId,sRoomName", "iSubItemId,sRoomName")
         {
-            _Settings = a_Settings;
             Name = "frmSIRoomsNames";
-            Text = _Settings.mdb.Translate("frmSIRoomsNames", _Settings.Token.eLang);
         }
     }
 }

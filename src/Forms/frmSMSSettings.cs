@@ -1,18 +1,14 @@
-using System.Windows.Forms;
-using EZCommon;
+using EZMiscForms;
 
 namespace MidaLia
 {
-    /// <summary>The SMS settings screen; the caller opens it and reads nothing back.</summary>
-    public class frmSMSSettings : Form
+    /// <summary>The station's SMS settings that the greetings and the scheduler read (Params).</summary>
+    public class frmSMSSettings : BCParamsForm
     {
-        private CSettings _Settings;
-
-        public frmSMSSettings(CSettings a_Settings, eLang_t a_eLang)
+        public frmSMSSettings(CSettings a_Settings, EZCommon.eLang_t a_eLang)
+            : base(a_Settings.Token, a_Settings.mdb, 0, a_Settings.mdb.Translate("SMSSettings", a_Settings.Token.eLang), "bActvSMS_AoutoSend,bActvSMS_ArrivalLink,bWelcomeSMS_ArrivalLink")
         {
-            _Settings = a_Settings;
             Name = "frmSMSSettings";
-            Text = _Settings.mdb.Translate("SMSSettings", _Settings.Token.eLang);
         }
     }
 }

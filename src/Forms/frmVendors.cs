@@ -1,20 +1,15 @@
-using System.Windows.Forms;
 using EZdb;
 using EZMisc;
+using EZMiscForms;
 
 namespace MidaLia.Forms
 {
-    /// <summary>The screen of the vendors; the caller opens it and reads nothing back.</summary>
-    public class frmVendors : Form
+    /// <summary>The vendors: clients of the property, as the stock report names them by their iVendorId (sClientName).</summary>
+    public class frmVendors : BCTblGridForm
     {
-        private CInfoToken _Token;
-        private CMdb _mdb;
-
         public frmVendors(CInfoToken a_Token, CMdb a_mdb)
+            : base(a_Token, a_mdb, a_Token.iItemId, a_Token.Dictionary.Translate("Vendors"), "Clients", "iClientId", "sFullName,sTel1,sEmailAdd,sAddress", "sFullName")
         {
-            _Token = a_Token;
-            _mdb = a_mdb;
-            Text = _Token.Dictionary.Translate("Vendors");
         }
     }
 }
