@@ -12,7 +12,8 @@ namespace EZMiscForms
     /// <summary>
     /// A list screen: a grid over the rows of one table of a property (sTable, iItemId), its key and its columns, with Save,
     /// in the manner of tblStatus. A new row without a key takes the next one; a row with an empty required column is
-    /// refused. Where the table has dtRepl, a saved row is marked for the replication.
+    /// refused; a column left empty in a new row takes the table's default. Where the table has dtRepl, a saved row is marked
+    /// for the replication.
     /// </summary>
     public class BCTblGridForm : Form
     {
@@ -131,6 +132,8 @@ namespace EZMiscForms
                     lstValues.AddRange(_lstFixValues);
                     foreach (string sCol in _asCols)
                     {
+                        if (dr.RowState == DataRowState.Added && dr.IsNull(sCol))
+                            continue;   // the table's default
                         lstCols.Add(sCol);
                         lstValues.Add(dr[sCol]);
                     }

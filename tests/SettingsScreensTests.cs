@@ -18,7 +18,7 @@ namespace MidaLia.Tests
     /// </summary>
     public class SettingsScreensTests
     {
-        /// <summary>Runs fnOpen over Form1 (behind the licence check); fnOnShown works on each modal window as it shows, out of the timer's tick
+        /// <summary>Runs fnOpen (a click on the main window); fnOnShown works on each modal window as it shows, out of the timer's tick
         /// so that a message it brings is seen (a re-shown window is cancelled).
         /// Answers the texts of the messages (CMsg) shown meanwhile, each closed.</summary>
         private static List<string> Modal(Action fnOpen, Action<Form> fnOnShown)
@@ -125,8 +125,9 @@ namespace MidaLia.Tests
                     Assert.Equal(1, oSettings.iCurrUserId);
                     Assert.Equal((eUserPermission_t)3, oSettings.Token.eUserPermission);
 
-                    // a holiday and a price are among the rows that the replication sends
+                    // a holiday (on the boards) and a price are among the rows that the replication sends
                     Edit(frmMain, "holidaysEventsToolStripMenuItem", (frm, dt) => AddAndSave(frm, dt, "sDesc", "Sukkot 19", "dtStart", DateTime.Today, "dtEnd", DateTime.Today.AddDays(7)));
+                    Assert.Equal("Sukkot 19", db.mdb.HolidayName(false, 1, DateTime.Today));   // a holiday by the table's default (bHoliday)
                     Edit(frmMain, "frmItemPriceToolStripMenuItem1", (frm, dt) => AddAndSave(frm, dt, "iSubItemId", 10, "iPriceLevel", 1, "cMidWeek", 519m, "cWeekEnd", 619m));
                     CReplByLocal.ReplByLocal_OtherTables(db.Token, db.mdb, new DateTime(2000, 1, 1));
                     CWebService Service = new CWebService(db.Token);
