@@ -148,6 +148,10 @@ namespace MidaLia.Tests
                     WhenShown<DlgCalculator>(frmCalc => { Ctl<NumericUpDown>(frmCalc, "numValue").Value = 150; Ctl<Button>(frmCalc, "btOK").PerformClick(); });
                     Ctl<Button>(frm, "btPaidOut").PerformClick();
                     Assert.Contains(CashRegisterTests.Printed(db), s => s.StartsWith("Cash ") && s.EndsWith(" " + 150m.ToString("N2")));
+                    // printed again from the register's history
+                    Ctl<ComboBox>(frm, "cmbHistory").SelectedIndex = 0;
+                    Ctl<Button>(frm, "btReprint").PerformClick();
+                    Assert.Equal(2, CashRegisterTests.Printed(db).Count(s => s.Trim() == "PaidOut"));
 
                     db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iCashRegistrNo, bCashReg) VALUES (1, 5, 2, 1)");
                     db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, cAmount, iTenderId, iCurrency) VALUES (1, 5, 350.5, 1, 1)");

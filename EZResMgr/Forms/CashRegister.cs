@@ -16,7 +16,7 @@ namespace EZResMgr.Forms
     /// the price less the VAT of the property (TaxSettings).
     /// Opened by the main window (eSingleOpInitial) it also offers its register's actions (param iCashRegistrNo of the station):
     /// the paid-out and the opening of the day (BOD) kept in CashRegHistory, the X and Z reports and the drawer, each raised on the
-    /// program's bus for the main window to print.
+    /// program's bus for the main window to print; an action of its history (cmbHistory) is printed again (..._SpecificLine).
     /// </summary>
     public class CashRegister : Form
     {
@@ -37,6 +37,8 @@ namespace EZResMgr.Forms
         private Button btAdd = new Button();
         private ListBox lstTaken = new ListBox();
         private Button btOK = new Button();
+        private ComboBox cmbHistory;
+        private List<string> _lstHistoryKeys = new List<string>();
 
         public CashRegister(CInfoToken _Token, short iItemId, CMdb a_mdb, eCashRegisterForm_t eForm)
         {
@@ -75,6 +77,18 @@ namespace EZResMgr.Forms
                     bt.Click += btAction_Click;
                     Controls.Add(bt);
                 }
+                cmbHistory = new ComboBox();
+                cmbHistory.Name = "cmbHistory";
+                cmbHistory.DropDownStyle = ComboBoxStyle.DropDownList;
+                cmbHistory.SetBounds(5, 330, 428, 24);
+                Button btReprint = new Button();
+                btReprint.Name = "btReprint";
+                btReprint.Text = _Token.Dictionary.Translate("Print");
+                btReprint.SetBounds(438, 328, 80, 28);
+                btReprint.Click += btReprint_Click;
+                Controls.AddRange(new Control[] { cmbHistory, btReprint });
+                ClientSize = new Size(520, 360);
+                Load += delegate { FillHistory(); };
             }
             Load += delegate { FillExtras(); };
         }
@@ -84,6 +98,7 @@ namespace EZResMgr.Forms
         {
             lstExtras.Items.Clear();
             FillExtras();
+            FillHistory();
             Activate();
         }
 
@@ -150,6 +165,36 @@ namespace EZResMgr.Forms
                 }
             }
             catch (Exception ex) { CLogger.LogErr("CashRegister.btAction_Click", ex); }
+            FillHistory();
+        }
+
+        /// <summary>The register's actions (CashRegHistory), the last first: their time, kind and amount; each line's keys in _lstHistoryKeys.</summary>
+        private void FillHistory()
+        {
+            if (cmbHistory == null)
+                return;
+            cmbHistory.Items.Clear();
+            _lstHistoryKeys.Clear();
+            short iCashRegNo = 0;
+            short.TryParse(_mdb.GetParam("iCashRegistrNo"), out iCashRegNo);
+            DataSet ds = _mdb.ds("SELECT iLineId, iActionType, dtCreated, cAmount FROM CashRegHistory WHERE iItemId = " + _Token.iInvoiceItemId + " AND iCashRegNo = " + iCashRegNo + " ORDER BY iLineId DESC");
+            for (int i = 0; ds != null && i < ds.Tables[0].Rows.Count; i++)
+            {
+                DataRow dr = ds.Tables[0].Rows[i];
+                _lstHistoryKeys.Add(dr["iActionType"] + ";" + dr["iLineId"] + ";" + iCashRegNo);
+                cmbHistory.Items.Add(dr["dtCreated"] + " " + _Token.Dictionary.Translate(((eCashRegHistory_ActionType_t)Convert.ToInt32(dr["iActionType"])).ToString()) + " " + EZMisc.CMisc.ToDecimal(dr["cAmount"]).ToString("N2"));
+            }
+        }
+
+        /// <summary>The action of the history chosen printed again by the main window (its name's _SpecificLine: iInvoiceItemId;iActionType;iLineId;iCashRegNo).</summary>
+        private void btReprint_Click(object sender, EventArgs e)
+        {
+            if (cmbHistory.SelectedIndex < 0)
+                return;
+            string sKey = _lstHistoryKeys[cmbHistory.SelectedIndex];
+            eCashRegHistory_ActionType_t eAction = (eCashRegHistory_ActionType_t)Convert.ToInt32(sKey.Split(';')[0]);
+            string sDesc = eAction == eCashRegHistory_ActionType_t.BOD ? "CashRegBOD_SpecificLine" : eAction == eCashRegHistory_ActionType_t.RptZ ? "CashRegRptZ_SpecificLine" : "CashRegPaidOut_SpecificLine";
+            _Token.GeneralEvent.RaiseEvent(sDesc, _Token.iInvoiceItemId + ";" + sKey);
         }
 
         private void btAdd_Click(object sender, EventArgs e)
