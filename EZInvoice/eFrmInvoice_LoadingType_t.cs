@@ -5,6 +5,8 @@ namespace EZInvoice
     {
         eNone = 0,
         eCouponsList = 1,
-        ePropertyOwnerInvoice = 2
+        ePropertyOwnerInvoice = 2,
+        // a sale of the cash register (its CCashRegItem lines), marked as the register's (bCashReg, iCashRegistrNo)
+        eCashRegister = 3
     }
 }

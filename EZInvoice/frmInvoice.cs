@@ -118,7 +118,10 @@ namespace EZInvoice
                 {
                     CPropertyOwner_ForInvoice_Line oOwnerLine = oLine as CPropertyOwner_ForInvoice_Line;
                     DataRow drCoupon = oLine as DataRow;
-                    if (oOwnerLine != null)
+                    EZResMgr.Forms.CCashRegItem oSale = oLine as EZResMgr.Forms.CCashRegItem;
+                    if (oSale != null)
+                        _tblLines.Rows.Add(oSale.sDesc, oSale.iQty, oSale.cPrice * oSale.iQty, 2, 0, oSale.iExtraId);
+                    else if (oOwnerLine != null)
                         _tblLines.Rows.Add(oOwnerLine.sDesc, 1, oOwnerLine.cAmount, 1, oOwnerLine.iLineId, 0);
                     else if (drCoupon != null)
                         _tblLines.Rows.Add(_mdb.Translate("Coupon", _Token.eLang) + " " + drCoupon["sCouponNo"], 1, EZMisc.CMisc.ToDecimal(drCoupon["cValue"]), 3, drCoupon["iCouponInternalKey"], 0);
@@ -203,7 +206,8 @@ namespace EZInvoice
                 DataSet ds = oInvoice.DBInsert(Item);
                 int iKey = Convert.ToInt32(ds.Tables[0].Rows[0]["iInvoiceInternalKey"]);
                 short iIndex = 0;
-                bool bOk = true;
+                bool bOk = eLoadingType != eFrmInvoice_LoadingType_t.eCashRegister || _mdb.ExecuteSQL("UPDATE InvoiceHeader SET bCashReg = 1, iCashRegistrNo = " +
+                    EZMisc.CMisc.ToDecimal(_mdb.GetParam("iCashRegistrNo")).ToString("0") + " WHERE iItemId = " + oInvoice.iItemId.ToString() + " AND iInvoiceInternalKey = " + iKey.ToString());
                 foreach (DataRow dr in _tblLines.Rows)
                 {
                     decimal cPrice = EZMisc.CMisc.ToDecimal(dr["cPrice"]);

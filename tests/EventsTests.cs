@@ -136,6 +136,7 @@ namespace MidaLia.Tests
                 db.Token.eLang = eLang_t.English;
                 db.Token.iInvoiceItemId = 1;
                 db.mdb.SetParam("iCashRegistrNo", "2");
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, cPrice) VALUES (1, 5, 'Wine', 175.25)");
                 db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
                 db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel Dan Ltd");
                 db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
@@ -153,8 +154,13 @@ namespace MidaLia.Tests
                     Ctl<Button>(frm, "btReprint").PerformClick();
                     Assert.Equal(2, CashRegisterTests.Printed(db).Count(s => s.Trim() == "PaidOut"));
 
-                    db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iCashRegistrNo, bCashReg) VALUES (1, 5, 2, 1)");
-                    db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, cAmount, iTenderId, iCurrency) VALUES (1, 5, 350.5, 1, 1)");
+                    // a sale: invoiced through the invoice screen, its slip printed
+                    Ctl<ListBox>(frm, "lstExtras").SelectedIndex = 0;
+                    Ctl<NumericUpDown>(frm, "numQty").Value = 2;
+                    Ctl<Button>(frm, "btAdd").PerformClick();
+                    WhenShown<EZInvoice.frmInvoice>(frmInvoice => Ctl<Button>(frmInvoice, "btSave").PerformClick());
+                    Ctl<Button>(frm, "btOK").PerformClick();
+                    Assert.Contains(CashRegisterTests.Printed(db), s => s.Contains("Total " + 350.5m.ToString("N2")));
                     WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
                     Ctl<Button>(frm, "btRptZ").PerformClick();
                     // the Z report's screen prints it on the slip printer
@@ -162,9 +168,10 @@ namespace MidaLia.Tests
                         Ctl<Button>(frmRptZ, "btPosPrint").PerformClick();
                 });
 
-                Assert.Equal("2;3;1;5", string.Join(";", db.mdb.ds("SELECT iCashRegNo, iActionType, iInvoiceInternalKey_Start, iInvoiceInternalKey_End FROM CashRegHistory WHERE iActionType = 3")
+                Assert.Equal("2;3;1;1", string.Join(";", db.mdb.ds("SELECT iCashRegNo, iActionType, iInvoiceInternalKey_Start, iInvoiceInternalKey_End FROM CashRegHistory WHERE iActionType = 3")
                     .Tables[0].Rows[0].ItemArray));
-                Assert.Contains(CashRegisterTests.Printed(db), s => s.EndsWith(" " + 350.5m.ToString("N2")));
+                string[] aPrinted = CashRegisterTests.Printed(db);
+                Assert.Contains(aPrinted.Skip(Array.FindLastIndex(aPrinted, s => s.Trim() == "RptZ")), s => s.EndsWith(" " + 350.5m.ToString("N2")));
             }
         }
     }

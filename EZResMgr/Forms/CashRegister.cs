@@ -16,7 +16,8 @@ namespace EZResMgr.Forms
     /// the price less the VAT of the property (TaxSettings).
     /// Opened by the main window (eSingleOpInitial) it also offers its register's actions (param iCashRegistrNo of the station):
     /// the paid-out and the opening of the day (BOD) kept in CashRegHistory, the X and Z reports and the drawer, each raised on the
-    /// program's bus for the main window to print; an action of its history (cmbHistory) is printed again (..._SpecificLine).
+    /// program's bus for the main window to print; its OK sells the lines taken through the invoice screen and prints the invoice's slip
+    /// (PosPrint) where the station has a slip printer; an action of its history (cmbHistory) is printed again (..._SpecificLine).
     /// </summary>
     public class CashRegister : Form
     {
@@ -63,7 +64,7 @@ namespace EZResMgr.Forms
             btOK.Name = "btOK";
             btOK.Text = _Token.Dictionary.Translate("OK");
             btOK.SetBounds(5, 295, 100, 28);
-            btOK.Click += delegate { DialogResult = DialogResult.OK; };
+            btOK.Click += delegate { if (eForm == eCashRegisterForm_t.eSingleOpInitial) Sell(); else DialogResult = DialogResult.OK; };
             Controls.AddRange(new Control[] { lstExtras, numQty, btAdd, lstTaken, btOK });
             if (eForm == eCashRegisterForm_t.eSingleOpInitial)
             {
@@ -195,6 +196,21 @@ namespace EZResMgr.Forms
             eCashRegHistory_ActionType_t eAction = (eCashRegHistory_ActionType_t)Convert.ToInt32(sKey.Split(';')[0]);
             string sDesc = eAction == eCashRegHistory_ActionType_t.BOD ? "CashRegBOD_SpecificLine" : eAction == eCashRegHistory_ActionType_t.RptZ ? "CashRegRptZ_SpecificLine" : "CashRegPaidOut_SpecificLine";
             _Token.GeneralEvent.RaiseEvent(sDesc, _Token.iInvoiceItemId + ";" + sKey);
+        }
+
+        private void Sell()
+        {
+            if (RetVal_ItemsList.Count == 0)
+                return;
+            EZInvoice.frmInvoice frmSale = new EZInvoice.frmInvoice(false, _Token, _mdb, _iItemId, EZInvoice.eFrmInvoice_LoadingType_t.eCashRegister,
+                new System.Collections.ArrayList(RetVal_ItemsList), 0, eAttribution_t.eNone);
+            if (frmSale.ShowDialog(this) != DialogResult.OK)
+                return;
+            RetVal_ItemsList.Clear();
+            lstTaken.Items.Clear();
+            if (_Token.PrintSettings.bPosPrinter)
+                _Token.GeneralEvent.RaiseEvent("PosPrint", "Invoice~" + _iItemId + "~" +
+                    _mdb.ExecuteIntScalar("SELECT max(iInvoiceInternalKey) FROM InvoiceHeader WHERE iItemId = " + _Token.iInvoiceItemId + " AND bCashReg = 1"));
         }
 
         private void btAdd_Click(object sender, EventArgs e)
