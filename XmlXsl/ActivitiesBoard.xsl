@@ -1,6 +1,6 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- The activities board of a day (CActivitiesBoard.sXml): a row for each place of each activity, a cell for each interval; a booked
-     cell spans its hours and opens its order (window.external.ShowOrder). Below: the ordered activities not booked yet, the day's remark. -->
+     cell spans its hours and opens its order (window.external.ShowOrder), its right click prints its group's timing (PrintGroupTiming). Below: the ordered activities not booked yet, the day's remark. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="xml" omit-xml-declaration="yes" encoding="utf-8" indent="yes"/>
   <xsl:template match="/root">
@@ -26,7 +26,8 @@
                 <xsl:choose>
                   <xsl:when test="bIsEmpty = '0'">
                     <td class="Booked" id="Cell_{iItemId}_{iAddsLineId}_{iIndex}" colspan="{iColspan}" title="{sTitle}"
-                        style="border-color: {sWorkerColor}" onclick="window.external.ShowOrder({iItemId}, {iOrderId})">
+                        style="border-color: {sWorkerColor}" onclick="window.external.ShowOrder({iItemId}, {iOrderId})"
+                        oncontextmenu="window.external.PrintGroupTiming({iAddsLineId}); return false;">
                       <xsl:value-of select="sClientName"/> (<xsl:value-of select="iOrderId"/>)
                     </td>
                   </xsl:when>

@@ -128,6 +128,23 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ActivitiesBoard_ABookedCellsRightClick_PrintsItsGroupsTiming()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                BoardsTests.Activities(db, DateTime.Today);
+                OnScreen(db, "ActivitiesBoard", frmMain => frmMain.bt_Click("ActivitiesBoard"), frm =>
+                {
+                    ((ActivitiesBoard)frm).RefreshDisplay();
+                    Assert.Contains("window.external.PrintGroupTiming(1)", ((ActivitiesBoard)frm).sHtml);
+                    ((ActivitiesBoard)frm).PrintGroupTiming(1);
+                    using (frmSimpleHtml frmTiming = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                        Assert.Contains("Dana Levi", frmTiming.sHtml);
+                });
+            }
+        }
+
+        [Fact]
         public void CashRegister_TakesAPaidOut_RefusesAZReportWithNoSales_AndClosesItsSalesWithOne()
         {
             using (CTestDb db = Hotel())

@@ -41,6 +41,12 @@ namespace MidaLia
             _Token.GeneralEvent.RaiseEvent("btShowReservationForm", iItemId.ToString() + ";" + iOrderId.ToString() + ";" + ((int)eOrderLineType_t.eReservation).ToString());
         }
 
+        /// <summary>A booked cell's right click: the timing of its activity line's group, printed by the main window (btPrintGroupTiming).</summary>
+        public void PrintGroupTiming(int iAddsLineId)
+        {
+            _Token.GeneralEvent.RaiseEvent("btPrintGroupTiming", ";" + iAddsLineId.ToString());
+        }
+
         public void ChangeDate(int iDays)
         {
             dtDate = dtDate.AddDays(iDays);
