@@ -31,7 +31,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>When a window that fnMatch takes opens (the program's own ShowDialog), does what a user would do on it.</summary>
-        private static void WhenShown(Func<Form, bool> fnMatch, Action<Form> fnUser)
+        internal static void WhenShown(Func<Form, bool> fnMatch, Action<Form> fnUser)
         {
             Timer tm = new Timer();
             tm.Interval = 50;

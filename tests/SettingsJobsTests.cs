@@ -43,30 +43,11 @@ namespace MidaLia.Tests
             oItem.PerformClick();
         }
 
-        /// <summary>When a window that fnMatch takes opens (the program's own ShowDialog), does what a user would do on it.</summary>
-        private static void WhenShown(Func<Form, bool> fnMatch, Action<Form> fnUser)
-        {
-            Timer tm = new Timer();
-            tm.Interval = 50;
-            tm.Tick += delegate
-            {
-                foreach (Form frm in Application.OpenForms)
-                    if (frm.Visible && fnMatch(frm))
-                    {
-                        tm.Stop();
-                        tm.Dispose();
-                        fnUser(frm);
-                        return;
-                    }
-            };
-            tm.Start();
-        }
-
         /// <summary>Takes the message that shows next and keeps its text.</summary>
         private static Func<string> AnswerMsg()
         {
             string sMsg = null;
-            WhenShown(frm => frm.Name == "frmMsg", frm => { sMsg = frm.Controls.OfType<Label>().First().Text; ((Button)frm.Controls.Find("bt1", true)[0]).PerformClick(); });
+            MainWindowJobsTests.WhenShown(frm => frm.Name == "frmMsg", frm => { sMsg = frm.Controls.OfType<Label>().First().Text; ((Button)frm.Controls.Find("bt1", true)[0]).PerformClick(); });
             return () => sMsg;
         }
 
@@ -83,7 +64,7 @@ namespace MidaLia.Tests
                 {
                     db.Exec("INSERT INTO Orders (iItemId, iOrderId, iClientId, dtStart) VALUES (1, 11, 2, '2026-03-05')");
                     db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iClientId, dtStart) VALUES (1, 11, 2, '2026-03-05')");
-                    WhenShown(f => f is MergeClients, f =>
+                    MainWindowJobsTests.WhenShown(f => f is MergeClients, f =>
                     {
                         Ctl<ComboBox>(f, "cbFrom").SelectedValue = 2;
                         Ctl<ComboBox>(f, "cbTo").SelectedValue = 1;
@@ -105,7 +86,7 @@ namespace MidaLia.Tests
                 {
                     db.Exec("INSERT INTO CouponTypes (iItemId, iCouponId, sDesc) VALUES (1, 4, 'Spa voucher')");
                     Func<string> fnMsg = null;
-                    WhenShown(f => f is EZResMgr.Forms.Coupons_CreateSeries, f =>
+                    MainWindowJobsTests.WhenShown(f => f is EZResMgr.Forms.Coupons_CreateSeries, f =>
                     {
                         // with no first number the series is refused
                         fnMsg = AnswerMsg();
@@ -117,7 +98,7 @@ namespace MidaLia.Tests
                     Menu(frmMain, "couponsCreateSeriesToolStripMenuItem");
                     Assert.Equal(s.Token.Dictionary.Translate("ActionFailed"), fnMsg());
 
-                    WhenShown(f => f is EZResMgr.Forms.Coupons_SaleSeries, f =>
+                    MainWindowJobsTests.WhenShown(f => f is EZResMgr.Forms.Coupons_SaleSeries, f =>
                     {
                         Ctl<ComboBox>(f, "cbClient").SelectedValue = 2;
                         Assert.Equal(3, Ctl<NumericUpDown>(f, "nudQty").Maximum);
