@@ -300,6 +300,7 @@ ALTER TABLE Orders ADD COLUMN iAgentContactId int DEFAULT 0;
 ALTER TABLE Users ADD COLUMN dtUpdate datetime;
 ALTER TABLE Users ADD COLUMN iPermission smallint DEFAULT 0;
 ALTER TABLE Users ADD COLUMN bActive bit DEFAULT 1;
+ALTER TABLE Users ADD COLUMN iBranchItemId smallint DEFAULT 0;
 
 -- 9b: main window (Form1Ext, COpenForms)
 CREATE TABLE CashRegHistory (iItemId smallint, iLineId INTEGER PRIMARY KEY AUTOINCREMENT, iCashRegNo smallint, iActionType smallint, dtCreated datetime, cAmount money DEFAULT 0, sData ntext, iInvoiceInternalKey_Start int DEFAULT 0, iInvoiceInternalKey_End int DEFAULT 0, cCashierDeclaration money DEFAULT -1);
