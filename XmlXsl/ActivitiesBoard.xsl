@@ -1,6 +1,7 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- The activities board of a day (CActivitiesBoard.sXml): a row for each place of each activity, a cell for each interval; a booked
-     cell spans its hours and opens its order (window.external.ShowOrder), its right click prints its group's timing (PrintGroupTiming). Below: the ordered activities not booked yet, the day's remark. -->
+     cell spans its hours and opens its order (window.external.ShowOrder), its right click prints its group's timing (PrintGroupTiming), its double click opens its timings (ActivityTiming); in it, its room's status
+     (ChangeRoomStatus) and x that takes it off (DeleteActivityTiming, with shift: it alone). The workers board's button opens that board of the day. Below: the ordered activities not booked yet, the day's remark. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="xml" omit-xml-declaration="yes" encoding="utf-8" indent="yes"/>
   <xsl:template match="/root">
@@ -17,6 +18,7 @@
       <body>
         <button id="btPrev" onclick="window.external.ChangeDate(-1)">&lt;</button>
         <button id="btNext" onclick="window.external.ChangeDate(1)">&gt;</button>
+        <button id="btWorkersBoard" onclick="window.external.WorkersBoard()">Workers</button>
         <table id="Board">
           <tr><th></th><xsl:for-each select="Hour"><th><xsl:value-of select="iHour"/>:<xsl:value-of select="format-number(iMinutes, '00')"/></th></xsl:for-each></tr>
           <xsl:for-each select="Table/QtyLine">
@@ -27,8 +29,10 @@
                   <xsl:when test="bIsEmpty = '0'">
                     <td class="Booked" id="Cell_{iItemId}_{iAddsLineId}_{iIndex}" colspan="{iColspan}" title="{sTitle}"
                         style="border-color: {sWorkerColor}" onclick="window.external.ShowOrder({iItemId}, {iOrderId})"
-                        oncontextmenu="window.external.PrintGroupTiming({iAddsLineId}); return false;">
+                        oncontextmenu="window.external.PrintGroupTiming({iAddsLineId}); return false;" ondblclick="window.external.ActivityTiming({iItemId}, {iAddsLineId}, {iOrderId})">
                       <xsl:value-of select="sClientName"/> (<xsl:value-of select="iOrderId"/>)
+                      <a class="RoomStatus" onclick="window.external.ChangeRoomStatus({iItemId}, {iAddsLineId}, {iIndex}); event.cancelBubble = true;">[<xsl:value-of select="iRoomStatus"/>]</a>
+                      <a class="Delete" onclick="window.external.DeleteActivityTiming({iItemId}, {iAddsLineId}, {iIndex}, event.shiftKey); event.cancelBubble = true;">x</a>
                     </td>
                   </xsl:when>
                   <xsl:otherwise><td colspan="{iColspan}"></td></xsl:otherwise>

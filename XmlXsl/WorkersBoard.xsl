@@ -1,6 +1,6 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- The workers board of a day (CWorkersBoard.sXml): a row for each worker, a cell for each interval, grey outside their shifts;
-     an activity's cell spans its hours and opens its order (window.external.ShowOrder). -->
+     an activity's cell spans its hours and opens its order (window.external.ShowOrder), its double click its timings by attendant (ActivityTiming). -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="xml" omit-xml-declaration="yes" encoding="utf-8" indent="yes"/>
   <xsl:template match="/root">
@@ -26,7 +26,7 @@
                 <xsl:choose>
                   <xsl:when test="iItemId != '0'">
                     <td class="Booked" id="Cell_{iItemId}_{iAddsLineId}_{iIndex}" colspan="{iColspan}"
-                        onclick="window.external.ShowOrder({iItemId}, {iOrderId})">
+                        onclick="window.external.ShowOrder({iItemId}, {iOrderId})" ondblclick="window.external.ActivityTiming({iItemId}, {iAddsLineId}, {iOrderId})">
                       <xsl:value-of select="iHour"/>:<xsl:value-of select="format-number(iMinutes, '00')"/>
                       <xsl:text> </xsl:text><xsl:value-of select="sActivityDesc"/>, <xsl:value-of select="sClientName"/> (<xsl:value-of select="iOrderId"/>)
                     </td>

@@ -145,6 +145,33 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void ActivitiesBoard_AnActivitysTimingsOpen_AndItsDeletionKeepsItsPastRepeat_WithItsMessage()
+        {
+            using (CTestDb db = new CTestDb())
+            {
+                BoardsTests.Activities(db, DateTime.Today);
+                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 1, 1, 1, '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 12:00:00', '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 13:00:00', 1, 5)");
+                OnScreen(db, "ActivitiesBoard", frmMain => frmMain.bt_Click("ActivitiesBoard"), frm =>
+                {
+                    ActivitiesBoard frmBoard = (ActivitiesBoard)frm;
+                    frmBoard.RefreshDisplay();
+                    Assert.Contains("window.external.ActivityTiming(1, 1, 1)", frmBoard.sHtml);
+                    Assert.Contains("window.external.DeleteActivityTiming(1, 1, 0, event.shiftKey)", frmBoard.sHtml);
+                    int iTimings = 0;
+                    WhenShown<ActivityTimingNew>(frmTiming => { iTimings = frmTiming.TimingsAsString.Split('~').Length; frmTiming.DialogResult = DialogResult.Cancel; });
+                    frmBoard.ActivityTiming(1, 1, 1);
+                    Assert.Equal(2, iTimings);
+
+                    Func<string> fnMsg = null;
+                    WhenShown<Form>(frmAsk => { fnMsg = NextMsg(); Ctl<Button>(frmAsk, "bt1").PerformClick(); }, "frmMsg");
+                    frmBoard.DeleteActivityTiming(1, 1, 0, false);
+                    Assert.Equal("Activities that took place in the past were not deleted.", fnMsg());
+                    Assert.Equal("0;1", db.mdb.ExecuteScaler("SELECT group_concat(iStatus, ';') FROM (SELECT iStatus FROM Activities WHERE iAddsLineId = 1 ORDER BY iIndex)"));
+                });
+            }
+        }
+
+        [Fact]
         public void CashRegister_TakesAPaidOut_RefusesAZReportWithNoSales_AndClosesItsSalesWithOne()
         {
             using (CTestDb db = Hotel())

@@ -47,6 +47,12 @@ namespace MidaLia
             _Token.GeneralEvent.RaiseEvent("btPrintGroupTiming", ";" + iAddsLineId.ToString());
         }
 
+        /// <summary>The workers board of the day (btWorkersBoard).</summary>
+        public void WorkersBoard()
+        {
+            _Token.GeneralEvent.RaiseEvent("btWorkersBoard", iDeptId.ToString() + ";" + dtDate.ToString("yyyy-MM-dd") + ";false");
+        }
+
         public void ChangeDate(int iDays)
         {
             dtDate = dtDate.AddDays(iDays);

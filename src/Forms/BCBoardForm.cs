@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using EZCommon;
 using EZdb;
+using EZResMgr;
 using EZMisc;
 using EZMiscForms;
 
@@ -90,5 +91,36 @@ namespace MidaLia
                 CLogger.LogErr(GetType().Name + ".RefreshDisplay", ex);
             }
         }
+
+        #region window.external: a booked activity's cell (the activities and workers boards)
+        /// <summary>Its timings' dialog, by attendant on the workers board (btActivityTiming: the timings, the attendant, the order's days, the order).</summary>
+        public void ActivityTiming(int iItemId, int iAddsLineId, int iOrderId)
+        {
+            ClstActivities lstActivities = Timings(iItemId, iAddsLineId);
+            System.Data.DataRow drOrder = _mdb.ds("SELECT dtStart, iNights FROM Orders WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId).Tables[0].Rows[0];
+            DateTime dtOrderStart = Convert.ToDateTime(drOrder["dtStart"]);
+            _Token.GeneralEvent.RaiseEvent(this is Forms.WorkersBoard ? "btActivityTiming_ByAttendant" : "btActivityTiming", lstActivities.ToString() + ";" + lstActivities.lst[0].iWorkerId + ";" +
+                dtOrderStart.ToString("yyyy-MM-dd") + ";" + dtOrderStart.AddDays(Convert.ToInt32(drOrder["iNights"])).ToString("yyyy-MM-dd") + ";" + iOrderId);
+        }
+
+        /// <summary>Takes its timing off (btDeleteActivityTiming: its group's others too where the user agrees; bThisOneOnly: it alone).</summary>
+        public void DeleteActivityTiming(int iItemId, int iAddsLineId, int iIndex, bool bThisOneOnly)
+        {
+            _Token.GeneralEvent.RaiseEvent(bThisOneOnly ? "btDeleteActivityTiming_ThisOneOnly" : "btDeleteActivityTiming", Timings(iItemId, iAddsLineId).lst.Find(x => x.iIndex == iIndex).ToString());
+        }
+
+        /// <summary>Its room to the next status (btActivityLine_ChangeRoomStatus).</summary>
+        public void ChangeRoomStatus(int iItemId, int iAddsLineId, int iIndex)
+        {
+            _Token.GeneralEvent.RaiseEvent("btActivityLine_ChangeRoomStatus", Timings(iItemId, iAddsLineId).lst.Find(x => x.iIndex == iIndex).ToString());
+        }
+
+        private ClstActivities Timings(int iItemId, int iAddsLineId)
+        {
+            ClstActivities lstActivities = new ClstActivities(new CDBInterface(_mdb));
+            lstActivities.LoadFromDB((short)iItemId, iAddsLineId);
+            return lstActivities;
+        }
+        #endregion
     }
 }
