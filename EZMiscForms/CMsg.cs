@@ -30,11 +30,13 @@ namespace EZMiscForms
             return iAnswer == 1 ? DialogResult.OK : (eButtons == MessageBoxButtons.YesNo ? DialogResult.No : DialogResult.Cancel);
         }
 
-        /// <summary>A notice whose time came (the scheduler): once the user took it, it is marked jumped (the main window's UpdNoticeJumped).</summary>
+        /// <summary>A notice whose time came (the scheduler): once the user took it, it is marked jumped (the main window's UpdNoticeJumped);
+        /// "In 10 minutes" has it pop up again then (UpdNoticeTiming).</summary>
         public static void ShowJumpingNotice(CInfoToken _Token, short iItemId, int iNoticeId, string sMsg, MessageBoxIcon eIcon, int iOrderId, EZCommon.eOrderLineType_t eOrderType, int iClientId)
         {
-            if (Show(_Token, sMsg, MessageBoxButtons.OK, eIcon) == DialogResult.OK)
-                _Token.GeneralEvent.RaiseEvent("UpdNoticeJumped", iItemId.ToString() + ";" + iNoticeId.ToString());
+            int iAnswer = Ask(null, _Token, sMsg, new string[] { "OK", "In 10 minutes" });
+            if (iAnswer > 0)
+                _Token.GeneralEvent.RaiseEvent(iAnswer == 1 ? "UpdNoticeJumped" : "UpdNoticeTiming", iItemId.ToString() + ";" + iNoticeId.ToString());
         }
 
         public static int ShowOptions(Form frmParent, CInfoToken _Token, string sOption1, string sOption2)

@@ -1466,6 +1466,11 @@ namespace MidaLia
                     this.Cursor = Cursors.Default;
                     break;
 
+                case "btReSchedCleanings":
+                    _Settings.Token.GeneralEvent.RaiseEvent("ReSchedCleanings", _Settings.Token.iItemId.ToString());
+                    LoadCal();
+                    break;
+
                 case "bEchResGetColor_0":
                 case "bEchResGetColor_1":
                     string chk1 = webBrowser2.Document.GetElementById("bEchResGetColor_1").GetAttribute("checked");
