@@ -28,6 +28,7 @@ namespace EZResMgr
         NumericUpDown numChilds = new NumericUpDown();
         NumericUpDown numPrice = new NumericUpDown { Maximum = decimal.MaxValue, DecimalPlaces = 2 };
         Button btSave = new Button();
+        Button btBon = new Button();
 
         public frmOrder()
         {
@@ -87,6 +88,19 @@ namespace EZResMgr
             pnl.Dock = DockStyle.Fill;
             pnl.FlowDirection = FlowDirection.TopDown;
             pnl.Controls.AddRange(new Control[] { txtClientName, dtpStart, numNights, numAdults, numChilds, numPrice, btSave });
+            if (iOrderId > 0)
+            {
+                // the bons of the order's extras not printed yet (PrintBon: iItemId;iAddsLineId;iOrderId;iLineType)
+                btBon.Name = "btBon";
+                btBon.Text = _mdb.Translate("Bon", _Token.eLang);
+                btBon.Click += delegate
+                {
+                    DataSet ds = _mdb.ds("SELECT iLineId FROM Adds WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId + " AND iLineType = " + (int)eLineType + " AND isnull(bBonPrinted, 0) = 0");
+                    for (int i = 0; ds != null && i < ds.Tables[0].Rows.Count; i++)
+                        _Token.GeneralEvent.RaiseEvent("PrintBon", iItemId + ";" + ds.Tables[0].Rows[i]["iLineId"] + ";" + iOrderId + ";" + (int)eLineType);
+                };
+                pnl.Controls.Add(btBon);
+            }
             Controls.Add(pnl);
             AcceptButton = btSave;
         }

@@ -191,6 +191,30 @@ namespace MidaLia.Tests
                 Assert.Contains(aPrinted.Skip(Array.FindLastIndex(aPrinted, s => s.Trim() == "RptZ")), s => s.EndsWith(" " + 350.5m.ToString("N2")));
             }
         }
+
+        [Fact]
+        public void OrdersExtras_TheirBonsPrintedFromTheOrder_OnceEach()
+        {
+            using (CTestDb db = Hotel())
+            {
+                CashRegisterTests.UseDemoPosPrinter(db);
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                Booking(db, 7, 101, 0, 1, 450);
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc) VALUES (1, 30, 'Massage')");
+                db.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty, cPrice) VALUES (1, 7, 30, 2, 250)");
+                OnScreen(db, "frmReservations", frmMain => frmMain.bt_Click("frmReservations"), frm =>
+                {
+                    Select(frm, "gvReservations", 0);
+                    ((frmReservations)frm).OpenOrder();
+                    using (EZResMgr.frmOrder frmOrder = Application.OpenForms.OfType<EZResMgr.frmOrder>().Single())
+                    {
+                        Ctl<Button>(frmOrder, "btBon").PerformClick();
+                        Ctl<Button>(frmOrder, "btBon").PerformClick();
+                    }
+                });
+                Assert.Equal(1, CashRegisterTests.Printed(db).Count(s => s.Trim() == "Massage"));
+            }
+        }
     }
 }
 #endif
