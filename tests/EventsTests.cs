@@ -215,6 +215,31 @@ namespace MidaLia.Tests
                 Assert.Equal(1, CashRegisterTests.Printed(db).Count(s => s.Trim() == "Massage"));
             }
         }
+
+        [Fact]
+        public void Coupon_SoldThenDeletedByItsNumber_IsNoLongerAmongTheSoldOnes()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Exec("INSERT INTO CouponLines (iItemId, iCouponId, iSeriesId, sCouponNo, iStatus, iClientId) VALUES (1, 4, 1, '5001', 1, 1), (1, 4, 1, '5002', 1, 1)");
+                Func<string> fnMsg = null;
+                OnScreen(db, "Coupons_SaleSeries", frmMain =>
+                {
+                    WhenShown<Coupons_SaleSeries>(frm =>
+                    {
+                        Ctl<TextBox>(frm, "txtCouponNo").Text = "5002";
+                        fnMsg = NextMsg();
+                        Ctl<Button>(frm, "btDelCoupon").PerformClick();
+                        frm.Close();
+                    });
+                    db.Token.GeneralEvent.RaiseEvent("CouponsSaleSeries", "");
+                }, frm => { });
+                Assert.Equal("Delete this coupon line?", fnMsg());
+                string sSold = EZMisc.EZReports.xmlRptCouponLines(false, db.Token, db.mdb, 1, 0, "", 1, 0);
+                Assert.Contains("<sCouponNo>5001</sCouponNo>", sSold);
+                Assert.DoesNotContain("5002", sSold);
+            }
+        }
     }
 }
 #endif

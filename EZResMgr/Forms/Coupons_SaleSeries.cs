@@ -21,6 +21,8 @@ namespace EZResMgr.Forms
         private ComboBox cbClient = new ComboBox();
         private NumericUpDown nudQty = new NumericUpDown();
         private Button btSale = new Button();
+        private TextBox txtCouponNo = new TextBox();
+        private Button btDelCoupon = new Button();
 
         public Coupons_SaleSeries(CInfoToken a_Token, CMdb a_mdb)
         {
@@ -28,7 +30,7 @@ namespace EZResMgr.Forms
             _mdb = a_mdb;
             Name = "Coupons_SaleSeries";
             Text = _Token.Dictionary.Translate("Coupons_SaleSeries");
-            ClientSize = new Size(300, 150);
+            ClientSize = new Size(300, 185);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             cbSeries.Name = "cbSeries";
             cbSeries.DropDownStyle = cbClient.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -48,7 +50,20 @@ namespace EZResMgr.Forms
             btSale.Text = Text;
             btSale.SetBounds(10, 115, 130, 28);
             btSale.Click += delegate { Sale(); };
-            Controls.AddRange(new Control[] { cbSeries, cbClient, nudQty, btSale });
+            // a coupon sold, by its number, deleted (DelCouponLine: iItemId;iCouponInternalKey)
+            txtCouponNo.Name = "txtCouponNo";
+            txtCouponNo.SetBounds(10, 152, 130, 24);
+            btDelCoupon.Name = "btDelCoupon";
+            btDelCoupon.Text = _Token.Dictionary.Translate("Delete");
+            btDelCoupon.SetBounds(160, 150, 130, 28);
+            btDelCoupon.Click += delegate
+            {
+                int iCouponInternalKey = _mdb.ExecuteIntScalar("SELECT iCouponInternalKey FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() + " AND iStatus = 1 AND sCouponNo = '" +
+                    txtCouponNo.Text.Trim().Replace("'", "''") + "'");
+                if (iCouponInternalKey > 0)
+                    _Token.GeneralEvent.RaiseEvent("DelCouponLine", _Token.iItemId.ToString() + ";" + iCouponInternalKey.ToString());
+            };
+            Controls.AddRange(new Control[] { cbSeries, cbClient, nudQty, btSale, txtCouponNo, btDelCoupon });
             SetQty();
         }
 
