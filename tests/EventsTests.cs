@@ -159,6 +159,7 @@ namespace MidaLia.Tests
                 db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
                 OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
                 {
+                    Assert.True(db.Token.bCashRegOpen);
                     Func<string> fnMsg = NextMsg();
                     Ctl<Button>(frm, "btRptZ").PerformClick();
                     Assert.Equal("No sales since the last Z report", fnMsg());
@@ -183,7 +184,9 @@ namespace MidaLia.Tests
                     // the Z report's screen prints it on the slip printer
                     using (frmSimpleHtml frmRptZ = Application.OpenForms.OfType<frmSimpleHtml>().Last())
                         Ctl<Button>(frmRptZ, "btPosPrint").PerformClick();
+                    frm.Close();
                 });
+                Assert.False(db.Token.bCashRegOpen);
 
                 Assert.Equal("2;3;1;1", string.Join(";", db.mdb.ds("SELECT iCashRegNo, iActionType, iInvoiceInternalKey_Start, iInvoiceInternalKey_End FROM CashRegHistory WHERE iActionType = 3")
                     .Tables[0].Rows[0].ItemArray));

@@ -90,6 +90,9 @@ namespace EZResMgr.Forms
                 Controls.AddRange(new Control[] { cmbHistory, btReprint });
                 ClientSize = new Size(520, 360);
                 Load += delegate { FillHistory(); };
+                // while it is open the station doesn't replicate (CScheduler), as the main window's label shows (SuspendRepl_Changed)
+                Load += delegate { _Token.bCashRegOpen = true; _Token.GeneralEvent.RaiseEvent("SuspendRepl_Changed", ""); };
+                FormClosed += delegate { _Token.bCashRegOpen = false; _Token.GeneralEvent.RaiseEvent("SuspendRepl_Changed", ""); };
             }
             Load += delegate { FillExtras(); };
         }
