@@ -186,6 +186,7 @@ namespace MidaLia.Tests
                 db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
                 OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
                 {
+                    Assert.True(db.Token.bCashRegOpen);
                     Func<string> fnMsg = NextMsg();
                     Ctl<Button>(frm, "btRptZ").PerformClick();
                     Assert.Equal("No sales since the last Z report", fnMsg());
@@ -210,12 +211,63 @@ namespace MidaLia.Tests
                     // the Z report's screen prints it on the slip printer
                     using (frmSimpleHtml frmRptZ = Application.OpenForms.OfType<frmSimpleHtml>().Last())
                         Ctl<Button>(frmRptZ, "btPosPrint").PerformClick();
+                    frm.Close();
                 });
+                Assert.False(db.Token.bCashRegOpen);
 
                 Assert.Equal("2;3;1;1", string.Join(";", db.mdb.ds("SELECT iCashRegNo, iActionType, iInvoiceInternalKey_Start, iInvoiceInternalKey_End FROM CashRegHistory WHERE iActionType = 3")
                     .Tables[0].Rows[0].ItemArray));
                 string[] aPrinted = CashRegisterTests.Printed(db);
                 Assert.Contains(aPrinted.Skip(Array.FindLastIndex(aPrinted, s => s.Trim() == "RptZ")), s => s.EndsWith(" " + 350.5m.ToString("N2")));
+            }
+        }
+
+        [Fact]
+        public void OrdersExtras_TheirBonsPrintedFromTheOrder_OnceEach()
+        {
+            using (CTestDb db = Hotel())
+            {
+                CashRegisterTests.UseDemoPosPrinter(db);
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                Booking(db, 7, 101, 0, 1, 450);
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc) VALUES (1, 30, 'Massage')");
+                db.Exec("INSERT INTO Adds (iItemId, iOrderId, iExtraId, iQty, cPrice) VALUES (1, 7, 30, 2, 250)");
+                OnScreen(db, "frmReservations", frmMain => frmMain.bt_Click("frmReservations"), frm =>
+                {
+                    Select(frm, "gvReservations", 0);
+                    ((frmReservations)frm).OpenOrder();
+                    using (EZResMgr.frmOrder frmOrder = Application.OpenForms.OfType<EZResMgr.frmOrder>().Single())
+                    {
+                        Ctl<Button>(frmOrder, "btBon").PerformClick();
+                        Ctl<Button>(frmOrder, "btBon").PerformClick();
+                    }
+                });
+                Assert.Equal(1, CashRegisterTests.Printed(db).Count(s => s.Trim() == "Massage"));
+            }
+        }
+
+        [Fact]
+        public void Coupon_SoldThenDeletedByItsNumber_IsNoLongerAmongTheSoldOnes()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Exec("INSERT INTO CouponLines (iItemId, iCouponId, iSeriesId, sCouponNo, iStatus, iClientId) VALUES (1, 4, 1, '5001', 1, 1), (1, 4, 1, '5002', 1, 1)");
+                Func<string> fnMsg = null;
+                OnScreen(db, "Coupons_SaleSeries", frmMain =>
+                {
+                    WhenShown<Coupons_SaleSeries>(frm =>
+                    {
+                        Ctl<TextBox>(frm, "txtCouponNo").Text = "5002";
+                        fnMsg = NextMsg();
+                        Ctl<Button>(frm, "btDelCoupon").PerformClick();
+                        frm.Close();
+                    });
+                    db.Token.GeneralEvent.RaiseEvent("CouponsSaleSeries", "");
+                }, frm => { });
+                Assert.Equal("Delete this coupon line?", fnMsg());
+                string sSold = EZMisc.EZReports.xmlRptCouponLines(false, db.Token, db.mdb, 1, 0, "", 1, 0);
+                Assert.Contains("<sCouponNo>5001</sCouponNo>", sSold);
+                Assert.DoesNotContain("5002", sSold);
             }
         }
     }
