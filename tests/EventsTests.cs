@@ -109,6 +109,10 @@ namespace MidaLia.Tests
                     string sOrders = DrillDown((frmSimpleHtml)frm, "btMoreRptServices", ";30;0;2026-03-10;2026-03-10");
                     Assert.Contains("<td>Wine</td>", sOrders);
                     Assert.DoesNotContain("Cake", sOrders);
+                    // its extra: that extra's sales
+                    string sSales = DrillDown((frmSimpleHtml)frm, "btDrillDown_RestStatItem", ";4;30;2026-03-10;2026-03-10");
+                    Assert.Contains("<td>Wine</td>", sSales);
+                    Assert.DoesNotContain("Cake", sSales);
                 });
                 // the orders report's summary of an order
                 OnScreen(db, null, frmMain =>

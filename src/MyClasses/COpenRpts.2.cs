@@ -110,7 +110,7 @@ namespace MidaLia.MyClasses
             case "btDrillDown_RestStatItem":
             case "btDrillDown_RestStatSubDept":
                 // the extras sold on the orders of the period (the exceptions: those cancelled or discounted), of the department and extra (sub-department) of sOpenArgs
-                return xmlTable(_mdb, sTitle, "SELECT A.dtCreated, A.iOrderId, X.iDeptId, X.iSubDeptId, A.iExtraId, isnull(X.sDesc, '') AS sDesc, A.iQty, A.cPrice, A.cDiscount, A.iLineStatus FROM Adds A " +
+                return xmlTable(_mdb, sTitle, "SELECT A.dtCreated, A.iItemId, A.iOrderId, O.iLineType, X.iDeptId, X.iSubDeptId, A.iExtraId, isnull(X.sDesc, '') AS sDesc, A.iQty, A.cPrice, A.cDiscount, A.iLineStatus FROM Adds A " +
                     "INNER JOIN Orders O ON O.iItemId = A.iItemId AND O.iOrderId = A.iOrderId LEFT JOIN ItemExtrasPriceList X ON X.iItemId = A.iItemId AND X.iExtraId = A.iExtraId WHERE A.iItemId = " + sItemId +
                     (a_sRpt == "RestRptExceptions" ? " AND (isnull(A.iLineStatus, 0) = 2 OR isnull(A.cDiscount, 0) <> 0)" : " AND isnull(A.iLineStatus, 0) <> 2") +
                     (Arg(sOpenArgs, 0) > 0 ? " AND X.iDeptId = " + Arg(sOpenArgs, 0).ToString() : "") +
