@@ -132,6 +132,37 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void Reports_TheirInvoiceAndReservationLinks_OpenTheInvoiceOrOrderOfThatRow()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Token.iLicenseType = (int)eLicenseType_t.eLicenseInvoice;
+                Booking(db, 9, 102, -3, -1, 800);
+                db.Exec("INSERT INTO Agents (iItemId, iAgentId, sDesc, iClientId) VALUES (1, 4, 'Tours', 6)");
+                db.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId) VALUES (1, 8, 6, 102)");
+                db.Exec("UPDATE Orders SET iAgentId = 4 WHERE iOrderId = 9");
+                // the agents report: the agent's invoice of an order
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "Agents", DateTime.Today.AddDays(-5), DateTime.Today), frm =>
+                {
+                    Assert.Contains("window.external.RaiseEvent('btCheckOut_Agent_Merakezet', '1;4;1*9')", ((frmSimpleHtml)frm).sHtml);
+                    Assert.Contains("window.external.RaiseEvent('btCheckOut_Agent', '1;9')", ((frmSimpleHtml)frm).sHtml);
+                    ((frmSimpleHtml)frm).RaiseEvent("btCheckOut_Agent", "1;9");
+                    using (EZInvoice.frmInvoice frmInvoice = Application.OpenForms.OfType<EZInvoice.frmInvoice>().Single())
+                        Assert.Equal("Total 800.00", Ctl<Label>(frmInvoice, "lblTotal").Text);
+                });
+                // the apartments' report: a new reservation of the owner's room
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "AptMng"), frm =>
+                {
+                    Assert.Contains("window.external.RaiseEvent('btEdtReservation_AptMng', ';1;0;102;6')", ((frmSimpleHtml)frm).sHtml);
+                    string sOrder = null;
+                    WhenShown<EZResMgr.frmOrder>(frmOrder => { sOrder = frmOrder.iPropertyOwner_ConnectedRoomId + ";" + frmOrder.iOpenArgs_ClientId; frmOrder.DialogResult = DialogResult.Cancel; });
+                    ((frmSimpleHtml)frm).RaiseEvent("btEdtReservation_AptMng", ";1;0;102;6");
+                    Assert.Equal("102;6", sOrder);
+                });
+            }
+        }
+
+        [Fact]
         public void ActivitiesBoard_ABookedCellsRightClick_PrintsItsGroupsTiming()
         {
             using (CTestDb db = new CTestDb())

@@ -148,11 +148,16 @@ namespace MidaLia.MyClasses
                     "LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE O.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus " +
                     (a_sRpt == "CanceledOrders" ? "= 0" : "<> 0") + Period(sDate, dtStart, dtEnd) + " ORDER BY " + sDate + ", O.iOrderId");
             case "Agents":
-                // each agent's orders that start in the period: how many, their total and the agent's commission
-                return xmlTable(_mdb, sTitle, "SELECT A.iAgentId, A.sDesc, count(O.iOrderId) AS iOrders, isnull(sum(O.cPrice), 0) AS cPrice, " +
+                // each agent's orders that start in the period: how many, their total and the agent's commission; and the orders (Orders), that the agent's invoice takes
+                System.Data.DataSet dsAgents = _mdb.ds("SELECT A.iItemId, A.iAgentId, A.sDesc, count(O.iOrderId) AS iOrders, isnull(sum(O.cPrice), 0) AS cPrice, " +
                     "isnull(sum(O.cPrice), 0) * isnull(A.cCommissionPercent, 0) / 100 AS cCommission FROM Agents A INNER JOIN Orders O ON O.iItemId = A.iItemId AND O.iAgentId = A.iAgentId " +
                     "WHERE A.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus <> 0" + Period("O.dtStart", dtStart, dtEnd) +
-                    " GROUP BY A.iAgentId, A.sDesc ORDER BY A.sDesc");
+                    " GROUP BY A.iItemId, A.iAgentId, A.sDesc ORDER BY A.sDesc");
+                System.Data.DataTable tblOrders = _mdb.ds("SELECT iItemId, iOrderId, iAgentId, dtStart, cPrice FROM Orders WHERE iItemId = " + _Token.iItemId.ToString() +
+                    " AND iAgentId > 0 AND iLineType = 0 AND iStatus <> 0" + Period("dtStart", dtStart, dtEnd) + " ORDER BY dtStart").Tables[0].Copy();
+                tblOrders.TableName = "Orders";
+                dsAgents.Tables.Add(tblOrders);
+                return xmlTable(sTitle, dsAgents);
             case "MailsLog":
                 // the mails sent in the period
                 return xmlTable(_mdb, sTitle, "SELECT dtSend, sEmailTo, iOrderId, iClientId, iMailType, iStatus FROM MailsLog WHERE iItemId = " + _Token.iItemId.ToString() +
