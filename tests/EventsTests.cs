@@ -150,6 +150,16 @@ namespace MidaLia.Tests
                     using (EZInvoice.frmInvoice frmInvoice = Application.OpenForms.OfType<EZInvoice.frmInvoice>().Single())
                         Assert.Equal("Total 800.00", Ctl<Label>(frmInvoice, "lblTotal").Text);
                 });
+                // the coupons report: a coupon's invoice
+                db.Exec("INSERT INTO CouponLines (iItemId, sCouponNo, cValue, iClientId, dtCreated) VALUES (1, 'C-17', 100, 6, '" + Day(0) + "')");
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "Coupons", DateTime.Today, DateTime.Today), frm =>
+                {
+                    string sParam = "1^1;6;" + Day(0) + ";" + Day(0), sTotal = null;
+                    Assert.Contains("window.external.RaiseEvent('btCoupons_CreateInvoice', '" + sParam + "')", ((frmSimpleHtml)frm).sHtml);
+                    WhenShown<EZInvoice.frmInvoice>(frmInvoice => { sTotal = Ctl<Label>(frmInvoice, "lblTotal").Text; frmInvoice.DialogResult = DialogResult.Cancel; });
+                    ((frmSimpleHtml)frm).RaiseEvent("btCoupons_CreateInvoice", sParam);
+                    Assert.Equal("Total 100.00", sTotal);
+                });
                 // the apartments' report: a new reservation of the owner's room
                 OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "AptMng"), frm =>
                 {

@@ -184,9 +184,10 @@ namespace MidaLia.MyClasses
                     lstLabels.AddRange(CStatRpts.RptCheckInLabels(false, _mdb, _Token.iItemId, _Token.iItemBranchId, sTitle, dtDay, _Token.eLang));
                 return xmlJoin(sTitle, lstLabels);
             case "Coupons":
-                // the coupons made in the period, their value and status
-                return xmlTable(_mdb, sTitle, "SELECT dtCreated, sCouponNo, iSeriesId, cValue, iStatus, dtValidEnd FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() +
-                    Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo");
+                // the coupons made in the period, their value and status; with the period, that a coupon's invoice reopens (btCoupons_CreateInvoice)
+                return (xmlTable(_mdb, sTitle, "SELECT dtCreated, sCouponNo, iSeriesId, cValue, iStatus, dtValidEnd, iItemId, iCouponInternalKey, isnull(iClientId, 0) AS iClientId FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() +
+                    Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo") ?? "")
+                    .Replace("<sRptName>", "<dtStart>" + dtStart.ToString("yyyy-MM-dd") + "</dtStart><dtEnd>" + dtEnd.ToString("yyyy-MM-dd") + "</dtEnd><sRptName>");
             case "RptOffLineToOnLine":
                 // what the station moved on to the online service in the period: each transfer's entities, their old and new keys
                 return CLocalMdb.XmlRptOffLineToOnLine(_Token, _mdb, dtStart, dtEnd);
