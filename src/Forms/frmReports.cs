@@ -166,7 +166,8 @@ namespace MidaLia
             case "xmlOcc_Detailed_GroupByDay": return CStatRpts.xmlOcc_Detailed_GroupByDay(_Token, bHeadOffice, mdb, iItemId, sName, dtStart, dtTo, eLang);
             case "xmlRptActivitiesByDate": return CStatRpts.xmlRptActivitiesByDate(bHeadOffice, mdb, iItemId, sName, dtStart, dtTo, eLang);
             case "xmlRptActivities_AttendantSummary": return CStatRpts.xmlRptActivities_AttendantSummary(bHeadOffice, mdb, iItemId, sName, dtStart, dtTo, eLang, 0);
-            case "xmlRptMarketingMgr": return CStatRpts.xmlRptMarketingMgr(_Token, mdb, bHeadOffice, iItemId, sName, dtStart, dtEnd);
+            case "xmlRptMarketingMgr": return CStatRpts.xmlRptMarketingMgr(_Token, mdb, bHeadOffice, iItemId, sName, dtStart, dtEnd)
+                    .Replace("<sRptName>", "<dtStart>" + dtStart.ToString("yyyy-MM-dd") + "</dtStart><dtEnd>" + dtEnd.ToString("yyyy-MM-dd") + "</dtEnd><sRptName>");
             case "xmlRptResSummary": return CStatRpts.xmlRptResSummary(_Token, mdb, iItemId, iParam, eOrderLineType_t.Reservation, sName);
             case "xmlRptCosts": return CStatRpts.xmlRptCosts(_Token, bHeadOffice, mdb, iItemId, sName, dtStart, dtTo, eLang, false, 0);
             case "xmlRptMarketingAdvertisers": return CStatRpts.xmlRptMarketingAdvertisers(_Token, mdb, bHeadOffice, iItemId, sName, dtStart, dtEnd);

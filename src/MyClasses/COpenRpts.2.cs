@@ -96,7 +96,7 @@ namespace MidaLia.MyClasses
             case "LMS":
             case "RptMarketingLines":
                 // the inquiries' updates of the period (the marketing reports' drill-down: of the status and advertiser of sOpenArgs)
-                return xmlTable(_mdb, sTitle, "SELECT L.dtStatus, H.iLineId, isnull(C.sFullName, '') AS sClientName, H.sDesc, L.iStatus, L.iNextStatus, L.dtNextStatus, L.sSummary FROM MarketingLines L " +
+                return xmlTable(_mdb, sTitle, "SELECT L.dtStatus, L.iItemId, H.iLineId, isnull(H.iClientId, 0) AS iClientId, isnull(C.sFullName, '') AS sClientName, H.sDesc, L.iStatus, L.iNextStatus, L.dtNextStatus, L.sSummary FROM MarketingLines L " +
                     "INNER JOIN MarketingHeader H ON H.iItemId = L.iItemId AND H.iLineId = L.iHeaderLineId LEFT JOIN Clients C ON C.iClientId = H.iClientId WHERE L.iItemId = " + sItemId +
                     " AND isnull(H.bDeleted, 0) = 0" + (Arg(sOpenArgs, 0) > 0 ? " AND H.iMarketingStatus = " + Arg(sOpenArgs, 0).ToString() : "") +
                     (Arg(sOpenArgs, 1) > 0 ? " AND H.iAdvertiserId = " + Arg(sOpenArgs, 1).ToString() : "") + Period("L.dtStatus", dtStart, dtEnd) + " ORDER BY L.dtStatus");
