@@ -160,6 +160,22 @@ namespace MidaLia.Tests
                     ((frmSimpleHtml)frm).RaiseEvent("btCoupons_CreateInvoice", sParam);
                     Assert.Equal("Total 100.00", sTotal);
                 });
+                // the owners' report: the owner's invoice of his room's line
+                OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
+                {
+                    ListBox lst = Ctl<ListBox>(frm, "lstReports");
+                    lst.SelectedIndex = lst.Items.IndexOf(db.mdb.Translate("xmlIncome_Detailed_PropertyOwner2", db.Token.eLang));
+                    Ctl<DateTimePicker>(frm, "dtpStart").Value = DateTime.Today.AddDays(-5);
+                    Ctl<DateTimePicker>(frm, "dtpEnd").Value = DateTime.Today;
+                    ((frmReports)frm).OpenRpt();
+                    using (frmSimpleHtml frmRpt = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                    {
+                        Assert.Contains("window.external.RaiseEvent('btMonthlyPropertyOwner_CreateInvoice', '1^9^1^800^102;6')", frmRpt.sHtml);
+                        frmRpt.RaiseEvent("btMonthlyPropertyOwner_CreateInvoice", "1^9^1^800^102;6");
+                    }
+                    using (EZInvoice.frmInvoice frmInvoice = Application.OpenForms.OfType<EZInvoice.frmInvoice>().Single())
+                        Assert.Equal("Total 800.00", Ctl<Label>(frmInvoice, "lblTotal").Text);
+                });
                 // the apartments' report: a new reservation of the owner's room
                 OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "AptMng"), frm =>
                 {
