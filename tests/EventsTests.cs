@@ -94,6 +94,17 @@ namespace MidaLia.Tests
             }
         }
 
+        /// <summary>The report sRpt chosen on the reports screen for dtStart..dtEnd and opened: its report screen.</summary>
+        private static frmSimpleHtml Report(Form frmReports, CTestDb db, string sRpt, DateTime dtStart, DateTime dtEnd)
+        {
+            ListBox lst = Ctl<ListBox>(frmReports, "lstReports");
+            lst.SelectedIndex = lst.Items.IndexOf(db.mdb.Translate(sRpt, db.Token.eLang));
+            Ctl<DateTimePicker>(frmReports, "dtpStart").Value = dtStart;
+            Ctl<DateTimePicker>(frmReports, "dtpEnd").Value = dtEnd;
+            ((frmReports)frmReports).OpenRpt();
+            return Application.OpenForms.OfType<frmSimpleHtml>().Last();
+        }
+
         [Fact]
         public void Reports_TheirRowsLinks_OpenTheReportTheyNameComputedForThatRow()
         {
@@ -113,6 +124,17 @@ namespace MidaLia.Tests
                     string sSales = DrillDown((frmSimpleHtml)frm, "btDrillDown_RestStatItem", ";4;30;2026-03-10;2026-03-10");
                     Assert.Contains("<td>Wine</td>", sSales);
                     Assert.DoesNotContain("Cake", sSales);
+                });
+                // the income report's order: its income
+                OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
+                {
+                    using (frmSimpleHtml frmIncome = Report(frm, db, "xmlIncome_Detailed_GroupByOrder", D, D))
+                    {
+                        string sIncome = DrillDown(frmIncome, "btRptIncome_OrderId", ";1;1;2026-03-10;2026-03-11");
+                        Assert.Contains("<td>500</td>", sIncome);
+                        Assert.Contains("<td>160</td>", sIncome);
+                        Assert.DoesNotContain("<td>300</td>", sIncome);
+                    }
                 });
                 // the orders report's summary of an order
                 OnScreen(db, null, frmMain =>
@@ -163,12 +185,7 @@ namespace MidaLia.Tests
                 // the owners' report: the owner's invoice of his room's line
                 OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
                 {
-                    ListBox lst = Ctl<ListBox>(frm, "lstReports");
-                    lst.SelectedIndex = lst.Items.IndexOf(db.mdb.Translate("xmlIncome_Detailed_PropertyOwner2", db.Token.eLang));
-                    Ctl<DateTimePicker>(frm, "dtpStart").Value = DateTime.Today.AddDays(-5);
-                    Ctl<DateTimePicker>(frm, "dtpEnd").Value = DateTime.Today;
-                    ((frmReports)frm).OpenRpt();
-                    using (frmSimpleHtml frmRpt = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                    using (frmSimpleHtml frmRpt = Report(frm, db, "xmlIncome_Detailed_PropertyOwner2", DateTime.Today.AddDays(-5), DateTime.Today))
                     {
                         Assert.Contains("window.external.RaiseEvent('btMonthlyPropertyOwner_CreateInvoice', '1^9^1^800^102;6')", frmRpt.sHtml);
                         frmRpt.RaiseEvent("btMonthlyPropertyOwner_CreateInvoice", "1^9^1^800^102;6");

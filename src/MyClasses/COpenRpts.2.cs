@@ -116,6 +116,10 @@ namespace MidaLia.MyClasses
                     (Arg(sOpenArgs, 0) > 0 ? " AND X.iDeptId = " + Arg(sOpenArgs, 0).ToString() : "") +
                     (Arg(sOpenArgs, 1) > 0 ? (a_sRpt == "btDrillDown_RestStatItem" ? " AND A.iExtraId = " : " AND X.iSubDeptId = ") + Arg(sOpenArgs, 1).ToString() : "") +
                     Period("isnull(A.dtValue, O.dtStart)", dtStart, dtEnd) + " ORDER BY A.iOrderId, A.iLineId");
+            case "IncomeFactory":
+                // the income of the income report's order (sOpenArgs: "iOrderId=N"): its room lines and extras, as the invoice screen takes them
+                return xmlTable(_mdb, sTitle, "SELECT 1 AS iRefType, iOrderId, iLineId, dtStart, cPrice FROM Reservations WHERE iItemId = " + sItemId + " AND iStatus <> 0 AND " + sOpenArgs +
+                    " UNION ALL SELECT 2, iOrderId, iLineId, isnull(dtValue, dtCreated), iQty * cPrice FROM Adds WHERE iItemId = " + sItemId + " AND isnull(iLineStatus, 0) <> 2 AND " + sOpenArgs);
             case "RptResLines_AsIs":
                 // the lines of the order of sOpenArgs (item;order;line type) as they are; without one, the lines that start in the period
                 return xmlTable(_mdb, sTitle, "SELECT R.iOrderId, R.iLineId, R.iLineType, R.iSubItemId, R.iRoomId, R.dtStart, R.dtEnd, isnull(C.sFullName, '') AS sClientName, R.iAdults, R.iChilds, R.cPrice, R.iStatus, R.iLineStatus " +
