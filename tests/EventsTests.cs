@@ -94,6 +94,17 @@ namespace MidaLia.Tests
             }
         }
 
+        /// <summary>The report sRpt chosen on the reports screen for dtStart..dtEnd and opened: its report screen.</summary>
+        private static frmSimpleHtml Report(Form frmReports, CTestDb db, string sRpt, DateTime dtStart, DateTime dtEnd)
+        {
+            ListBox lst = Ctl<ListBox>(frmReports, "lstReports");
+            lst.SelectedIndex = lst.Items.IndexOf(db.mdb.Translate(sRpt, db.Token.eLang));
+            Ctl<DateTimePicker>(frmReports, "dtpStart").Value = dtStart;
+            Ctl<DateTimePicker>(frmReports, "dtpEnd").Value = dtEnd;
+            ((frmReports)frmReports).OpenRpt();
+            return Application.OpenForms.OfType<frmSimpleHtml>().Last();
+        }
+
         [Fact]
         public void Reports_TheirRowsLinks_OpenTheReportTheyNameComputedForThatRow()
         {
@@ -109,6 +120,21 @@ namespace MidaLia.Tests
                     string sOrders = DrillDown((frmSimpleHtml)frm, "btMoreRptServices", ";30;0;2026-03-10;2026-03-10");
                     Assert.Contains("<td>Wine</td>", sOrders);
                     Assert.DoesNotContain("Cake", sOrders);
+                    // its extra: that extra's sales
+                    string sSales = DrillDown((frmSimpleHtml)frm, "btDrillDown_RestStatItem", ";4;30;2026-03-10;2026-03-10");
+                    Assert.Contains("<td>Wine</td>", sSales);
+                    Assert.DoesNotContain("Cake", sSales);
+                });
+                // the income report's order: its income
+                OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
+                {
+                    using (frmSimpleHtml frmIncome = Report(frm, db, "xmlIncome_Detailed_GroupByOrder", D, D))
+                    {
+                        string sIncome = DrillDown(frmIncome, "btRptIncome_OrderId", ";1;1;2026-03-10;2026-03-11");
+                        Assert.Contains("<td>500</td>", sIncome);
+                        Assert.Contains("<td>160</td>", sIncome);
+                        Assert.DoesNotContain("<td>300</td>", sIncome);
+                    }
                 });
                 // the orders report's summary of an order
                 OnScreen(db, null, frmMain =>
@@ -123,6 +149,58 @@ namespace MidaLia.Tests
                     string sSummary = DrillDown((frmSimpleHtml)frm, "btRptResSummary", ";2;2");
                     Assert.Contains("2 - Avi Cohen", sSummary);
                     Assert.DoesNotContain("Dana Levi", sSummary);
+                });
+            }
+        }
+
+        [Fact]
+        public void Reports_TheirInvoiceAndReservationLinks_OpenTheInvoiceOrOrderOfThatRow()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Token.iLicenseType = (int)eLicenseType_t.eLicenseInvoice;
+                Booking(db, 9, 102, -3, -1, 800);
+                db.Exec("INSERT INTO Agents (iItemId, iAgentId, sDesc, iClientId) VALUES (1, 4, 'Tours', 6)");
+                db.Exec("INSERT INTO tblJoins (iItemId, iJoinType, iLeftId, iRightId) VALUES (1, 8, 6, 102)");
+                db.Exec("UPDATE Orders SET iAgentId = 4 WHERE iOrderId = 9");
+                // the agents report: the agent's invoice of an order
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "Agents", DateTime.Today.AddDays(-5), DateTime.Today), frm =>
+                {
+                    Assert.Contains("window.external.RaiseEvent('btCheckOut_Agent_Merakezet', '1;4;1*9')", ((frmSimpleHtml)frm).sHtml);
+                    Assert.Contains("window.external.RaiseEvent('btCheckOut_Agent', '1;9')", ((frmSimpleHtml)frm).sHtml);
+                    ((frmSimpleHtml)frm).RaiseEvent("btCheckOut_Agent", "1;9");
+                    using (EZInvoice.frmInvoice frmInvoice = Application.OpenForms.OfType<EZInvoice.frmInvoice>().Single())
+                        Assert.Equal("Total 800.00", Ctl<Label>(frmInvoice, "lblTotal").Text);
+                });
+                // the coupons report: a coupon's invoice
+                db.Exec("INSERT INTO CouponLines (iItemId, sCouponNo, cValue, iClientId, dtCreated) VALUES (1, 'C-17', 100, 6, '" + Day(0) + "')");
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "Coupons", DateTime.Today, DateTime.Today), frm =>
+                {
+                    string sParam = "1^1;6;" + Day(0) + ";" + Day(0), sTotal = null;
+                    Assert.Contains("window.external.RaiseEvent('btCoupons_CreateInvoice', '" + sParam + "')", ((frmSimpleHtml)frm).sHtml);
+                    WhenShown<EZInvoice.frmInvoice>(frmInvoice => { sTotal = Ctl<Label>(frmInvoice, "lblTotal").Text; frmInvoice.DialogResult = DialogResult.Cancel; });
+                    ((frmSimpleHtml)frm).RaiseEvent("btCoupons_CreateInvoice", sParam);
+                    Assert.Equal("Total 100.00", sTotal);
+                });
+                // the owners' report: the owner's invoice of his room's line
+                OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
+                {
+                    using (frmSimpleHtml frmRpt = Report(frm, db, "xmlIncome_Detailed_PropertyOwner2", DateTime.Today.AddDays(-5), DateTime.Today))
+                    {
+                        Assert.Contains("window.external.RaiseEvent('btMonthlyPropertyOwner_CreateInvoice', '1^9^1^800^102;6')", frmRpt.sHtml);
+                        frmRpt.RaiseEvent("btMonthlyPropertyOwner_CreateInvoice", "1^9^1^800^102;6");
+                    }
+                    using (EZInvoice.frmInvoice frmInvoice = Application.OpenForms.OfType<EZInvoice.frmInvoice>().Single())
+                        Assert.Equal("Total 800.00", Ctl<Label>(frmInvoice, "lblTotal").Text);
+                });
+                // the apartments' report: a new reservation of the owner's room
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "AptMng"), frm =>
+                {
+                    Assert.Contains("window.external.RaiseEvent('btEdtReservation_AptMng', ';1;0;102;6')", ((frmSimpleHtml)frm).sHtml);
+                    string sOrder = null;
+                    WhenShown<EZResMgr.frmOrder>(frmOrder => { sOrder = frmOrder.iPropertyOwner_ConnectedRoomId + ";" + frmOrder.iOpenArgs_ClientId; frmOrder.DialogResult = DialogResult.Cancel; });
+                    ((frmSimpleHtml)frm).RaiseEvent("btEdtReservation_AptMng", ";1;0;102;6");
+                    Assert.Equal("102;6", sOrder);
                 });
             }
         }

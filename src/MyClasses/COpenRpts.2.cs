@@ -96,7 +96,7 @@ namespace MidaLia.MyClasses
             case "LMS":
             case "RptMarketingLines":
                 // the inquiries' updates of the period (the marketing reports' drill-down: of the status and advertiser of sOpenArgs)
-                return xmlTable(_mdb, sTitle, "SELECT L.dtStatus, H.iLineId, isnull(C.sFullName, '') AS sClientName, H.sDesc, L.iStatus, L.iNextStatus, L.dtNextStatus, L.sSummary FROM MarketingLines L " +
+                return xmlTable(_mdb, sTitle, "SELECT L.dtStatus, L.iItemId, H.iLineId, isnull(H.iClientId, 0) AS iClientId, isnull(C.sFullName, '') AS sClientName, H.sDesc, L.iStatus, L.iNextStatus, L.dtNextStatus, L.sSummary FROM MarketingLines L " +
                     "INNER JOIN MarketingHeader H ON H.iItemId = L.iItemId AND H.iLineId = L.iHeaderLineId LEFT JOIN Clients C ON C.iClientId = H.iClientId WHERE L.iItemId = " + sItemId +
                     " AND isnull(H.bDeleted, 0) = 0" + (Arg(sOpenArgs, 0) > 0 ? " AND H.iMarketingStatus = " + Arg(sOpenArgs, 0).ToString() : "") +
                     (Arg(sOpenArgs, 1) > 0 ? " AND H.iAdvertiserId = " + Arg(sOpenArgs, 1).ToString() : "") + Period("L.dtStatus", dtStart, dtEnd) + " ORDER BY L.dtStatus");
@@ -110,12 +110,16 @@ namespace MidaLia.MyClasses
             case "btDrillDown_RestStatItem":
             case "btDrillDown_RestStatSubDept":
                 // the extras sold on the orders of the period (the exceptions: those cancelled or discounted), of the department and extra (sub-department) of sOpenArgs
-                return xmlTable(_mdb, sTitle, "SELECT A.dtCreated, A.iOrderId, X.iDeptId, X.iSubDeptId, A.iExtraId, isnull(X.sDesc, '') AS sDesc, A.iQty, A.cPrice, A.cDiscount, A.iLineStatus FROM Adds A " +
+                return xmlTable(_mdb, sTitle, "SELECT A.dtCreated, A.iItemId, A.iOrderId, O.iLineType, X.iDeptId, X.iSubDeptId, A.iExtraId, isnull(X.sDesc, '') AS sDesc, A.iQty, A.cPrice, A.cDiscount, A.iLineStatus FROM Adds A " +
                     "INNER JOIN Orders O ON O.iItemId = A.iItemId AND O.iOrderId = A.iOrderId LEFT JOIN ItemExtrasPriceList X ON X.iItemId = A.iItemId AND X.iExtraId = A.iExtraId WHERE A.iItemId = " + sItemId +
                     (a_sRpt == "RestRptExceptions" ? " AND (isnull(A.iLineStatus, 0) = 2 OR isnull(A.cDiscount, 0) <> 0)" : " AND isnull(A.iLineStatus, 0) <> 2") +
                     (Arg(sOpenArgs, 0) > 0 ? " AND X.iDeptId = " + Arg(sOpenArgs, 0).ToString() : "") +
                     (Arg(sOpenArgs, 1) > 0 ? (a_sRpt == "btDrillDown_RestStatItem" ? " AND A.iExtraId = " : " AND X.iSubDeptId = ") + Arg(sOpenArgs, 1).ToString() : "") +
                     Period("isnull(A.dtValue, O.dtStart)", dtStart, dtEnd) + " ORDER BY A.iOrderId, A.iLineId");
+            case "IncomeFactory":
+                // the income of the income report's order (sOpenArgs: "iOrderId=N"): its room lines and extras, as the invoice screen takes them
+                return xmlTable(_mdb, sTitle, "SELECT 1 AS iRefType, iOrderId, iLineId, dtStart, cPrice FROM Reservations WHERE iItemId = " + sItemId + " AND iStatus <> 0 AND " + sOpenArgs +
+                    " UNION ALL SELECT 2, iOrderId, iLineId, isnull(dtValue, dtCreated), iQty * cPrice FROM Adds WHERE iItemId = " + sItemId + " AND isnull(iLineStatus, 0) <> 2 AND " + sOpenArgs);
             case "RptResLines_AsIs":
                 // the lines of the order of sOpenArgs (item;order;line type) as they are; without one, the lines that start in the period
                 return xmlTable(_mdb, sTitle, "SELECT R.iOrderId, R.iLineId, R.iLineType, R.iSubItemId, R.iRoomId, R.dtStart, R.dtEnd, isnull(C.sFullName, '') AS sClientName, R.iAdults, R.iChilds, R.cPrice, R.iStatus, R.iLineStatus " +
@@ -148,11 +152,16 @@ namespace MidaLia.MyClasses
                     "LEFT JOIN Clients C ON C.iClientId = O.iClientId WHERE O.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus " +
                     (a_sRpt == "CanceledOrders" ? "= 0" : "<> 0") + Period(sDate, dtStart, dtEnd) + " ORDER BY " + sDate + ", O.iOrderId");
             case "Agents":
-                // each agent's orders that start in the period: how many, their total and the agent's commission
-                return xmlTable(_mdb, sTitle, "SELECT A.iAgentId, A.sDesc, count(O.iOrderId) AS iOrders, isnull(sum(O.cPrice), 0) AS cPrice, " +
+                // each agent's orders that start in the period: how many, their total and the agent's commission; and the orders (Orders), that the agent's invoice takes
+                System.Data.DataSet dsAgents = _mdb.ds("SELECT A.iItemId, A.iAgentId, A.sDesc, count(O.iOrderId) AS iOrders, isnull(sum(O.cPrice), 0) AS cPrice, " +
                     "isnull(sum(O.cPrice), 0) * isnull(A.cCommissionPercent, 0) / 100 AS cCommission FROM Agents A INNER JOIN Orders O ON O.iItemId = A.iItemId AND O.iAgentId = A.iAgentId " +
                     "WHERE A.iItemId = " + _Token.iItemId.ToString() + " AND O.iLineType = 0 AND O.iStatus <> 0" + Period("O.dtStart", dtStart, dtEnd) +
-                    " GROUP BY A.iAgentId, A.sDesc ORDER BY A.sDesc");
+                    " GROUP BY A.iItemId, A.iAgentId, A.sDesc ORDER BY A.sDesc");
+                System.Data.DataTable tblOrders = _mdb.ds("SELECT iItemId, iOrderId, iAgentId, dtStart, cPrice FROM Orders WHERE iItemId = " + _Token.iItemId.ToString() +
+                    " AND iAgentId > 0 AND iLineType = 0 AND iStatus <> 0" + Period("dtStart", dtStart, dtEnd) + " ORDER BY dtStart").Tables[0].Copy();
+                tblOrders.TableName = "Orders";
+                dsAgents.Tables.Add(tblOrders);
+                return xmlTable(sTitle, dsAgents);
             case "MailsLog":
                 // the mails sent in the period
                 return xmlTable(_mdb, sTitle, "SELECT dtSend, sEmailTo, iOrderId, iClientId, iMailType, iStatus FROM MailsLog WHERE iItemId = " + _Token.iItemId.ToString() +
@@ -179,9 +188,10 @@ namespace MidaLia.MyClasses
                     lstLabels.AddRange(CStatRpts.RptCheckInLabels(false, _mdb, _Token.iItemId, _Token.iItemBranchId, sTitle, dtDay, _Token.eLang));
                 return xmlJoin(sTitle, lstLabels);
             case "Coupons":
-                // the coupons made in the period, their value and status
-                return xmlTable(_mdb, sTitle, "SELECT dtCreated, sCouponNo, iSeriesId, cValue, iStatus, dtValidEnd FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() +
-                    Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo");
+                // the coupons made in the period, their value and status; with the period, that a coupon's invoice reopens (btCoupons_CreateInvoice)
+                return (xmlTable(_mdb, sTitle, "SELECT dtCreated, sCouponNo, iSeriesId, cValue, iStatus, dtValidEnd, iItemId, iCouponInternalKey, isnull(iClientId, 0) AS iClientId FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() +
+                    Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo") ?? "")
+                    .Replace("<sRptName>", "<dtStart>" + dtStart.ToString("yyyy-MM-dd") + "</dtStart><dtEnd>" + dtEnd.ToString("yyyy-MM-dd") + "</dtEnd><sRptName>");
             case "RptOffLineToOnLine":
                 // what the station moved on to the online service in the period: each transfer's entities, their old and new keys
                 return CLocalMdb.XmlRptOffLineToOnLine(_Token, _mdb, dtStart, dtEnd);
