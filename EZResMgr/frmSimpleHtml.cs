@@ -107,6 +107,18 @@ namespace EZResMgr
             _Token.GeneralEvent.RaiseEvent(sDesc, sParam);
         }
 
+        /// <summary>The report's "Excel" link (window.external): its rows (Table) kept in a file, that the main window writes as sName's CSV (ExportToExcel: path;name).</summary>
+        public void ExportToExcel(string sName)
+        {
+            string sPath = Path.Combine(Path.GetTempPath(), "MidaLia_" + Guid.NewGuid().ToString("N") + ".xml");
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(sXML);
+            foreach (XmlNode node in doc.DocumentElement.SelectNodes("*[name() != 'Table']"))
+                doc.DocumentElement.RemoveChild(node);
+            doc.Save(sPath);
+            _Token.GeneralEvent.RaiseEvent("ExportToExcel", sPath + ";" + sName);
+        }
+
         /// <summary>Turns sXML into HTML with the sheet sXslPath and shows it in a window of that size.</summary>
         public bool LoadHtml(int iWidth, int iHeight, CMdb mdb)
         {

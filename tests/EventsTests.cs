@@ -136,6 +136,17 @@ namespace MidaLia.Tests
                         Assert.DoesNotContain("<td>300</td>", sIncome);
                     }
                 });
+                // a plain report's "Excel": its rows in a CSV file of the folder chosen (Mono's dialog: the current one)
+                OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "Bills", D, D), frm =>
+                {
+                    Assert.Contains("window.external.ExportToExcel('Bills')", ((frmSimpleHtml)frm).sHtml);
+                    MainWindowJobsTests.WhenShown(frmDir => frmDir.Modal, frmDir => ((Button)frmDir.AcceptButton).PerformClick());
+                    ((frmSimpleHtml)frm).ExportToExcel("Bills");
+                    string sCsv = System.IO.File.ReadAllText("Bills.csv");
+                    System.IO.File.Delete("Bills.csv");
+                    Assert.Contains("Dana Levi", sCsv);
+                    Assert.DoesNotContain("sRptName", sCsv);
+                });
                 // the orders report's summary of an order
                 OnScreen(db, null, frmMain =>
                 {
@@ -181,6 +192,8 @@ namespace MidaLia.Tests
                     WhenShown<EZInvoice.frmInvoice>(frmInvoice => { sTotal = Ctl<Label>(frmInvoice, "lblTotal").Text; frmInvoice.DialogResult = DialogResult.Cancel; });
                     ((frmSimpleHtml)frm).RaiseEvent("btCoupons_CreateInvoice", sParam);
                     Assert.Equal("Total 100.00", sTotal);
+                    using (frmSimpleHtml frmCoupons = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                        Assert.NotSame(frm, frmCoupons);
                 });
                 // the owners' report: the owner's invoice of his room's line
                 OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
