@@ -19,9 +19,10 @@ namespace EZResMgr
     /// names on the program's bus through window.external.RaiseEvent.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class frmSimpleHtml : Form
+    public partial class frmSimpleHtml : Form
     {
         private CInfoToken _Token;
+        private CMdb _mdb;
         private WebBrowser webBrowser1;
 
         public string sTitle = "";
@@ -50,7 +51,7 @@ namespace EZResMgr
         public string AddFilterOption4 { set { _alFilterOptions[3].Add(value); } }
         public string AddFilterOption5 { set { _alFilterOptions[4].Add(value); } }
 
-        // what the screen sends or prints: the mail's addresses, the slip printer's parameters, the order of a reservation form
+        // what the screen sends or prints: the mail's addresses (a button sends the report there: frmSimpleHtml.Mail.cs), the slip printer's parameters, the order of a reservation form
         public string sEmailAdd = "";
         public string sCC = "";
         public bool bPosPrinter;
@@ -96,6 +97,8 @@ namespace EZResMgr
             Controls.Add(webBrowser1);
         }
 
+        partial void AddSendMail();
+
         public void PosPrint()
         {
             _Token.GeneralEvent.RaiseEvent("PosPrint", sPosPrintParams);
@@ -123,6 +126,8 @@ namespace EZResMgr
         public bool LoadHtml(int iWidth, int iHeight, CMdb mdb)
         {
             Text = sTitle;
+            _mdb = mdb;
+            AddSendMail();
             if (bPosPrinter && Controls.Find("btPosPrint", false).Length == 0)
             {
                 // the station's slip printer: the report printed there by the main window (PosPrint: what it is~its XML)
