@@ -22,13 +22,19 @@ namespace EZResMgr.Forms
         public int iOrderId;
 
         private Label lblCharge = new Label();
+        private Button btRpt = new Button();
 
         public EZCredit(CInfoToken _Token, CMdb _mdb, int iMode)
         {
             ClientSize = new Size(300, 80);
             lblCharge.Name = "lblCharge";
-            lblCharge.SetBounds(5, 5, 290, 70);
-            Controls.Add(lblCharge);
+            lblCharge.SetBounds(5, 5, 290, 40);
+            // the report of the card payments, opened by the main window (RptEZCredit)
+            btRpt.Name = "btRpt";
+            btRpt.Text = _Token.Dictionary.Translate("Report");
+            btRpt.SetBounds(5, 50, 100, 26);
+            btRpt.Click += delegate { _Token.GeneralEvent.RaiseEvent("RptEZCredit", ""); };
+            Controls.AddRange(new Control[] { lblCharge, btRpt });
         }
 
         public void OpenArgs(string sCaller, decimal a_cAmount, short iCurrency, eCC_ActionType_t eAction, string sAuthorizationNo, string sCCardNumber, string sTrack2,
