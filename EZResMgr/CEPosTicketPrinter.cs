@@ -30,7 +30,10 @@ namespace EZResMgr
         {
             bool bNoPrint = _mdb.GetParam("bNoPrint") == true.ToString();
             eAlign_t eAlign = _eLang == eLang_t._e_ENG ? eAlign_t._e_left : eAlign_t._e_right;
-            BCMyPosPrinter oPrinter = _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY
+            // the printer "demo" is the simulator, as the other slips take it (CProcs)
+            BCMyPosPrinter oPrinter = _Token.PrintSettings.sPosPrinterName.ToLower() == "demo" && _Token.PrintSettings.ePosPrinter != ePosPrinter_t._e_EPSON_ONLY
+                ? new CMyPosPrinterSimulator(eAlign, _Token, _mdb)
+                : _Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY
                 ? (BCMyPosPrinter)new CMyPosPrinter(eAlign)
                 : new CEPosPrinter(eAlign, _Token.PrintSettings.iCharsPerLine, bNoPrint);
             try

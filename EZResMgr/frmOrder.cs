@@ -29,6 +29,7 @@ namespace EZResMgr
         NumericUpDown numPrice = new NumericUpDown { Maximum = decimal.MaxValue, DecimalPlaces = 2 };
         Button btSave = new Button();
         Button btBon = new Button();
+        Button btTickets = new Button();
 
         public frmOrder()
         {
@@ -90,19 +91,24 @@ namespace EZResMgr
             pnl.Controls.AddRange(new Control[] { txtClientName, dtpStart, numNights, numAdults, numChilds, numPrice, btSave });
             if (iOrderId > 0)
             {
-                // the bons of the order's extras not printed yet (PrintBon: iItemId;iAddsLineId;iOrderId;iLineType)
+                // the bons of the order's extras not printed yet, or their tickets (PrintBon, PrintTicket: iItemId;iAddsLineId;iOrderId;iLineType)
                 btBon.Name = "btBon";
                 btBon.Text = _mdb.Translate("Bon", _Token.eLang);
-                btBon.Click += delegate
-                {
-                    DataSet ds = _mdb.ds("SELECT iLineId FROM Adds WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId + " AND iLineType = " + (int)eLineType + " AND isnull(bBonPrinted, 0) = 0");
-                    for (int i = 0; ds != null && i < ds.Tables[0].Rows.Count; i++)
-                        _Token.GeneralEvent.RaiseEvent("PrintBon", iItemId + ";" + ds.Tables[0].Rows[i]["iLineId"] + ";" + iOrderId + ";" + (int)eLineType);
-                };
-                pnl.Controls.Add(btBon);
+                btBon.Click += delegate { PrintExtras("PrintBon"); };
+                btTickets.Name = "btTickets";
+                btTickets.Text = _mdb.Translate("Tickets", _Token.eLang);
+                btTickets.Click += delegate { PrintExtras("PrintTicket"); };
+                pnl.Controls.AddRange(new Control[] { btBon, btTickets });
             }
             Controls.Add(pnl);
             AcceptButton = btSave;
+        }
+
+        void PrintExtras(string sDesc)
+        {
+            DataSet ds = _mdb.ds("SELECT iLineId FROM Adds WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId + " AND iLineType = " + (int)eLineType + " AND isnull(bBonPrinted, 0) = 0");
+            for (int i = 0; ds != null && i < ds.Tables[0].Rows.Count; i++)
+                _Token.GeneralEvent.RaiseEvent(sDesc, iItemId + ";" + ds.Tables[0].Rows[i]["iLineId"] + ";" + iOrderId + ";" + (int)eLineType);
         }
 
         public DateTime dtStart { get { return dtpStart.Value.Date; } set { dtpStart.Value = value.Date; } }

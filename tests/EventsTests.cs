@@ -19,7 +19,7 @@ namespace MidaLia.Tests
     {
         /// <summary>Form1 behind the licence check (kept till next year) on the test's database, listening on the program's bus as its Load
         /// does, opening the screen sName (null: the report screen) as fnOpen does.</summary>
-        private static void OnScreen(CTestDb db, string sName, Action<Form1> fnOpen, Action<Form> fnUser)
+        internal static void OnScreen(CTestDb db, string sName, Action<Form1> fnOpen, Action<Form> fnUser)
         {
             CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
             oSettings.dtLicense = DateTime.Today.AddYears(1);
@@ -35,7 +35,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>The text of the next message box, once taken.</summary>
-        private static Func<string> NextMsg()
+        internal static Func<string> NextMsg()
         {
             string sMsg = null;
             WhenShown<Form>(frm => { sMsg = frm.Controls.OfType<Label>().First().Text; Ctl<Button>(frm, "bt1").PerformClick(); }, "frmMsg");
@@ -316,6 +316,12 @@ namespace MidaLia.Tests
         [Fact]
         public void OrdersExtras_TheirBonsPrintedFromTheOrder_OnceEach()
         {
+            Assert.Equal(1, OrdersExtraPrinted("btBon").Count(s => s.Trim() == "Massage"));
+        }
+
+        /// <summary>What the slip printer printed when the order's button sBt was pressed twice for its extra (a massage for two).</summary>
+        internal static string[] OrdersExtraPrinted(string sBt)
+        {
             using (CTestDb db = Hotel())
             {
                 CashRegisterTests.UseDemoPosPrinter(db);
@@ -329,11 +335,11 @@ namespace MidaLia.Tests
                     ((frmReservations)frm).OpenOrder();
                     using (EZResMgr.frmOrder frmOrder = Application.OpenForms.OfType<EZResMgr.frmOrder>().Single())
                     {
-                        Ctl<Button>(frmOrder, "btBon").PerformClick();
-                        Ctl<Button>(frmOrder, "btBon").PerformClick();
+                        Ctl<Button>(frmOrder, sBt).PerformClick();
+                        Ctl<Button>(frmOrder, sBt).PerformClick();
                     }
                 });
-                Assert.Equal(1, CashRegisterTests.Printed(db).Count(s => s.Trim() == "Massage"));
+                return CashRegisterTests.Printed(db);
             }
         }
 

@@ -68,7 +68,7 @@ namespace EZResMgr.Forms
             Controls.AddRange(new Control[] { lstExtras, numQty, btAdd, lstTaken, btOK });
             if (eForm == eCashRegisterForm_t.eSingleOpInitial)
             {
-                string[] asActions = { "PaidOut", "BOD", "RptX", "RptZ", "OpenDrawer" };
+                string[] asActions = { "PaidOut", "BOD", "RptX", "RptZ", "OpenDrawer", "RptZReset" };
                 for (int i = 0; i < asActions.Length; i++)
                 {
                     Button bt = new Button();
@@ -88,7 +88,7 @@ namespace EZResMgr.Forms
                 btReprint.SetBounds(438, 328, 80, 28);
                 btReprint.Click += btReprint_Click;
                 Controls.AddRange(new Control[] { cmbHistory, btReprint });
-                ClientSize = new Size(520, 360);
+                ClientSize = new Size(602, 360);
                 Load += delegate { FillHistory(); };
                 // while it is open the station doesn't replicate (CScheduler), as the main window's label shows (SuspendRepl_Changed)
                 Load += delegate { _Token.bCashRegOpen = true; _Token.GeneralEvent.RaiseEvent("SuspendRepl_Changed", ""); };
@@ -159,6 +159,17 @@ namespace EZResMgr.Forms
                         _mdb.ExecuteNonQuery(sSQL + (int)eCashRegHistory_ActionType_t.RptZ + ", getdate(), 0, '', " + (oLastZ.iInvoiceInternalKey_End + 1) + ", " +
                             _mdb.ExecuteIntScalar("SELECT max(iInvoiceInternalKey)" + sWhere) + ")");
                         _Token.GeneralEvent.RaiseEvent("CashRegRptZ", sCashRegNo);
+                        break;
+                    case "RptZReset":
+                        // the invoices' numbering restarts at the number given, above the keys issued (btRptZReset_Reset: ..;iHPIndex;iInvoiceItemId;iStartInvoice;iResetLimit)
+                        short iHPIndex = 0;
+                        short.TryParse(_mdb.GetParam(_Token.iInvoiceItemId, "iHPIndex"), out iHPIndex);
+                        DlgCalculator frmReset = new DlgCalculator(eDlgDigits_t.Digits);
+                        frmReset.Name = _Token.Dictionary.Translate(sAction);
+                        if (frmReset.ShowDialog(this) != DialogResult.OK)
+                            return;
+                        _Token.GeneralEvent.RaiseEvent("btRptZReset_Reset", _iItemId + ";" + sCashRegNo + ";" + iHPIndex + ";" + _Token.iInvoiceItemId + ";" +
+                            new EZInvoice.CRptZResetList(_mdb, iHPIndex, _Token.iInvoiceItemId).getiMaxInvoiceInternalKey() + ";" + frmReset.iResult);
                         break;
                     case "RptX":
                         _Token.GeneralEvent.RaiseEvent("CashRegRptX", sCashRegNo);
