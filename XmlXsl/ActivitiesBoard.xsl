@@ -1,7 +1,8 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- The activities board of a day (CActivitiesBoard.sXml): a row for each place of each activity, a cell for each interval; a booked
      cell spans its hours and opens its order (window.external.ShowOrder), its right click prints its group's timing (PrintGroupTiming), its double click opens its timings (ActivityTiming); in it, its room's status
-     (ChangeRoomStatus) and x that takes it off (DeleteActivityTiming, with shift: it alone). The workers board's button opens that board of the day. Below: the ordered activities not booked yet, the day's remark. -->
+     (ChangeRoomStatus) and x that takes it off (DeleteActivityTiming, with shift: it alone). The workers board's button opens that board of the day. Below: the ordered activities not booked yet
+     (their client's name opens the client's activities of all time, RptClientActivitiesHistory), the day's remark. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="xml" omit-xml-declaration="yes" encoding="utf-8" indent="yes"/>
   <xsl:template match="/root">
@@ -45,7 +46,8 @@
         <table id="NotScheduled">
           <xsl:for-each select="NewDataSet/Table">
             <tr onclick="window.external.ShowOrder({iItemId}, {iOrderId})">
-              <td><xsl:value-of select="sClientName"/> (<xsl:value-of select="iOrderId"/>)</td>
+              <td><a class="Client" onclick="window.external.RaiseEvent('RptClientActivitiesHistory', '{iItemId};{iClientId}'); event.cancelBubble = true;"><xsl:value-of select="sClientName"/></a>
+                (<xsl:value-of select="iOrderId"/>)</td>
               <td><xsl:value-of select="sExtraDesc"/></td>
               <td><xsl:value-of select="iActivitiesQty"/> / <xsl:value-of select="iQty"/></td>
             </tr>

@@ -1,6 +1,7 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- The workers board of a day (CWorkersBoard.sXml): a row for each worker, a cell for each interval, grey outside their shifts;
-     an activity's cell spans its hours and opens its order (window.external.ShowOrder), its double click its timings by attendant (ActivityTiming). -->
+     an activity's cell spans its hours and opens its order (window.external.ShowOrder), its double click its timings by attendant (ActivityTiming).
+     The workers' button opens the report of the board's kind of workers, the attendants (RptServiceWorkers, iWorkerType 1 as CWorkersBoard reads them). -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="xml" omit-xml-declaration="yes" encoding="utf-8" indent="yes"/>
   <xsl:template match="/root">
@@ -18,6 +19,7 @@
       <body>
         <button id="btPrev" onclick="window.external.ChangeDate(-1)">&lt;</button>
         <button id="btNext" onclick="window.external.ChangeDate(1)">&gt;</button>
+        <button id="btServiceWorkers" onclick="window.external.RaiseEvent('RptServiceWorkers', '1')">Workers</button>
         <table id="Board">
           <xsl:for-each select="Table">
             <tr id="Worker_{iItemId}_{iWorkerId}">

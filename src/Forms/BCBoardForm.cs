@@ -92,6 +92,12 @@ namespace MidaLia
             }
         }
 
+        /// <summary>A link of the board (window.external): its name and the row's keys (sParam) on the program's bus, for the main window to open.</summary>
+        public void RaiseEvent(string sDesc, string sParam)
+        {
+            _Token.GeneralEvent.RaiseEvent(sDesc, sParam);
+        }
+
         #region window.external: a booked activity's cell (the activities and workers boards)
         /// <summary>Its timings' dialog, by attendant on the workers board (btActivityTiming: the timings, the attendant, the order's days, the order).</summary>
         public void ActivityTiming(int iItemId, int iAddsLineId, int iOrderId)
