@@ -402,7 +402,7 @@ namespace EZdb
         {
             return xmlOrders(sRptName, sRptTitle, "O.iItemId IN " + ItemsIn(bHeadOffice, iItemId) + " AND EXISTS (SELECT 1 FROM Reservations R2 INNER JOIN ResLinesLines RL ON RL.iItemId = R2.iItemId AND RL.iReservationLineId = R2.iLineId " +
                 "INNER JOIN CouponLines CL ON CL.iCouponInternalKey = RL.iCouponInvoiceId WHERE R2.iItemId = O.iItemId AND R2.iOrderId = O.iOrderId AND CL.sCouponNo = '" + (sSerialNum ?? "").Replace("'", "''") + "'" +
-                (iCouponType != 0 ? " AND CL.iSeriesId = " + iCouponType.ToString() : "") + ")");
+                (iCouponType != 0 ? " AND CL.iCouponId = " + iCouponType.ToString() : "") + ")");
         }
 
         /// <summary>The orders of the property whose price is cPrice.</summary>

@@ -19,7 +19,7 @@ namespace MidaLia.Tests
     {
         /// <summary>Form1 behind the licence check (kept till next year) on the test's database, listening on the program's bus as its Load
         /// does, opening the screen sName (null: the report screen) as fnOpen does.</summary>
-        private static void OnScreen(CTestDb db, string sName, Action<Form1> fnOpen, Action<Form> fnUser)
+        internal static void OnScreen(CTestDb db, string sName, Action<Form1> fnOpen, Action<Form> fnUser)
         {
             CSettings oSettings = new CSettings { Token = db.Token, mdb = db.mdb };
             oSettings.dtLicense = DateTime.Today.AddYears(1);
@@ -83,7 +83,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>The report opened last by its row's link, as a click on it raises (window.external.RaiseEvent sDesc, sParam): its HTML.</summary>
-        private static string DrillDown(frmSimpleHtml frm, string sDesc, string sParam)
+        internal static string DrillDown(frmSimpleHtml frm, string sDesc, string sParam)
         {
             Assert.Contains("window.external.RaiseEvent('" + sDesc + "', '" + sParam + "')", frm.sHtml);
             frm.RaiseEvent(sDesc, sParam);

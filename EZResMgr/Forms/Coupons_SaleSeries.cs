@@ -23,6 +23,9 @@ namespace EZResMgr.Forms
         private Button btSale = new Button();
         private TextBox txtCouponNo = new TextBox();
         private Button btDelCoupon = new Button();
+        private TextBox txtNewCouponNo = new TextBox();
+        private DateTimePicker dtpValidEnd = new DateTimePicker();
+        private Button btUpdCoupon = new Button();
 
         public Coupons_SaleSeries(CInfoToken a_Token, CMdb a_mdb)
         {
@@ -30,7 +33,7 @@ namespace EZResMgr.Forms
             _mdb = a_mdb;
             Name = "Coupons_SaleSeries";
             Text = _Token.Dictionary.Translate("Coupons_SaleSeries");
-            ClientSize = new Size(300, 185);
+            ClientSize = new Size(300, 255);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             cbSeries.Name = "cbSeries";
             cbSeries.DropDownStyle = cbClient.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -58,13 +61,38 @@ namespace EZResMgr.Forms
             btDelCoupon.SetBounds(160, 150, 130, 28);
             btDelCoupon.Click += delegate
             {
-                int iCouponInternalKey = _mdb.ExecuteIntScalar("SELECT iCouponInternalKey FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() + " AND iStatus = 1 AND sCouponNo = '" +
-                    txtCouponNo.Text.Trim().Replace("'", "''") + "'");
+                int iCouponInternalKey = iSoldCouponKey();
                 if (iCouponInternalKey > 0)
                     _Token.GeneralEvent.RaiseEvent("DelCouponLine", _Token.iItemId.ToString() + ";" + iCouponInternalKey.ToString());
             };
-            Controls.AddRange(new Control[] { cbSeries, cbClient, nudQty, btSale, txtCouponNo, btDelCoupon });
+            // its number (none: kept) and its end date (unchecked: kept) changed (UpdDelCouponLine: iItemId;iCouponInternalKey;sCouponNo;dtValidEnd)
+            txtNewCouponNo.Name = "txtNewCouponNo";
+            txtNewCouponNo.SetBounds(10, 187, 130, 24);
+            dtpValidEnd.Name = "dtpValidEnd";
+            dtpValidEnd.Format = DateTimePickerFormat.Short;
+            dtpValidEnd.ShowCheckBox = true;
+            dtpValidEnd.Checked = false;
+            dtpValidEnd.SetBounds(160, 187, 130, 24);
+            btUpdCoupon.Name = "btUpdCoupon";
+            btUpdCoupon.Text = _Token.Dictionary.Translate("Update");
+            btUpdCoupon.SetBounds(160, 220, 130, 28);
+            btUpdCoupon.Click += delegate
+            {
+                int iCouponInternalKey = iSoldCouponKey();
+                string sCouponNo = txtNewCouponNo.Text.Trim().Length > 0 ? txtNewCouponNo.Text.Trim() : txtCouponNo.Text.Trim();
+                if (iCouponInternalKey > 0)
+                    _Token.GeneralEvent.RaiseEvent("UpdDelCouponLine", _Token.iItemId.ToString() + ";" + iCouponInternalKey.ToString() + ";" + sCouponNo + ";" +
+                        (dtpValidEnd.Checked ? dtpValidEnd.Value.ToString("yyyy-MM-dd") : ""));
+            };
+            Controls.AddRange(new Control[] { cbSeries, cbClient, nudQty, btSale, txtCouponNo, btDelCoupon, txtNewCouponNo, dtpValidEnd, btUpdCoupon });
             SetQty();
+        }
+
+        /// <summary>The sold coupon (CouponLines, iStatus 1) whose number is in txtCouponNo: its key, 0 where none.</summary>
+        private int iSoldCouponKey()
+        {
+            return _mdb.ExecuteIntScalar("SELECT iCouponInternalKey FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() + " AND iStatus = 1 AND sCouponNo = '" +
+                txtCouponNo.Text.Trim().Replace("'", "''") + "'");
         }
 
         /// <summary>The series of the property, each by its number, first coupon and the coupons it has free.</summary>
