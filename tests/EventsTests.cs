@@ -83,7 +83,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>The report opened last by its row's link, as a click on it raises (window.external.RaiseEvent sDesc, sParam): its HTML.</summary>
-        private static string DrillDown(frmSimpleHtml frm, string sDesc, string sParam)
+        internal static string DrillDown(frmSimpleHtml frm, string sDesc, string sParam)
         {
             Assert.Contains("window.external.RaiseEvent('" + sDesc + "', '" + sParam + "')", frm.sHtml);
             frm.RaiseEvent(sDesc, sParam);
