@@ -73,6 +73,9 @@ namespace MidaLia
 
         protected abstract string sXslName { get; }
 
+        /// <summary>What a booked cell's double click raises: its timings (the workers board: by attendant).</summary>
+        protected virtual string sActivityTimingEvent { get { return "btActivityTiming"; } }
+
         public void RefreshDisplay()
         {
             RefreshDisplay(false);
@@ -105,7 +108,7 @@ namespace MidaLia
             ClstActivities lstActivities = Timings(iItemId, iAddsLineId);
             System.Data.DataRow drOrder = _mdb.ds("SELECT dtStart, iNights FROM Orders WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId).Tables[0].Rows[0];
             DateTime dtOrderStart = Convert.ToDateTime(drOrder["dtStart"]);
-            _Token.GeneralEvent.RaiseEvent(GetType().Name == "WorkersBoard" ? "btActivityTiming_ByAttendant" : "btActivityTiming", lstActivities.ToString() + ";" + lstActivities.lst[0].iWorkerId + ";" +
+            _Token.GeneralEvent.RaiseEvent(sActivityTimingEvent, lstActivities.ToString() + ";" + lstActivities.lst[0].iWorkerId + ";" +
                 dtOrderStart.ToString("yyyy-MM-dd") + ";" + dtOrderStart.AddDays(Convert.ToInt32(drOrder["iNights"])).ToString("yyyy-MM-dd") + ";" + iOrderId);
         }
 

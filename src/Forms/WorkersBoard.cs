@@ -41,6 +41,8 @@ namespace MidaLia.Forms
 
         protected override string sXslName { get { return "WorkersBoard.xsl"; } }
 
+        protected override string sActivityTimingEvent { get { return "btActivityTiming_ByAttendant"; } }
+
         #region window.external: the page's clicks
         /// <summary>A booked cell: its order's reservation form (Form1's general event).</summary>
         public void ShowOrder(int iItemId, int iOrderId)
