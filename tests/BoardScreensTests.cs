@@ -195,17 +195,18 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void PlanningAndCheckInOutBoards_ShowTodaysReservationLines()
+        public void PlanningAndCheckInOutBoards_ShowTodaysActiveReservationLines_DeparturesTheDayAfterTheirLastNight()
         {
             using (CTestDb db = new CTestDb())
             {
                 DateTime dtToday = DateTime.Today;
                 BoardsTests.Rooms(db);
-                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen'), (1, 3, 'Noa Bar')");
-                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iLineStatus, iClientId) VALUES "
-                    + "(1, 1, 10, 101, '" + dtToday.ToString("yyyy-MM-dd") + "', '" + dtToday.AddDays(2).ToString("yyyy-MM-dd") + "', 1, 1), "
-                    + "(1, 2, 10, 102, '" + dtToday.AddDays(-2).ToString("yyyy-MM-dd") + "', '" + dtToday.ToString("yyyy-MM-dd") + "', 1, 2), "
-                    + "(1, 3, 10, 103, '" + dtToday.AddDays(-3).ToString("yyyy-MM-dd") + "', '" + dtToday.AddDays(-1).ToString("yyyy-MM-dd") + "', 1, 3)");
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi'), (1, 2, 'Avi Cohen'), (1, 3, 'Noa Bar'), (1, 4, 'Gil Ron')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iLineStatus, iClientId, iStatus) VALUES "
+                    + "(1, 1, 10, 101, '" + dtToday.ToString("yyyy-MM-dd") + "', '" + dtToday.AddDays(2).ToString("yyyy-MM-dd") + "', 1, 1, 1), "
+                    + "(1, 2, 10, 102, '" + dtToday.AddDays(-2).ToString("yyyy-MM-dd") + "', '" + dtToday.ToString("yyyy-MM-dd") + "', 1, 2, 1), "
+                    + "(1, 3, 10, 103, '" + dtToday.AddDays(-3).ToString("yyyy-MM-dd") + "', '" + dtToday.AddDays(-1).ToString("yyyy-MM-dd") + "', 1, 3, 1), "
+                    + "(1, 4, 10, 103, '" + dtToday.ToString("yyyy-MM-dd") + "', '" + dtToday.AddDays(1).ToString("yyyy-MM-dd") + "', 1, 4, 0)");   // cancelled
                 Func<DataTable, string[]> Names = tbl => tbl.Rows.Cast<DataRow>().Select(dr => dr["sFullName"].ToString()).ToArray();
                 OnMainWindow<MidaLia.Forms.PlanningBoard>(db, "PlanningBoard", (frmMain, s) => frmMain.bt_Click("PlanningBoard"), frm =>
                 {
@@ -215,7 +216,7 @@ namespace MidaLia.Tests
                 OnMainWindow<EZResMgr.Forms.CheckInOutBoard>(db, "CheckInOutBoard", (frmMain, s) => Menu(frmMain, "checkInOutBoardToolStripMenuItem"), frm =>
                 {
                     Assert.Equal(new[] { "Dana Levi" }, Names(Grid(frm, "gvCheckIn")));
-                    Assert.Equal(new[] { "Avi Cohen" }, Names(Grid(frm, "gvCheckOut")));
+                    Assert.Equal(new[] { "Noa Bar" }, Names(Grid(frm, "gvCheckOut")));
                 });
             }
         }

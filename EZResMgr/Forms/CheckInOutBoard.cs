@@ -7,7 +7,7 @@ using EZMisc;
 
 namespace EZResMgr.Forms
 {
-    /// <summary>Today's arrivals and departures: the reservation lines that start or end today, with their clients.</summary>
+    /// <summary>Today's arrivals and departures: the active reservation lines that start today, or whose last night (dtEnd) was yesterday, with their clients.</summary>
     public class CheckInOutBoard : Form
     {
         private CInfoToken _Token;
@@ -43,16 +43,16 @@ namespace EZResMgr.Forms
         /// <summary>Reads today's arrivals and departures again.</summary>
         public void RefreshDisplay()
         {
-            gvCheckIn.DataSource = Lines("dtStart");
-            gvCheckOut.DataSource = Lines("dtEnd");
+            gvCheckIn.DataSource = Lines("dtStart", 0);
+            gvCheckOut.DataSource = Lines("dtEnd", -1);
         }
 
-        private DataTable Lines(string sDateCol)
+        private DataTable Lines(string sDateCol, int iDays)
         {
-            DateTime dtToday = EZCommon.dt.Now().Date;
+            DateTime dtDay = EZCommon.dt.Now().Date.AddDays(iDays);
             DataSet ds = _mdb.ds("SELECT r.iOrderId, r.iRoomId, c.sFullName, r.dtStart, r.dtEnd, r.iAdults, r.iChilds FROM Reservations r LEFT JOIN Clients c ON c.iItemId = r.iItemId AND c.iClientId = r.iClientId"
-                + " WHERE r.iItemId = " + _Token.iItemId.ToString()
-                + " AND r." + sDateCol + " >= '" + dtToday.ToString("yyyy-MM-dd") + "' AND r." + sDateCol + " < '" + dtToday.AddDays(1).ToString("yyyy-MM-dd") + "' ORDER BY r.iRoomId");
+                + " WHERE r.iItemId = " + _Token.iItemId.ToString() + " AND r.iStatus = 1"
+                + " AND r." + sDateCol + " >= '" + dtDay.ToString("yyyy-MM-dd") + "' AND r." + sDateCol + " < '" + dtDay.AddDays(1).ToString("yyyy-MM-dd") + "' ORDER BY r.iRoomId");
             return ds.Tables.Count > 0 ? ds.Tables[0] : null;
         }
     }

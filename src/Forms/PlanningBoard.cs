@@ -7,7 +7,7 @@ using EZMisc;
 
 namespace MidaLia.Forms
 {
-    /// <summary>The plan of the coming days: the property's reservation lines from today on, by room and date.</summary>
+    /// <summary>The plan of the coming days: the property's active reservation lines from today on, by room and date.</summary>
     public class PlanningBoard : Form
     {
         private CInfoToken _Token;
@@ -38,7 +38,7 @@ namespace MidaLia.Forms
         public void RefreshDisplay()
         {
             DataSet ds = _mdb.ds("SELECT r.iRoomId, r.dtStart, r.dtEnd, r.iOrderId, c.sFullName, r.iAdults, r.iChilds FROM Reservations r LEFT JOIN Clients c ON c.iItemId = r.iItemId AND c.iClientId = r.iClientId"
-                + " WHERE r.iItemId = " + _Token.iItemId.ToString() + " AND r.dtEnd >= '" + EZCommon.dt.Now().ToString("yyyy-MM-dd") + "' ORDER BY r.iRoomId, r.dtStart");
+                + " WHERE r.iItemId = " + _Token.iItemId.ToString() + " AND r.iStatus = 1 AND r.dtEnd >= '" + EZCommon.dt.Now().ToString("yyyy-MM-dd") + "' ORDER BY r.iRoomId, r.dtStart");
             gvPlan.DataSource = ds.Tables.Count > 0 ? ds.Tables[0] : null;
         }
     }
