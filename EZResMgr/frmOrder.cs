@@ -27,6 +27,7 @@ namespace EZResMgr
         NumericUpDown numAdults = new NumericUpDown();
         NumericUpDown numChilds = new NumericUpDown();
         NumericUpDown numPrice = new NumericUpDown { Maximum = decimal.MaxValue, DecimalPlaces = 2 };
+        Button btFindClient = new Button();
         Button btSave = new Button();
         Button btBon = new Button();
         Button btTickets = new Button();
@@ -83,12 +84,15 @@ namespace EZResMgr
             numNights.Minimum = 1; numNights.Maximum = 365; numNights.Value = iNights;
             numAdults.Maximum = 99; numAdults.Value = iAdults;
             numChilds.Maximum = 99;
+            btFindClient.Name = "btFindClient";
+            btFindClient.Text = _mdb.Translate("Find", _Token.eLang) + " " + _mdb.Translate("Client", _Token.eLang);
+            btFindClient.Click += new EventHandler(btFindClient_Click);
             btSave.Text = _mdb.Translate("Save", _Token.eLang);
             btSave.Click += new EventHandler(btSave_Click);
             FlowLayoutPanel pnl = new FlowLayoutPanel();
             pnl.Dock = DockStyle.Fill;
             pnl.FlowDirection = FlowDirection.TopDown;
-            pnl.Controls.AddRange(new Control[] { txtClientName, dtpStart, numNights, numAdults, numChilds, numPrice, btSave });
+            pnl.Controls.AddRange(new Control[] { txtClientName, btFindClient, dtpStart, numNights, numAdults, numChilds, numPrice, btSave });
             if (iOrderId > 0)
             {
                 // the bons of the order's extras not printed yet, or their tickets (PrintBon, PrintTicket: iItemId;iAddsLineId;iOrderId;iLineType)
@@ -131,6 +135,17 @@ namespace EZResMgr
         {
             return _mdb.ExecuteSQL("UPDATE Reservations SET sCheckInTime = '" + dt.Now().ToString("HH:mm") + "', iRoomStatus = " + (int)eRoomReceptionStatus_t.CHECKIN + " WHERE iItemId = " + iItemId + " AND iOrderId = " + iOrderId +
                 " AND iLineType = " + (int)eLineType + " AND iResLineId = " + iRoomCheckIn_ResLineId);
+        }
+
+        /// <summary>The client search of Actions > Find Client (frmList, ClientList_Like [0]) from the name typed: the client chosen is the order's (iOpenArgs_ClientId).</summary>
+        private void btFindClient_Click(object sender, EventArgs e)
+        {
+            frmList f = new frmList(_Token, _mdb);
+            f.Title = _mdb.Translate("ClientsList", _Token.eLang);
+            f.sSQL = _mdb.SQLQuery("ClientList_Like").Replace("@iItemId", iItemId.ToString()).Split('~')[0];
+            f.sFindWord = sClientName.Trim();
+            if (f.ShowDialog() == DialogResult.OK)
+                iOpenArgs_ClientId = Convert.ToInt32(f.sRetVal);
         }
 
         private void btSave_Click(object sender, EventArgs e)

@@ -387,6 +387,33 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void NewReservation_ForAClientPickedThroughTheClientSearch_IsUnderThatClient_AndAddsNoClient()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 5, 'Dana Levi'), (1, 6, 'Avi Cohen')");
+                WhenShown<EZResMgr.frmOrder>(frm =>
+                {
+                    frm.sClientName = "dana";
+                    WhenShown<EZResMgr.frmList>(frmFind =>
+                    {
+                        DataGridView gvList = Ctl<DataGridView>(frmFind, "gvList");
+                        gvList.CurrentCell = gvList.Rows[0].Cells[0];
+                        Ctl<Button>(frmFind, "btOK").PerformClick();
+                    });
+                    Ctl<Button>(frm, "btFindClient").PerformClick();
+                    ((Button)frm.AcceptButton).PerformClick();
+                });
+
+                Raise(db, "btEdtReservation_AptMng", "0;1;0;101;0");
+
+                Assert.Equal(5, db.mdb.ExecuteIntScalar("SELECT iClientId FROM Orders"));
+                Assert.Equal(5, db.mdb.ExecuteIntScalar("SELECT iClientId FROM Reservations"));
+                Assert.Equal(2, db.mdb.ExecuteIntScalar("SELECT count(*) FROM Clients"));
+            }
+        }
+
+        [Fact]
         public void CheckIn_FromTheMainWindow_ChecksTheLineInWithItsTime()
         {
             using (CTestDb db = Hotel())
