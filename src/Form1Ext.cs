@@ -644,7 +644,7 @@ namespace MidaLia
                         }
                         catch { }
 
-                        bDetailedList = iInt == 1;
+                        bDetailedList = iInt == 2;
                     }
                     else
                     {

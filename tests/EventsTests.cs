@@ -297,7 +297,7 @@ namespace MidaLia.Tests
                     WhenShown<EZInvoice.frmInvoice>(frmInvoice => Ctl<Button>(frmInvoice, "btSave").PerformClick());
                     Ctl<Button>(frm, "btOK").PerformClick();
                     Assert.Contains(CashRegisterTests.Printed(db), s => s.Contains("Total " + 350.5m.ToString("N2")));
-                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 0; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
                     Ctl<Button>(frm, "btRptZ").PerformClick();
                     // the Z report's screen prints it on the slip printer
                     using (frmSimpleHtml frmRptZ = Application.OpenForms.OfType<frmSimpleHtml>().Last())
@@ -310,6 +310,37 @@ namespace MidaLia.Tests
                     .Tables[0].Rows[0].ItemArray));
                 string[] aPrinted = CashRegisterTests.Printed(db);
                 Assert.Contains(aPrinted.Skip(Array.FindLastIndex(aPrinted, s => s.Trim() == "RptZ")), s => s.EndsWith(" " + 350.5m.ToString("N2")));
+            }
+        }
+
+        [Fact]
+        public void CashRegister_XReport_DetailedPrintsTheSalesLines_TotalOnlyShowsTheirTotal()
+        {
+            using (CTestDb db = Hotel())
+            {
+                CashRegisterTests.UseDemoPosPrinter(db);
+                db.Token.eLang = eLang_t.English;
+                db.Token.iInvoiceItemId = 1;
+                db.mdb.SetParam("iCashRegistrNo", "2");
+                db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, dtCreated, iCashRegistrNo, bCashReg) VALUES (1, 1, '2026-03-05 10:00', 2, 1)");
+                db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iTenderId, iCurrency, cAmount) VALUES (1, 1, 1, 1, 388)");
+                OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
+                {
+                    // the choices: "total only", then "detailed"
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btRptX").PerformClick();
+                    Assert.Contains(CashRegisterTests.Printed(db), s => s.StartsWith("05/03/2026") && s.EndsWith(" " + 388m.ToString("N2")));
+
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 0; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btRptX").PerformClick();
+                    using (frmSimpleHtml frmRptX = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                    {
+                        Assert.Contains("388.00", frmRptX.sHtml);
+                        Assert.DoesNotContain("class=\"Line\"", frmRptX.sHtml);
+                    }
+                    frm.Close();
+                });
             }
         }
 
