@@ -135,6 +135,27 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void DailyReport_ShowsEachNoticeOfTheDayOnce_AnOrdersWithItsRoom_AnotherWithItsTime()
+        {
+            using (CTestDb db = NewDb())
+            {
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 10, 'Double', 1)");
+                db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 101, '101')");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd) VALUES (1, 7, 10, 101, '2026-03-04', '2026-03-06')");
+                db.Exec("INSERT INTO Notices (iItemId, iOrderId, sNotice, dtDate) VALUES (1, 7, 'Flowers in the room', '2026-03-05')");
+                db.Exec("INSERT INTO Notices (iItemId, iOrderId, sNotice, dtDate, sTime, bJumping) VALUES (1, 0, 'Call the plumber', '2026-03-05', '10:30', 1)");
+                db.Exec("INSERT INTO Notices (iItemId, iOrderId, sNotice, dtDate) VALUES (1, 0, 'Yesterday', '2026-03-04')");
+
+                XmlDocument xml = new XmlDocument();
+                xml.LoadXml(CLocalMdb.xmlDailyReport(db.Token, db.mdb, false, 1, new DateTime(2026, 3, 5)));
+
+                Assert.Equal(new[] { "Flowers in the room", "Call the plumber" }, Texts(xml, "/root/Notices/Notice/sText"));
+                Assert.Equal(new[] { "101" }, Texts(xml, "/root/Notices/Notice/sRoomName"));
+                Assert.Equal(new[] { "10:30" }, Texts(xml, "/root/Notices/Notice/sTime"));
+            }
+        }
+
+        [Fact]
         public void CheckIntegrity_FindsARoomHeldTwiceOnANight_AndALineWithoutItsOrder()
         {
             using (CTestDb db = NewDb())
