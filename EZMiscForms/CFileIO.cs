@@ -20,7 +20,7 @@ namespace EZMiscForms
             string sDir = "";
             using (FolderBrowserDialog dlg = new FolderBrowserDialog())
             {
-                if (dlg.ShowDialog() != DialogResult.OK)
+                if (dlg.ShowDialog() != DialogResult.OK || dlg.SelectedPath == "")
                     return "";
                 sDir = dlg.SelectedPath;
             }

@@ -136,14 +136,15 @@ namespace MidaLia.Tests
                         Assert.DoesNotContain("<td>300</td>", sIncome);
                     }
                 });
-                // a plain report's "Excel": its rows in a CSV file of the folder chosen (Mono's dialog: the current one)
+                // a plain report's "Excel": its rows in a CSV file of the folder chosen
                 OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "Bills", D, D), frm =>
                 {
                     Assert.Contains("window.external.ExportToExcel('Bills')", ((frmSimpleHtml)frm).sHtml);
-                    MainWindowJobsTests.WhenShown(frmDir => frmDir.Modal, frmDir => ((Button)frmDir.AcceptButton).PerformClick());
+                    MainWindowJobsTests.PickFolder(db.sDataDir);
+                    Func<string> fnMsg = NextMsg();
                     ((frmSimpleHtml)frm).ExportToExcel("Bills");
-                    string sCsv = System.IO.File.ReadAllText("Bills.csv");
-                    System.IO.File.Delete("Bills.csv");
+                    Assert.Contains(db.sDataDir, fnMsg());
+                    string sCsv = System.IO.File.ReadAllText(System.IO.Path.Combine(db.sDataDir, "Bills.csv"));
                     Assert.Contains("Dana Levi", sCsv);
                     Assert.DoesNotContain("sRptName", sCsv);
                 });

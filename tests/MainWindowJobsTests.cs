@@ -50,7 +50,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>Picks sDir in the next folder dialog and takes OK (Mono's dialog keeps the folder in selectedPath).</summary>
-        private static void PickFolder(string sDir)
+        internal static void PickFolder(string sDir)
         {
             WhenShown(frm => frm.GetType().Name == "DialogForm", frm =>
             {
