@@ -109,7 +109,10 @@ namespace EZResMgr.Forms
                 oLine.dtStatus = dt.Now();
                 oLine.dtNextStatus = oLine.dtStatus;
                 oLine.InsUpd();
-                FillHeaders();
+                if (iHeaderLineId() == iHeaderId)
+                    FillLines();
+                else
+                    FillHeaders();
             }
             catch (Exception ex)
             {
