@@ -263,17 +263,24 @@ namespace MidaLia.Tests
             }
         }
 
+        /// <summary>The hotel, its station cash register 2 of invoice book 1 in a window of its own, with a slip printer.</summary>
+        private static CTestDb CashRegisterHotel()
+        {
+            CTestDb db = Hotel();
+            CashRegisterTests.UseDemoPosPrinter(db);
+            db.Token.eLang = eLang_t.English;
+            db.Token.iInvoiceItemId = 1;
+            db.mdb.SetParam("iCashRegistrNo", "2");
+            db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
+            return db;
+        }
+
         [Fact]
         public void CashRegister_TakesAPaidOut_RefusesAZReportWithNoSales_AndClosesItsSalesWithOne()
         {
-            using (CTestDb db = Hotel())
+            using (CTestDb db = CashRegisterHotel())
             {
-                CashRegisterTests.UseDemoPosPrinter(db);
-                db.Token.eLang = eLang_t.English;
-                db.Token.iInvoiceItemId = 1;
-                db.mdb.SetParam("iCashRegistrNo", "2");
                 db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, cPrice) VALUES (1, 5, 'Wine', 175.25)");
-                db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
                 db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel Dan Ltd");
                 db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
                 OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
@@ -317,13 +324,8 @@ namespace MidaLia.Tests
         [Fact]
         public void CashRegister_XReport_DetailedPrintsTheSalesLines_TotalOnlyShowsTheirTotal()
         {
-            using (CTestDb db = Hotel())
+            using (CTestDb db = CashRegisterHotel())
             {
-                CashRegisterTests.UseDemoPosPrinter(db);
-                db.Token.eLang = eLang_t.English;
-                db.Token.iInvoiceItemId = 1;
-                db.mdb.SetParam("iCashRegistrNo", "2");
-                db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
                 db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, dtCreated, iCashRegistrNo, bCashReg) VALUES (1, 1, '2026-03-05 10:00', 2, 1)");
                 db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iTenderId, iCurrency, cAmount) VALUES (1, 1, 1, 1, 388)");
                 OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
