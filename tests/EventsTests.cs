@@ -136,14 +136,15 @@ namespace MidaLia.Tests
                         Assert.DoesNotContain("<td>300</td>", sIncome);
                     }
                 });
-                // a plain report's "Excel": its rows in a CSV file of the folder chosen (Mono's dialog: the current one)
+                // a plain report's "Excel": its rows in a CSV file of the folder chosen
                 OnScreen(db, null, frmMain => MidaLia.MyClasses.COpenRpts.OpenRpt(db.Token, db.mdb, "Bills", D, D), frm =>
                 {
                     Assert.Contains("window.external.ExportToExcel('Bills')", ((frmSimpleHtml)frm).sHtml);
-                    MainWindowJobsTests.WhenShown(frmDir => frmDir.Modal, frmDir => ((Button)frmDir.AcceptButton).PerformClick());
+                    MainWindowJobsTests.PickFolder(db.sDataDir);
+                    Func<string> fnMsg = NextMsg();
                     ((frmSimpleHtml)frm).ExportToExcel("Bills");
-                    string sCsv = System.IO.File.ReadAllText("Bills.csv");
-                    System.IO.File.Delete("Bills.csv");
+                    Assert.Contains(db.sDataDir, fnMsg());
+                    string sCsv = System.IO.File.ReadAllText(System.IO.Path.Combine(db.sDataDir, "Bills.csv"));
                     Assert.Contains("Dana Levi", sCsv);
                     Assert.DoesNotContain("sRptName", sCsv);
                 });
@@ -262,17 +263,24 @@ namespace MidaLia.Tests
             }
         }
 
+        /// <summary>The hotel, its station cash register 2 of invoice book 1 in a window of its own, with a slip printer.</summary>
+        private static CTestDb CashRegisterHotel()
+        {
+            CTestDb db = Hotel();
+            CashRegisterTests.UseDemoPosPrinter(db);
+            db.Token.eLang = eLang_t.English;
+            db.Token.iInvoiceItemId = 1;
+            db.mdb.SetParam("iCashRegistrNo", "2");
+            db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
+            return db;
+        }
+
         [Fact]
         public void CashRegister_TakesAPaidOut_RefusesAZReportWithNoSales_AndClosesItsSalesWithOne()
         {
-            using (CTestDb db = Hotel())
+            using (CTestDb db = CashRegisterHotel())
             {
-                CashRegisterTests.UseDemoPosPrinter(db);
-                db.Token.eLang = eLang_t.English;
-                db.Token.iInvoiceItemId = 1;
-                db.mdb.SetParam("iCashRegistrNo", "2");
                 db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, sDesc, cPrice) VALUES (1, 5, 'Wine', 175.25)");
-                db.mdb.SetParam("bCashRegSaparateWindow", true.ToString());
                 db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel Dan Ltd");
                 db.mdb.SetParam(1, "InvoiceSelfAddress", "1 Sea Road");
                 OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
@@ -297,7 +305,7 @@ namespace MidaLia.Tests
                     WhenShown<EZInvoice.frmInvoice>(frmInvoice => Ctl<Button>(frmInvoice, "btSave").PerformClick());
                     Ctl<Button>(frm, "btOK").PerformClick();
                     Assert.Contains(CashRegisterTests.Printed(db), s => s.Contains("Total " + 350.5m.ToString("N2")));
-                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 0; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
                     Ctl<Button>(frm, "btRptZ").PerformClick();
                     // the Z report's screen prints it on the slip printer
                     using (frmSimpleHtml frmRptZ = Application.OpenForms.OfType<frmSimpleHtml>().Last())
@@ -310,6 +318,32 @@ namespace MidaLia.Tests
                     .Tables[0].Rows[0].ItemArray));
                 string[] aPrinted = CashRegisterTests.Printed(db);
                 Assert.Contains(aPrinted.Skip(Array.FindLastIndex(aPrinted, s => s.Trim() == "RptZ")), s => s.EndsWith(" " + 350.5m.ToString("N2")));
+            }
+        }
+
+        [Fact]
+        public void CashRegister_XReport_DetailedPrintsTheSalesLines_TotalOnlyShowsTheirTotal()
+        {
+            using (CTestDb db = CashRegisterHotel())
+            {
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceId, dtCreated, iCashRegistrNo, bCashReg) VALUES (1, 1, '2026-03-05 10:00', 2, 1)");
+                db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iTenderId, iCurrency, cAmount) VALUES (1, 1, 1, 1, 388)");
+                OnScreen(db, "CashRegister", frmMain => frmMain.bt_Click("CashRegister"), frm =>
+                {
+                    // the choices: "total only", then "detailed"
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 1; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btRptX").PerformClick();
+                    Assert.Contains(CashRegisterTests.Printed(db), s => s.StartsWith("05/03/2026") && s.EndsWith(" " + 388m.ToString("N2")));
+
+                    WhenShown<DlgTouchScreen_SelectItemFromList>(frmDlg => { Ctl<ListBox>(frmDlg, "lstItems").SelectedIndex = 0; Ctl<Button>(frmDlg, "btOK").PerformClick(); });
+                    Ctl<Button>(frm, "btRptX").PerformClick();
+                    using (frmSimpleHtml frmRptX = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+                    {
+                        Assert.Contains("388.00", frmRptX.sHtml);
+                        Assert.DoesNotContain("class=\"Line\"", frmRptX.sHtml);
+                    }
+                    frm.Close();
+                });
             }
         }
 
