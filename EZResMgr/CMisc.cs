@@ -20,7 +20,7 @@ namespace EZResMgr
         /// <summary>
         /// Works out again the paid marks of the order after a change: a line (Reservations.bPaid) is paid where what was paid on it
         /// (tblResLines_Paid) covers its price and its extras; the order (Orders.bPaid) where its invoices (iInvoiceItemId) cover
-        /// the price of its active lines and extras.
+        /// the price of its active lines and extras, and with its invoices (HasInvoices) its active lines follow that mark.
         /// </summary>
         public static bool Upd_Paid_Marks(CMdb _mdb, CWebService _Service, short iInvoiceItemId, short iItemId, int iOrderId, eResPaidMark_WhatChanged_t eWhatChanged, int iReservationsLineId = 0)
         {
@@ -39,7 +39,11 @@ namespace EZResMgr
                 decimal cOrderDue = EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cPrice) FROM Reservations WHERE iItemId = " + sItem + " AND iOrderId = " + sOrder + " AND iLineType = 0 AND iLineStatus = 1"))
                     + EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cPrice * iQty) FROM Adds WHERE iItemId = " + sItem + " AND iOrderId = " + sOrder + " AND iLineType = 0 AND iLineStatus = 1"));
                 decimal cInvoiced = EZMisc.CMisc.ToDecimal(_mdb.ExecuteScaler("SELECT sum(cTotal) FROM InvoiceHeader WHERE iItemId = " + iInvoiceItemId.ToString() + " AND iResItemId = " + sItem + " AND iOrderId = " + sOrder));
-                return bOk && _mdb.ExecuteSQL("UPDATE Orders SET bPaid = " + (cInvoiced >= cOrderDue ? "1" : "0") + " WHERE iItemId = " + sItem + " AND iOrderId = " + sOrder + " AND iLineType = 0");
+                string sPaid = cInvoiced >= cOrderDue ? "1" : "0", sWhere = " WHERE iItemId = " + sItem + " AND iOrderId = " + sOrder + " AND iLineType = 0";
+                // its active lines are paid with the order that its invoices cover, and unpaid again with it where they no longer do (a credit invoice)
+                if (eWhatChanged == eResPaidMark_WhatChanged_t.HasInvoices && (sPaid == "1" || _mdb.ExecuteScaler("SELECT bPaid FROM Orders" + sWhere) == true.ToString()))
+                    bOk = _mdb.ExecuteSQL("UPDATE Reservations SET bPaid = " + sPaid + sWhere + " AND iLineStatus = 1");
+                return bOk && _mdb.ExecuteSQL("UPDATE Orders SET bPaid = " + sPaid + sWhere);
             }
             catch (Exception ex)
             {

@@ -217,6 +217,18 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void InvoiceOfTheWholeOrder_ShowsItsLinePaidAmongTheDepartures_AndACreditInvoiceShowsItUnpaidAgain()
+        {
+            using (CTestDb db = Hotel())
+            {
+                Issue(db, 7, 450);
+                Assert.Equal(true, One(db.mdb.dsDailyRpt_CheckOutList(false, 1, 0, DateTime.Today).Tables[0])["bPaid"]);
+                BoardScreensTests.OnMainWindow<frmInvoiceBooks>(db, "frmInvoices", OpenBooks, frm => SaveShown(() => frm.Act("MakeCreditInvoice", false)));
+                Assert.Equal(false, One(db.mdb.dsDailyRpt_CheckOutList(false, 1, 0, DateTime.Today).Tables[0])["bPaid"]);
+            }
+        }
+
+        [Fact]
         public void InvoiceScreen_ItsOtherModes_InvoiceCoupons_AnOwnersMonth_AnAgentsOrder_AndAServiceInvoice()
         {
             using (CTestDb db = Hotel())
