@@ -12,10 +12,10 @@ namespace EZdb
             return ExecuteScaler("SELECT sDesc FROM Agents WHERE iAgentId = " + iAgentId.ToString() + " AND iItemId IN (" + Item.iItemId.ToString() + ", " + Item.iParentItemId.ToString() + ")") ?? "";
         }
 
-        /// <summary>How many rooms the property has (the rooms of its room types).</summary>
+        /// <summary>How many rooms the property has (the rooms of its room types); iItemId 0: of all the properties.</summary>
         public short RoomQty(short iItemId)
         {
-            return (short)ExecuteIntScalar("SELECT isnull(sum(iQty), 0) FROM SubItems WHERE iItemId = " + iItemId.ToString());
+            return (short)ExecuteIntScalar("SELECT isnull(sum(iQty), 0) FROM SubItems" + (iItemId == 0 ? "" : " WHERE iItemId = " + iItemId.ToString()));
         }
 
         /// <summary>The rooms of the property (or of its branch, iItemBranchId > 0) and the days of the period, one row: iRooms, iMonthDays;
