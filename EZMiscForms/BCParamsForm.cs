@@ -18,8 +18,8 @@ namespace EZMiscForms
         {
             _asParams = sParams.Split(',');
             _bLong = a_bLong;
-            gvRows.AllowUserToAddRows = false;
             gvRows.AllowUserToDeleteRows = false;
+            btAdd.Visible = false;
         }
 
         public override void Fill()

@@ -11,7 +11,8 @@ namespace EZMiscForms
 {
     /// <summary>
     /// A list screen: a grid over the rows of one table of a property (sTable, iItemId), its key and its columns, with Save,
-    /// in the manner of tblStatus. A new row without a key takes the next one; a row with an empty required column is
+    /// in the manner of tblStatus. Add puts an empty row on the grid (Mono's grid loses what is typed into its own new line);
+    /// a new row without a key takes the next one; a row with an empty required column is
     /// refused; a column left empty in a new row takes the table's default. Where the table has dtRepl, a saved row is marked
     /// for the replication.
     /// </summary>
@@ -25,6 +26,7 @@ namespace EZMiscForms
         protected DataTable dtRows;
         protected DataGridView gvRows = new DataGridView();
         protected Button btSave = new Button();
+        protected Button btAdd = new Button();
         private List<string> _lstFixCols = new List<string>();
         private List<object> _lstFixValues = new List<object>();
 
@@ -42,12 +44,18 @@ namespace EZMiscForms
             gvRows.Name = "gvRows";
             gvRows.SetBounds(5, 5, 630, 352);
             gvRows.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            gvRows.AllowUserToAddRows = false;
             btSave.Name = "btSave";
             btSave.Text = _Token == null ? "Save" : _Token.Dictionary.Translate("Save");
             btSave.SetBounds(5, 365, 100, 28);
             btSave.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            btSave.Click += delegate { if (Save()) Fill(); };
-            Controls.AddRange(new Control[] { gvRows, btSave });
+            btSave.Click += delegate { if (Save()) Fill(); gvRows.Focus(); };   // Mono's grid, bound anew, takes no keys until focused
+            btAdd.Name = "btAdd";
+            btAdd.Text = _Token == null ? "Add" : _Token.Dictionary.Translate("Add");
+            btAdd.SetBounds(110, 365, 100, 28);
+            btAdd.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            btAdd.Click += delegate { AddRow(gvRows, dtRows); };
+            Controls.AddRange(new Control[] { gvRows, btSave, btAdd });
         }
 
         /// <summary>Only the rows whose sCol is oValue; a new row gets that value.</summary>
@@ -55,6 +63,16 @@ namespace EZMiscForms
         {
             _lstFixCols.Add(sCol);
             _lstFixValues.Add(oValue);
+        }
+
+        /// <summary>Adds an empty row to dt, shown on gv, and puts gv's current cell on it, for the user to type there.</summary>
+        public static void AddRow(DataGridView gv, DataTable dt)
+        {
+            DataRow dr = dt.NewRow();
+            dt.Rows.Add(dr);
+            DataGridViewRow gvr = gv.Rows.Cast<DataGridViewRow>().First(r => ((DataRowView)r.DataBoundItem).Row == dr);
+            gv.CurrentCell = gvr.Cells.Cast<DataGridViewCell>().First(c => c.Visible);
+            gv.Focus();
         }
 
         protected override void OnLoad(EventArgs e)

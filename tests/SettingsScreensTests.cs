@@ -68,13 +68,13 @@ namespace MidaLia.Tests
             });
         }
 
-        /// <summary>A row of the column-value pairs, added and saved as the user does.</summary>
-        private static void AddAndSave(BCTblGridForm frm, DataTable dt, params object[] aValues)
+        /// <summary>A row of the column-value pairs, added by Add and typed into the grid's current row, then saved, as the user does.</summary>
+        private static void AddAndSave(BCTblGridForm frm, params object[] aValues)
         {
-            DataRow dr = dt.NewRow();
+            ((Button)frm.Controls["btAdd"]).PerformClick();
+            DataRowView drv = (DataRowView)((DataGridView)frm.Controls["gvRows"]).CurrentRow.DataBoundItem;
             for (int i = 0; i < aValues.Length; i += 2)
-                dr[(string)aValues[i]] = aValues[i + 1];
-            dt.Rows.Add(dr);
+                drv[(string)aValues[i]] = aValues[i + 1];
             ((Button)frm.Controls["btSave"]).PerformClick();
         }
 
@@ -99,7 +99,7 @@ namespace MidaLia.Tests
                     Edit(frmMain, "mngRoomsToolStripMenuItem", (frm, dt) =>
                     {
                         asRooms = dt.Rows.Cast<DataRow>().Select(dr => dr["sRoomName"].ToString()).ToArray();
-                        AddAndSave(frm, dt, "iSubItemId", 20, "sRoomName", "202");
+                        AddAndSave(frm, "iSubItemId", 20, "sRoomName", "202");
                     });
                     Assert.Equal(new[] { "101", "102", "201" }, asRooms);
                     CRoomCalendar RoomCal = new CRoomCalendar(db.Token, db.mdb, eRoomCalMode_t.Attendance);
@@ -108,12 +108,12 @@ namespace MidaLia.Tests
                     Assert.Contains("202", XDocument.Parse(RoomCal.GetXml(ePeriod_t.Week)).Descendants("iRoomId").Select(x => x.Value));
 
                     // a room without its name is refused, with the name of what it lacks
-                    List<string> lstMsgs = Edit(frmMain, "mngRoomsToolStripMenuItem", (frm, dt) => AddAndSave(frm, dt, "iSubItemId", 20));
+                    List<string> lstMsgs = Edit(frmMain, "mngRoomsToolStripMenuItem", (frm, dt) => AddAndSave(frm, "iSubItemId", 20));
                     Assert.Contains("sRoomName", Assert.Single(lstMsgs));
                     Assert.Equal(4, db.Count("tblSIRoomsNames"));
 
                     // a clerk added in Users signs in through the main window's login
-                    Edit(frmMain, "usersToolStripMenuItem", (frm, dt) => AddAndSave(frm, dt, "sUserName", "dana", "sFullName", "Dana Levi", "iPermission", 3, "sPwd", "1234"));
+                    Edit(frmMain, "usersToolStripMenuItem", (frm, dt) => AddAndSave(frm, "sUserName", "dana", "sFullName", "Dana Levi", "iPermission", 3, "sPwd", "1234"));
                     db.mdb.SetParam(db.Token.iRealParentItemId, "bUserMustLogin", true);
                     Modal(() => Click(frmMain, "logOffToolStripMenuItem"), frm =>
                     {
@@ -126,9 +126,9 @@ namespace MidaLia.Tests
                     Assert.Equal((eUserPermission_t)3, oSettings.Token.eUserPermission);
 
                     // a holiday (on the boards) and a price are among the rows that the replication sends
-                    Edit(frmMain, "holidaysEventsToolStripMenuItem", (frm, dt) => AddAndSave(frm, dt, "sDesc", "Sukkot 19", "dtStart", DateTime.Today, "dtEnd", DateTime.Today.AddDays(7)));
+                    Edit(frmMain, "holidaysEventsToolStripMenuItem", (frm, dt) => AddAndSave(frm, "sDesc", "Sukkot 19", "dtStart", DateTime.Today, "dtEnd", DateTime.Today.AddDays(7)));
                     Assert.Equal("Sukkot 19", db.mdb.HolidayName(false, 1, DateTime.Today));   // a holiday by the table's default (bHoliday)
-                    Edit(frmMain, "frmItemPriceToolStripMenuItem1", (frm, dt) => AddAndSave(frm, dt, "iSubItemId", 10, "iPriceLevel", 1, "cMidWeek", 519m, "cWeekEnd", 619m));
+                    Edit(frmMain, "frmItemPriceToolStripMenuItem1", (frm, dt) => AddAndSave(frm, "iSubItemId", 10, "iPriceLevel", 1, "cMidWeek", 519m, "cWeekEnd", 619m));
                     CReplByLocal.ReplByLocal_OtherTables(db.Token, db.mdb, new DateTime(2000, 1, 1));
                     CWebService Service = new CWebService(db.Token);
                     Assert.Contains("Sukkot 19", Service.dstblRepl("Holidays", "2000-01-01", 0).Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sDesc"].ToString()));
