@@ -14,6 +14,7 @@ namespace EZResMgr.Forms
         private short _iItemId;
         private DataGridView gvTables = new DataGridView();
         private Button btSave = new Button();
+        private Button btAdd = new Button();
 
         public Restaurant(CInfoToken a_Token, CMdb a_mdb, short a_iItemId)
         {
@@ -24,12 +25,18 @@ namespace EZResMgr.Forms
             Text = _Token.Dictionary.Translate("Restaurant");
             gvTables.Name = "gvTables";
             gvTables.Dock = DockStyle.Fill;
+            gvTables.AllowUserToAddRows = false;
             btSave.Name = "btSave";
             btSave.Text = _Token.Dictionary.Translate("Save");
             btSave.Dock = DockStyle.Bottom;
-            btSave.Click += delegate { Save(); };
+            btSave.Click += delegate { Save(); gvTables.Focus(); };
+            btAdd.Name = "btAdd";
+            btAdd.Text = _Token.Dictionary.Translate("Add");
+            btAdd.Dock = DockStyle.Bottom;
+            btAdd.Click += delegate { EZMiscForms.BCTblGridForm.AddRow(gvTables, (DataTable)gvTables.DataSource); };
             Controls.Add(gvTables);
             Controls.Add(btSave);
+            Controls.Add(btAdd);
             RefreshLists();
         }
 
@@ -45,6 +52,8 @@ namespace EZResMgr.Forms
         {
             gvTables.EndEdit();
             DataTable tbl = gvTables.DataSource as DataTable;
+            if (tbl != null)
+                BindingContext[tbl].EndCurrentEdit();
             DataTable tblChanged = tbl == null ? null : tbl.GetChanges(DataRowState.Added | DataRowState.Modified);
             for (int i = 0; tblChanged != null && i < tblChanged.Rows.Count; i++)
             {
