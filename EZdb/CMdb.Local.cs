@@ -281,7 +281,7 @@ namespace EZdb
         /// <summary>Reads the properties (Items) into Token.lstItems: each with its parent (itself where it has none), which also keeps its invoices and mails.</summary>
         public bool RefreshTokenItemsList(CInfoToken Token)
         {
-            DataSet dsItems = ds("SELECT iItemId, iParentItemId, sName, isnull(iLicenseType, 0) AS iLicenseType, isnull(iPropertyOwnerId, 0) AS iPropertyOwnerId FROM Items ORDER BY iItemId");
+            DataSet dsItems = ds("SELECT iItemId, iParentItemId, sName, isnull(iLicenseType, 0) AS iLicenseType, isnull(iPropertyOwnerId, 0) AS iPropertyOwnerId, isnull(iItemType, 0) AS iItemType FROM Items ORDER BY iItemId");
             if (dsItems == null)
                 return false;
             Token.lstItems.Clear();
@@ -296,6 +296,7 @@ namespace EZdb
                 oItem.sName = dr["sName"].ToString();
                 oItem.iLicenseType = Convert.ToInt32(dr["iLicenseType"]);
                 oItem.iPropertyOwnerId = Convert.ToInt32(dr["iPropertyOwnerId"]);
+                oItem.eItemType = (eItemType_t)Convert.ToInt32(dr["iItemType"]);
                 oItem.bHeadOffice = oItem.iParentItemId == oItem.iItemId;
                 Token.lstItems.Add(oItem);
             }
