@@ -137,7 +137,15 @@ namespace MidaLia
 
         private void toolStripMenuItem_FindCoupon_Click(object sender, EventArgs e)
         {
-            COpenForms.OpenFrm(this, _Settings, "FindInvoice");
+            // the coupon's number asked, its lines shown (Form1Ext RptCouponLines_ByCouponNo)
+            EZResMgr.Forms.FindRes findCoupon = new EZResMgr.Forms.FindRes(_Settings.Token, _mdb);
+            findCoupon.sText = _Settings.Token.Dictionary.Translate("Coupon", _Settings.Token.eLang);
+            findCoupon.Text = toolStripMenuItem_FindCoupon.Text;
+            findCoupon.ShowDialog();
+            string sCouponNo = findCoupon.DialogResult == DialogResult.OK ? findCoupon.sRetVal : "";
+            findCoupon.Dispose();
+            if (sCouponNo.Length > 0)
+                _Settings.Token.GeneralEvent.RaiseEvent("RptCouponLines_ByCouponNo", sCouponNo);
         }
     }
 }
