@@ -1,6 +1,8 @@
 #if MAINWINDOW
 using System;
+using System.Linq;
 using System.Windows.Forms;
+using EZCommon;
 using EZResMgr;
 using EZResMgr.Forms;
 using Xunit;
@@ -9,7 +11,8 @@ using static MidaLia.Tests.ReservationTests;
 
 namespace MidaLia.Tests
 {
-    /// <summary>The coupons' names on the program's bus (issue 22): the coupon lines report's links and a sold coupon changed on the sale screen.</summary>
+    /// <summary>The coupons' names on the program's bus (issue 22): the coupon lines report's links and a sold coupon changed on the sale screen;
+    /// the coupons' menus of a hotel, the coupon found by its number and the sale from the coupons report (issue 28).</summary>
     public class CouponEventsTests
     {
         [Fact]
@@ -57,6 +60,68 @@ namespace MidaLia.Tests
                     db.Token.GeneralEvent.RaiseEvent("CouponsSaleSeries", "");
                 }, frm => { });
                 Assert.Equal("5001 " + Day(30) + ";5012 2030-01-31", db.mdb.ExecuteScaler("SELECT group_concat(sCouponNo || ' ' || substr(dtValidEnd, 1, 10), ';') FROM CouponLines"));
+            }
+        }
+
+        [Fact]
+        public void CouponMenus_AHotelInItems_EnabledAtStart()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Exec("UPDATE Items SET iItemType = " + (int)eItemType_t.Hotel);
+                OnScreen(db, "Coupons_SaleSeries", frmMain =>
+                {
+                    // as Form1_Shown sets them: the properties read, then the menus
+                    db.mdb.RefreshTokenItemsList(db.Token);
+                    frmMain.Translate();
+                    foreach (string sMenu in new[] { "myCouponTypesToolStripMenuItem", "couponsCreateSeriesToolStripMenuItem", "planningBoardToolStripMenuItem" })
+                        Assert.True(SettingsJobsTests.MenuItem(frmMain, sMenu).Enabled, sMenu);
+                }, frm => { });
+            }
+        }
+
+        [Fact]
+        public void FindCoupon_ASoldCouponsNumber_ShowsItsLine_ANumberNotMadeNone()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Exec("INSERT INTO CouponLines (iItemId, iCouponId, iSeriesId, sCouponNo, cValue, iStatus, iClientId) VALUES (1, 4, 1, '5001', 300, 1, 1), (1, 4, 1, '7001', 300, 1, 1)");
+                foreach (string sCouponNo in new[] { "5001", "6001" })
+                    OnScreen(db, null, frmMain =>
+                    {
+                        WhenShown<FindRes>(frm => { Ctl<TextBox>(frm, "txtFind").Text = sCouponNo; Ctl<Button>(frm, "btOK").PerformClick(); });
+                        SettingsJobsTests.Menu(frmMain, "toolStripMenuItem_FindCoupon");
+                    }, frm =>
+                    {
+                        string sHtml = ((frmSimpleHtml)frm).sHtml;
+                        Assert.Equal(sCouponNo == "5001" ? 1 : 0, sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
+                        Assert.DoesNotContain("7001", sHtml);
+                    });
+            }
+        }
+
+        [Fact]
+        public void CouponsReport_ItsSaleLink_OpensTheSaleScreen_WhereASaleIsKept()
+        {
+            using (CTestDb db = Hotel())
+            {
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
+                db.Exec("INSERT INTO CouponHeader (iItemId, iCouponId, iSeriesId, iQty, sCouponSerialNoStart) VALUES (1, 4, 1, 2, '5001')");
+                db.Exec("INSERT INTO CouponLines (iItemId, iCouponId, iSeriesId, sCouponNo, iStatus) VALUES (1, 4, 1, '5001', 0), (1, 4, 1, '5002', 0)");
+                OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
+                {
+                    using (frmSimpleHtml frmRpt = Report(frm, db, "Coupons", DateTime.Today, DateTime.Today))
+                    {
+                        Assert.Contains("window.external.RaiseEvent('CouponsSaleSeries', '')", frmRpt.sHtml);
+                        WhenShown<Coupons_SaleSeries>(frmSale =>
+                        {
+                            Ctl<ComboBox>(frmSale, "cbClient").SelectedValue = 1;
+                            Ctl<Button>(frmSale, "btSale").PerformClick();
+                        });
+                        frmRpt.RaiseEvent("CouponsSaleSeries", "");
+                    }
+                });
+                Assert.Equal("5001 1 1;5002 0 ", db.mdb.ExecuteScaler("SELECT group_concat(sCouponNo || ' ' || iStatus || ' ' || isnull(iClientId, ''), ';') FROM CouponLines"));
             }
         }
     }

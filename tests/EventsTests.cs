@@ -95,7 +95,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>The report sRpt chosen on the reports screen for dtStart..dtEnd and opened: its report screen.</summary>
-        private static frmSimpleHtml Report(Form frmReports, CTestDb db, string sRpt, DateTime dtStart, DateTime dtEnd)
+        internal static frmSimpleHtml Report(Form frmReports, CTestDb db, string sRpt, DateTime dtStart, DateTime dtEnd)
         {
             ListBox lst = Ctl<ListBox>(frmReports, "lstReports");
             lst.SelectedIndex = lst.Items.IndexOf(db.mdb.Translate(sRpt, db.Token.eLang));

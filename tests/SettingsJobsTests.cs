@@ -33,12 +33,18 @@ namespace MidaLia.Tests
                 fnTest(frmMain, oSettings);
         }
 
-        /// <summary>A click on the main window's menu item sName, however deep.</summary>
-        private static void Menu(Form1 frmMain, string sName)
+        /// <summary>The main window's menu item sName, however deep.</summary>
+        internal static ToolStripItem MenuItem(Form1 frmMain, string sName)
         {
             Func<ToolStripItemCollection, ToolStripItem> fnFind = null;
             fnFind = items => items.OfType<ToolStripMenuItem>().Select(mi => mi.Name == sName ? mi : fnFind(mi.DropDownItems)).FirstOrDefault(mi => mi != null);
-            ToolStripItem oItem = fnFind(((MenuStrip)frmMain.Controls.Find("menuStrip1", true)[0]).Items);
+            return fnFind(((MenuStrip)frmMain.Controls.Find("menuStrip1", true)[0]).Items);
+        }
+
+        /// <summary>A click on the main window's menu item sName, however deep.</summary>
+        internal static void Menu(Form1 frmMain, string sName)
+        {
+            ToolStripItem oItem = MenuItem(frmMain, sName);
             oItem.Enabled = true;
             oItem.PerformClick();
         }
