@@ -120,7 +120,7 @@ namespace EZdb
             {
                 Open();
                 object o = Command(sSQL, null).ExecuteScalar();
-                return (o == null || o == DBNull.Value) ? null : Convert.ToString(o, CultureInfo.InvariantCulture);
+                return (o == null || o == DBNull.Value) ? null : ParamValue(o);
             }
             catch (Exception ex)
             {
