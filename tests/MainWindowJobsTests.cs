@@ -100,35 +100,58 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void OpenFormat_WritesARecordAMovement_AndTheIniCountsThem()
+        public void OpenFormat_ForTheBusinessNumberOfThePropertiesList_WritesARecordAMovement_AndTheIniCountsThem()
         {
-            using (CTestDb db = new CTestDb())
+            using (CTestDb db = ReservationTests.Hotel())
             {
-                CSettings Settings = NewSettings(db, 1);
+                db.Token.iInvoiceItemId = 1;
                 db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 5, 'Dana Levi')");
-                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, iClientId, dtDate, cTotal, cVat, cVatPercent) VALUES (1, 1, 2, 7001, 5, '2026-03-05', 1170, 170, 17)");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, iClientId, dtDate, dtCreated, cTotal, cVat, cVatPercent) VALUES (1, 1, 2, 7001, 5, '2026-03-05', '2026-03-05', 1170, 170, 17)");
                 db.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iExtraId, sDesc, iQty, cPrice) VALUES (1, 1, 7, 'Massage', 2, 1170)");
                 db.Exec("INSERT INTO InvoiceTender (iItemId, iInvoiceInternalKey, iTenderId, cAmount, sDetails) VALUES (1, 1, 1, 1170, '')");
-                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, iClientId, dtDate, cTotal, cVat, cVatPercent) VALUES (1, 2, 2, 7002, 5, '2026-03-20', 585, 85, 17)");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, iClientId, dtDate, dtCreated, cTotal, cVat, cVatPercent) VALUES (1, 2, 2, 7002, 5, '2026-03-20', '2026-03-20', 585, 85, 17)");
                 db.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iExtraId, sDesc, iQty, cPrice) VALUES (1, 2, 8, 'Dinner', 1, 351)");
                 db.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iExtraId, sDesc, iQty, cPrice) VALUES (1, 2, 9, 'Wine', 1, 234)");
                 // after the period
-                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, iClientId, dtDate, cTotal, cVat, cVatPercent) VALUES (1, 3, 2, 7003, 5, '2026-04-02', 117, 17, 17)");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, iClientId, dtDate, dtCreated, cTotal, cVat, cVatPercent) VALUES (1, 3, 2, 7003, 5, '2026-04-02', '2026-04-02', 117, 17, 17)");
                 db.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iExtraId, sDesc, iQty, cPrice) VALUES (1, 3, 7, 'Massage', 1, 117)");
                 db.mdb.SetParam("VersionDots", "3.2.1.0");
+                db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel");
 
-                // as CMofGovTaxes.CreateOpenFrmtFiles makes them, into the folder of the "drive" picked
-                COpenFrmt OpenFrmt = new COpenFrmt(Settings, "Hotel", "512345678", "0", "0", db.sDataDir, "Main st.", "", "Eilat", "88000", "123", "500000000");
-                DateTime dtNow = new DateTime(2026, 4, 10, 9, 30, 0);
-                string sPath = OpenFrmt.CreateDir(dtNow);
-                Assert.NotEqual("", sPath);
-                Assert.True(OpenFrmt.MakeFiles(0, dtNow, sPath, new DateTime(2026, 3, 1), new DateTime(2026, 3, 31)));
+                // the business number set on the properties' list; Export > openFrmt, its dates range (the year, in the users' culture)
+                // set to March, into the data folder (CMofGovTaxes.CreateOpenFrmtFiles); the other windows (no rar here, the summary) closed
+                DateTime[] aYear = null;
+                SettingsScreensTests.OnMainWindow(db, (frmMain, oSettings) =>
+                {
+                    SettingsScreensTests.Edit(frmMain, "itemsListToolStripMenuItem", (frm, dt) =>
+                    {
+                        dt.Rows[0]["sHPNumber"] = "512345678";
+                        ((Button)frm.Controls["btSave"]).PerformClick();
+                    });
+                    SettingsScreensTests.Modal(() => SettingsScreensTests.Click(frmMain, "openFrmtToolStripMenuItem2"), frm =>
+                    {
+                        EZMiscForms.Forms.frmChooseDatesRange frmDates = frm as EZMiscForms.Forms.frmChooseDatesRange;
+                        if (frmDates != null)
+                        {
+                            aYear = new[] { frmDates.dtStart, frmDates.dtEnd };
+                            frmDates.dtStart = new DateTime(2026, 3, 1);
+                            frmDates.dtEnd = new DateTime(2026, 3, 31);
+                            frm.Controls["tbDrive"].Text = db.Token.sDataDir;
+                            frm.DialogResult = DialogResult.OK;
+                        }
+                        else
+                            frm.DialogResult = DialogResult.Cancel;
+                    });
+                });
+                Assert.Equal(new[] { new DateTime(DateTime.Today.Year, 1, 1), new DateTime(DateTime.Today.Year, 12, 31) }, aYear);
+                string sPath = Path.GetDirectoryName(Directory.GetFiles(Path.Combine(db.sDataDir, "OPENFRMT"), "BKMVDATA.txt", SearchOption.AllDirectories).Single());
 
                 string[] aData = File.ReadAllLines(Path.Combine(sPath, "BKMVDATA.txt"));
                 string[] aIni = File.ReadAllLines(Path.Combine(sPath, "INI.txt"));
                 Func<string, int> fnCount = sRec => aData.Count(s => s.StartsWith(sRec));
                 Assert.Equal(new[] { 1, 2, 3, 1, 1, 1 }, new[] { fnCount("A100"), fnCount("C100"), fnCount("D110"), fnCount("D120"), fnCount("B110"), fnCount("Z900") });
                 Assert.StartsWith("A100", aData[0]);
+                Assert.Equal("512345678", aData[0].Substring(13, 9));
                 Assert.StartsWith("Z900", aData[aData.Length - 1]);
                 // the closing record and the INI count every record, the opening and closing ones too
                 Assert.Contains((aData.Length).ToString().PadLeft(15, '0'), aData[aData.Length - 1].Substring(45));

@@ -21,7 +21,7 @@ namespace MidaLia.Tests
         /// <summary>Runs fnOpen (a click on the main window); fnOnShown works on each modal window as it shows, out of the timer's tick
         /// so that a message it brings is seen (a re-shown window is cancelled).
         /// Answers the texts of the messages (CMsg) shown meanwhile, each closed.</summary>
-        private static List<string> Modal(Action fnOpen, Action<Form> fnOnShown)
+        internal static List<string> Modal(Action fnOpen, Action<Form> fnOnShown)
         {
             List<string> lstMsgs = new List<string>();
             HashSet<Form> setDone = new HashSet<Form>();
@@ -48,7 +48,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>A click on the main window's menu item sItem.</summary>
-        private static void Click(Form1 frmMain, string sItem)
+        internal static void Click(Form1 frmMain, string sItem)
         {
             Find(((MenuStrip)frmMain.Controls.Find("menuStrip1", true)[0]).Items, sItem).PerformClick();
         }
@@ -59,7 +59,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>The screen that the menu item sItem opens; fnEdit works on its rows as it shows, then it is closed.</summary>
-        private static List<string> Edit(Form1 frmMain, string sItem, Action<BCTblGridForm, DataTable> fnEdit)
+        internal static List<string> Edit(Form1 frmMain, string sItem, Action<BCTblGridForm, DataTable> fnEdit)
         {
             return Modal(() => Click(frmMain, sItem), frm =>
             {
@@ -78,7 +78,7 @@ namespace MidaLia.Tests
             ((Button)frm.Controls["btSave"]).PerformClick();
         }
 
-        private static void OnMainWindow(CTestDb db, Action<Form1, CSettings> fnTest)
+        internal static void OnMainWindow(CTestDb db, Action<Form1, CSettings> fnTest)
         {
             db.Token.eUserPermission = eUserPermission_t.Admin;
             db.Token.GetItem(1).eItemType = eItemType_t.Hotel;

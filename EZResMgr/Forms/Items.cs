@@ -8,7 +8,7 @@ namespace EZResMgr.Forms
     public class Items : BCTblGridForm
     {
         public Items(CInfoToken a_Token, CMdb a_mdb)
-            : base(a_Token, a_mdb, a_Token.iParentItemId, a_Token.Dictionary.Translate("Items"), "Items", "iItemId", "sName,sEmailAdd,sTels,sWebSite", "sName")
+            : base(a_Token, a_mdb, a_Token.iParentItemId, a_Token.Dictionary.Translate("Items"), "Items", "iItemId", "sName,sEmailAdd,sTels,sWebSite,sHPNumber", "sName")
         {
             _sItemCol = "iParentItemId";
         }
