@@ -32,7 +32,7 @@ namespace MidaLia.Tests
         }
 
         /// <summary>The debit and credit accounts of a MOVEIN line (MOVEIN.PRM: 62-69, 78-85).</summary>
-        private static string[] Accounts(string sLine)
+        internal static string[] Accounts(string sLine)
         {
             return new[] { sLine.Substring(61, 8).Trim(), sLine.Substring(77, 8).Trim() };
         }

@@ -1,5 +1,6 @@
 #if MAINWINDOW
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -161,6 +162,40 @@ namespace MidaLia.Tests
                 string[] aC100 = aData.Where(s => s.StartsWith("C100")).ToArray();
                 Assert.Contains("+00000000117000", aC100[0]);
                 Assert.Contains("+00000000058500", aC100[1]);
+            }
+        }
+
+        [Fact]
+        public void BookKeepingExport_AsksForItsAccounts_AndWritesTheMovementsOnceTheyAreSetOnItsSettingsScreen()
+        {
+            using (CTestDb db = ReservationTests.Hotel())
+            {
+                db.Token.iInvoiceItemId = 1;
+                db.Token.sScriptsDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts") + Path.DirectorySeparatorChar;
+                db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 5, 'Dana Levi')");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceId, iInvoiceType, iClientId, dtDate, cTotal, cVat) VALUES (1, 1, 11, 1, 5, '2026-03-02', 1170, 170)");
+                string sMovements = Path.Combine(db.sDataDir, "Hash", "MOVEIN.DOC");
+                SettingsScreensTests.OnMainWindow(db, (frmMain, oSettings) =>
+                {
+                    // Export > Hashavshevet, its folder's OK (and after it, no mail)
+                    Func<List<string>> fnExport = () => SettingsScreensTests.Modal(() => SettingsScreensTests.Click(frmMain, "exportHashavshevetToolStripMenuItem1"),
+                        frm => ((Button)frm.Controls["btOK"]).PerformClick());
+                    Assert.Equal(db.mdb.Msg(97, db.Token.eLang), fnExport().Single());
+                    Assert.False(File.Exists(sMovements));
+
+                    SettingsScreensTests.Modal(() => SettingsScreensTests.Click(frmMain, "hashExportSettingsToolStripMenuItem"), frm =>
+                    {
+                        DataTable dt = (DataTable)((DataGridView)frm.Controls["gvRows"]).DataSource;
+                        foreach (string sAcc in new[] { "sAccDebit1=1000", "sAccDebit2=1100", "sAccCredit2=4000" })
+                            dt.Rows.Cast<DataRow>().Single(dr => dr["sParam"].ToString() == sAcc.Split('=')[0])["sValue"] = sAcc.Split('=')[1];
+                        ((Button)frm.Controls["btSave"]).PerformClick();
+                        frm.DialogResult = DialogResult.Cancel;
+                    });
+                    Assert.Empty(fnExport());
+                });
+                string sLine = File.ReadAllLines(sMovements).Single();
+                Assert.Equal("000000011", sLine.Substring(3, 9));
+                Assert.Equal(new[] { "1000", "4000" }, ExportsTests.Accounts(sLine));
             }
         }
 
