@@ -159,6 +159,7 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_0', '8
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_1', '9001');
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_2', '7001');
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6001');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'VersionDots', '0.0.0.0');
 
 -- 3: local database procedures
 CREATE TABLE MemberEntriesLog (iItemId smallint, iPK int, iAddsLineId int, dtEntry datetime, bActive bit DEFAULT 1);

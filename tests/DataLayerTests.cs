@@ -69,7 +69,7 @@ namespace MidaLia.Tests
         [InlineData("SELECT N'שלום'", "שלום")]
         [InlineData("SELECT CONVERT(nvarchar(10), '2026-03-02 10:15:00', 103)", "02/03/2026")]
         [InlineData("SELECT CONVERT(int, '12')", "12")]
-        [InlineData("SELECT TOP 1 sParam FROM Params ORDER BY sParam DESC", "iLang")]
+        [InlineData("SELECT TOP 1 sParam FROM Params ORDER BY sParam DESC", "VersionDots")]
         [InlineData("SELECT (SELECT TOP 1 sParam FROM Params ORDER BY sParam)", "dtLastSysTblsRepl")]
         [InlineData("SELECT count(*) FROM Params WHERE sValue = 'it''s TOP 5'", "0")]
         [InlineData("SELECT P.sParam + ': ' + sValue FROM Params P WHERE P.sParam = 'iDBVer'", "iDBVer: 30")]

@@ -116,7 +116,6 @@ namespace MidaLia.Tests
                 // after the period
                 db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceType, iInvoiceId, iClientId, dtDate, dtCreated, cTotal, cVat, cVatPercent) VALUES (1, 3, 2, 7003, 5, '2026-04-02', '2026-04-02', 117, 17, 17)");
                 db.Exec("INSERT INTO InvoiceLines (iItemId, iInvoiceInternalKey, iExtraId, sDesc, iQty, cPrice) VALUES (1, 3, 7, 'Massage', 1, 117)");
-                db.mdb.SetParam("VersionDots", "3.2.1.0");
                 db.mdb.SetParam(1, "InvoiceBusinessName", "Hotel");
 
                 // the business number set on the properties' list; Export > openFrmt, its dates range (the year, in the users' culture)
