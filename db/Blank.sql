@@ -92,7 +92,7 @@ CREATE TABLE Months (iMonth smallint, iLang smallint, sDesc nvarchar(50), iDays 
 CREATE TABLE Continents (iContinentId smallint, iLang smallint, sDesc nvarchar(100));
 CREATE TABLE Countries (iCountryId smallint, iItemId smallint DEFAULT 0, iLang smallint, iContinentId smallint, sDesc nvarchar(100));
 
-CREATE TABLE Items (iItemId smallint PRIMARY KEY, iParentItemId smallint DEFAULT 0, sName nvarchar(100) COLLATE NOCASE, sSMSCallBack nvarchar(50), iSMSCredit int DEFAULT 0, bGreet_0 bit DEFAULT 0, bGreet_1 bit DEFAULT 0, bGreet_2 bit DEFAULT 0, bGreet_3 bit DEFAULT 0, bGreet_4 bit DEFAULT 0, bGreet_5 bit DEFAULT 0, bGreet_6 bit DEFAULT 0, bGreet_7 bit DEFAULT 0, bGreetSMS_0 bit DEFAULT 0, bGreetSMS_1 bit DEFAULT 0, bGreetSMS_2 bit DEFAULT 0, bGreetSMS_3 bit DEFAULT 0, bGreetSMS_4 bit DEFAULT 0, bGreetSMS_5 bit DEFAULT 0, bGreetSMS_6 bit DEFAULT 0, bGreetSMS_7 bit DEFAULT 0, sEmailAdd nvarchar(100), sTels nvarchar(100), sWebSite nvarchar(200), iFlag int DEFAULT 0, iCityId smallint DEFAULT 0, iInvoiceItemId smallint, iItemType smallint DEFAULT 0);
+CREATE TABLE Items (iItemId smallint PRIMARY KEY, iParentItemId smallint DEFAULT 0, sName nvarchar(100) COLLATE NOCASE, sSMSCallBack nvarchar(50), iSMSCredit int DEFAULT 0, bGreet_0 bit DEFAULT 0, bGreet_1 bit DEFAULT 0, bGreet_2 bit DEFAULT 0, bGreet_3 bit DEFAULT 0, bGreet_4 bit DEFAULT 0, bGreet_5 bit DEFAULT 0, bGreet_6 bit DEFAULT 0, bGreet_7 bit DEFAULT 0, bGreetSMS_0 bit DEFAULT 0, bGreetSMS_1 bit DEFAULT 0, bGreetSMS_2 bit DEFAULT 0, bGreetSMS_3 bit DEFAULT 0, bGreetSMS_4 bit DEFAULT 0, bGreetSMS_5 bit DEFAULT 0, bGreetSMS_6 bit DEFAULT 0, bGreetSMS_7 bit DEFAULT 0, sEmailAdd nvarchar(100), sTels nvarchar(100), sWebSite nvarchar(200), iFlag int DEFAULT 0, iCityId smallint DEFAULT 0, iInvoiceItemId smallint, iItemType smallint DEFAULT 0, sHPNumber nvarchar(50));
 CREATE TABLE ItemsLang (iItemId smallint, iLang smallint, sName nvarchar(100));
 CREATE TABLE SubItems (iItemId smallint, iSubItemId int, sDesc nvarchar(100), iQty int DEFAULT 0, iStandardPersons int DEFAULT 0, sName nvarchar(100) COLLATE NOCASE, iItemBranchId smallint DEFAULT 0, bDorm bit DEFAULT 0, iSort smallint DEFAULT 0, sBarcode nvarchar(50));
 CREATE TABLE SubItemsLang (iItemId smallint, iSubItemId int, iLang smallint, sDesc nvarchar(100));
@@ -159,6 +159,7 @@ INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_0', '8
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_1', '9001');
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_2', '7001');
 INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'FirstInvoiceType_3', '6001');
+INSERT INTO Params (iItemId, sParam, sValue) VALUES (0, 'VersionDots', '0.0.0.0');
 
 -- 3: local database procedures
 CREATE TABLE MemberEntriesLog (iItemId smallint, iPK int, iAddsLineId int, dtEntry datetime, bActive bit DEFAULT 1);
