@@ -3,10 +3,11 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/MidaLia.Tests.csproj -nologo -v q
-RUNNER="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -1)"
+# the runner beside the tests, which run in its domain (-noappdomain): Mono may crash as it unloads a test domain
+cp -n "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/* tests/bin/Debug/net48/
 LOG="$(mktemp)"
 set +e
-xvfb-run -a env LANG=he_IL.UTF-8 MONO_IOMAP=all mono "$RUNNER" tests/bin/Debug/net48/MidaLia.Tests.dll -noshadow "$@" | tee "$LOG"
+xvfb-run -a env LANG=he_IL.UTF-8 MONO_IOMAP=all mono tests/bin/Debug/net48/xunit.console.exe tests/bin/Debug/net48/MidaLia.Tests.dll -noshadow -noappdomain "$@" | tee "$LOG"
 RC=${PIPESTATUS[0]}
 set -e
 # the plain closing line: N passed, N failed
