@@ -122,7 +122,7 @@ namespace EZResMgr
             _Token.GeneralEvent.RaiseEvent("ExportToExcel", sPath + ";" + sName);
         }
 
-        /// <summary>Turns sXML into HTML with the sheet sXslPath and shows it in a window of that size.</summary>
+        /// <summary>Turns sXML into HTML with the sheet sXslPath and shows it in a window of that size (0, 0: maximized).</summary>
         public bool LoadHtml(int iWidth, int iHeight, CMdb mdb)
         {
             Text = sTitle;
@@ -138,7 +138,10 @@ namespace EZResMgr
                 btPosPrint.Click += delegate { PosPrint(); };
                 Controls.Add(btPosPrint);
             }
-            ClientSize = new Size(iWidth, iHeight);
+            if (iWidth == 0 && iHeight == 0)
+                WindowState = FormWindowState.Maximized;   // no size given: room for the report, as the main window's report windows
+            else
+                ClientSize = new Size(iWidth, iHeight);
             if (XmlRptFactory != null && dsData != null)
             {
                 DataView dvData = null;

@@ -34,7 +34,7 @@ namespace MidaLia.Tests
             ((DateTimePicker)frm.Controls.Find("dtpEnd", true)[0]).Value = dtEnd;
         }
 
-        /// <summary>The report sRpt chosen on the reports screen for dtStart..dtEnd and opened: the HTML of the report screen it shows.</summary>
+        /// <summary>The report sRpt chosen on the reports screen for dtStart..dtEnd and opened: the HTML of the report screen it shows, with room for it.</summary>
         private static string Open(frmReports frm, CTestDb db, string sRpt, DateTime dtStart, DateTime dtEnd)
         {
             ListBox lst = (ListBox)frm.Controls.Find("lstReports", true)[0];
@@ -42,7 +42,10 @@ namespace MidaLia.Tests
             Period(frm, dtStart, dtEnd);
             frm.OpenRpt();
             using (frmSimpleHtml frmRpt = Application.OpenForms.OfType<frmSimpleHtml>().Last())
+            {
+                Assert.True(frmRpt.ClientSize.Height > 200, frmRpt.WindowState + " " + frmRpt.ClientSize);
                 return frmRpt.sHtml;
+            }
         }
 
         private static int Lines(string sHtml)
