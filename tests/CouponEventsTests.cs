@@ -101,17 +101,21 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void CouponsReport_ItsSaleLink_OpensTheSaleScreen_WhereASaleIsKept()
+        public void CouponsReport_ListsASeriesCoupons_ItsSaleLink_OpensTheSaleScreen_WhereASaleIsKept()
         {
             using (CTestDb db = Hotel())
             {
                 db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana Levi')");
-                db.Exec("INSERT INTO CouponHeader (iItemId, iCouponId, iSeriesId, iQty, sCouponSerialNoStart) VALUES (1, 4, 1, 2, '5001')");
-                db.Exec("INSERT INTO CouponLines (iItemId, iCouponId, iSeriesId, sCouponNo, iStatus) VALUES (1, 4, 1, '5001', 0), (1, 4, 1, '5002', 0)");
+                // a series as Coupons > create series makes it: its date, value and validity on its header only
+                CCouponHeaderLine oSeries = new CCouponHeaderLine { mdb = db.mdb, iCouponId = 4, sCouponSerialNoStart = "5001", iQty = 2, cValue = 150, dtValidStart = DateTime.Today, dtValidEnd = new DateTime(2030, 1, 31) };
+                oSeries.InsUpd(1, 0, 0);
                 OnScreen(db, "frmReports", frmMain => frmMain.bt_Click("frmReports"), frm =>
                 {
                     using (frmSimpleHtml frmRpt = Report(frm, db, "Coupons", DateTime.Today, DateTime.Today))
                     {
+                        string sHtml = System.Text.RegularExpressions.Regex.Replace(frmRpt.sHtml, ">\\s+<", "><");
+                        Assert.Equal(2, sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
+                        Assert.Contains("<td>5002</td><td>1</td><td>150</td><td>0</td><td>2030-01-31</td>", sHtml);
                         Assert.Contains("window.external.RaiseEvent('CouponsSaleSeries', '')", frmRpt.sHtml);
                         WhenShown<Coupons_SaleSeries>(frmSale =>
                         {
@@ -121,7 +125,7 @@ namespace MidaLia.Tests
                         frmRpt.RaiseEvent("CouponsSaleSeries", "");
                     }
                 });
-                Assert.Equal("5001 1 1;5002 0 ", db.mdb.ExecuteScaler("SELECT group_concat(sCouponNo || ' ' || iStatus || ' ' || isnull(iClientId, ''), ';') FROM CouponLines"));
+                Assert.Equal("5001 1 1;5002 0 0", db.mdb.ExecuteScaler("SELECT group_concat(sCouponNo || ' ' || iStatus || ' ' || isnull(iClientId, ''), ';') FROM CouponLines"));
             }
         }
     }

@@ -188,9 +188,12 @@ namespace MidaLia.MyClasses
                     lstLabels.AddRange(CStatRpts.RptCheckInLabels(false, _mdb, _Token.iItemId, _Token.iItemBranchId, sTitle, dtDay, _Token.eLang));
                 return xmlJoin(sTitle, lstLabels);
             case "Coupons":
-                // the coupons made in the period, their value and status; with the period, that a coupon's invoice reopens (btCoupons_CreateInvoice)
-                return (xmlTable(_mdb, sTitle, "SELECT dtCreated, sCouponNo, iSeriesId, cValue, iStatus, dtValidEnd, iItemId, iCouponInternalKey, isnull(iClientId, 0) AS iClientId FROM CouponLines WHERE iItemId = " + _Token.iItemId.ToString() +
-                    Period("dtCreated", dtStart, dtEnd) + " ORDER BY dtCreated, sCouponNo") ?? "")
+                // the coupons made in the period, their value and status; with the period, that a coupon's invoice reopens (btCoupons_CreateInvoice).
+                // A series' coupons (CCouponHeaderLine) take from their header (CouponHeader) the date, value and validity that their line lacks
+                return (xmlTable(_mdb, sTitle, "SELECT isnull(L.dtCreated, H.dtUpdate) AS dtCreated, L.sCouponNo, L.iSeriesId, isnull(L.cValue, H.cValue) AS cValue, L.iStatus, " +
+                    "isnull(L.dtValidEnd, H.dtValidEnd) AS dtValidEnd, L.iItemId, L.iCouponInternalKey, isnull(L.iClientId, 0) AS iClientId FROM CouponLines L LEFT JOIN CouponHeader H " +
+                    "ON H.iItemId = L.iItemId AND H.iSeriesId = L.iSeriesId AND H.iCouponId = L.iCouponId WHERE L.iItemId = " + _Token.iItemId.ToString() +
+                    Period("isnull(L.dtCreated, H.dtUpdate)", dtStart, dtEnd) + " ORDER BY dtCreated, L.sCouponNo") ?? "")
                     .Replace("<sRptName>", "<dtStart>" + dtStart.ToString("yyyy-MM-dd") + "</dtStart><dtEnd>" + dtEnd.ToString("yyyy-MM-dd") + "</dtEnd><sRptName>");
             case "RptOffLineToOnLine":
                 // what the station moved on to the online service in the period: each transfer's entities, their old and new keys
