@@ -133,7 +133,7 @@ namespace MidaLia
                 sql = sql.Replace("@iItemId", _Settings.Token.iInvoiceItemId.ToString());
                 try { iDapositEnd = System.Convert.ToInt32(_Settings.mdb.ExecuteScaler(sql)); }
                 catch { iDapositEnd = 0; }
-                try { iDapositStart = System.Convert.ToInt32(_Settings.mdb.GetParam(_Settings.Token.iInvoiceItemId, "iLastDapositExport_End")); }
+                try { iDapositStart = System.Convert.ToInt32(_Settings.mdb.GetParam(_Settings.Token.iInvoiceItemId, "iLastDepositExport_End")); }
                 catch { iDapositStart = 0; }
             }
 

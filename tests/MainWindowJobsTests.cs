@@ -165,15 +165,18 @@ namespace MidaLia.Tests
         }
 
         [Fact]
-        public void BookKeepingExport_AsksForItsAccounts_AndWritesTheMovementsOnceTheyAreSetOnItsSettingsScreen()
+        public void BookKeepingExport_AsksForItsAccounts_AndWritesTheMovementsOnceTheyAreSetOnItsSettingsScreen_TheNextOneOnlyTheNewDeposits()
         {
             using (CTestDb db = ReservationTests.Hotel())
             {
                 db.Token.iInvoiceItemId = 1;
                 db.Token.sScriptsDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts") + Path.DirectorySeparatorChar;
                 db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 5, 'Dana Levi')");
-                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceId, iInvoiceType, iClientId, dtDate, cTotal, cVat) VALUES (1, 1, 11, 1, 5, '2026-03-02', 1170, 170)");
+                db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceId, iInvoiceType, iClientId, dtDate, cTotal, cVat) VALUES (1, 1, 11, 0, 5, '2026-03-02', 1170, 170)");
+                db.Exec("INSERT INTO Deposits (iItemId, iDepositId, dtDate) VALUES (1, 1, '2026-03-06')");
+                db.Exec("INSERT INTO DepositLines (iItemId, iDepositId, iLineId, cAmount) VALUES (1, 1, 1, 500)");
                 string sMovements = Path.Combine(db.sDataDir, "Hash", "MOVEIN.DOC");
+                List<string> lstSecond = null;
                 SettingsScreensTests.OnMainWindow(db, (frmMain, oSettings) =>
                 {
                     // Export > Hashavshevet, its folder's OK (and after it, no mail)
@@ -185,16 +188,24 @@ namespace MidaLia.Tests
                     SettingsScreensTests.Modal(() => SettingsScreensTests.Click(frmMain, "hashExportSettingsToolStripMenuItem"), frm =>
                     {
                         DataTable dt = (DataTable)((DataGridView)frm.Controls["gvRows"]).DataSource;
-                        foreach (string sAcc in new[] { "sAccDebit1=1000", "sAccDebit2=1100", "sAccCredit2=4000" })
+                        foreach (string sAcc in new[] { "sAccDebit1=1000", "sAccDebit2=1100", "sAccCredit2=4000", "bExportBankDeposits=True", "sAccBank=1200" })
                             dt.Rows.Cast<DataRow>().Single(dr => dr["sParam"].ToString() == sAcc.Split('=')[0])["sValue"] = sAcc.Split('=')[1];
                         ((Button)frm.Controls["btSave"]).PerformClick();
                         frm.DialogResult = DialogResult.Cancel;
                     });
                     Assert.Empty(fnExport());
+                    string[] aLines = File.ReadAllLines(sMovements);
+                    Assert.Equal(new[] { "000000011", "000000001" }, aLines.Select(s => s.Substring(3, 9)).ToArray());
+                    Assert.Equal(new[] { "1000", "4000" }, ExportsTests.Accounts(aLines[0]));
+
+                    // the next export: only the deposit made since
+                    db.Exec("INSERT INTO Deposits (iItemId, iDepositId, dtDate) VALUES (1, 2, '2026-03-09')");
+                    db.Exec("INSERT INTO DepositLines (iItemId, iDepositId, iLineId, cAmount) VALUES (1, 2, 1, 300)");
+                    Assert.Equal(db.mdb.Msg(397, db.Token.eLang) + "?", fnExport().Single());
+                    lstSecond = File.ReadAllLines(sMovements).ToList();
                 });
-                string sLine = File.ReadAllLines(sMovements).Single();
-                Assert.Equal("000000011", sLine.Substring(3, 9));
-                Assert.Equal(new[] { "1000", "4000" }, ExportsTests.Accounts(sLine));
+                Assert.Equal("000000002", lstSecond.Single().Substring(3, 9));
+                Assert.Equal(new[] { "1200", "1100" }, ExportsTests.Accounts(lstSecond[0]));
             }
         }
 

@@ -96,16 +96,15 @@ namespace EZBrain.HashExport
                     string sClientAcc = ClientAccount(Convert.ToInt32(dr["iClientId"]), m.sDetails);
                     switch (m.iInvoiceType)
                     {
-                    case 2: // receipt: the cash box from the client
+                    case (int)eInvoiceType_t.CashSale: // receipt: the cash box from the client
                         m.sAccDebit = _Params.sAccDebit2;
                         m.sAccCredit = sClientAcc;
                         break;
-                    case 3: // invoice receipt: the cash box to the income
+                    case (int)eInvoiceType_t.T: // invoice receipt: the cash box to the income
                         m.sAccDebit = _Params.sAccDebit2;
                         m.sAccCredit = _Params.sAccCredit2;
                         break;
-                    case 4:
-                    case 6: // credit invoices: the income back to the client
+                    case (int)eInvoiceType_t.CreditNote: // credit invoices: the income back to the client
                         m.sAccDebit = _Params.sAccCredit2;
                         m.sAccCredit = sClientAcc;
                         break;
