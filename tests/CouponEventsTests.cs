@@ -94,7 +94,7 @@ namespace MidaLia.Tests
                     }, frm =>
                     {
                         string sHtml = ((frmSimpleHtml)frm).sHtml;
-                        Assert.Equal(sCouponNo == "5001" ? 1 : 0, sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
+                        Assert.Equal(sCouponNo == "5001" ? 1 : 0, OpenRptsTests.Lines(sHtml));
                         Assert.DoesNotContain("7001", sHtml);
                     });
             }
@@ -114,7 +114,7 @@ namespace MidaLia.Tests
                     using (frmSimpleHtml frmRpt = Report(frm, db, "Coupons", DateTime.Today, DateTime.Today))
                     {
                         string sHtml = System.Text.RegularExpressions.Regex.Replace(frmRpt.sHtml, ">\\s+<", "><");
-                        Assert.Equal(2, sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1);
+                        Assert.Equal(2, OpenRptsTests.Lines(sHtml));
                         Assert.Contains("<td>5002</td><td>1</td><td>150</td><td>0</td><td>2030-01-31</td>", sHtml);
                         Assert.Contains("window.external.RaiseEvent('CouponsSaleSeries', '')", frmRpt.sHtml);
                         WhenShown<Coupons_SaleSeries>(frmSale =>

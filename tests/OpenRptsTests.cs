@@ -40,7 +40,8 @@ namespace MidaLia.Tests
             return Report(db, (frmMain, s) => Form1Ext.GeneralEvent_Event(frmMain, s, db.Token, db.mdb, sDesc, sParam));
         }
 
-        private static int Lines(string sHtml)
+        /// <summary>The rows (class="Line") of a report's HTML.</summary>
+        internal static int Lines(string sHtml)
         {
             return sHtml.Split(new[] { "class=\"Line\"" }, StringSplitOptions.None).Length - 1;
         }
