@@ -12,7 +12,7 @@ namespace MidaLia.Tests
     public class ExportsTests
     {
         /// <summary>Property 1's book keeping accounts, and four documents (eInvoiceType_t): invoice 11 (Dana, 1170 with 170 VAT) and receipt 12
-        /// (Dana, 500) in March, credit invoice 13 (Eli, 117 with 17 VAT) on 31/3, and invoice receipt 14 in April.</summary>
+        /// (Dana, 500) in March, credit invoice 13 (Eli, -117 with -17 VAT, kept negative as the invoice screen makes it) on 31/3, and invoice receipt 14 in April.</summary>
         private static void FillInvoices(CTestDb db)
         {
             db.mdb.SetParam(1, "sAccDebit1", "1000");
@@ -20,7 +20,7 @@ namespace MidaLia.Tests
             db.mdb.SetParam(1, "sAccCredit2", "4000");
             db.Exec("INSERT INTO Clients (iItemId, iClientId, sFullName) VALUES (1, 1, 'Dana'), (1, 2, 'Eli')");
             db.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceId, iInvoiceType, iClientId, dtDate, cTotal, cVat) VALUES " +
-                "(1, 1, 11, 0, 1, '2026-03-02', 1170, 170), (1, 2, 12, 1, 1, '2026-03-05', 500, 0), (1, 3, 13, 3, 2, '2026-03-31', 117, 17), (1, 4, 14, 2, 2, '2026-04-01', 234, 34)");
+                "(1, 1, 11, 0, 1, '2026-03-02', 1170, 170), (1, 2, 12, 1, 1, '2026-03-05', 500, 0), (1, 3, 13, 3, 2, '2026-03-31', -117, -17), (1, 4, 14, 2, 2, '2026-04-01', 234, 34)");
         }
 
         private static CBookKeepingExportParams Params(CTestDb db, string sFileName)

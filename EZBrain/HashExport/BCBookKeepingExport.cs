@@ -104,9 +104,11 @@ namespace EZBrain.HashExport
                         m.sAccDebit = _Params.sAccDebit2;
                         m.sAccCredit = _Params.sAccCredit2;
                         break;
-                    case (int)eInvoiceType_t.CreditNote: // credit invoices: the income back to the client
+                    case (int)eInvoiceType_t.CreditNote: // credit invoices (kept negative): the income back to the client, as positive figures
                         m.sAccDebit = _Params.sAccCredit2;
                         m.sAccCredit = sClientAcc;
+                        m.cAmount = Math.Abs(m.cAmount);
+                        m.cVat = Math.Abs(m.cVat);
                         break;
                     default: // invoices: the client to the income
                         m.sAccDebit = sClientAcc;
