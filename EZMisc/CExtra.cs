@@ -53,6 +53,14 @@ namespace EZMisc
             iStock = dr["iStock"] == DBNull.Value ? 0 : Convert.ToInt32(dr["iStock"]);
             bInventory = dr["bInventory"] != DBNull.Value && Convert.ToBoolean(dr["bInventory"]);
             bActive = dr["bActive"] == DBNull.Value || Convert.ToBoolean(dr["bActive"]);
+            eExtraType = dr.Table.Columns.Contains("iExtraType") && dr["iExtraType"] != DBNull.Value ? (eExtraType_t)Convert.ToInt16(dr["iExtraType"]) : default(eExtraType_t);
+            eDebitType = dr.Table.Columns.Contains("iDebitType") && dr["iDebitType"] != DBNull.Value ? (eDebitType_t)Convert.ToInt16(dr["iDebitType"]) : default(eDebitType_t);
+            cChildPrice = dr.Table.Columns.Contains("cChildPrice") ? CMisc.ToDecimal(dr["cChildPrice"]) : 0;
+            bCostOnly = dr.Table.Columns.Contains("bCostOnly") && dr["bCostOnly"] != DBNull.Value && Convert.ToBoolean(dr["bCostOnly"]);
+            iActivityDefaultDuiration = dr.Table.Columns.Contains("iActivityDefaultDuiration") && dr["iActivityDefaultDuiration"] != DBNull.Value ? Convert.ToInt16(dr["iActivityDefaultDuiration"]) : (short)0;
+            bCPI = dr.Table.Columns.Contains("bCPI") && dr["bCPI"] != DBNull.Value && Convert.ToBoolean(dr["bCPI"]);
+            bTuristNoVat = dr.Table.Columns.Contains("bTuristNoVat") && dr["bTuristNoVat"] != DBNull.Value && Convert.ToBoolean(dr["bTuristNoVat"]);
+            sBonCookOptions = dr.Table.Columns.Contains("sCookOptions") ? dr["sCookOptions"].ToString() : "";
             cPropertyOwnerPercent = dr.Table.Columns.Contains("cPropertyOwnerPercent") ? CMisc.ToDecimal(dr["cPropertyOwnerPercent"]) : 0;
         }
 
