@@ -74,18 +74,18 @@ namespace EZResMgr
                         "sum(CASE WHEN T.bCoupon = 1 THEN A.iQty * A.cPrice * T.cLocalRate ELSE 0 END) AS cExtras_CouponsOnly, " +
                         "sum(CASE WHEN T.bCoupon = 1 THEN 0 ELSE A.iQty * A.cPrice * T.cLocalRate / T.cVatFactor END) AS cExtras_NoCoupons_NoVat, " +
                         "sum(CASE WHEN T.bCoupon = 1 THEN A.iQty * A.cPrice * T.cLocalRate / T.cVatFactor ELSE 0 END) AS cExtras_CouponsOnly_NoVat " +
-                        "FROM tmpIncomeDetailed T INNER JOIN Adds A ON A.iItemId = T.iItemId AND A.iReservationLineId = T.iReservationLineId " +
+                        "FROM tmpIncomeDetailed T INNER JOIN Adds A ON A.iItemId = T.iItemId AND A.iReservationLineId = T.iReservationLineId AND isnull(A.iLineStatus, 0) <> -1 " +
                         "LEFT JOIN ItemExtrasPriceList E ON E.iItemId = A.iItemId AND E.iExtraId = A.iExtraId " +
                         "GROUP BY T.iItemId, T.iOrderId, T.iReservationLineId, isnull(E.iDeptId, 0), T.iNightsInRange, T.iTotalNights";
                     ds1 = mdb.ds(sExtrasOf);
                     ds2 = mdb.ds("SELECT A.iItemId, A.iOrderId, isnull(E.iDeptId, 0) AS iDeptId, 1 AS iNightsInRange, 1 AS iTotalNights, " +
-                        "sum(CASE WHEN O.bCoupon = 1 THEN 0 ELSE A.iQty * A.cPrice END) AS cExtras_NoCoupons, " +
-                        "sum(CASE WHEN O.bCoupon = 1 THEN A.iQty * A.cPrice ELSE 0 END) AS cExtras_CouponsOnly, " +
-                        "sum(CASE WHEN O.bCoupon = 1 THEN 0 ELSE A.iQty * A.cPrice END) AS cExtras_NoCoupons_NoVat, " +
-                        "sum(CASE WHEN O.bCoupon = 1 THEN A.iQty * A.cPrice ELSE 0 END) AS cExtras_CouponsOnly_NoVat " +
+                        "sum(CASE WHEN O.bCoupon = 1 THEN 0 ELSE A.iQty * A.cPrice * " + sLocal + " END) AS cExtras_NoCoupons, " +
+                        "sum(CASE WHEN O.bCoupon = 1 THEN A.iQty * A.cPrice * " + sLocal + " ELSE 0 END) AS cExtras_CouponsOnly, " +
+                        "sum(CASE WHEN O.bCoupon = 1 THEN 0 ELSE A.iQty * A.cPrice * " + sLocal + " / " + sVat + " END) AS cExtras_NoCoupons_NoVat, " +
+                        "sum(CASE WHEN O.bCoupon = 1 THEN A.iQty * A.cPrice * " + sLocal + " / " + sVat + " ELSE 0 END) AS cExtras_CouponsOnly_NoVat " +
                         "FROM Adds A INNER JOIN Orders O ON O.iItemId = A.iItemId AND O.iOrderId = A.iOrderId " +
                         "LEFT JOIN ItemExtrasPriceList E ON E.iItemId = A.iItemId AND E.iExtraId = A.iExtraId " +
-                        "WHERE " + sItem.Replace("R.", "A.") + " AND isnull(A.iReservationLineId, 0) = 0 AND O.dtStart >= '" + sStart + "' AND O.dtStart < '" + sEnd + "' " +
+                        "WHERE " + sItem.Replace("R.", "A.") + " AND isnull(A.iReservationLineId, 0) = 0 AND isnull(A.iLineStatus, 0) <> -1 AND O.iStatus <> 0 AND O.dtStart >= '" + sStart + "' AND O.dtStart < '" + sEnd + "' " +
                         "GROUP BY A.iItemId, A.iOrderId, isnull(E.iDeptId, 0)");
                     ds3 = null;
                 }
