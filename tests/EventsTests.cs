@@ -242,7 +242,7 @@ namespace MidaLia.Tests
             using (CTestDb db = new CTestDb())
             {
                 BoardsTests.Activities(db, DateTime.Today);
-                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId) VALUES (1, 1, 1, 1, 1, '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 12:00:00', '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 13:00:00', 1, 5)");
+                db.Exec("INSERT INTO Activities (iItemId, iAddsLineId, iIndex, iActivityItemId, iActivityId, dtStart, dtEnd, iQty, iWorkerId, iRoomStatus) VALUES (1, 1, 1, 1, 1, '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 12:00:00', '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 13:00:00', 1, 7, 2)");
                 OnScreen(db, "ActivitiesBoard", frmMain => frmMain.bt_Click("ActivitiesBoard"), frm =>
                 {
                     ActivitiesBoard frmBoard = (ActivitiesBoard)frm;
@@ -250,9 +250,12 @@ namespace MidaLia.Tests
                     Assert.Contains("window.external.ActivityTiming(1, 1, 1)", frmBoard.sHtml);
                     Assert.Contains("window.external.DeleteActivityTiming(1, 1, 0, event.shiftKey)", frmBoard.sHtml);
                     int iTimings = 0;
-                    WhenShown<ActivityTimingNew>(frmTiming => { iTimings = frmTiming.TimingsAsString.Split('~').Length; frmTiming.DialogResult = DialogResult.Cancel; });
+                    string sRepeat = null;
+                    WhenShown<ActivityTimingNew>(frmTiming => { iTimings = frmTiming.TimingsAsString.Split('~').Length; sRepeat = frmTiming.TimingsAsString.Split('~')[1]; frmTiming.DialogResult = DialogResult.Cancel; });
                     frmBoard.ActivityTiming(1, 1, 1);
                     Assert.Equal(2, iTimings);
+                    // the repeat keeps its own worker and room status
+                    Assert.EndsWith("^7^2", sRepeat);
 
                     Func<string> fnMsg = null;
                     WhenShown<Form>(frmAsk => { fnMsg = NextMsg(); Ctl<Button>(frmAsk, "bt1").PerformClick(); }, "frmMsg");

@@ -38,7 +38,7 @@ namespace EZResMgr.Forms
             if (lst.lst.Count == 0)
                 lst.lst.Add(new CActivityLine { iItemId = iItemId, iAddsLineId = iAddsLineId, dtStart = dtStart, dtEnd = dtStart.AddMinutes(iDuration > 0 ? iDuration : 60), iWorkerId = iAttendantId });
             foreach (CActivityLine oLine in lst.lst)
-                gvTimings.Rows.Add(oLine.dtStart.ToString("yyyy-MM-dd HH:mm"), oLine.dtEnd.ToString("yyyy-MM-dd HH:mm"), oLine.iQty.ToString());
+                gvTimings.Rows[gvTimings.Rows.Add(oLine.dtStart.ToString("yyyy-MM-dd HH:mm"), oLine.dtEnd.ToString("yyyy-MM-dd HH:mm"), oLine.iQty.ToString())].Tag = oLine;
         }
 
         /// <summary>The grid's timings, numbered in their order, as ClstActivities' text.</summary>
@@ -55,7 +55,9 @@ namespace EZResMgr.Forms
                     if (row.IsNewRow || !DateTime.TryParse(Convert.ToString(row.Cells[0].Value), CultureInfo.InvariantCulture, DateTimeStyles.None, out dtStart)) continue;
                     if (!DateTime.TryParse(Convert.ToString(row.Cells[1].Value), CultureInfo.InvariantCulture, DateTimeStyles.None, out dtEnd)) dtEnd = dtStart;
                     if (!short.TryParse(Convert.ToString(row.Cells[2].Value), out iQty)) iQty = 1;
-                    lst.lst.Add(new CActivityLine { iItemId = _iItemId, iAddsLineId = _iAddsLineId, iIndex = iIndex++, dtStart = dtStart, dtEnd = dtEnd, iQty = iQty, iWorkerId = _iWorkerId });
+                    CActivityLine oLine = row.Tag is CActivityLine ? (CActivityLine)row.Tag : new CActivityLine { iWorkerId = _iWorkerId };
+                    oLine.iItemId = _iItemId; oLine.iAddsLineId = _iAddsLineId; oLine.iIndex = iIndex++; oLine.dtStart = dtStart; oLine.dtEnd = dtEnd; oLine.iQty = iQty;
+                    lst.lst.Add(oLine);
                 }
                 return lst.ToString();
             }
