@@ -179,12 +179,13 @@ namespace EZResMgr
                 {
                     _mdb.ExecuteNonQuery("INSERT INTO Clients (iItemId, sFullName, dtCreated) VALUES (" + sItem + ", @sName, getdate())",
                         new EzSqlParam(SqlDbType.NVarChar, sClientName.Trim(), "@sName"));
-                    iClientId = _mdb.ExecuteIntScalar("SELECT max(iClientId) FROM Clients");
+                    iClientId = _mdb.ExecuteIntScalar("SELECT max(iClientId) FROM Clients WHERE iItemId = " + sItem + " AND sFullName = N'" + sClientName.Trim().Replace("'", "''") + "'");
                 }
+                _mdb.bKeepConnOpen = true;
                 if (!_mdb.ExecuteSQL("INSERT INTO Orders (iItemId, iLineType, iClientId, iStatus, dtCreated, dtUpdate, dtStart, dtEnd, iNights, cPrice) VALUES (" + sItem + ", "
                     + ((int)eLineType).ToString() + ", " + iClientId.ToString() + ", 1, getdate(), getdate(), '" + sStart + "', '" + sEnd + "', " + iNights.ToString() + ", " + sPrice + ")"))
                     return false;
-                iOrderId = _mdb.ExecuteIntScalar("SELECT max(iOrderId) FROM Orders WHERE iItemId = " + sItem);
+                iOrderId = _mdb.ExecuteIntScalar("SELECT @@IDENTITY");
                 return _mdb.ExecuteSQL("INSERT INTO Reservations (iItemId, iOrderId, iLineType, iSubItemId, iRoomId, dtStart, dtEnd, iStatus, iLineStatus, iAdults, iChilds, iClientId, iResLineId, cPrice, dtCreated, dtUpdate) VALUES ("
                     + sItem + ", " + iOrderId.ToString() + ", " + ((int)eLineType).ToString() + ", " + iSubItemId.ToString() + ", " + iRoomId.ToString() + ", '" + sStart + "', '" + sEnd + "', 1, 1, "
                     + numAdults.Value.ToString() + ", " + numChilds.Value.ToString() + ", " + iClientId.ToString() + ", 1, " + sPrice + ", getdate(), getdate())");
@@ -194,6 +195,7 @@ namespace EZResMgr
                 CLogger.LogErr("frmOrder.Save", ex);
                 return false;
             }
+            finally { _mdb.bKeepConnOpen = false; }
         }
 
         /// <summary>The kind under which the cards of an order of that kind of line are kept: the one of the line type's number (QueryCreditCards' iLineType).</summary>
