@@ -116,7 +116,10 @@ namespace EZResMgr
             string sPath = Path.Combine(Path.GetTempPath(), "MidaLia_" + Guid.NewGuid().ToString("N") + ".xml");
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(sXML);
+            List<XmlNode> alRemove = new List<XmlNode>();
             foreach (XmlNode node in doc.DocumentElement.SelectNodes("*[name() != 'Table']"))
+                alRemove.Add(node);
+            foreach (XmlNode node in alRemove)
                 doc.DocumentElement.RemoveChild(node);
             doc.Save(sPath);
             _Token.GeneralEvent.RaiseEvent("ExportToExcel", sPath + ";" + sName);
