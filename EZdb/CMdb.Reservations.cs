@@ -155,8 +155,12 @@ namespace EZdb
                 int iNewLineId = bOk ? ExecuteIntScalar("SELECT @@IDENTITY") : 0;
                 if (iNewLineId > 0)
                 {
-                    ExecuteSQL("UPDATE Reservations SET dtEnd = '" + SqlDay(dtSplit.AddDays(-1)) + "', cPrice = " + (cPrice - cNewPrice).ToString(CultureInfo.InvariantCulture) +
-                        ", dtUpdate = getdate() WHERE iLineId = " + iLineId.ToString());
+                    if (!ExecuteSQL("UPDATE Reservations SET dtEnd = '" + SqlDay(dtSplit.AddDays(-1)) + "', cPrice = " + (cPrice - cNewPrice).ToString(CultureInfo.InvariantCulture) +
+                        ", dtUpdate = getdate() WHERE iLineId = " + iLineId.ToString()))
+                    {
+                        ExecuteSQL("DELETE FROM Reservations WHERE iLineId = " + iNewLineId.ToString());
+                        return 0;
+                    }
                     ExecuteSQL("UPDATE ResNightPrice SET iReservationsLineId = " + iNewLineId.ToString() + " WHERE iItemId = " + iItemId.ToString() +
                         " AND iReservationsLineId = " + iLineId.ToString() + " AND dtDate >= '" + SqlDay(dtSplit) + "'");
                 }
