@@ -61,7 +61,7 @@ namespace EZdb
         {
             SqlCeCommand cmd = new SqlCeCommand(sSQL, _Conn);
             for (int i = 0; aParams != null && i < aParams.Length; i++)
-                cmd.Parameters.Add(new SqlCeParameter(aParams[i].sName, aParams[i].eType, aParams[i].oValue));
+                cmd.Parameters.Add(aParams[i].sName, aParams[i].eType).Value = aParams[i].oValue;
             return cmd;
         }
 

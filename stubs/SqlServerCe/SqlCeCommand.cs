@@ -11,7 +11,7 @@ namespace System.Data.SqlServerCe
     {
         public string CommandText;
         public SqlCeConnection Connection;
-        public List<SqlCeParameter> Parameters = new List<SqlCeParameter>();
+        public SqlCeParameterCollection Parameters = new SqlCeParameterCollection();
 
         public SqlCeCommand(string sCommandText, SqlCeConnection oConnection)
         {
@@ -41,6 +41,16 @@ namespace System.Data.SqlServerCe
 
         public void Dispose()
         {
+        }
+    }
+
+    public class SqlCeParameterCollection : List<SqlCeParameter>
+    {
+        public SqlCeParameter Add(string sName, SqlDbType eType)
+        {
+            SqlCeParameter p = new SqlCeParameter(sName, eType);
+            Add(p);
+            return p;
         }
     }
 

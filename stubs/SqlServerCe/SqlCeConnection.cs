@@ -54,11 +54,10 @@ namespace System.Data.SqlServerCe
         public object Value;
         public SqlDbType SqlDbType;
 
-        public SqlCeParameter(string sName, SqlDbType eType, object oValue)
+        public SqlCeParameter(string sName, SqlDbType eType)
         {
             ParameterName = sName;
             SqlDbType = eType;
-            Value = oValue;
         }
     }
 }
