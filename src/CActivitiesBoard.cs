@@ -447,7 +447,7 @@ namespace MidaLia
                                     for (int m = 0; m < num41; m++)
                                     {
                                         bool flag16 = false;
-                                        for (DateTime time24 = (this._dtDate < time22) ? time22 : this._dtDate.AddHours((double) this._iWorkingHoursStart); !flag16 && (time24 < ((time23 < this._dtDate.AddHours((double) this._iWorkingHoursEnd)) ? time23 : this._dtDate.AddHours((double) this._iWorkingHoursEnd))); time24 = time24.AddMinutes((double) this._iActvInterval))
+                                        for (DateTime time24 = (this._dtDate.AddHours((double) this._iWorkingHoursStart) < time22) ? time22 : this._dtDate.AddHours((double) this._iWorkingHoursStart); !flag16 && (time24 < ((time23 < this._dtDate.AddHours((double) this._iWorkingHoursEnd)) ? time23 : this._dtDate.AddHours((double) this._iWorkingHoursEnd))); time24 = time24.AddMinutes((double) this._iActvInterval))
                                         {
                                             TimeSpan span10 = time24 - this._dtDate.AddHours((double) this._iWorkingHoursStart);
                                             int num31 = ((span10.Hours * 60) + span10.Minutes) / this._iActvInterval;
@@ -1904,7 +1904,7 @@ namespace MidaLia
                 selectStatement = selectStatement.Replace("@bHeadOffice", this._Token.bHeadOffice ? "1" : "0");
                 iItemId = this._Token.iItemId;
                 selectStatement = selectStatement.Replace("@iItemId", iItemId.ToString());
-                selectStatement = selectStatement.Replace("@dtStart", dtFirst.ToString("yyyy-MM-dd"));
+                selectStatement = selectStatement.Replace("@dtStart", time3.AddMonths(-1).ToString("yyyy-MM-dd"));
                 selectStatement = selectStatement.Replace("@dtEnd", time3.AddDays(0.0).ToString("yyyy-MM-dd"));
                 selectStatement = selectStatement.Replace("@iDeptId", iDeptId.ToString());
                 defaultView = this._mdb.ds(selectStatement).Tables[0].DefaultView;
@@ -1936,7 +1936,7 @@ namespace MidaLia
                 selectStatement = selectStatement.Replace("@bHeadOffice", this._Token.bHeadOffice ? "1" : "0");
                 iItemId = this._Token.iItemId;
                 selectStatement = selectStatement.Replace("@iItemId", iItemId.ToString());
-                selectStatement = selectStatement.Replace("@dtStart", dtFirst.ToString("yyyy-MM-dd"));
+                selectStatement = selectStatement.Replace("@dtStart", time3.AddMonths(-1).ToString("yyyy-MM-dd"));
                 selectStatement = selectStatement.Replace("@dtEnd", time3.AddDays(0.0).ToString("yyyy-MM-dd"));
                 selectStatement = selectStatement.Replace("@iDeptId", iDeptId.ToString());
                 defaultView = this._mdb.ds(selectStatement).Tables[0].DefaultView;
