@@ -123,6 +123,7 @@ namespace MidaLia
                 }
                 catch
                 {
+                    bRet = false;
                 }
 
                 try
@@ -131,6 +132,7 @@ namespace MidaLia
                 }
                 catch
                 {
+                    bRet = false;
                 }
 
                 CActivitiesBoard_InMemoryList_Line line = null;
@@ -283,11 +285,12 @@ namespace MidaLia
                 }
                 // End Re-Fill
 
-                if (!bForceLoad)
+                if (!bForceLoad && bRet)
                 {
                     _dtLastRepl = dtRepl;
                 }
-                _dtLastFill = dtRepl;
+                if (bRet)
+                    _dtLastFill = dtRepl;
             }
 #pragma warning disable
             catch (Exception ex)
@@ -392,7 +395,8 @@ namespace MidaLia
                     }
 
 
-                    if (bxActiv.iStatus != 0 &&
+                    if (bxAdds != null && bxOrder != null &&
+                        bxActiv.iStatus != 0 &&
                         bxAdds.iLineStatus != 0 &&
                         bxOrder.iStatus != 0)
                         if (bxResLine == null || bxResLine.iLineStatus != 0)
@@ -439,7 +443,7 @@ namespace MidaLia
                                 bRet = false;
                             }
 
-                            line.iActivityType = bxActivityType.iType;
+                            line.iActivityType = bxActivityType == null ? line.iActivityType : bxActivityType.iType;
                             line.iAddsQty = bxAdds.iQty;
                             line.iClientId = bxResLine == null || bxResLine.iClientId == 0 ? bxOrder.iClientId : bxResLine.iClientId;
                             line.iExtraId = bxAdds.iExtraId;
@@ -451,20 +455,20 @@ namespace MidaLia
                             {
                                 line.iDeptId = 5;
                             }
-                            line.iHourDiff = Convert.ToInt16((bxActiv.dtEnd - bxActiv.dtStart).Minutes);
+                            line.iHourDiff = Convert.ToInt16((bxActiv.dtEnd - bxActiv.dtStart).TotalMinutes);
                             line.iLineType = bxOrder.iLineType;
                             line.iOrderId = bxOrder.iOrderId;
                             line.iQty = bxActiv.iQty;
                             line.iReservationLineId = bxResLine == null ? bxAdds.iReservationLineId : bxResLine.iLineId;
                             line.iRoomId = Convert.ToInt16(bxActiv.iActivityId == -1 ? bxResLine == null ? 0 : bxResLine.iRoomId : 0);
                             line.iRoomStatus = bxActiv.iRoomStatus;
-                            line.iSort = bxActivityType.iSort;
+                            line.iSort = bxActivityType == null ? line.iSort : bxActivityType.iSort;
                             if (line.iSort == 0)
                                 line.iSort = 999;
                             line.iSubItemId = bxActiv.iActivityId == -1 ? bxResLine == null ? 0 : bxResLine.iSubItemId : 0;
                             line.iTreatId = bxActiv.iTreatId;
                             line.iWorkerId = bxActiv.iWorkerId;
-                            line.sActivityDesc = bxActivityType.sDesc;
+                            line.sActivityDesc = bxActivityType == null ? "" : bxActivityType.sDesc;
                             line.sClientName = "";
                             line.iOrderFlag = bxOrder.iFlag;
                             line.bVIP = false;
@@ -486,7 +490,7 @@ namespace MidaLia
                                 bRet = false;
                             }
 
-                            line.sTreatDesc = bxTreatType.sDesc;
+                            line.sTreatDesc = bxTreatType == null ? "" : bxTreatType.sDesc;
                             try
                             {
                                 line.sTreatColor = bxTreatType.sColor;
