@@ -124,7 +124,7 @@ namespace MidaLia
                     var ds = _Service.dstblRepl(sTableNames, "2010-01-01", 1);
                     if (ds == null)
                         ds = _Service.dstblRepl(sTableNames, "2010-01-01", 1);
-                    if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+                    if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                         sStatus = ds.Tables[0].Rows[0][0].ToString();
 
 
@@ -573,10 +573,11 @@ namespace MidaLia
                     Activity2 = Activity;
                     sSql = string.Format(@"select iQty from ActivitiesTypes where iItemId = {0} and iActivityId = {1}", _Token.iItemId, Activity.iId);
                     iQtyFromDB = _mdb.ExecuteIntScalar(sSql);
-                    bRetVal = Activity.lstResources.Count == iQtyFromDB;
-                    if (!bRetVal)
+                    var iResCount = Activity.lstResources == null ? 0 : Activity.lstResources.Count;
+                    if (iResCount != iQtyFromDB)
                     {
-                        sErrorMsg += "\n" + Activity2.sDesc + ": " + _Token.Dictionary.Translate("Qty") + ": " + iQtyFromDB + ", " + _Token.Dictionary.Translate("Resources") + ": " + Activity2.lstResources.Count;
+                        bRetVal = false;
+                        sErrorMsg += "\n" + Activity2.sDesc + ": " + _Token.Dictionary.Translate("Qty") + ": " + iQtyFromDB + ", " + _Token.Dictionary.Translate("Resources") + ": " + iResCount;
                     }
                 }
 
