@@ -46,11 +46,10 @@ namespace MidaLia
             {
                 Service = new CWebService(_Token);
             }
-            _DBInterface = new CDBInterface(_mdb, Service);
-
             _mdb = new CMdb(_Settings.Token, _Settings.sLogFilePath);
             InitVars();
             Service = new CWebService(_Settings.Token);
+            _DBInterface = new CDBInterface(_mdb, Service);
         }
 
         public bool Stop { get => _bStop; set => _bStop = value; }
@@ -892,7 +891,7 @@ namespace MidaLia
                         }
                         else
                         {
-                            sQuery = "select distinct(iOrderId) from Reservations where iLineType = 0 and bOnline = 0 and iLineStatus = 1 and dtEnd > '@dtDate'";
+                            sQuery = "select distinct(iOrderId) from Reservations where iLineType = 0 and bOnline = 0 and iLineStatus = 1 and dtEnd > '@dtDate' and iItemId = @iItemId";
                             sQuery = sQuery.Replace("@iItemId", _Settings.Token.iItemId.ToString());
                             sQuery = sQuery.Replace("@dtDate", dt.Now().AddMonths(-120).ToShortDateString());
                             DataSet ds = _mdb.ds(sQuery);
