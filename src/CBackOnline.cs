@@ -89,7 +89,7 @@ namespace MidaLia
             DataRow dr;
             BCClient C;
             int iNewId;
-            for (int idx = 0; idx < ds.Tables[0].Rows.Count; idx++)
+            for (int idx = 0; Rc && idx < ds.Tables[0].Rows.Count; idx++)
             {
                 dr = ds.Tables[0].Rows[idx];
 
@@ -99,7 +99,7 @@ namespace MidaLia
                 Rc = _tmpLineKeys.Ins(_Token.iItemId, eLineKeyType_t.Clients, C.iClientId) > 0;
                 iNewId = 0;
 
-                Rc = iNewId > 0;
+                Rc = Rc && iNewId > 0;
                 if (Rc)
                     Rc = _tmpLineKeys.UpdNewVal(_Token.iItemId, eLineKeyType_t.Clients, C.iClientId, iNewId);
             }
