@@ -173,7 +173,7 @@ namespace MidaLia
                     _Settings.Frm.DisplaySimpleProgressMsg("Copy...", false);
                     bOk = cs.WriteToFile(sDirPath);
                 }
-                catch { }
+                catch { bOk = false; }
                 finally
                 { _Settings.Frm.DisplaySimpleProgressMsg("", false); }
 
