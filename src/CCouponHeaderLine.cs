@@ -76,7 +76,7 @@ namespace MidaLia
                         sSQL = sSQL.Replace("@iQty", iQty.ToString());
                         sSQL = sSQL.Replace("@dtValidStart", dtValidStart.ToString("yyyy-MM-dd"));
                         sSQL = sSQL.Replace("@dtValidEnd", dtValidEnd.ToString("yyyy-MM-dd"));
-                        sSQL = sSQL.Replace("@cValue", cValue.ToString());
+                        sSQL = sSQL.Replace("@cValue", cValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         sSQL = sSQL.Replace("@iCouponId", iCouponId.ToString());
                         sSQL = sSQL.Replace("@iUpdateBy", iUpdateBy.ToString());
                         sSQL = sSQL.Replace("@dtUpdate", EZCommon.dt.Now().ToString("yyyy-MM-dd HH:mm:ss"));
@@ -94,7 +94,7 @@ namespace MidaLia
                             sSQLMax = sSQLMax.Replace("@iItemId", iItemId.ToString());
                             try
                             {
-                                iCouponInternalKey = Convert.ToInt16(_mdb.ExecuteScaler(sSQLMax));
+                                iCouponInternalKey = Convert.ToInt32(_mdb.ExecuteScaler(sSQLMax));
                             }
                             catch
                             {
@@ -230,7 +230,7 @@ namespace MidaLia
                         Int32 iQtyActual = 0;
                         for (int i = 0; i < aRandomCouponNumbers.Length; i++)
                         {
-                            String sNewCouponNo = aRandomCouponNumbers[i].Trim();
+                            String sNewCouponNo = aRandomCouponNumbers[i] == null ? null : aRandomCouponNumbers[i].Trim();
                             if (sNewCouponNo != null)
                             {
                                 if (sNewCouponNo.Length > 0)
