@@ -51,7 +51,7 @@ namespace MidaLia
                     sSQL = sSQL.Replace("@iClientId", iClientId.ToString());
                     sSQL = sSQL.Replace("@iStatus", "1");
                     sSQL = sSQL.Replace("@iGuestClientId", iGuestClientId.ToString());
-                    sSQL = sSQL.Replace("@cValue", cValue.ToString());
+                    sSQL = sSQL.Replace("@cValue", cValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     sSQL = sSQL.Replace("@dtValidEnd", dtValidEnd.ToString("yyyy-MM-dd"));
                     sSQL = sSQL.Replace("@dtCreated", dtCreated.ToString("yyyy-MM-dd HH:mm:ss"));
                     sSQL = sSQL.Replace("@iCreatedBy", iCreatedBy.ToString());
@@ -89,9 +89,11 @@ namespace MidaLia
                             sSQL = sSQL.Replace("@bIsPackageHeader", _Extra.bIsPackageHeader ? "1" : "0");
                             sSQL = sSQL.Replace("@bPackageWithLina", _Extra.bPackageWithLina ? "1" : "0");
                             sSQL = sSQL.Replace("@bIsPackageLine", _Extra.bIsPackageLine ? "1" : "0");
-                            b = _mdb.ExecuteSQL(sSQL);
+                            b = _mdb.ExecuteSQL(sSQL) && b;
                         }
                     }
+                    if (b == false)
+                        iCouponInternalKey = 0;
                 }
                 else
                 {
@@ -102,7 +104,7 @@ namespace MidaLia
                         for (int i = 0; i < lstCouponExtras.Count; i++)
                         {
                             CDynamicCouponExtra _Extra = (CDynamicCouponExtra)lstCouponExtras[i];
-                            b = _Service.InsUpdCouponLinesLines(iCouponItemId, iCouponInternalKey, Convert.ToInt16(i), _Extra.iExtraItemId, _Extra.iExtraId, Convert.ToInt16(_Extra.iQty), _Extra.bIsPackageHeader, _Extra.bPackageWithLina, _Extra.bIsPackageLine) > 0;
+                            b = (_Service.InsUpdCouponLinesLines(iCouponItemId, iCouponInternalKey, Convert.ToInt16(i), _Extra.iExtraItemId, _Extra.iExtraId, Convert.ToInt16(_Extra.iQty), _Extra.bIsPackageHeader, _Extra.bPackageWithLina, _Extra.bIsPackageLine) > 0) && b;
                         }
                         if (b == false)
                             iCouponInternalKey = 0;
@@ -180,6 +182,7 @@ namespace MidaLia
                     dtCreated = Convert.ToDateTime(dr["dtCreated"]);
                     iCreatedBy = Convert.ToInt32(dr["iCreatedBy"]);
                     bStatus = Convert.ToBoolean(dr["iStatus"]);
+                    b = true;
                 }
                 sSQL = sSQLs[10];
                 sSQL = sSQL.Replace("@iItemId", iCouponItemId.ToString());
