@@ -31,6 +31,8 @@ namespace MidaLia
             FolderBrowserDialog dlg = new FolderBrowserDialog();
             if (dlg.ShowDialog() == DialogResult.OK) {
                 sDir = dlg.SelectedPath;
+            } else {
+                return;
             }
             sDir += "\\";
             try  {
@@ -74,6 +76,10 @@ namespace MidaLia
             if (dlg.ShowDialog() == DialogResult.OK)
             {
                 sDir = dlg.SelectedPath;
+            }
+            else
+            {
+                return;
             }
             sDir += "\\";
             try
