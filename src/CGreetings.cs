@@ -358,7 +358,14 @@ namespace MidaLia
                             string[] aLinks = new string[mydataview.Count];
                             for (int j = 0; j < mydataview.Count; j++)
                             {
-                                iLang = Convert.ToInt16(mydataview[j]["iLang"]);
+                                try
+                                {
+                                    iLang = Convert.ToInt16(mydataview[j]["iLang"]);
+                                }
+                                catch
+                                {
+                                    iLang = Convert.ToInt16(token.iLang);
+                                }
                                 sSms = "";
                                 sSms = arrRegards.GetValue(iLang - iMinLang).ToString();
                                 if (sSms.Length > 0)
