@@ -984,9 +984,10 @@ namespace MidaLia
                 sql = sql.Replace("@iItemId", _Token.iItemId.ToString());
                 LogExec(sFileName.Replace("xml", "dat"), sql);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                CLogger.LogErr("Import Optima failed: " + ex.Message);
+                return false;
             }
             return true;
         }
@@ -2969,7 +2970,7 @@ namespace MidaLia
                     }
                     catch
                     {
-                        client.sTel1 = "";
+                        client.sFax = "";
                     }
                     try
                     {
