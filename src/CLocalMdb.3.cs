@@ -44,7 +44,8 @@ namespace MidaLia
 
                 OleDbDataAdapter oda = new OleDbDataAdapter();
 
-                OleDbConnection cnnxls = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + sFilePath + "; Extended Properties =Excel 8.0;");
+                using (OleDbConnection cnnxls = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + sFilePath + "; Extended Properties =Excel 8.0;"))
+                {
 
                 cnnxls.Open();
 
@@ -55,6 +56,7 @@ namespace MidaLia
                 ds = new System.Data.DataSet();
 
                 oDataAdpt.Fill(ds);
+                }
             }
             catch (Exception x)
             {
@@ -522,7 +524,7 @@ namespace MidaLia
                         }
 
                         RptServicesRow r2;
-                        r2 = lst[sKey];
+                        if (!lst.TryGetValue(sKey, out r2)) continue;
                         decimal cExtra = Convert.ToDecimal(dr["cExtras"]);
                         int iQty = Convert.ToInt32(dr["iQty"]);
 
@@ -605,7 +607,7 @@ namespace MidaLia
                             }
 
                             RptServicesRow r2;
-                            r2 = lst[sKey];
+                            if (!lst.TryGetValue(sKey, out r2)) continue;
 
                             decimal cExtra;
 
