@@ -92,10 +92,11 @@ namespace MidaLia
                         if (iDeptId > -1)
                         {
                             xmlRecordElement = xmlDoc.CreateElement("iItemsInDept");
-                            xmlText = xmlDoc.CreateTextNode(iCountItemsInDept.ToString());
+                            xmlText = xmlDoc.CreateTextNode((iCountItemsInDept - 1).ToString());
                             xmlRecordElement.AppendChild(xmlText);
                             xmlDeptRecordElement.AppendChild(xmlRecordElement);
                         }
+                        iCountItemsInDept = 1;
                         iDeptId = Convert.ToInt32(dr["iExtraType"]);
                         xmlDeptRecordElement = xmlDoc.CreateElement("Dept");
                         xmlDataSet.AppendChild(xmlDeptRecordElement);
@@ -640,9 +641,9 @@ namespace MidaLia
                             xmlRecordElement.AppendChild(xmlText);
                             xmlRowElement.AppendChild(xmlRecordElement);
 
-                            iTotalQty += ex.iDefaultQty;
+                            iTotalQty += Convert.ToInt16(ex.iStock);
                             cTotalAmount += Convert.ToDecimal(ex.cCost * ex.iStock);
-                            iTotalSubDeptQty += ex.iDefaultQty;
+                            iTotalSubDeptQty += Convert.ToInt16(ex.iStock);
                             cTotalSubDeptAmount += Convert.ToDecimal(ex.cCost * ex.iStock);
                         }
 
