@@ -118,7 +118,7 @@ namespace MidaLia
                                         try
                                         {
                                             TimeSpan ts = DateTime.Now - oClient.dtBirth;
-                                            iAge = Convert.ToInt32(ts.TotalDays / 365);
+                                            iAge = Convert.ToInt32(Math.Floor(ts.TotalDays / 365.25));
                                         }
                                         catch { }
                                         oDView[a]["Age"] = iAge;
