@@ -642,8 +642,8 @@ namespace MidaLia {
         /// <param name="iItemId">Brain's ItemId</param>
         /// <param name="iClientId">Brain's ClientId</param>
         public static string sTelNums(int iItemId, int iClientId, CMdb _mdb) {
-            string sql = "SELECT(CASE sTel1 WHEN NULL THEN '0' ELSE sTel1 END)" +
-                " + '~' + (CASE sTel2 WHEN NULL THEN '0' ELSE sTel2 END) " +
+            string sql = "SELECT(CASE WHEN sTel1 IS NULL THEN '0' ELSE sTel1 END)" +
+                " + '~' + (CASE WHEN sTel2 IS NULL THEN '0' ELSE sTel2 END) " +
                     "FROM  Clients WHERE iItemId =" + iItemId.ToString() + " And iClientId =" + iClientId.ToString();
             return _mdb.ExecuteScaler(sql);
         }
