@@ -113,7 +113,7 @@ namespace MidaLia
                     }
                     catch
                     {
-                        o_Cols = null;
+                        o_Cols = new MidaLia.Forms.ColsSelection(_Token, _mdb, "DailyRpt_Edt").GetDefaultCols("DailyRpt_Edt");
                     }
                 }
                 else
@@ -310,6 +310,7 @@ namespace MidaLia
                 //
 
                 sb.Append("<CheckIn>");
+                Int16 iReqItemId = iItemId;
 
                 for (int j = 0; ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 && j < ds.Tables[0].Rows.Count; j++)
                 {
@@ -382,7 +383,7 @@ namespace MidaLia
                                     sb.Append("<sAdds>" + CStr.ParseXmlCompitible(dr2["sAdds"].ToString()) + "</sAdds>");
                                     sb.Append("<iQty>" + dr2["iQty1"].ToString() + "</iQty>");
                                     sb.Append("<iChildsQty>" + dr2["iChildsQty"].ToString() + "</iChildsQty>");
-                                    sb.Append("<sRemark>" + dr2["sRemark"].ToString() + "</sRemark>");
+                                    sb.Append("<sRemark>" + CStr.ParseXmlCompitible(dr2["sRemark"].ToString()) + "</sRemark>");
                                     sb.Append("<dtValue>" + dr2["dtValue"].ToString() + "</dtValue>");
                                     sb.Append("</Add>");
                                 }
@@ -416,7 +417,7 @@ namespace MidaLia
                                     sb.Append("<sAdds>" + CStr.ParseXmlCompitible(dr2["sAdds"].ToString()) + "</sAdds>");
                                     sb.Append("<iQty>" + dr2["iQty1"].ToString() + "</iQty>");
                                     sb.Append("<iChildsQty>" + dr2["iChildsQty"].ToString() + "</iChildsQty>");
-                                    sb.Append("<sRemark>" + dr2["sRemark"].ToString() + "</sRemark>");
+                                    sb.Append("<sRemark>" + CStr.ParseXmlCompitible(dr2["sRemark"].ToString()) + "</sRemark>");
                                     sb.Append("<dtValue>" + dr2["dtValue"].ToString() + "</dtValue>");
                                     sb.Append("</Add>");
                                 }
@@ -456,6 +457,7 @@ namespace MidaLia
 
                 }
                 if (p_iOrderId != 0) sb.Append("</Table>");
+                iItemId = iReqItemId;
 
                 sb.Append("</CheckIn>");
 
@@ -595,7 +597,7 @@ namespace MidaLia
                             {
                                 sXmlFreeRooms += "<FreeRoom>";
                                 sXmlFreeRooms += "<iRoomSort>" + o_Room.iRoomId.ToString() + "</iRoomSort>";
-                                sXmlFreeRooms += "<sRoomName>" + o_Item.sName + " - " + o_Room.sRoomName + "</sRoomName>";
+                                sXmlFreeRooms += "<sRoomName>" + CStr.ParseXmlCompitible(o_Item.sName) + " - " + CStr.ParseXmlCompitible(o_Room.sRoomName) + "</sRoomName>";
                                 sXmlFreeRooms += "</FreeRoom>";
                             }
                         }
