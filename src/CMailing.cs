@@ -714,9 +714,12 @@ namespace MidaLia
             {
                 try
                 {
-                    sc.UseDefaultCredentials = oSmptp.SmtpTrustedUser;
-                    sc.EnableSsl = oSmptp.EnableSsl;
-                    sc.Credentials = new System.Net.NetworkCredential(oSmptp.SmtpUser, oSmptp.SmtpPassword);
+                    if (oSmptp != null)
+                    {
+                        sc.UseDefaultCredentials = oSmptp.SmtpTrustedUser;
+                        sc.EnableSsl = oSmptp.EnableSsl;
+                        sc.Credentials = new System.Net.NetworkCredential(oSmptp.SmtpUser, oSmptp.SmtpPassword);
+                    }
                     sc.Send(msgMail);
                     eRes = eSendMailStatus_t.Success;
                 }
@@ -945,15 +948,15 @@ namespace MidaLia
             if (bSendormailViaOutlook)
             {
                 EZMiscForms.COutlookMail oOLMail = new EZMiscForms.COutlookMail();
-                string sTo = msgMail.To[0].Address;
-                if (oOLMail.SendViaOutlook(sTo, "", "", sMailSubject, sMailBody, sAttachPics, sAttachFiles))
+                string sTo = sEmailTo_List;
+                if (oOLMail.SendViaOutlook(sEmailFrom, "", sTo, sMailSubject, sMailBody, sAttachPics, sAttachFiles))
                 {
                     eRes = eSendMailStatus_t.Success;
                 }
             }
             else
             {
-                if (_sMailUsrName != null && _sMailPwd != null & _sMailUsrName.Length > 0 && _sMailPwd.Length > 0)
+                if (bSendMailViaMidalia || (_sMailUsrName != null && _sMailPwd != null && _sMailUsrName.Length > 0 && _sMailPwd.Length > 0))
                 {
                     try
                     {
