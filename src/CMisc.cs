@@ -196,7 +196,7 @@ namespace MidaLia
                     string Args = "a " + sZimPath.Replace("Program Files", "Progra~1") + " " + sEZdataPath.Replace("Program Files", "Progra~1");
                     try
                     {
-                        System.Diagnostics.Process.Start(sRarPath.Replace("Program Files", "Progra~1"), Args);
+                        System.Diagnostics.Process.Start(sRarPath.Replace("Program Files", "Progra~1"), Args).WaitForExit();
                         if (bBackupToMyDocuments)
                         {
                             try
