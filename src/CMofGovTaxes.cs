@@ -94,7 +94,7 @@ namespace MidaLia
             frmChooseDatesRange Frm;
             Frm = new frmChooseDatesRange(_Settings.Token, true, _Settings.mdb);
             Frm.dtStart = Convert.ToDateTime("01/01/" + dt.Now().Year.ToString());
-            Frm.dtEnd = Convert.ToDateTime("31/12/" + dt.Now().Year.ToString());
+            Frm.dtEnd = new DateTime(dt.Now().Year, 12, 31);
             Frm.DlgHeader = "הפקת קבצים ממשק פתוח";
             _sBusinessName = _Settings.mdb.GetParam(_Settings.Token.iInvoiceItemId, "InvoiceBusinessName" + (_iHPIndex > 0 ? _iHPIndex.ToString() : ""));
             Frm.sHeader = _sBusinessName;
