@@ -367,7 +367,7 @@ namespace MidaLia
                             }
                         }//foreach 
                     }//try
-                    catch (Exception) { }
+                    catch (Exception) { throw; }
 
 
                     Dictionary<int, CTaxClientAccount> lstClientAcounts = new Dictionary<int,CTaxClientAccount>(); //(client , cH)
