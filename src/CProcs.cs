@@ -745,7 +745,7 @@ namespace MidaLia
                 catch { }
 
 
-                sPosPrinterName = _Token.PrintSettings.sPosPrinterName;
+                sPosPrinterName = _Token.PrintSettings.sPosPrinterName ?? "";
                 iCharsPerLine = (_Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_OPOS_ONLY ? _Token.PrintSettings.iCharSet_OposOnly : _Token.PrintSettings.iPageWidth_EposOnly);
 
                 Boolean bReverseHeb = true;
@@ -955,16 +955,16 @@ namespace MidaLia
                                         oPosPrintLine.sDesc2 = (bReverseHeb ? "חובה מאושרת" : CStr.ReverseHeb("חובה מאושרת"));
                                         break;
                                     case "03":
-                                        oPosPrintLine.sDesc = (bReverseHeb ? _mdb.Translate("Athorization only", eLang) : CStr.ReverseHeb(_mdb.Translate("Athorization only", eLang)));
+                                        oPosPrintLine.sDesc2 = (bReverseHeb ? _mdb.Translate("Athorization only", eLang) : CStr.ReverseHeb(_mdb.Translate("Athorization only", eLang)));
                                         break;
                                     case "51":
-                                        oPosPrintLine.sDesc = (bReverseHeb ? "עסקת זכות" : CStr.ReverseHeb("עסקת זכות"));
+                                        oPosPrintLine.sDesc2 = (bReverseHeb ? "עסקת זכות" : CStr.ReverseHeb("עסקת זכות"));
                                         break;
                                     case "52":
-                                        oPosPrintLine.sDesc = (bReverseHeb ? "עסקת ביטול" : CStr.ReverseHeb("עסקת ביטול"));
+                                        oPosPrintLine.sDesc2 = (bReverseHeb ? "עסקת ביטול" : CStr.ReverseHeb("עסקת ביטול"));
                                         break;
                                     case "53":
-                                        oPosPrintLine.sDesc = (bReverseHeb ? "עסקת זכות מאושרת" : CStr.ReverseHeb("עסקת זכות מאושרת"));
+                                        oPosPrintLine.sDesc2 = (bReverseHeb ? "עסקת זכות מאושרת" : CStr.ReverseHeb("עסקת זכות מאושרת"));
                                         break;
                                 }
                             }
@@ -1142,7 +1142,7 @@ namespace MidaLia
                                     if (_Token.PrintSettings.ePosPrinter == ePosPrinter_t._e_EPSON_ONLY)
                                     {
                                         oPosPrintLine.eLineType = eLineType_t._e_Window;
-                                        oPosPrintLine.sDesc = _Token.Dictionary.Translate("ועוד", eLang) + ": " + cOtherPayment.ToString("N2") + " תש. נוספים של: " + cOtherPayment.ToString("N2");
+                                        oPosPrintLine.sDesc = _Token.Dictionary.Translate("ועוד", eLang) + ": " + (iPayments - 1).ToString() + " תש. נוספים של: " + cOtherPayment.ToString("N2");
                                         switch (iCurrency)
                                         {
                                             case 0:
