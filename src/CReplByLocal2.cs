@@ -299,7 +299,7 @@ namespace MidaLia
                 bool bForceOffLine;
                 int iOldId;
                 Int16 iItemId;
-                for (int j = 0; j < dsClients.Tables[0].Rows.Count; j++)
+                for (int j = 0; bSuccess && j < dsClients.Tables[0].Rows.Count; j++)
                 {
                     dr = dsClients.Tables[0].Rows[j];
 
@@ -576,7 +576,7 @@ namespace MidaLia
                 }
 
                 //InvoiceLines_INS_Reservations_from_Reservations
-                sSql = string.Format("UPDATE InvoiceLines set iRefId = {2} where iItemId = {0} and iRefId = 1 and iResItemId = {3} and iRefId = {1}", _Token.GetItem(iItemId).iInvoiceItemId, iOldKey, iNewKey, iItemId);
+                sSql = string.Format("UPDATE InvoiceLines set iRefId = {2} where iItemId = {0} and iRefType = 1 and iResItemId = {3} and iRefId = {1}", _Token.GetItem(iItemId).iInvoiceItemId, iOldKey, iNewKey, iItemId);
                 if (bSuccess)
                 {
                     bSuccess = _mdb.ExecuteSQL(sSql);
@@ -669,7 +669,7 @@ namespace MidaLia
                 }
 
                 //InvoiceLines_INS_Additoinals_from_Adds
-                sSql = string.Format("UPDATE InvoiceLines set iRefId = {2} where iItemId = {0} and iRefId = 2 and iResItemId = {3} and iRefId = {1}", _Token.GetItem(iItemId).iInvoiceItemId, iOldKey, iNewKey, iItemId);
+                sSql = string.Format("UPDATE InvoiceLines set iRefId = {2} where iItemId = {0} and iRefType = 2 and iResItemId = {3} and iRefId = {1}", _Token.GetItem(iItemId).iInvoiceItemId, iOldKey, iNewKey, iItemId);
                 if (bSuccess)
                 {
                     bSuccess = _mdb.ExecuteSQL(sSql);
