@@ -319,6 +319,8 @@ namespace MidaLia
                         Form frmCouponRecieving = new CouponRecieving(_Token, _mdb, iItemId, iOrderId, (iReservationsLineId == -1) ? 0 : iReservationsLineId);
                         frmCouponRecieving.ShowDialog(frmParent);
                         DialogResult frmCouponResult = frmCouponRecieving.DialogResult;
+                        if (frmCouponResult != DialogResult.OK && !bCouponRecieved)
+                            return 0; //cancel
                     }
                     #endregion
                     frmInvoice frmInvoice;
@@ -710,11 +712,13 @@ namespace MidaLia
                                             }
                                             if (bCanMove)
                                             {
-                                                iResLineId = Convert.ToInt16(_mdb.ExecuteScaler("select iResLineId from Reservations where iItemId = " + iItemId.ToString() + " and iLineId = " + iRetVal.ToString()));
-                                                iRetVal = _mdb.MoveRoom(iItemId, iRetVal, iOrderId, iRoomType_DB, iResLineId, dtNow_MoveDate, iRoomType_DB_FromUser, Convert.ToInt16(iRoomId_DB_FromUser), dtNow_MoveDate, iNights_DB,
+                                                iResLineId = Convert.ToInt16(_mdb.ExecuteScaler("select iResLineId from Reservations where iItemId = " + iItemId.ToString() + " and iLineId = " + iReservationsLineId.ToString()));
+                                                iNights_DB = iLastLineNights_DB;
+                                                iRetVal = _mdb.MoveRoom(iItemId, iReservationsLineId, iOrderId, iRoomType_DB, iResLineId, dtStart, iRoomType_DB_FromUser, Convert.ToInt16(iRoomId_DB_FromUser), dtStart, iNights_DB,
                                                     ((_Token.iLicenseType & Convert.ToInt32(eLicenseType_t.Bronze)) > 0));
                                                 new CSchedCleaningLines(_mdb).SchedAutoRoomCleanings(iItemId, iRetVal);
                                                 bReInlayOnMove = true;
+                                                return iRetVal > 0;
                                             }
                                         }
                                         if (!bReInlayOnMove)

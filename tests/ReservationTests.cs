@@ -169,6 +169,24 @@ namespace MidaLia.Tests
         }
 
         [Fact]
+        public void BlockRoom_OfAStayUnderWayInNoRoom_PutsAllItsNightsInTheRoom()
+        {
+            using (CTestDb db = Hotel())
+            {
+                int iLineId = Booking(db, 7, 0, -2, 1, 400);
+                PickRoom(101);
+
+                Assert.True(BlockRoom(db, 7, 1, iLineId));
+
+                DataTable dtLines = Lines(db, 7);
+                Assert.Equal(1, dtLines.Rows.Count);
+                Assert.Equal((short)101, dtLines.Rows[0]["iRoomId"]);
+                Assert.Equal(dtToday.AddDays(-2), dtLines.Rows[0]["dtStart"]);
+                Assert.Equal(dtToday.AddDays(1), dtLines.Rows[0]["dtEnd"]);
+            }
+        }
+
+        [Fact]
         public void BlockRoom_ToNoRoom_TakesTheLineOutOfItsRoom_WithItsCleanings()
         {
             using (CTestDb db = Hotel())
