@@ -175,9 +175,9 @@ namespace MidaLia
             if (ePeriod == ePeriod_t.DailyEx)
             {
                 int iNewIndex = GetRoomIndex(iSubItemId, 0);
-                Room = _lstRooms.ElementAt(iNewIndex).Value;
+                Room = iNewIndex >= 0 ? _lstRooms.ElementAt(iNewIndex).Value : null;
                 bool bFound = false;
-                for (int i = iNewIndex; !bFound; i++)
+                for (int i = iNewIndex; !bFound && i >= 0 && i < _lstRooms.Count; i++)
                 {
                     Room = _lstRooms.ElementAt(i).Value;
                     for (int y = 0; !bFound && y < Room.aDayInfo.Length; y++)
@@ -186,6 +186,10 @@ namespace MidaLia
                         bFound =  (Room.iSubItemId == iSubItemId && 
                             DayInfo.iOrderId == iOrderId && DayInfo.iResLineId == iResLineId);
                     }
+                }
+                if (!bFound)
+                {
+                    Room = null;
                 }
             }
             else
@@ -259,6 +263,10 @@ namespace MidaLia
                 {
                     // *** Not Head Office ***
                     s = s + " WHERE SI.iItemId = @iItemId";
+                }
+                else
+                {
+                    s = s + " WHERE 1 = 1";
                 }
                 if (_Filter.iSubItemId > 0)
                 {
@@ -488,9 +496,10 @@ namespace MidaLia
                         Room.iRoomId = 1;
                         Room.sRoomName = System.Convert.ToInt32(dsLines.Tables[0].Rows[i]["iOrderId"]).ToString();
                         Room.iSort = System.Convert.ToInt16(_lstRooms.Count + 100 + i);
-                        _lstRooms[new RoomKey(Room.iItemId, Room.iRoomId)] = Room;
+                        _lstRooms[new RoomKey(Room.iItemId, System.Convert.ToInt16(-1 - i))] = Room;
                     }
                 }
+                _NumberOfExcStatRooms = _lstRooms.Values.Count(r => r.bHide || r.bExcStat);
                 // Packages
                 for (int i = 0; i < _lstRooms.Count; i++) 
                 {
@@ -1131,6 +1140,10 @@ namespace MidaLia
                     iRoomId = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iRoomId"]);
                     iResLineId = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iResLineId"]);
                     Room = GetRoom(ePeriod_t.DailyEx, iSubItemId, iRoomId, iOrderId, iResLineId);
+                    if (Room == null)
+                    {
+                        continue;
+                    }
                     iBreakFast_Adult = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iBreakFast_Adults"]);
                     iBreakFast_Childs = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iBreakFast_Childs"]);
                     if (iBreakFast_Adult > 0 || iBreakFast_Childs > 0)
@@ -1179,6 +1192,10 @@ namespace MidaLia
                     iAdults = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iAdults"]);
                     iChilds = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iChilds"]);
                     Room = GetRoom(ePeriod_t.DailyEx, iSubItemId, iRoomId, iOrderId, iResLineId);
+                    if (Room == null)
+                    {
+                        continue;
+                    }
                     if (iAdults > 0 || iChilds > 0)
                     {
                         iIndex = MealsTypes.GetMealTypeIndex(iExtraType, iExtraId);
@@ -1212,6 +1229,10 @@ namespace MidaLia
                     iAdults = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iAdults"]);
                     iChilds = System.Convert.ToInt16(ds.Tables[0].Rows[i]["iChilds"]);
                     Room = GetRoom(ePeriod_t.DailyEx, iSubItemId, iRoomId, iOrderId, iResLineId);
+                    if (Room == null)
+                    {
+                        continue;
+                    }
                     if (iAdults > 0 || iChilds > 0)
                     {
                         iIndex = MealsTypes.GetMealTypeIndex(iExtraType, iExtraId);
@@ -1358,6 +1379,10 @@ namespace MidaLia
                         { Room = GetRoom(ePeriod_t.DailyEx, iSubItemId, iRoomId, iOrderId, iResLineId); }
                         else
                         { Room = GetRoom(iSubItemId, iRoomId); }
+                        if (Room == null)
+                        {
+                            continue;
+                        }
                         Cleaning = ((CClean)Room.aCCleanings.GetValue(iCalIndex));
                         Cleaning.iCleanId = iCleanId;
                         if (iCleanId > 0)
@@ -1389,6 +1414,10 @@ namespace MidaLia
                         { Room = GetRoom(ePeriod_t.DailyEx, iSubItemId, iRoomId, iOrderId, iResLineId); }
                         else
                         { Room = GetRoom(iSubItemId, iRoomId); }
+                        if (Room == null)
+                        {
+                            continue;
+                        }
                         Cleaning = ((CClean)Room.aCCleanings.GetValue(iCalIndex));
                         Cleaning.iCleanId = iCleanId;
                         if (iCleanId > 0)
@@ -2016,6 +2045,11 @@ namespace MidaLia
                 Array aiDormOccs = Array.CreateInstance(typeof(int), iTotalDays);
                 Array aiOOOs = Array.CreateInstance(typeof(int), iTotalDays);
                 CMealsTypes MealsTypes = null;
+                if (_eRoomCalMode == eRoomCalMode_t.KitchenOrders)
+                {
+                    MealsTypes = new CMealsTypes();
+                    MealsTypes.Fill(_Token.iItemId, new CDBInterface(_mdb), _Token.eLang, _dtEnd, eRpt_t.Product);
+                }
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.CreateXmlDeclaration("1.0", "utf-8", null);
                 XmlElement root = xmlDoc.CreateElement("NewDataSet");
