@@ -14,7 +14,7 @@ namespace MidaLia
         public CRoom_WithManualCleanings(int iDays)
         {
             aDayInfo = Array.CreateInstance(typeof(CRoom_DayInfo), iDays);
-            for (int i = 0; i < aDayInfo.GetUpperBound(0); i++)
+            for (int i = 0; i <= aDayInfo.GetUpperBound(0); i++)
             {
                 aDayInfo.SetValue(new CRoom_DayInfo(), i);
             }
