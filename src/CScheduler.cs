@@ -96,6 +96,7 @@ namespace MidaLia
         {
             short iMonitorState;
 
+            while (!_bStop)
             try
             {
                 int iLoop = 0;
