@@ -316,6 +316,7 @@ namespace MidaLia
                     fOrders5M = System.Convert.ToInt32(iNights.GetValue(i));
                     fOrders3M = fOrders5M - fOrders4M;
                     if (iOrderCount>0) fOrders6M = (float)fOrders3M / iOrderCount * 100;
+                    else fOrders6M = 0;
 
                     elem = doc.CreateElement("iRooms" + i.ToString());
                     text = doc.CreateTextNode(cOccupation.ToString("0.##") + "%");
@@ -514,7 +515,7 @@ namespace MidaLia
                         el2.AppendChild(el);
 
                         el = doc.CreateElement("iSubItemId");
-                        text = doc.CreateTextNode(System.Convert.ToInt16(r["iSubItemId"]).ToString());
+                        text = doc.CreateTextNode(System.Convert.ToInt32(r["iSubItemId"]).ToString());
                         el.AppendChild(text);
                         el2.AppendChild(el);
 
