@@ -374,6 +374,7 @@ namespace MidaLia
                 else
                 {
                     sCommand_Adds = sCommand_Adds.Replace("SELECT", "SELECT R.iSubItemId, case when R.iRoomId is null then 0 else R.iRoomId end as iRoomId, ");
+                    sCommand_Adds = sCommand_Adds.Replace("GROUP BY", "GROUP BY R.iSubItemId, case when R.iRoomId is null then 0 else R.iRoomId end, ");
                 }
 
 
