@@ -186,7 +186,7 @@ namespace MidaLia
                 if (eGroupBy == eGroupBy_t.eBySubItemId)
                     sbXml.Append("<sSubItemName>" + CStr.ParseXmlCompitible(structSI_MonthValues.sName) + "</sSubItemName>");
                 else
-                    sbXml.Append("<sSubItemName>" + CStr.ParseXmlCompitible(structSI_MonthValues.sName + (structSI_MonthValues.sRoomName.Length > 0 ? " - " : "")) + structSI_MonthValues.sRoomName + "</sSubItemName>");
+                    sbXml.Append("<sSubItemName>" + CStr.ParseXmlCompitible(structSI_MonthValues.sName + (structSI_MonthValues.sRoomName.Length > 0 ? " - " : "") + structSI_MonthValues.sRoomName) + "</sSubItemName>");
                 sbXml.Append("<iRoomsQty>" + structSI_MonthValues.iQty.ToString() + "</iRoomsQty>");
                 for (int j = 0; j < 12; j++)
                 {
