@@ -593,13 +593,13 @@ namespace MidaLia
                         parent.AppendChild(text);
                         root.AppendChild(parent);
                     }
+                    bool payedWithAgent = false;
+                    payedWithAgent = (cPaid_ByClient2 + 1 + cPaid_ByClient2 * Convert.ToDecimal(0.02) >= cAmount2); //2%
+                    parent = doc.CreateElement("bPaidByClient");
+                    text = doc.CreateTextNode(payedWithAgent ? "1" : "0");
+                    parent.AppendChild(text);
+                    root.AppendChild(parent);
                 }
-                bool payedWithAgent = false;
-                payedWithAgent = (cPaid_ByClient2 + 1 + cPaid_ByClient2 * Convert.ToDecimal(0.02) >= cAmount2); //2%
-                parent = doc.CreateElement("bPaidByClient");
-                text = doc.CreateTextNode(payedWithAgent ? "1" : "0");
-                parent.AppendChild(text);
-                root.AppendChild(parent);
             }
             sSql = aQueries[1];
             if (iPropertyOwnerId > 0)
@@ -939,7 +939,7 @@ namespace MidaLia
                     parent.AppendChild(text);
                     root.AppendChild(parent);
                     parent = doc.CreateElement("fcAgent_div_cExchangeRate");
-                    text = doc.CreateTextNode((cGalvarex_CouponsOnly / cExchangeRate).ToString("N2"));
+                    text = doc.CreateTextNode((cAgent / cExchangeRate).ToString("N2"));
                     parent.AppendChild(text);
                     root.AppendChild(parent);
                     parent = doc.CreateElement("sCountryCurrencySymbol");
