@@ -166,7 +166,7 @@ namespace MidaLia
             DataTable dt = ds.Tables[0];
             DataView dw = dt.DefaultView;
 
-            if (a_sRpt == "RptActivities_GroupTiming")
+            if (a_sRpt == "RptActivities_GroupTiming" && ds.Tables[0].Rows.Count > 0)
             {
                 sRptName = ds.Tables[0].Rows[0]["sExtraDesc"].ToString() + ": ";
                 sRptName = sRptName + ds.Tables[0].Rows[0]["sClientName"].ToString() + ", ";
