@@ -149,6 +149,7 @@ namespace MidaLia
                 oEl = xmlDoc.CreateElement("iDuration");
                 //
                 // Duration calculation
+                H = 0; M = 0; dSubtotalDurationHours = 0;
                 if (iLineStatus > 0)
                 {
                     TimeSpan tsRetVal = Convert.ToDateTime(row["dtEnd"]) - Convert.ToDateTime(row["dtStart"]);
