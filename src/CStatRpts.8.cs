@@ -169,7 +169,7 @@ namespace MidaLia
         public static string xmlRptSimple_BySQlNameAndIndex(CInfoToken Token, CMdb mdb, bool bHeadOffice, short iItemId, string sRptName, string sSQLQueryName, int iQueryIndex, DateTime dtStart, DateTime dtEnd)
         {
             string sSQL = mdb.SQLQuery(sSQLQueryName);
-            sSQL = sSQL.Replace("@bHeadOffice", "0");
+            sSQL = sSQL.Replace("@bHeadOffice", bHeadOffice ? "1" : "0");
             sSQL = sSQL.Replace("@iItemId", iItemId.ToString());
             sSQL = sSQL.Replace("@iItemId", iItemId.ToString());
 			sSQL = sSQL.Replace("@iRealParentItemId", Token.iRealParentItemId.ToString());
