@@ -182,7 +182,7 @@ namespace MidaLia
 
 					// Worker ID
 					xmlOption = xmlDOM.CreateElement("iWorkerId");
-					xmlText = xmlDOM.CreateTextNode(iWorkerId.ToString());
+					xmlText = xmlDOM.CreateTextNode(drv["iWorkerId"].ToString());
 					xmlOption.AppendChild(xmlText);
 					xmlDetail.AppendChild(xmlOption);
 					// Attendant Name
