@@ -170,7 +170,7 @@ namespace MidaLia {
 				le = xml.CreateTextNode("99");
 				e.AppendChild(le);
 				xmlGroup.AppendChild(e);
-				if (ds.Tables[0].Rows.Count > 0) {
+				if (ds != null && ds.Tables[0].Rows.Count > 0) {
 					for (int i = 0; i < ds.Tables[0].Rows.Count; i++) {
 						var lineElem = xml.CreateElement("Table");
 						xmlGroup.AppendChild(lineElem);
