@@ -446,7 +446,7 @@ namespace MidaLia
             if (bOk == true && bActivityBoard == true)
             {
                 DataSet ds;
-                if(_Token.eAppMode == AppMode.Standalone)
+                if(_Token.eAppMode == AppMode.Standalone && _dtDate >= Convert.ToDateTime(DateTime.Now.ToShortDateString()))
                 {
                     ds = _InMemoryList.dvNotScheduled(_Token.bHeadOffice, _Token.iItemId, _dtDate, iDeptId);
                 }
