@@ -582,7 +582,14 @@ namespace MidaLia
                 string sKey = ((HtmlElement)Sender).Id;
                 sKey = sKey.Replace("btNoRoom_[", "");
                 sKey = sKey.Replace("]", "");
-                EzCell Cell = ViewCalendar[0, Convert.ToInt32(sKey)];
+                int iDay = Convert.ToInt32(sKey);
+                EzCell Cell = null;
+                for (int iRow = 0; iRow < ViewCalendar.Rows.Value; iRow++)
+                {
+                    Cell = ViewCalendar[iRow, iDay];
+                    if (Cell != null)
+                        break;
+                }
                 Cell_Click(string.Format("iNoRooms_{0}", Cell.Date.ToShortDateString()));
             }
             catch
