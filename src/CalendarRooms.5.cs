@@ -741,7 +741,7 @@ namespace MidaLia
                             }
                             if (bAdd) Cell.SecondDiv.Add(Cell.BoardImg.Img);
                         }
-                        else Cell.BoardImg.OnOff(false);
+                        else if (!ShowRoomBoard) Cell.BoardImg.OnOff(false);
                     }
                 }
             }
