@@ -909,7 +909,7 @@ namespace MidaLia
                                 for (int j = 0; j < sLines.Length; j++)
                                 {
                                     sbRemark.Append("<Remark><RemarkLine>");
-                                    sbRemark.Append(sLines[j]);
+                                    sbRemark.Append(System.Security.SecurityElement.Escape(sLines[j]));
                                     sbRemark.Append("</RemarkLine></Remark>");
                                 }
                                 sbRemark.Append("</Day>");
@@ -1199,7 +1199,8 @@ namespace MidaLia
                     if (bRes)
                     {
                         bool bAlways = true;
-                        _InMemoryList.Fill(bAlways);
+                        if (_InMemoryList != null)
+                            _InMemoryList.Fill(bAlways);
                         LoadCal();
                     }
                     break;
@@ -1373,7 +1374,8 @@ namespace MidaLia
                     CResActions.btCheckOut(this, eFlowType_t.interactive, 
                         _Settings.Token, _mdb, iItemId, iOrderId, 0, iReservationsLineId, bCoupon, bCouponRecieved);
                     bool bAlways1 = true;
-                    _InMemoryList.Fill(bAlways1);
+                    if (_InMemoryList != null)
+                        _InMemoryList.Fill(bAlways1);
                     LoadCal();
 
                     break;
@@ -1440,7 +1442,7 @@ namespace MidaLia
                                 if (scl.iCleaningId != icl)
                                 {
                                     if (_Settings.eAppMode == AppMode.Standalone)
-                                        new CSchedCleaningLines(_mdb);
+                                        Q = scl.InsUpd(_mdb) > 0;
                                     else
                                     {
                                         if (_Service == null)
