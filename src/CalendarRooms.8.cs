@@ -481,7 +481,7 @@ namespace MidaLia
                         }
 
                         iItemId = Convert.ToInt16(l_row["iItemId"]);
-                        iSubItemId = Convert.ToInt16(l_row["iSubItemId"]);
+                        iSubItemId = Convert.ToInt32(l_row["iSubItemId"]);
 
                         l_dv = l_dsAvailableRooms.Tables[0].DefaultView;
                         l_dv.RowFilter = "iSubItemId = " + iSubItemId.ToString();
