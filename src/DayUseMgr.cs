@@ -642,7 +642,7 @@ namespace MidaLia
                                     bool bRoomIsEmpty = true;
 
                                     DateTime dtTemp = dtBoardStart < dtStart ? dtStart : dtBoardStart;
-                                    DateTime dtEndTemp = (dtEnd < _dtDate.AddHours(_iDayUseHoursEnd) ? dtEnd : _dtDate.AddHours(_iDayUseHoursEnd));
+                                    DateTime dtEndTemp = (dtEnd < _dtEnd ? dtEnd : _dtEnd);
                                     while (bRoomIsEmpty && dtTemp < dtEndTemp)
                                     {
                                         TimeSpan ts = dtTemp - _dtDate.AddHours(_iDayUseHoursStart);
@@ -664,7 +664,7 @@ namespace MidaLia
                         if (stRoom != null)
                         {
                             DateTime dtTemp = dtBoardStart < dtStart ? dtStart : dtBoardStart;
-                            DateTime dtEndTemp = (dtEnd < _dtDate.AddHours(_iDayUseHoursEnd) ? dtEnd : _dtDate.AddHours(_iDayUseHoursEnd));
+                            DateTime dtEndTemp = (dtEnd < _dtEnd ? dtEnd : _dtEnd);
                             while (dtTemp < dtEndTemp)
                             {
                                 TimeSpan ts = dtTemp - _dtDate.AddHours(_iDayUseHoursStart);
