@@ -198,6 +198,7 @@ namespace MidaLia
                     {
                         this.Close();
                     }
+                    return;
                 }
 
 
@@ -1012,6 +1013,7 @@ namespace MidaLia
                     if (!bLoggedIn)
                     {
                         this.Close();
+                        return;
                     }
                     this.ChngPwd();
                 }
