@@ -356,7 +356,7 @@ namespace MidaLia
                 switch (sId)
                 {
                     case "frmReservations":
-                        ((frmReservations)fOpen).bFalseAlarm = true;
+                        ((frmReservations)fOpen).bFalseAlarm = false;
                         break;
                     case "frmCRM":
                         ((frmCRM)fOpen).bFalseAlarm = false;
