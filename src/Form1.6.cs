@@ -60,7 +60,7 @@ namespace MidaLia
                     catch
                     {
                     }
-                    if( frm.Name != "Restaurant" )
+                    if( frm == null || frm.Name != "Restaurant" )
                     {
                         _Settings.Token.MyPages.Reservations.bNeedRefreshDisply = true;
                         _Settings.Token.MyPages.CalendarRooms.bNeedRefreshDisply = true;
@@ -70,7 +70,10 @@ namespace MidaLia
                         _Settings.Token.MyPages.AttractionsBoard.bNeedRefreshDisply = true;
                     }
 
-                    if( frm.Name == "Restaurant" )
+                    if( frm == null )
+                    {
+                    }
+                    else if( frm.Name == "Restaurant" )
                     {
                         Restaurant restaurant = ( Restaurant ) frm;
                         restaurant.RefreshLists();
@@ -179,7 +182,7 @@ namespace MidaLia
                         }
                     }
 
-                    if( frm.Name == "Reception" )
+                    if( frm != null && frm.Name == "Reception" )
                     {
                         Reception reception = ( Reception ) frm;
                         reception.RefreshLists();
@@ -536,7 +539,7 @@ namespace MidaLia
                         Success = _mdb.ExecuteSQL( txt );
 
                     }
-                    txt = "Select iAgentId from Agents";
+                    txt = "Select iAgentId from Agents order by iAgentId";
                     ds = _mdb.ds( txt );
 
                     for( int iAgent = 0; iAgent < ds.Tables[0].Rows.Count; iAgent++ )
