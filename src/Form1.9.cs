@@ -305,6 +305,7 @@ namespace MidaLia
                         }
                         catch
                         {
+                            bRetVal = false;
                         }
                         finally
                         {
