@@ -1308,7 +1308,7 @@ namespace MidaLia
                 case "btShowDeposit":
 
                     int iInvoiceId_Dep = 0;
-                    try { iInvoiceId_Dep = Convert.ToInt16(asParam[0]); }
+                    try { iInvoiceId_Dep = Convert.ToInt32(asParam[0]); }
                     catch { iInvoiceId_Dep = 0; }
 
                     frmSimpleHtml frmDeposit_ = new frmSimpleHtml(_Token);
@@ -1669,7 +1669,7 @@ namespace MidaLia
                     {
                         htmSendSMS.sInput_0 = asTels[0];
                     }
-                    else if (oSMS.CheckCellNo(asTels[1]))
+                    else if (asTels.Length > 1 && oSMS.CheckCellNo(asTels[1]))
                     {
                         htmSendSMS.sInput_0 = asTels[1];
                     }
