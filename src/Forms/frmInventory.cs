@@ -96,7 +96,7 @@ namespace MidaLia
             {
                 gvStock.EndEdit();
                 foreach (DataRow dr in ((DataTable)gvStock.DataSource).Rows)
-                    mdb.ExecuteSQL("UPDATE ItemExtrasPriceList SET iStock = " + Convert.ToInt32(dr["iStock"]).ToString() + " WHERE iItemId = " + sItemId + " AND iExtraId = " + dr["iExtraId"].ToString());
+                    mdb.ExecuteSQL("UPDATE ItemExtrasPriceList SET iStock = " + (dr.IsNull("iStock") ? 0 : Convert.ToInt32(dr["iStock"])).ToString() + " WHERE iItemId = " + sItemId + " AND iExtraId = " + dr["iExtraId"].ToString());
             }
             else if (cbExtra.SelectedValue != null)
             {
