@@ -262,7 +262,7 @@ namespace MidaLia.MyClasses
                 bool bUsingDept = true;
                 if (iDeptId > -1)
                 {
-                    var _bxItemExtrasPriceList = TokenCash.ItemExtrasPriceList.Get(iItemId, Line.iExtraId);
+                    var _bxItemExtrasPriceList = TokenCash.ItemExtrasPriceList.Get(Line.iItemId, Line.iExtraId);
 
                     if (sLstDepts.Length > 0)
                     { bUsingDept = sLstDepts.IndexOf("," + _bxItemExtrasPriceList.iExtraType.ToString() + ",") > -1; }
@@ -565,10 +565,10 @@ namespace MidaLia.MyClasses
                 foreach (var items in _Token.lstItems)
                 {
                     if (Activities == null)
-                    { Activities = _Token.Cash.Activities.Get(items.iItemId, dtDate); }
+                    { Activities = _Token.Cash.Activities.Get(items.iItemId, dtDate).Where(a => a.iStatus == 1).ToList(); }
                     else
                     {
-                        foreach (var item in _Token.Cash.Activities.Get(items.iItemId, dtDate))
+                        foreach (var item in _Token.Cash.Activities.Get(items.iItemId, dtDate).Where(a => a.iStatus == 1))
                         { Activities.Add(item); }
                     }
                 }
@@ -615,7 +615,7 @@ namespace MidaLia.MyClasses
                 bool bUsingDept = true;
                 if (iDeptId > -1)
                 {
-                    var _bxItemExtrasPriceList = TokenCash.ItemExtrasPriceList.Get(iItemId, Line.iExtraId);
+                    var _bxItemExtrasPriceList = TokenCash.ItemExtrasPriceList.Get(Line.iItemId, Line.iExtraId);
                     bUsingDept = (_bxItemExtrasPriceList.iExtraType == iDeptId
                         || lstDepts.ContainsKey(_bxItemExtrasPriceList.iExtraType)
                         );
