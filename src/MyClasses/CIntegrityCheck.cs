@@ -436,6 +436,7 @@ namespace MidaLia.MyClasses
                 for (int i = 0; bRet && i < tbl.Rows.Count; ++i)
                 {
                     dr = tbl.Rows[i];
+                    object oId = dr["iItemId"];
                     try
                     {
                         sSql = string.Format(
@@ -446,6 +447,7 @@ namespace MidaLia.MyClasses
                     }
                     catch
                     {
+                        oId = dr["iInvoiceItemId"];
                         sSql = string.Format(
                             "select count(iItemId) from IntegrityCheck where iItemId = {0} and iType = {1} and dtDate = '{2}'",
                             System.Convert.ToInt16(dr["iInvoiceItemId"]),
@@ -456,7 +458,7 @@ namespace MidaLia.MyClasses
                     {
                         EzSqlParam[] param1 = new EzSqlParam[]
                         {
-                           new EzSqlParam(SqlDbType.SmallInt, dr["iItemId"], "@id"),
+                           new EzSqlParam(SqlDbType.SmallInt, oId, "@id"),
                            new EzSqlParam(SqlDbType.TinyInt, cType, "@type"),
                            new EzSqlParam(SqlDbType.DateTime, dr["dtStart"], "@date"),
                            new EzSqlParam(SqlDbType.Money, dr["cInv"], "@cinv")
@@ -469,7 +471,7 @@ namespace MidaLia.MyClasses
                     {
                         EzSqlParam[] param1 = new EzSqlParam[]
                         {
-                           new EzSqlParam(SqlDbType.SmallInt, dr["iItemId"], "@id"),
+                           new EzSqlParam(SqlDbType.SmallInt, oId, "@id"),
                            new EzSqlParam(SqlDbType.TinyInt, cType, "@type"),
                            new EzSqlParam(SqlDbType.DateTime, dr["dtStart"], "@date"),
                            new EzSqlParam(SqlDbType.Money, dr["cInv"], "@cinv")
@@ -573,6 +575,7 @@ namespace MidaLia.MyClasses
                     }
                     catch (Exception x)
                     {
+                        bRet = false;
                     }
                 }
                 finally
