@@ -571,7 +571,7 @@ namespace MidaLia.MyClasses
 							if (sItemId == sRetVal.Substring(0, sItemId.Length))
 							{
 								iOrderItemId = Convert.ToInt16(dsItems.Tables[0].Rows[i][0]);
-								iOrderId = Convert.ToInt32(sRetVal.Substring(sItemId.Length));
+								int.TryParse(sRetVal.Substring(sItemId.Length), out iOrderId);
 							}
 						}
 					}
