@@ -358,8 +358,8 @@ namespace MidaLia.MyClasses
                         sColHeadTranslated = _Token.Dictionary.Translate(sColName.Substring(1));
                     if (sColHeadTranslated == sColName.Substring(1) && sColName.Substring(sColName.Length - 2) == "Id")
                     {
-                        sColName = sColName.Substring(0, sColName.Length - 2);
-                        sColName = _Token.Dictionary.Translate(sColName);
+                        sColHeadTranslated = sColHeadTranslated.Substring(0, sColHeadTranslated.Length - 2);
+                        sColHeadTranslated = _Token.Dictionary.Translate(sColHeadTranslated);
                     }
                     txt = doc.CreateTextNode(sColHeadTranslated);
                     eSec.AppendChild(txt);
@@ -491,8 +491,8 @@ namespace MidaLia.MyClasses
                             sColHeadTranslated = _Token.Dictionary.Translate(sColName.Substring(1));
                         if (sColHeadTranslated == sColName.Substring(1) && sColName.Substring(sColName.Length - 2) == "Id")
                         {
-                            sColName = sColName.Substring(0, sColName.Length - 2);
-                            sColName = _Token.Dictionary.Translate(sColName);
+                            sColHeadTranslated = sColHeadTranslated.Substring(0, sColHeadTranslated.Length - 2);
+                            sColHeadTranslated = _Token.Dictionary.Translate(sColHeadTranslated);
                         }
                         txt = doc.CreateTextNode(sColHeadTranslated);
                         eSec.AppendChild(txt);
