@@ -24,7 +24,7 @@ namespace MidaLia.MyClasses
         public void FromString(string sValue)
         {
             CRptCol oCol;
-            string[] asCols = sValue.Split(Convert.ToChar("~"));
+            string[] asCols = sValue.Split(new char[] { Convert.ToChar("~") }, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < asCols.Length; i++)
             {
