@@ -439,7 +439,7 @@ namespace MidaLia.MyClasses
             try
             {
                 EZBrain.CDinningRoomRpt2 p_DinningRoomRpt = new EZBrain.CDinningRoomRpt2(new EZdb.CDBInterface(_mdb));
-                p_DinningRoomRpt.Init(_Token.iItemId,_Token.eLang, EZBrain.eDinningRoomGroupBy_t.Day, _dtStart, _dtEnd);
+                p_DinningRoomRpt.Init(_iItemId,_Token.eLang, EZBrain.eDinningRoomGroupBy_t.Day, _dtStart, _dtEnd);
                 p_DinningRoomRpt.Fill();
 
                 #region list of columns
