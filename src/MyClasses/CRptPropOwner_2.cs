@@ -311,7 +311,7 @@ namespace MidaLia.MyClasses
 
 
                     //ManagementFee
-                    decimal Payment_ManagementFee = 0;
+                    decimal Payment_ManagementFee = payment;
                     try
                     { cExchangeRate = Convert.ToDecimal(dr["cExchangeRate"]); }
                     catch { }
@@ -549,7 +549,7 @@ namespace MidaLia.MyClasses
                     RCLina.cPrice_0 = r;
                     RCLina.cPrice_1 = (lina_amount);
                     RCLina.cPropertyOwnerFixed = cPropertyOwnerFixed;
-                    RCLina.cPropertyOwner_1 = RCLina.cPropertyOwner / cExchangeRate;
+                    RCLina.cPropertyOwner_1 = cExchangeRate == 0 ? 0 : RCLina.cPropertyOwner / cExchangeRate;
                     RCLina.cAgent_0 = cExchangeRate * rcAgent;
                     RCLina.cAgent_1 = rcAgent;
 
@@ -582,7 +582,7 @@ namespace MidaLia.MyClasses
                             RCLina_MngFee.cManagementFee = rcManagementFee;
                             RCLina_MngFee.cPrice_0 = 0;
                             RCLina_MngFee.cPropertyOwner = decimal.MinusOne * rcManagementFee;
-                            RCLina_MngFee.cPropertyOwner_1 = decimal.MinusOne * rcManagementFee / cExchangeRate;
+                            RCLina_MngFee.cPropertyOwner_1 = cExchangeRate == 0 ? 0 : decimal.MinusOne * rcManagementFee / cExchangeRate;
                             RCLina_MngFee.cPropertyOwnerPercent = 100;
                             RCLina_MngFee.dtStart_ForRpt = RCLina.dtStart_ForRpt;
                             RCLina_MngFee.dtEnd_ForRpt = RCLina.dtEnd_ForRpt;
@@ -807,7 +807,7 @@ namespace MidaLia.MyClasses
                         RCLina_Extra.cLocalAmount = RCLina_Extra.cPrice_0 = percentage;
                         percentage = percentage * cPropertyOwnerPercent / 100;//dif
                         RCLina_Extra.cPropertyOwner = percentage;
-                        RCLina_Extra.cPropertyOwner_1 = percentage / cExchangeRate;
+                        RCLina_Extra.cPropertyOwner_1 = cExchangeRate == 0 ? 0 : percentage / cExchangeRate;
 
                         Int32 iPaid_InvoiceInternalKey = 0;
                         try
