@@ -82,7 +82,7 @@ namespace MidaLia.MyClasses
 
                     oRptPropertyOwner = new CRptPropertyOwner_Line();
                     oRptPropertyOwner.iItemId = Convert.ToInt16(a_dr["iItemId"]);
-                    oRptPropertyOwner.iSubItemId = Convert.ToInt16(a_dr["iSubItemId"]);
+                    oRptPropertyOwner.iSubItemId = Convert.ToInt32(a_dr["iSubItemId"]);
                     oRptPropertyOwner.iReservationsLineId = Convert.ToInt32(a_dr["iReservationLineId"]);
                     oRptPropertyOwner.iRoomId = Convert.ToInt16(a_dr["iRoomId"]);
                     oRptPropertyOwner.iOrderId = Convert.ToInt32(a_dr["iOrderId"]);
@@ -193,7 +193,7 @@ namespace MidaLia.MyClasses
                         if (objCExtra != null 
                             && objCExtra.cPropertyOwnerPercent > 0)
                         {
-                            oRptPropertyOwner.cGrossPrice = 100 * Convert.ToDecimal(a_dr["cExtras_PropertyOwner"]) / objCExtra.cPropertyOwnerPercent / oRptPropertyOwner.cExchangeRate;
+                            oRptPropertyOwner.cGrossPrice = (oRptPropertyOwner.cExchangeRate == 0 ? 0 : 100 * Convert.ToDecimal(a_dr["cExtras_PropertyOwner"]) / objCExtra.cPropertyOwnerPercent / oRptPropertyOwner.cExchangeRate);
                         }
                     }
 
@@ -344,7 +344,7 @@ namespace MidaLia.MyClasses
                         oRptPropertyOwner.sRoomName = a_dr["sSubItemName"].ToString();
                         oRptPropertyOwner.sSIName = a_dr["sRoomName"].ToString();
                         oRptPropertyOwner.sDesc = a_dr["sDesc"].ToString();
-                        oRptPropertyOwner.iAddsLineId = Convert.ToInt16(a_dr["iLineId"]);
+                        oRptPropertyOwner.iAddsLineId = Convert.ToInt32(a_dr["iLineId"]);
 
                         //v8.0.23
                         if (a_dr["sRemark"].ToString().Length > 0)
@@ -402,7 +402,7 @@ namespace MidaLia.MyClasses
                         oRptPropertyOwner.sRoomName = a_dr["sSubItemName"].ToString();
                         oRptPropertyOwner.sSIName = a_dr["sRoomName"].ToString();
                         oRptPropertyOwner.sDesc = a_dr["sDesc"].ToString();
-                        oRptPropertyOwner.iAddsLineId = Convert.ToInt16(a_dr["iLineId"]);
+                        oRptPropertyOwner.iAddsLineId = Convert.ToInt32(a_dr["iLineId"]);
                         
                         _lst.Add(oRptPropertyOwner);
                     }
