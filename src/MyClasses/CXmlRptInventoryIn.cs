@@ -159,7 +159,7 @@ namespace MidaLia.MyClasses
                     string sColName = _Token.Dictionary.Translate(rptc.sDisplayName);
                     child = xmlDoc.CreateElement("sValue"); text = xmlDoc.CreateTextNode(sColName); child.AppendChild(text); child2.AppendChild(child);
                     int iWidth = 0;
-                    iWidth = Convert.ToInt32(Convert.ToDecimal(rptc.iWidth) * decFactor);
+                    iWidth = Convert.ToInt32(Convert.ToDecimal(rptc.iWidth == 0 ? 3 : rptc.iWidth) * decFactor);
                     child = xmlDoc.CreateElement("PWidth"); text = xmlDoc.CreateTextNode(iWidth.ToString()); child.AppendChild(text); child2.AppendChild(child);
                     child = xmlDoc.CreateElement("bSortCol"); text = xmlDoc.CreateTextNode("1"); child.AppendChild(text); child2.AppendChild(child);
                     child = xmlDoc.CreateElement("sSortField"); text = xmlDoc.CreateTextNode(((rptc.bMetaDataCode) ? rptc.sCol.Substring(1) : rptc.sCol)); child.AppendChild(text); child2.AppendChild(child);
