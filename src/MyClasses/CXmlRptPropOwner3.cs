@@ -156,6 +156,7 @@ namespace MidaLia.MyClasses
                     }
                 }
 
+                cAmount = ( decimal ) 0;
                 try
                 {
                     cAmount = Convert.ToDecimal ( rr[ "cLocalAmount" ] );
