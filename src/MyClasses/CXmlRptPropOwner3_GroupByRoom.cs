@@ -188,6 +188,8 @@ namespace MidaLia.MyClasses
                 }
 
                 m_Totals.cPropertyOwner += cPropOwner;
+                cSum_Owner += cOwner;
+                cSum_PropOwner += cPropOwner;
 
                 dict_OwnerTotal[ m_RoomKey ] = m_Totals;
 
