@@ -210,7 +210,7 @@ namespace MidaLia
 							}
 							catch
 							{
-								sVal = sLine.Substring(Convert.ToInt32(_lstFieldIndexStart[j]) - 1);
+								sVal = (sLine.Length >= Convert.ToInt32(_lstFieldIndexStart[j]) - 1) ? sLine.Substring(Convert.ToInt32(_lstFieldIndexStart[j]) - 1) : "";
 							}
 						}
 						else
@@ -239,9 +239,9 @@ namespace MidaLia
 								cMiLine.sRef2 = sVal;
 								break;
 							case 4:
-								string sDate = "20" + sVal.Substring(4) + "-" + sVal.Substring(2, 2) + "-" + sVal.Substring(0, 2);
 								try
 								{
+									string sDate = "20" + sVal.Substring(4) + "-" + sVal.Substring(2, 2) + "-" + sVal.Substring(0, 2);
 									cMiLine.dtRef = Convert.ToDateTime(sDate);
 								}
 								catch (Exception)
