@@ -181,6 +181,7 @@ namespace MidaLia
                 xNode.AppendChild(xNode1);
 
                 int iLoop = SI.Room_0.aDays.Length;
+                iMonth = -1;
                 for (int ctr = 0; ctr < iLoop; ctr++)
                 {
                     dtDate = this._dtStart.AddDays(ctr);

@@ -76,6 +76,7 @@ namespace MidaLia.Tests
             using (CTestDb db = NewDb())
             {
                 db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 10, 'Double', 3)");
+                db.Exec("INSERT INTO SubItems (iItemId, iSubItemId, sName, iQty) VALUES (1, 20, 'Suite', 1)");
                 db.Exec("INSERT INTO tblSIRoomsNames (iItemId, iSubItemId, iRoomId, sRoomName) VALUES (1, 10, 101, '101'), (1, 10, 102, '102'), (1, 10, 103, '103')");
                 // dtEnd is the last night of a line
                 db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd) VALUES (1, 1, 10, 101, '2026-03-01', '2026-03-03')");
@@ -90,7 +91,9 @@ namespace MidaLia.Tests
                 XmlDocument xml = new XmlDocument();
                 xml.LoadXml(oMap.sXML("Vacancy"));
 
-                Assert.Equal(new[] { "2", "1", "1", "3" }, xml.SelectNodes("//SubItem/Month/Day/iVacancy").Cast<XmlNode>().Select(x => x.InnerText).ToArray());
+                Assert.Equal(new[] { "2", "1", "1", "3" }, xml.SelectNodes("//SubItem[iSubItemId=10]/Month/Day/iVacancy").Cast<XmlNode>().Select(x => x.InnerText).ToArray());
+                // each room type has its month of its own
+                Assert.Equal(2, xml.SelectNodes("//SubItem/Month").Count);
             }
         }
 
