@@ -153,8 +153,8 @@ namespace MidaLia
                             if (bTurist) _cLine.iRooms_Turists++;
                             _cLine.iBeds += iPers;
                             if (bTurist) _cLine.iBeds_Turists += iPers;
-                            _cLine.cPrice += (cPrice / Convert.ToDecimal(iBrDays > 0 ? iBrDays : 1));
-                            if (bTurist) _cLine.cPrice_Turists += (cPrice / Convert.ToDecimal(iBrDays > 0 ? iBrDays : 1));
+                            _cLine.cPrice += (cPrice / Convert.ToDecimal(iBrDays + 1));
+                            if (bTurist) _cLine.cPrice_Turists += (cPrice / Convert.ToDecimal(iBrDays + 1));
                         }
                         else _cLine.iOOO++;
                     }
