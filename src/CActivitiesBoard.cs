@@ -132,32 +132,32 @@ namespace MidaLia
                 this._lstBoardActivities.Clear();
                 this._lstBoardActivitiesIndex.Clear();
             }
-            bool flag = true;
+            bool bOk = true;
             try
             {
                 this._dsActivitiesList = this.Get_dsActivitiesList(iDeptId);
                 DataView defaultView = this._dsActivitiesList.Tables[0].DefaultView;
-                string str = "";
+                string sFilter = "";
                 if (!this._Token.bHeadOffice)
                 {
-                    str = "iItemId = " + this._Token.iItemId.ToString();
+                    sFilter = "iItemId = " + this._Token.iItemId.ToString();
                 }
                 if (iDeptId > -1)
                 {
-                    if (str.Length > 0)
+                    if (sFilter.Length > 0)
                     {
-                        str = str + " AND ";
+                        sFilter = sFilter + " AND ";
                     }
-                    str = str + "iDeptId = " + iDeptId.ToString();
+                    sFilter = sFilter + "iDeptId = " + iDeptId.ToString();
                 }
-                defaultView.RowFilter = str;
+                defaultView.RowFilter = sFilter;
                 defaultView.Sort = "iItemId, iSort, sDesc";
                 for (int i = 0; i < defaultView.Count; i++)
                 {
-                    int num2;
+                    int iIsEven;
                     DataRowView view = defaultView[i];
-                    Math.DivRem(i, 2, out num2);
-                    bool flag2 = num2 == 0;
+                    Math.DivRem(i, 2, out iIsEven);
+                    bool bIsEven = iIsEven == 0;
                     CActvBoardLineHeader item = new CActvBoardLineHeader
                     {
                         lstLines = new System.Collections.Generic.List<CActvBoardLine>(),
@@ -168,12 +168,12 @@ namespace MidaLia
                         iQty = Convert.ToInt16(view["iQty"]),
                         iSubItemId = Convert.ToInt32(view["iSubItemId"]),
                         iRoomId = Convert.ToInt16(view["iRoomId"]),
-                        bIsEven = flag2
+                        bIsEven = bIsEven
                     };
                     this._lstBoardActivities.Add(item);
                     this._lstBoardActivitiesIndex.Add(item.sKey);
-                    short num4 = Convert.ToInt16(view["iQty"]);
-                    for (int j = 0; j < num4; j++)
+                    short iQty = Convert.ToInt16(view["iQty"]);
+                    for (int j = 0; j < iQty; j++)
                     {
                         CActvBoardLine line = new CActvBoardLine {
                             lstActvBoardCells = new ArrayList(),
@@ -182,23 +182,23 @@ namespace MidaLia
                         item.lstLines.Add(line);
                         if (ePeriod == ePeriod_t.Day)
                         {
-                            for (DateTime time3 = this._dtStart; time3 < this._dtEnd; time3 = time3.AddMinutes((double) this._iActvInterval))
+                            for (DateTime dtSlot = this._dtStart; dtSlot < this._dtEnd; dtSlot = dtSlot.AddMinutes((double) this._iActvInterval))
                             {
                                 CActvBoardCell cell = new CActvBoardCell();
                                 line.lstActvBoardCells.Add(cell);
-                                cell.iHour = time3.Hour;
-                                cell.iMinutes = time3.Minute;
+                                cell.iHour = dtSlot.Hour;
+                                cell.iMinutes = dtSlot.Minute;
                             }
                         }
                         else
                         {
-                            DateTime time2;
-                            for (time2 = this._dtStart; time2 <= this._dtEnd; time2 = time2.AddDays(1.0))
+                            DateTime dtDay;
+                            for (dtDay = this._dtStart; dtDay <= this._dtEnd; dtDay = dtDay.AddDays(1.0))
                             {
                                 CActvBoardCell cell2 = new CActvBoardCell();
                                 line.lstActvBoardCells.Add(cell2);
-                                cell2.iHour = time2.Hour;
-                                cell2.iMinutes = time2.Minute;
+                                cell2.iHour = dtDay.Hour;
+                                cell2.iMinutes = dtDay.Minute;
                             }
                         }
                     }
@@ -206,9 +206,9 @@ namespace MidaLia
             }
             catch (Exception)
             {
-                flag = false;
+                bOk = false;
             }
-            return flag;
+            return bOk;
         }
 
         private bool FillDataStruct_SchedActv(short iDeptId, ePeriod_t ePeriod, bool Force)
@@ -218,8 +218,8 @@ namespace MidaLia
             try
             {
                 DataView defaultView;
-                DateTime time13 = Convert.ToDateTime((DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month) + "-01");
-                if ((this._dtDate >= time13) && (this._Token.eAppMode == AppMode.WebApp))
+                DateTime dtThisMonthStart = Convert.ToDateTime((DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month) + "-01");
+                if ((this._dtDate >= dtThisMonthStart) && (this._Token.eAppMode == AppMode.WebApp))
                 {
                     if (this._InMemoryList == null)
                     {
@@ -256,21 +256,21 @@ namespace MidaLia
                     selectStatement = selectStatement.Replace("@iDeptId", iDeptId.ToString());
                     defaultView = this._mdb.ds(selectStatement).Tables[0].DefaultView;
                 }
-                short num2 = 0;
-                short num7 = 0;
-                int num11 = 0;
-                int num3 = 0;
-                string str2 = "";
-                string str3 = "";
-                string str4 = "";
-                string str5 = "";
-                string str9 = "";
-                string str10 = "";
-                bool flag = false;
-                bool flag2 = false;
-                bool flag3 = false;
-                bool flag4 = false;
-                bool flag6 = false;
+                short iRoomId = 0;
+                short iRoomStatus = 0;
+                int iSubItemId = 0;
+                int iOrderFlag = 0;
+                string sClientName = "";
+                string sExtraDesc = "";
+                string sWorkerName = "";
+                string sWorkerColor = "";
+                string sRemark = "";
+                string sAddsRemark = "";
+                bool bQuotation = false;
+                bool bCoupon = false;
+                bool bCouponRecieved = false;
+                bool bPaid = false;
+                bool bVIP = false;
                 defaultView.Sort = "iHourDiff desc";
                 try
                 {
@@ -281,86 +281,86 @@ namespace MidaLia
                         int iOrderId = Convert.ToInt32(view["iOrderId"]);
                         if (iOrderId == 0)
                         {
-                            int num30 = Convert.ToInt32(view["iAddsLineId"]);
-                            iOrderId = this._mdb.ExecuteIntScalar($"select iOrderId from Adds where iItemId = {iItemId} and iLineId = {num30}");
+                            int iAddsLineId = Convert.ToInt32(view["iAddsLineId"]);
+                            iOrderId = this._mdb.ExecuteIntScalar($"select iOrderId from Adds where iItemId = {iItemId} and iLineId = {iAddsLineId}");
                         }
                         EZCommon.Cash_Interface.bxOrders order = null;
-                        bool flag7 = false;
+                        bool bOrderNotFound = false;
                         try
                         {
                             order = this._Token.Cash.Orders.Get(iItemId, iOrderId, 0);
                             if (order == null)
                             {
-                                flag7 = true;
+                                bOrderNotFound = true;
                             }
                         }
                         catch
                         {
-                            flag7 = true;
+                            bOrderNotFound = true;
                         }
-                        if (flag7)
+                        if (bOrderNotFound)
                         {
                             CLogger.LogErr("ActivitiesBoard.unexpected error. FillDataStruct_SchedActv  " + iItemId.ToString() + " " + iOrderId.ToString());
                         }
-                        if (!flag7 && (order.iStatus == 1L))
+                        if (!bOrderNotFound && (order.iStatus == 1L))
                         {
-                            DateTime time22;
-                            DateTime time23;
-                            DateTime time5;
-                            DateTime time6;
-                            int num5 = Convert.ToInt32(view["iAddsLineId"]);
+                            DateTime dtStart;
+                            DateTime dtEnd;
+                            DateTime dtOrderStart;
+                            DateTime dtOrderEnd;
+                            int iAddsLineId = Convert.ToInt32(view["iAddsLineId"]);
                             int iReservationLineId = Convert.ToInt32(view["iReservationLineId"]);
-                            short num9 = Convert.ToInt16(view["iIndex"]);
-                            short num12 = Convert.ToInt16(view["iActivityItemId"]);
-                            short num14 = Convert.ToInt16(view["iActivityId"]);
-                            int num20 = Convert.ToInt32(view["iTreatId"]);
-                            short num29 = Convert.ToInt16(view["iWorkerId"]);
-                            short num36 = Convert.ToInt16(view["iExtraId"]);
-                            short num41 = Convert.ToInt16(view["iQty"]);
-                            short num44 = Convert.ToInt16(view["iAddsQty"]);
-                            flag = Convert.ToInt16(view["iLineType"]) == 1;
+                            short iIndex = Convert.ToInt16(view["iIndex"]);
+                            short iActivityItemId = Convert.ToInt16(view["iActivityItemId"]);
+                            short iActivityId = Convert.ToInt16(view["iActivityId"]);
+                            int iTreatId = Convert.ToInt32(view["iTreatId"]);
+                            short iWorkerId = Convert.ToInt16(view["iWorkerId"]);
+                            short iExtraId = Convert.ToInt16(view["iExtraId"]);
+                            short iQty = Convert.ToInt16(view["iQty"]);
+                            short iAddsQty = Convert.ToInt16(view["iAddsQty"]);
+                            bQuotation = Convert.ToInt16(view["iLineType"]) == 1;
                             if (ePeriod == ePeriod_t.Day)
                             {
-                                time22 = Convert.ToDateTime(view["dtStart"]);
-                                time23 = Convert.ToDateTime(view["dtEnd"]);
+                                dtStart = Convert.ToDateTime(view["dtStart"]);
+                                dtEnd = Convert.ToDateTime(view["dtEnd"]);
                                 if ((this._iActvInterval == 10) || (this._iActvInterval == 15))
                                 {
-                                    int num22;
-                                    Math.DivRem(time22.Minute, this._iActvInterval, out num22);
-                                    if (num22 > 0)
+                                    int iRemainder;
+                                    Math.DivRem(dtStart.Minute, this._iActvInterval, out iRemainder);
+                                    if (iRemainder > 0)
                                     {
-                                        time22 = time22.AddMinutes(5.0);
+                                        dtStart = dtStart.AddMinutes(5.0);
                                     }
-                                    Math.DivRem(time23.Minute, this._iActvInterval, out num22);
-                                    if (num22 > 0)
+                                    Math.DivRem(dtEnd.Minute, this._iActvInterval, out iRemainder);
+                                    if (iRemainder > 0)
                                     {
-                                        time23 = time23.AddMinutes(-5.0);
+                                        dtEnd = dtEnd.AddMinutes(-5.0);
                                     }
-                                    if (time22 == time23)
+                                    if (dtStart == dtEnd)
                                     {
-                                        time23 = time23.AddMinutes((double) this._iActvInterval);
+                                        dtEnd = dtEnd.AddMinutes((double) this._iActvInterval);
                                     }
                                 }
                             }
                             else
                             {
-                                time22 = Convert.ToDateTime(view["dtStart"]);
-                                time22 = Convert.ToDateTime(time22.ToShortDateString());
-                                time23 = Convert.ToDateTime(view["dtEnd"]);
-                                time23 = Convert.ToDateTime(time23.ToShortDateString());
+                                dtStart = Convert.ToDateTime(view["dtStart"]);
+                                dtStart = Convert.ToDateTime(dtStart.ToShortDateString());
+                                dtEnd = Convert.ToDateTime(view["dtEnd"]);
+                                dtEnd = Convert.ToDateTime(dtEnd.ToShortDateString());
                             }
                             if (iReservationLineId == 0)
                             {
-                                time5 = order.dtStart;
-                                time6 = order.dtStart.AddDays(order.iNights - 1);
+                                dtOrderStart = order.dtStart;
+                                dtOrderEnd = order.dtStart.AddDays(order.iNights - 1);
                             }
                             else
                             {
-                                time5 = Convert.ToDateTime(view["dtOrderStart"]);
-                                time6 = Convert.ToDateTime(view["dtOrderEnd"]);
+                                dtOrderStart = Convert.ToDateTime(view["dtOrderStart"]);
+                                dtOrderEnd = Convert.ToDateTime(view["dtOrderEnd"]);
                             }
                             int clientId = 0;
-                            num3 = order.iFlag;
+                            iOrderFlag = order.iFlag;
                             if (iReservationLineId > 0)
                             {
                                 clientId = Convert.ToInt32(view["iClientId"]);
@@ -372,35 +372,35 @@ namespace MidaLia
                             if (clientId > 0)
                             {
                                 EZCommon.Cash_Interface.bxClientLight light = this._Token.Cash.Clients.Get(this._Token.GetItem(iItemId).iParentItemId, clientId);
-                                str2 = light.sFullName;
-                                flag6 = light.bVIP;
+                                sClientName = light.sFullName;
+                                bVIP = light.bVIP;
                             }
                             else
                             {
-                                str2 = this._Token.Dictionary.Translate("WalkInCustomer");
-                                flag6 = false;
+                                sClientName = this._Token.Dictionary.Translate("WalkInCustomer");
+                                bVIP = false;
                             }
-                            short num8 = Convert.ToInt16(view["iActivityType"]);
-                            num7 = Convert.ToInt16(view["iRoomStatus"]);
-                            str9 = view["sRemark"].ToString();
+                            short iActivityType = Convert.ToInt16(view["iActivityType"]);
+                            iRoomStatus = Convert.ToInt16(view["iRoomStatus"]);
+                            sRemark = view["sRemark"].ToString();
                             try
                             {
-                                str10 = view["sAddsRemark"].ToString();
+                                sAddsRemark = view["sAddsRemark"].ToString();
                             }
                             catch
                             {
                             }
                             if (ePeriod == ePeriod_t.Day)
                             {
-                                str3 = view["sExtraDesc"].ToString();
-                                num11 = Convert.ToInt32(view["iSubItemId"]);
-                                num2 = Convert.ToInt16(view["iRoomId"]);
-                                flag2 = Convert.ToBoolean(view["bCoupon"]);
-                                flag3 = Convert.ToBoolean(view["bCouponRecieved"]);
-                                flag4 = Convert.ToBoolean(view["bPaid"]);
-                                if (flag2)
+                                sExtraDesc = view["sExtraDesc"].ToString();
+                                iSubItemId = Convert.ToInt32(view["iSubItemId"]);
+                                iRoomId = Convert.ToInt16(view["iRoomId"]);
+                                bCoupon = Convert.ToBoolean(view["bCoupon"]);
+                                bCouponRecieved = Convert.ToBoolean(view["bCouponRecieved"]);
+                                bPaid = Convert.ToBoolean(view["bPaid"]);
+                                if (bCoupon)
                                 {
-                                    str2 = "#" + str2;
+                                    sClientName = "#" + sClientName;
                                 }
                                 try
                                 {
@@ -411,107 +411,107 @@ namespace MidaLia
                                 }
                                 try
                                 {
-                                    str4 = view["sWorkerName"].ToString();
+                                    sWorkerName = view["sWorkerName"].ToString();
                                 }
                                 catch
                                 {
-                                    str4 = "";
+                                    sWorkerName = "";
                                 }
                                 try
                                 {
-                                    str5 = view["sWorkerColor"].ToString();
-                                    if (string.IsNullOrEmpty(str5))
+                                    sWorkerColor = view["sWorkerColor"].ToString();
+                                    if (string.IsNullOrEmpty(sWorkerColor))
                                     {
-                                        str5 = "pink";
+                                        sWorkerColor = "pink";
                                     }
                                 }
                                 catch
                                 {
-                                    str5 = "";
+                                    sWorkerColor = "";
                                 }
                             }
                             if (ePeriod == ePeriod_t.Day)
                             {
-                                int num15 = 0;
-                                int index = -1;
+                                int iLineIndex = 0;
+                                int iHeaderIndex = -1;
                                 try
                                 {
-                                    index = this._lstBoardActivitiesIndex.IndexOf((num12.ToString() + ";" + num14.ToString() + ";" + num11.ToString() + ";" + num2.ToString()));
+                                    iHeaderIndex = this._lstBoardActivitiesIndex.IndexOf((iActivityItemId.ToString() + ";" + iActivityId.ToString() + ";" + iSubItemId.ToString() + ";" + iRoomId.ToString()));
                                 }
                                 catch
                                 {
                                 }
-                                if (index > -1)
+                                if (iHeaderIndex > -1)
                                 {
-                                    CActvBoardLineHeader header3 = (CActvBoardLineHeader) this._lstBoardActivities[index];
-                                    for (int m = 0; m < num41; m++)
+                                    CActvBoardLineHeader header3 = (CActvBoardLineHeader) this._lstBoardActivities[iHeaderIndex];
+                                    for (int m = 0; m < iQty; m++)
                                     {
-                                        bool flag16 = false;
-                                        for (DateTime time24 = (this._dtDate.AddHours((double) this._iWorkingHoursStart) < time22) ? time22 : this._dtDate.AddHours((double) this._iWorkingHoursStart); !flag16 && (time24 < ((time23 < this._dtDate.AddHours((double) this._iWorkingHoursEnd)) ? time23 : this._dtDate.AddHours((double) this._iWorkingHoursEnd))); time24 = time24.AddMinutes((double) this._iActvInterval))
+                                        bool bNoFreeLine = false;
+                                        for (DateTime dtSlot = (this._dtDate.AddHours((double) this._iWorkingHoursStart) < dtStart) ? dtStart : this._dtDate.AddHours((double) this._iWorkingHoursStart); !bNoFreeLine && (dtSlot < ((dtEnd < this._dtDate.AddHours((double) this._iWorkingHoursEnd)) ? dtEnd : this._dtDate.AddHours((double) this._iWorkingHoursEnd))); dtSlot = dtSlot.AddMinutes((double) this._iActvInterval))
                                         {
-                                            TimeSpan span10 = time24 - this._dtDate.AddHours((double) this._iWorkingHoursStart);
-                                            int num31 = ((span10.Hours * 60) + span10.Minutes) / this._iActvInterval;
-                                            flag16 = num15 >= header3.lstLines.Count;
-                                            if (!flag16)
+                                            TimeSpan ts = dtSlot - this._dtDate.AddHours((double) this._iWorkingHoursStart);
+                                            int iCellIndex = ((ts.Hours * 60) + ts.Minutes) / this._iActvInterval;
+                                            bNoFreeLine = iLineIndex >= header3.lstLines.Count;
+                                            if (!bNoFreeLine)
                                             {
-                                                CActvBoardLine line3 = header3.lstLines[num15];
-                                                CActvBoardCell cell3 = (CActvBoardCell) line3.lstActvBoardCells[num31];
-                                                while (!cell3.bIsEmpty && !flag16)
+                                                CActvBoardLine line3 = header3.lstLines[iLineIndex];
+                                                CActvBoardCell cell3 = (CActvBoardCell) line3.lstActvBoardCells[iCellIndex];
+                                                while (!cell3.bIsEmpty && !bNoFreeLine)
                                                 {
-                                                    num15++;
+                                                    iLineIndex++;
                                                     try
                                                     {
-                                                        line3 = header3.lstLines[num15];
-                                                        cell3 = (CActvBoardCell) line3.lstActvBoardCells[num31];
+                                                        line3 = header3.lstLines[iLineIndex];
+                                                        cell3 = (CActvBoardCell) line3.lstActvBoardCells[iCellIndex];
                                                     }
                                                     catch
                                                     {
-                                                        flag16 = true;
+                                                        bNoFreeLine = true;
                                                     }
                                                 }
-                                                if (!flag16)
+                                                if (!bNoFreeLine)
                                                 {
                                                     line3.bEmpty = false;
                                                     cell3.iItemId = iItemId;
                                                     cell3.iOrderId = iOrderId;
-                                                    cell3.iAddsLineId = num5;
+                                                    cell3.iAddsLineId = iAddsLineId;
                                                     cell3.iReservationLineId = iReservationLineId;
-                                                    cell3.iIndex = num9;
-                                                    cell3.iActivityItemId = num12;
-                                                    cell3.iActivityId = num14;
-                                                    cell3.iExtraId = num36;
-                                                    cell3.iQty = num41;
-                                                    cell3.iAddsQty = num44;
-                                                    cell3.dtStart = time22;
-                                                    cell3.dtEnd = time23;
-                                                    cell3.dtOrderStart = time5;
-                                                    cell3.dtOrderEnd = time6;
-                                                    cell3.sClientName = str2;
-                                                    cell3.iOrderFlag = num3;
-                                                    cell3.bVIP = flag6;
-                                                    cell3.sExtraDesc = str3;
-                                                    cell3.sWorkerName = str4;
-                                                    cell3.sWorkerColor = str5;
-                                                    cell3.iActivityType = num8;
-                                                    cell3.iTreatId = num20;
-                                                    cell3.iWorkerId = num29;
-                                                    cell3.bCoupon = flag2;
-                                                    cell3.bCouponRecieved = flag3;
-                                                    cell3.bPaid = flag4;
-                                                    cell3.iRoomStatus = num7;
-                                                    cell3.sRemark = str9;
-                                                    cell3.sAddsRemark = str10;
-                                                    CActvBoardCell cell4 = null;
-                                                    for (int n = num31; (n > 0) && (cell4 == null); n--)
+                                                    cell3.iIndex = iIndex;
+                                                    cell3.iActivityItemId = iActivityItemId;
+                                                    cell3.iActivityId = iActivityId;
+                                                    cell3.iExtraId = iExtraId;
+                                                    cell3.iQty = iQty;
+                                                    cell3.iAddsQty = iAddsQty;
+                                                    cell3.dtStart = dtStart;
+                                                    cell3.dtEnd = dtEnd;
+                                                    cell3.dtOrderStart = dtOrderStart;
+                                                    cell3.dtOrderEnd = dtOrderEnd;
+                                                    cell3.sClientName = sClientName;
+                                                    cell3.iOrderFlag = iOrderFlag;
+                                                    cell3.bVIP = bVIP;
+                                                    cell3.sExtraDesc = sExtraDesc;
+                                                    cell3.sWorkerName = sWorkerName;
+                                                    cell3.sWorkerColor = sWorkerColor;
+                                                    cell3.iActivityType = iActivityType;
+                                                    cell3.iTreatId = iTreatId;
+                                                    cell3.iWorkerId = iWorkerId;
+                                                    cell3.bCoupon = bCoupon;
+                                                    cell3.bCouponRecieved = bCouponRecieved;
+                                                    cell3.bPaid = bPaid;
+                                                    cell3.iRoomStatus = iRoomStatus;
+                                                    cell3.sRemark = sRemark;
+                                                    cell3.sAddsRemark = sAddsRemark;
+                                                    CActvBoardCell LastCell = null;
+                                                    for (int n = iCellIndex; (n > 0) && (LastCell == null); n--)
                                                     {
                                                         if (!((CActvBoardCell) line3.lstActvBoardCells[n - 1]).bSkipThisCellOnXmlCreate)
                                                         {
-                                                            cell4 = (CActvBoardCell) line3.lstActvBoardCells[n - 1];
+                                                            LastCell = (CActvBoardCell) line3.lstActvBoardCells[n - 1];
                                                         }
                                                     }
-                                                    if ((cell4 != null) && this.IsSameActivityCell(cell3, cell4))
+                                                    if ((LastCell != null) && this.IsSameActivityCell(cell3, LastCell))
                                                     {
-                                                        cell4.iColspan++;
+                                                        LastCell.iColspan++;
                                                         cell3.bSkipThisCellOnXmlCreate = true;
                                                     }
                                                 }
@@ -529,39 +529,39 @@ namespace MidaLia
                                 }
                                 else
                                 {
-                                    string str18 = this._mdb.Msg(0x169, this._Token.eLang);
-                                    str18 = str18.Replace("@iOrderId", iOrderId.ToString());
-                                    CMsg.Show(this._Token, str18, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    string sMsg = this._mdb.Msg(0x169, this._Token.eLang);
+                                    sMsg = sMsg.Replace("@iOrderId", iOrderId.ToString());
+                                    CMsg.Show(this._Token, sMsg, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
                             }
                             else
                             {
-                                int num16 = 0;
-                                int num17 = -1;
-                                num17 = this._lstBoardActivitiesIndex.IndexOf((num12.ToString() + ";" + num14.ToString() + ";" + num11.ToString() + ";" + num2.ToString()));
-                                if (num17 > -1)
+                                int iLineIndex = 0;
+                                int iHeaderIndex = -1;
+                                iHeaderIndex = this._lstBoardActivitiesIndex.IndexOf((iActivityItemId.ToString() + ";" + iActivityId.ToString() + ";" + iSubItemId.ToString() + ";" + iRoomId.ToString()));
+                                if (iHeaderIndex > -1)
                                 {
-                                    CActvBoardLineHeader header2 = (CActvBoardLineHeader) this._lstBoardActivities[num17];
-                                    for (int j = 0; j < num41; j++)
+                                    CActvBoardLineHeader header2 = (CActvBoardLineHeader) this._lstBoardActivities[iHeaderIndex];
+                                    for (int j = 0; j < iQty; j++)
                                     {
-                                        for (DateTime time14 = (this._dtStart < time22) ? time22 : this._dtStart; time14 <= ((time23 <= this._dtEnd) ? time23 : this._dtEnd); time14 = time14.AddDays(1.0))
+                                        for (DateTime dtDay = (this._dtStart < dtStart) ? dtStart : this._dtStart; dtDay <= ((dtEnd <= this._dtEnd) ? dtEnd : this._dtEnd); dtDay = dtDay.AddDays(1.0))
                                         {
-                                            TimeSpan span4 = time14 - this._dtStart;
-                                            int days = span4.Days;
-                                            CActvBoardCell cell2 = (CActvBoardCell) header2.lstLines[num16].lstActvBoardCells[days];
-                                            if (!flag)
+                                            TimeSpan ts = dtDay - this._dtStart;
+                                            int days = ts.Days;
+                                            CActvBoardCell cell2 = (CActvBoardCell) header2.lstLines[iLineIndex].lstActvBoardCells[days];
+                                            if (!bQuotation)
                                             {
                                                 cell2.iItemId = iItemId;
-                                                cell2.iActivityItemId = num12;
-                                                cell2.iActivityId = num14;
+                                                cell2.iActivityItemId = iActivityItemId;
+                                                cell2.iActivityId = iActivityId;
                                                 cell2.iQty = Convert.ToInt16(cell2.iQty + 1);
                                                 if (cell2.iQty == 1)
                                                 {
-                                                    cell2.iRoomStatus = num7;
+                                                    cell2.iRoomStatus = iRoomStatus;
                                                 }
                                                 else
                                                 {
-                                                    cell2.iRoomStatus = (num7 < cell2.iRoomStatus) ? num7 : cell2.iRoomStatus;
+                                                    cell2.iRoomStatus = (iRoomStatus < cell2.iRoomStatus) ? iRoomStatus : cell2.iRoomStatus;
                                                 }
                                             }
                                             else
@@ -578,9 +578,9 @@ namespace MidaLia
                                 }
                                 else
                                 {
-                                    string str19 = this._mdb.Msg(0x169, this._Token.eLang);
-                                    str19 = str19.Replace("@iOrderId", iOrderId.ToString());
-                                    CMsg.Show(this._Token, str19, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    string sMsg = this._mdb.Msg(0x169, this._Token.eLang);
+                                    sMsg = sMsg.Replace("@iOrderId", iOrderId.ToString());
+                                    CMsg.Show(this._Token, sMsg, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
                             }
                         }
@@ -603,20 +603,20 @@ namespace MidaLia
         public string sXml(short iDeptId, bool bShowGrid, int iGridLineHeight, bool bClrByAttendant, int a_iWalkInCustomer, eActvBoardDisplay_t eActvBoardDisplay, bool Force)
         {
             string selectStatement;
-            DataSet set3;
-            bool flag = true;
-            string str = "";
+            DataSet dsNotScheduled;
+            bool bOk = true;
+            string sBoardXml = "";
             try
             {
                 if (this._ePeriod != ePeriod_t.Month)
                 {
-                    flag = this.FillDataStruct_Empty(iDeptId, this._ePeriod);
-                    if (!flag)
+                    bOk = this.FillDataStruct_Empty(iDeptId, this._ePeriod);
+                    if (!bOk)
                     {
                         return "";
                     }
-                    flag = this.FillDataStruct_SchedActv(iDeptId, this._ePeriod, Force);
-                    if (!flag)
+                    bOk = this.FillDataStruct_SchedActv(iDeptId, this._ePeriod, Force);
+                    if (!bOk)
                     {
                         return "";
                     }
@@ -625,13 +625,13 @@ namespace MidaLia
                     XmlElement element = document.CreateElement("root");
                     document.InsertBefore(newChild, document.DocumentElement);
                     document.AppendChild(element);
-                    XmlElement element2;
+                    XmlElement elmTable;
                     XmlElement element5;
-                    XmlElement element6;
-                    XmlElement element7;
-                    XmlElement element8;
-                    XmlElement element9;
-                    XmlElement element10;
+                    XmlElement elmQtyLine;
+                    XmlElement elmTotals;
+                    XmlElement elmActivity;
+                    XmlElement elmCell;
+                    XmlElement elmDayRemark;
                     XmlElement node = document.CreateElement("ePeriod");
                     XmlText text = document.CreateTextNode(((int) this._ePeriod).ToString());
                     node.AppendChild(text);
@@ -668,16 +668,16 @@ namespace MidaLia
                     {
                         if (this._ePeriod == ePeriod_t.Day)
                         {
-                            for (DateTime time = this._dtStart; time < this._dtEnd; time = time.AddMinutes((double) this._iActvInterval))
+                            for (DateTime dtSlot = this._dtStart; dtSlot < this._dtEnd; dtSlot = dtSlot.AddMinutes((double) this._iActvInterval))
                             {
                                 element5 = document.CreateElement("Hour");
                                 element.AppendChild(element5);
                                 node = document.CreateElement("iHour");
-                                text = document.CreateTextNode(time.Hour.ToString());
+                                text = document.CreateTextNode(dtSlot.Hour.ToString());
                                 node.AppendChild(text);
                                 element5.AppendChild(node);
                                 node = document.CreateElement("iMinutes");
-                                text = document.CreateTextNode(time.Minute.ToString());
+                                text = document.CreateTextNode(dtSlot.Minute.ToString());
                                 node.AppendChild(text);
                                 element5.AppendChild(node);
                             }
@@ -687,64 +687,64 @@ namespace MidaLia
                             for (int i = 0; i < this._lstBoardActivities.Count; i++)
                             {
                                 CActvBoardLineHeader header = (CActvBoardLineHeader) this._lstBoardActivities[i];
-                                element2 = document.CreateElement("Table");
-                                element.AppendChild(element2);
+                                elmTable = document.CreateElement("Table");
+                                element.AppendChild(elmTable);
                                 node = document.CreateElement("iItemId");
                                 text = document.CreateTextNode(header.iItemId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iActivityItemId");
                                 text = document.CreateTextNode(header.iItemId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iActivityId");
                                 text = document.CreateTextNode(header.iActivityId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("sDesc");
                                 text = document.CreateTextNode(header.sDesc.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iQty");
                                 text = document.CreateTextNode(header.iQty.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iRowDisplay");
                                 text = document.CreateTextNode(header.iRowDisplay.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iSubItemId");
                                 text = document.CreateTextNode(header.iSubItemId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iRoomId");
                                 text = document.CreateTextNode(header.iRoomId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("bIsEven");
                                 text = document.CreateTextNode(header.bIsEven ? "1" : "0");
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 for (int n = 0; n < header.lstLines.Count; n++)
                                 {
                                     CActvBoardLine line = header.lstLines[n];
-                                    element6 = document.CreateElement("QtyLine");
-                                    element2.AppendChild(element6);
+                                    elmQtyLine = document.CreateElement("QtyLine");
+                                    elmTable.AppendChild(elmQtyLine);
                                     node = document.CreateElement("iQtyLine");
                                     text = document.CreateTextNode(line.iQtyLine.ToString());
                                     node.AppendChild(text);
-                                    element6.AppendChild(node);
+                                    elmQtyLine.AppendChild(node);
                                     node = document.CreateElement("bEmpty");
                                     text = document.CreateTextNode(line.bEmpty ? "1" : "0");
                                     node.AppendChild(text);
-                                    element6.AppendChild(node);
+                                    elmQtyLine.AppendChild(node);
                                     for (int num5 = 0; num5 < line.lstActvBoardCells.Count; num5++)
                                     {
                                         CActvBoardCell cell = (CActvBoardCell) line.lstActvBoardCells[num5];
                                         if (!cell.bSkipThisCellOnXmlCreate)
                                         {
                                             element5 = document.CreateElement("Hour");
-                                            element6.AppendChild(element5);
+                                            elmQtyLine.AppendChild(element5);
                                             node = document.CreateElement("iHour");
                                             text = document.CreateTextNode(cell.iHour.ToString());
                                             node.AppendChild(text);
@@ -873,9 +873,9 @@ namespace MidaLia
                                                 text = document.CreateTextNode(cell.bVIP ? "1" : "0");
                                                 node.AppendChild(text);
                                                 element5.AppendChild(node);
-                                                bool flag2 = ((cell.sRemark != null) && (cell.sRemark.Length > 0)) || ((cell.sAddsRemark != null) && (cell.sAddsRemark.Length > 0));
+                                                bool bHasRemark = ((cell.sRemark != null) && (cell.sRemark.Length > 0)) || ((cell.sAddsRemark != null) && (cell.sAddsRemark.Length > 0));
                                                 node = document.CreateElement("bHasRemark");
-                                                text = document.CreateTextNode(flag2 ? "1" : "0");
+                                                text = document.CreateTextNode(bHasRemark ? "1" : "0");
                                                 node.AppendChild(text);
                                                 element5.AppendChild(node);
                                                 node = document.CreateElement("sWorkerColor");
@@ -886,36 +886,36 @@ namespace MidaLia
                                                 text = document.CreateTextNode(((cell.sWorkerColor != null) && (cell.sWorkerColor.Length > 0)) ? "1" : "0");
                                                 node.AppendChild(text);
                                                 element5.AppendChild(node);
-                                                int num6;
-                                                Math.DivRem(cell.iOrderId, 50, out num6);
-                                                string str2 = num6.ToString();
-                                                if (str2.Length == 1)
+                                                int iColor;
+                                                Math.DivRem(cell.iOrderId, 50, out iColor);
+                                                string sColor = iColor.ToString();
+                                                if (sColor.Length == 1)
                                                 {
-                                                    str2 = "0" + str2;
+                                                    sColor = "0" + sColor;
                                                 }
                                                 node = document.CreateElement("sColor");
-                                                text = document.CreateTextNode(str2);
+                                                text = document.CreateTextNode(sColor);
                                                 node.AppendChild(text);
                                                 element5.AppendChild(node);
-                                                bool flag3 = false;
+                                                bool bMarkMissing = false;
                                                 if (((cell.iActivityType & 2) > 0) && (cell.iTreatId == 0))
                                                 {
-                                                    flag3 = true;
+                                                    bMarkMissing = true;
                                                 }
                                                 else if (((cell.iActivityType & 4) > 0) && (cell.iWorkerId == 0))
                                                 {
-                                                    flag3 = true;
+                                                    bMarkMissing = true;
                                                 }
                                                 else if (((cell.iActivityType & 8) > 0) && (cell.iWorkerId == 0))
                                                 {
-                                                    flag3 = true;
+                                                    bMarkMissing = true;
                                                 }
                                                 else if (((cell.iActivityType & 0x10) > 0) && (cell.iWorkerId == 0))
                                                 {
-                                                    flag3 = true;
+                                                    bMarkMissing = true;
                                                 }
                                                 node = document.CreateElement("bMarkMissing");
-                                                text = document.CreateTextNode(flag3 ? "1" : "0");
+                                                text = document.CreateTextNode(bMarkMissing ? "1" : "0");
                                                 node.AppendChild(text);
                                                 element5.AppendChild(node);
                                             }
@@ -929,56 +929,56 @@ namespace MidaLia
                             for (int j = 0; j < this._lstBoardActivities.Count; j++)
                             {
                                 CActvBoardLineHeader header3 = (CActvBoardLineHeader) this._lstBoardActivities[j];
-                                element2 = document.CreateElement("Table");
-                                element.AppendChild(element2);
+                                elmTable = document.CreateElement("Table");
+                                element.AppendChild(elmTable);
                                 node = document.CreateElement("iItemId");
                                 text = document.CreateTextNode(header3.iItemId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iActivityItemId");
                                 text = document.CreateTextNode(header3.iItemId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iActivityId");
                                 text = document.CreateTextNode(header3.iActivityId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("sDesc");
                                 text = document.CreateTextNode(header3.sDesc.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iQty");
                                 text = document.CreateTextNode(header3.iQty.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iSubItemId");
                                 text = document.CreateTextNode(header3.iSubItemId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("iRoomId");
                                 text = document.CreateTextNode(header3.iRoomId.ToString());
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 node = document.CreateElement("bIsEven");
                                 text = document.CreateTextNode(header3.bIsEven ? "1" : "0");
                                 node.AppendChild(text);
-                                element2.AppendChild(node);
+                                elmTable.AppendChild(node);
                                 for (int num8 = 0; num8 < 1; num8++)
                                 {
                                     CActvBoardLine line2 = header3.lstLines[num8];
-                                    element6 = document.CreateElement("QtyLine");
-                                    element2.AppendChild(element6);
+                                    elmQtyLine = document.CreateElement("QtyLine");
+                                    elmTable.AppendChild(elmQtyLine);
                                     node = document.CreateElement("iQtyLine");
                                     text = document.CreateTextNode(line2.iQtyLine.ToString());
                                     node.AppendChild(text);
-                                    element6.AppendChild(node);
-                                    for (int num9 = 0; num9 < line2.lstActvBoardCells.Count; num9++)
+                                    elmQtyLine.AppendChild(node);
+                                    for (int iDay = 0; iDay < line2.lstActvBoardCells.Count; iDay++)
                                     {
-                                        CActvBoardCell cell2 = (CActvBoardCell) line2.lstActvBoardCells[num9];
+                                        CActvBoardCell cell2 = (CActvBoardCell) line2.lstActvBoardCells[iDay];
                                         element5 = document.CreateElement("Day");
-                                        element6.AppendChild(element5);
+                                        elmQtyLine.AppendChild(element5);
                                         node = document.CreateElement("dtDate");
-                                        XmlText text2 = document.CreateTextNode(this._dtStart.AddDays((double) num9).ToShortDateString());
+                                        XmlText text2 = document.CreateTextNode(this._dtStart.AddDays((double) iDay).ToShortDateString());
                                         node.AppendChild(text2);
                                         element5.AppendChild(node);
                                         node = document.CreateElement("bIsEmpty");
@@ -1026,12 +1026,12 @@ namespace MidaLia
                         }
                         if (this._ePeriod == ePeriod_t.Day)
                         {
-                            element7 = document.CreateElement("Totals");
-                            element.AppendChild(element7);
+                            elmTotals = document.CreateElement("Totals");
+                            element.AppendChild(elmTotals);
                             CActvBoardLine line4 = new CActvBoardLine {
                                 lstActvBoardCells = new ArrayList()
                             };
-                            for (DateTime time3 = this._dtStart; time3 < this._dtEnd; time3 = time3.AddMinutes((double) this._iActvInterval))
+                            for (DateTime dtSlot = this._dtStart; dtSlot < this._dtEnd; dtSlot = dtSlot.AddMinutes((double) this._iActvInterval))
                             {
                                 CActvBoardCell item = new CActvBoardCell();
                                 line4.lstActvBoardCells.Add(item);
@@ -1055,7 +1055,7 @@ namespace MidaLia
                             for (int m = 0; m < line4.lstActvBoardCells.Count; m++)
                             {
                                 element5 = document.CreateElement("Hour");
-                                element7.AppendChild(element5);
+                                elmTotals.AppendChild(element5);
                                 node = document.CreateElement("iQty");
                                 text = document.CreateTextNode(((CActvBoardCell) line4.lstActvBoardCells[m]).iQty.ToString());
                                 node.AppendChild(text);
@@ -1064,12 +1064,12 @@ namespace MidaLia
                         }
                         else
                         {
-                            element7 = document.CreateElement("Totals");
-                            element.AppendChild(element7);
+                            elmTotals = document.CreateElement("Totals");
+                            element.AppendChild(elmTotals);
                             CActvBoardLine line6 = new CActvBoardLine {
                                 lstActvBoardCells = new ArrayList()
                             };
-                            for (DateTime time4 = this._dtStart; time4 <= this._dtEnd; time4 = time4.AddDays(1.0))
+                            for (DateTime dtDay = this._dtStart; dtDay <= this._dtEnd; dtDay = dtDay.AddDays(1.0))
                             {
                                 CActvBoardCell cell4 = new CActvBoardCell();
                                 line6.lstActvBoardCells.Add(cell4);
@@ -1093,7 +1093,7 @@ namespace MidaLia
                             for (int num15 = 0; num15 < line6.lstActvBoardCells.Count; num15++)
                             {
                                 element5 = document.CreateElement("Hour");
-                                element7.AppendChild(element5);
+                                elmTotals.AppendChild(element5);
                                 node = document.CreateElement("iQty");
                                 text = document.CreateTextNode(((CActvBoardCell) line6.lstActvBoardCells[num15]).iQty.ToString());
                                 node.AppendChild(text);
@@ -1103,90 +1103,90 @@ namespace MidaLia
                     }
                     else if (this._ePeriod == ePeriod_t.Day)
                     {
-                        int num19 = -1;
-                        for (DateTime time5 = this._dtStart; time5 < this._dtEnd; time5 = time5.AddMinutes((double) this._iActvInterval))
+                        int iCellIndex = -1;
+                        for (DateTime dtSlot = this._dtStart; dtSlot < this._dtEnd; dtSlot = dtSlot.AddMinutes((double) this._iActvInterval))
                         {
                             element5 = document.CreateElement("Hour");
                             element.AppendChild(element5);
                             node = document.CreateElement("iHour");
-                            text = document.CreateTextNode(time5.Hour.ToString());
+                            text = document.CreateTextNode(dtSlot.Hour.ToString());
                             node.AppendChild(text);
                             element5.AppendChild(node);
                             node = document.CreateElement("iMinutes");
-                            text = document.CreateTextNode(time5.Minute.ToString());
+                            text = document.CreateTextNode(dtSlot.Minute.ToString());
                             node.AppendChild(text);
                             element5.AppendChild(node);
-                            num19++;
+                            iCellIndex++;
                             for (int num20 = 0; num20 < this._lstBoardActivities.Count; num20++)
                             {
                                 CActvBoardLineHeader header6 = (CActvBoardLineHeader) this._lstBoardActivities[num20];
                                 for (int num21 = 0; num21 < header6.lstLines.Count; num21++)
                                 {
-                                    element8 = document.CreateElement("Activity");
-                                    element5.AppendChild(element8);
+                                    elmActivity = document.CreateElement("Activity");
+                                    element5.AppendChild(elmActivity);
                                     node = document.CreateElement("iItemId");
                                     text = document.CreateTextNode(header6.iItemId.ToString());
                                     node.AppendChild(text);
-                                    element8.AppendChild(node);
+                                    elmActivity.AppendChild(node);
                                     node = document.CreateElement("iActivityItemId");
                                     text = document.CreateTextNode(header6.iItemId.ToString());
                                     node.AppendChild(text);
-                                    element8.AppendChild(node);
+                                    elmActivity.AppendChild(node);
                                     node = document.CreateElement("iActivityId");
                                     text = document.CreateTextNode(header6.iActivityId.ToString());
                                     node.AppendChild(text);
-                                    element8.AppendChild(node);
+                                    elmActivity.AppendChild(node);
                                     node = document.CreateElement("bIsEven");
                                     text = document.CreateTextNode(header6.bIsEven ? "1" : "0");
                                     node.AppendChild(text);
-                                    element8.AppendChild(node);
-                                    CActvBoardCell cell6 = (CActvBoardCell) header6.lstLines[num21].lstActvBoardCells[num19];
+                                    elmActivity.AppendChild(node);
+                                    CActvBoardCell cell6 = (CActvBoardCell) header6.lstLines[num21].lstActvBoardCells[iCellIndex];
                                     if (!cell6.bSkipThisCellOnXmlCreate)
                                     {
-                                        element9 = document.CreateElement("Cell");
-                                        element8.AppendChild(element9);
+                                        elmCell = document.CreateElement("Cell");
+                                        elmActivity.AppendChild(elmCell);
                                         node = document.CreateElement("bIsEmpty");
                                         text = document.CreateTextNode(cell6.bIsEmpty ? "1" : "0");
                                         node.AppendChild(text);
-                                        element9.AppendChild(node);
+                                        elmCell.AppendChild(node);
                                         node = document.CreateElement("iRowspan");
                                         text = document.CreateTextNode(cell6.iColspan.ToString());
                                         node.AppendChild(text);
-                                        element9.AppendChild(node);
+                                        elmCell.AppendChild(node);
                                         if (!cell6.bIsEmpty)
                                         {
                                             node = document.CreateElement("iItemId");
                                             text = document.CreateTextNode(cell6.iItemId.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iOrderId");
                                             text = document.CreateTextNode(cell6.iOrderId.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iAddsLineId");
                                             text = document.CreateTextNode(cell6.iAddsLineId.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iReservationLineId");
                                             text = document.CreateTextNode(cell6.iReservationLineId.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iIndex");
                                             text = document.CreateTextNode(cell6.iIndex.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iActivityItemId");
                                             text = document.CreateTextNode(cell6.iActivityItemId.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iActivityId");
                                             text = document.CreateTextNode(cell6.iActivityId.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iExtraId");
                                             text = document.CreateTextNode(cell6.iExtraId.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iQty");
                                             text = document.CreateTextNode(cell6.iQty.ToString());
                                             node.AppendChild(text);
@@ -1194,122 +1194,122 @@ namespace MidaLia
                                             node = document.CreateElement("iAddsQty");
                                             text = document.CreateTextNode(cell6.iAddsQty.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("dtStart");
                                             text = document.CreateTextNode(cell6.dtStart.ToShortDateString() + " " + cell6.dtStart.ToShortTimeString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("dtEnd");
                                             text = document.CreateTextNode(cell6.dtEnd.ToShortDateString() + " " + cell6.dtEnd.ToShortTimeString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("dtOrderStart");
                                             text = document.CreateTextNode(cell6.dtOrderStart.ToShortDateString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("dtOrderEnd");
                                             text = document.CreateTextNode(cell6.dtOrderEnd.ToShortDateString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("bCoupon");
                                             text = document.CreateTextNode(cell6.bCoupon ? "1" : "0");
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("bCouponRecieved");
                                             text = document.CreateTextNode(cell6.bCouponRecieved ? "1" : "0");
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("bPaid");
                                             text = document.CreateTextNode(cell6.bPaid ? "1" : "0");
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iRoomStatus");
                                             text = document.CreateTextNode(cell6.iRoomStatus.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
-                                            string str3 = this._Token.Dictionary.Translate("ReservationNo", this._Token.eLang) + ": " + cell6.iOrderId.ToString();
-                                            str3 = str3 + "\n" + this._Token.Dictionary.Translate("ClientName", this._Token.eLang) + ": " + cell6.sClientName;
+                                            elmCell.AppendChild(node);
+                                            string sTitle = this._Token.Dictionary.Translate("ReservationNo", this._Token.eLang) + ": " + cell6.iOrderId.ToString();
+                                            sTitle = sTitle + "\n" + this._Token.Dictionary.Translate("ClientName", this._Token.eLang) + ": " + cell6.sClientName;
                                             if ((cell6.sExtraDesc != null) && (cell6.sExtraDesc.Length > 0))
                                             {
-                                                str3 = str3 + "\n" + this._Token.Dictionary.Translate("Service", this._Token.eLang) + ": " + cell6.sExtraDesc;
+                                                sTitle = sTitle + "\n" + this._Token.Dictionary.Translate("Service", this._Token.eLang) + ": " + cell6.sExtraDesc;
                                             }
                                             if ((cell6.sAddsRemark != null) && (cell6.sAddsRemark.Length > 0))
                                             {
-                                                str3 = str3 + "\n" + this._Token.Dictionary.Translate("Remark", this._Token.eLang) + ": " + cell6.sAddsRemark;
+                                                sTitle = sTitle + "\n" + this._Token.Dictionary.Translate("Remark", this._Token.eLang) + ": " + cell6.sAddsRemark;
                                             }
                                             if ((cell6.sTreatDesc != null) && (cell6.sTreatDesc.Length > 0))
                                             {
-                                                str3 = str3 + "\n" + this._Token.Dictionary.Translate("ClientName", this._Token.eLang) + ": " + cell6.sTreatDesc;
+                                                sTitle = sTitle + "\n" + this._Token.Dictionary.Translate("ClientName", this._Token.eLang) + ": " + cell6.sTreatDesc;
                                             }
                                             if ((cell6.sWorkerName != null) && (cell6.sWorkerName.Length > 0))
                                             {
-                                                str3 = str3 + "\n" + this._Token.Dictionary.Translate("attendant", this._Token.eLang) + ": " + cell6.sWorkerName;
+                                                sTitle = sTitle + "\n" + this._Token.Dictionary.Translate("attendant", this._Token.eLang) + ": " + cell6.sWorkerName;
                                             }
                                             if ((cell6.sRemark != null) && (cell6.sRemark.Length > 0))
                                             {
-                                                str3 = str3 + "\n" + this._Token.Dictionary.Translate("Remark", this._Token.eLang) + ": " + cell6.sRemark;
+                                                sTitle = sTitle + "\n" + this._Token.Dictionary.Translate("Remark", this._Token.eLang) + ": " + cell6.sRemark;
                                             }
                                             node = document.CreateElement("sTitle");
-                                            text = document.CreateTextNode(str3);
+                                            text = document.CreateTextNode(sTitle);
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("sClientName");
                                             text = document.CreateTextNode(cell6.sClientName);
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("iFlag");
                                             text = document.CreateTextNode(cell6.iOrderFlag.ToString());
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("bVIP");
                                             text = document.CreateTextNode(cell6.bVIP ? "1" : "0");
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
-                                            bool flag4 = ((cell6.sRemark != null) && (cell6.sRemark.Length > 0)) || ((cell6.sAddsRemark != null) && (cell6.sAddsRemark.Length > 0));
+                                            elmCell.AppendChild(node);
+                                            bool bHasRemark = ((cell6.sRemark != null) && (cell6.sRemark.Length > 0)) || ((cell6.sAddsRemark != null) && (cell6.sAddsRemark.Length > 0));
                                             node = document.CreateElement("bHasRemark");
-                                            text = document.CreateTextNode(flag4 ? "1" : "0");
+                                            text = document.CreateTextNode(bHasRemark ? "1" : "0");
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("sWorkerColor");
                                             text = document.CreateTextNode((cell6.sWorkerColor == null) ? "" : cell6.sWorkerColor);
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                             node = document.CreateElement("bWorkerColor");
                                             text = document.CreateTextNode(((cell6.sWorkerColor != null) && (cell6.sWorkerColor.Length > 0)) ? "1" : "0");
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
-                                            int num22;
-                                            Math.DivRem(cell6.iOrderId, 50, out num22);
-                                            string str4 = num22.ToString();
-                                            if (str4.Length == 1)
+                                            elmCell.AppendChild(node);
+                                            int iColor;
+                                            Math.DivRem(cell6.iOrderId, 50, out iColor);
+                                            string sColor = iColor.ToString();
+                                            if (sColor.Length == 1)
                                             {
-                                                str4 = "0" + str4;
+                                                sColor = "0" + sColor;
                                             }
                                             node = document.CreateElement("sColor");
-                                            text = document.CreateTextNode(str4);
+                                            text = document.CreateTextNode(sColor);
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
-                                            bool flag5 = false;
+                                            elmCell.AppendChild(node);
+                                            bool bMarkMissing = false;
                                             if (((cell6.iActivityType & 2) > 0) && (cell6.iTreatId == 0))
                                             {
-                                                flag5 = true;
+                                                bMarkMissing = true;
                                             }
                                             else if (((cell6.iActivityType & 4) > 0) && (cell6.iWorkerId == 0))
                                             {
-                                                flag5 = true;
+                                                bMarkMissing = true;
                                             }
                                             else if (((cell6.iActivityType & 8) > 0) && (cell6.iWorkerId == 0))
                                             {
-                                                flag5 = true;
+                                                bMarkMissing = true;
                                             }
                                             else if (((cell6.iActivityType & 0x10) > 0) && (cell6.iWorkerId == 0))
                                             {
-                                                flag5 = true;
+                                                bMarkMissing = true;
                                             }
                                             node = document.CreateElement("bMarkMissing");
-                                            text = document.CreateTextNode(flag5 ? "1" : "0");
+                                            text = document.CreateTextNode(bMarkMissing ? "1" : "0");
                                             node.AppendChild(text);
-                                            element9.AppendChild(node);
+                                            elmCell.AppendChild(node);
                                         }
                                     }
                                 }
@@ -1329,28 +1329,28 @@ namespace MidaLia
                             sDayRemark = "";
                         }
                         sDayRemark = sDayRemark.Replace("\n", "~");
-                        string[] strArray = sDayRemark.Split(new char[] { Convert.ToChar("~") });
-                        for (int num24 = 0; num24 < strArray.Length; num24++)
+                        string[] sDayRemarkLines = sDayRemark.Split(new char[] { Convert.ToChar("~") });
+                        for (int num24 = 0; num24 < sDayRemarkLines.Length; num24++)
                         {
-                            element10 = document.CreateElement("DayRemark");
-                            element.AppendChild(element10);
+                            elmDayRemark = document.CreateElement("DayRemark");
+                            element.AppendChild(elmDayRemark);
                             node = document.CreateElement("Line");
-                            text = document.CreateTextNode(strArray[num24]);
+                            text = document.CreateTextNode(sDayRemarkLines[num24]);
                             node.AppendChild(text);
-                            element10.AppendChild(node);
+                            elmDayRemark.AppendChild(node);
                         }
                     }
-                    str = document.OuterXml;
+                    sBoardXml = document.OuterXml;
                 }
                 else
                 {
-                    str = this.xmlBoard_MonthSummary(iDeptId, bShowGrid, iGridLineHeight);
+                    sBoardXml = this.xmlBoard_MonthSummary(iDeptId, bShowGrid, iGridLineHeight);
                 }
-                if (flag)
+                if (bOk)
                 {
                     if (this._Token.eAppMode == AppMode.WebApp)
                     {
-                        set3 = this._InMemoryList.dvNotScheduled(this._Token.bHeadOffice, this._Token.iItemId, this._dtDate, iDeptId);
+                        dsNotScheduled = this._InMemoryList.dvNotScheduled(this._Token.bHeadOffice, this._Token.iItemId, this._dtDate, iDeptId);
                     }
                     else
                     {
@@ -1370,23 +1370,23 @@ namespace MidaLia
                             selectStatement = selectStatement.Replace("@dtEnd", this._dtEnd.AddDays(1.0).ToString("yyyy-MM-dd"));
                         }
                         selectStatement = selectStatement.Replace("@iDeptId", iDeptId.ToString());
-                        set3 = this._mdb.ds(selectStatement);
-                        for (int num25 = 0; num25 < set3.Tables[0].Rows.Count; num25++)
+                        dsNotScheduled = this._mdb.ds(selectStatement);
+                        for (int num25 = 0; num25 < dsNotScheduled.Tables[0].Rows.Count; num25++)
                         {
-                            DataRow row = set3.Tables[0].Rows[num25];
+                            DataRow row = dsNotScheduled.Tables[0].Rows[num25];
                             if (row["sClientName"].ToString() == "")
                             {
-                                int num26 = Convert.ToInt32(row["iClientId"]);
-                                CClientLight light2 = new CClientLight(this._Token.iParentItemId, new EZdb.CDBInterface(this._mdb));
-                                light2.iClientId = num26;
-                                row["sClientName"] = light2.sFullName;
-                                row["sTels"] = light2.sTel1;
+                                int iClientId = Convert.ToInt32(row["iClientId"]);
+                                CClientLight ClientLight = new CClientLight(this._Token.iParentItemId, new EZdb.CDBInterface(this._mdb));
+                                ClientLight.iClientId = iClientId;
+                                row["sClientName"] = ClientLight.sFullName;
+                                row["sTels"] = ClientLight.sTel1;
                             }
                         }
                     }
-                    string sNotScheduledXml = set3.GetXml();
+                    string sNotScheduledXml = dsNotScheduled.GetXml();
                     StringBuilder builder = new StringBuilder();
-                    builder.Append(str);
+                    builder.Append(sBoardXml);
                     builder.Replace("</root>", "");
                     builder.Append(sNotScheduledXml);
                     builder.Append("</root>");
@@ -1396,9 +1396,9 @@ namespace MidaLia
             catch (Exception exception)
             {
                 CLogger.LogErr("CActivitiesBoard.sXml", exception);
-                str = "";
+                sBoardXml = "";
             }
-            return str;
+            return sBoardXml;
         }
 
         public string sXmlHeader(ePeriod_t ePeriod)
@@ -1407,14 +1407,14 @@ namespace MidaLia
             {
                 XmlDocument document = new XmlDocument();
                 XmlDeclaration newChild = document.CreateXmlDeclaration("1.0", "utf-8", null);
-                int num = 1;
+                int iFirstDayOfWeek = 1;
                 try
                 {
-                    num = Convert.ToInt32(this._mdb.GetParam(this._Token.iParentItemId, "FirstDayOfWeek"));
+                    iFirstDayOfWeek = Convert.ToInt32(this._mdb.GetParam(this._Token.iParentItemId, "FirstDayOfWeek"));
                 }
                 catch
                 {
-                    num = 1;
+                    iFirstDayOfWeek = 1;
                 }
                 XmlElement element = document.CreateElement("root");
                 document.InsertBefore(newChild, document.DocumentElement);
@@ -1447,7 +1447,7 @@ namespace MidaLia
                 {
                     this._dsDepartments = this._mdb.ds("select iDeptId, sDesc from ExtrasDepartments where iParentDeptId = -1 ORDER BY sDesc");
                 }
-                XmlElement element2;
+                XmlElement elmDepartment;
                 if (ePeriod == ePeriod_t.Day)
                 {
                     node = document.CreateElement("dtDate");
@@ -1474,176 +1474,176 @@ namespace MidaLia
                     node.AppendChild(text);
                     element.AppendChild(node);
                 }
-                string str = "";
+                string sHoliday = "";
                 if (ePeriod == ePeriod_t.Day)
                 {
-                    str = this._mdb.HolidayName(this._Token.bHeadOffice, this._Token.iParentItemId, this._dtDate);
-                    if ((str != null) && (str.Length > 0))
+                    sHoliday = this._mdb.HolidayName(this._Token.bHeadOffice, this._Token.iParentItemId, this._dtDate);
+                    if ((sHoliday != null) && (sHoliday.Length > 0))
                     {
                         node = document.CreateElement("bHoliday");
                         text = document.CreateTextNode("1");
                         node.AppendChild(text);
                         element.AppendChild(node);
                         node = document.CreateElement("sHoliday");
-                        text = document.CreateTextNode(str);
+                        text = document.CreateTextNode(sHoliday);
                         node.AppendChild(text);
                         element.AppendChild(node);
                     }
                     for (int i = 0; i < this._dsDepartments.Tables[0].Rows.Count; i++)
                     {
-                        element2 = document.CreateElement("Department");
-                        element.AppendChild(element2);
+                        elmDepartment = document.CreateElement("Department");
+                        element.AppendChild(elmDepartment);
                         node = document.CreateElement("iDeptId");
                         text = document.CreateTextNode(this._dsDepartments.Tables[0].Rows[i]["iDeptId"].ToString());
                         node.AppendChild(text);
-                        element2.AppendChild(node);
+                        elmDepartment.AppendChild(node);
                         node = document.CreateElement("sDesc");
                         text = document.CreateTextNode(this._dsDepartments.Tables[0].Rows[i]["sDesc"].ToString());
                         node.AppendChild(text);
-                        element2.AppendChild(node);
+                        elmDepartment.AppendChild(node);
                     }
-                    DateTime time = this._dtStart;
-                    while (time < this._dtEnd)
+                    DateTime dtSlot = this._dtStart;
+                    while (dtSlot < this._dtEnd)
                     {
-                        XmlElement element3 = document.CreateElement("Hour");
-                        element.AppendChild(element3);
+                        XmlElement elmHour = document.CreateElement("Hour");
+                        element.AppendChild(elmHour);
                         node = document.CreateElement("iHour");
-                        text = document.CreateTextNode(time.Hour.ToString());
+                        text = document.CreateTextNode(dtSlot.Hour.ToString());
                         node.AppendChild(text);
-                        element3.AppendChild(node);
+                        elmHour.AppendChild(node);
                         node = document.CreateElement("iMinutes");
-                        text = document.CreateTextNode(time.Minute.ToString());
+                        text = document.CreateTextNode(dtSlot.Minute.ToString());
                         node.AppendChild(text);
-                        element3.AppendChild(node);
-                        time = time.AddMinutes((double) this._iActvInterval);
+                        elmHour.AppendChild(node);
+                        dtSlot = dtSlot.AddMinutes((double) this._iActvInterval);
                     }
-                    for (DateTime time2 = this._dtStart; time2 < this._dtEnd; time2 = time2.AddHours(1.0))
+                    for (DateTime dtHour = this._dtStart; dtHour < this._dtEnd; dtHour = dtHour.AddHours(1.0))
                     {
-                        XmlElement element4 = document.CreateElement("FullHour");
-                        element.AppendChild(element4);
+                        XmlElement elmFullHour = document.CreateElement("FullHour");
+                        element.AppendChild(elmFullHour);
                         node = document.CreateElement("iHour");
-                        text = document.CreateTextNode(time2.Hour.ToString());
+                        text = document.CreateTextNode(dtHour.Hour.ToString());
                         node.AppendChild(text);
-                        element4.AppendChild(node);
+                        elmFullHour.AppendChild(node);
                     }
                 }
                 else if (ePeriod == ePeriod_t.Month)
                 {
                     node = document.CreateElement("iFirstDayOfWeek");
-                    text = document.CreateTextNode(num.ToString());
+                    text = document.CreateTextNode(iFirstDayOfWeek.ToString());
                     node.AppendChild(text);
                     element.AppendChild(node);
                     for (int j = 0; j < this._dsDepartments.Tables[0].Rows.Count; j++)
                     {
-                        element2 = document.CreateElement("Department");
-                        element.AppendChild(element2);
+                        elmDepartment = document.CreateElement("Department");
+                        element.AppendChild(elmDepartment);
                         node = document.CreateElement("iDeptId");
                         text = document.CreateTextNode(this._dsDepartments.Tables[0].Rows[j]["iDeptId"].ToString());
                         node.AppendChild(text);
-                        element2.AppendChild(node);
+                        elmDepartment.AppendChild(node);
                         node = document.CreateElement("sDesc");
                         text = document.CreateTextNode(this._dsDepartments.Tables[0].Rows[j]["sDesc"].ToString());
                         node.AppendChild(text);
-                        element2.AppendChild(node);
+                        elmDepartment.AppendChild(node);
                     }
                 }
                 else
                 {
-                    for (DateTime time3 = this._dtStart; time3 <= this._dtEnd; time3 = time3.AddDays(1.0))
+                    for (DateTime dtDay = this._dtStart; dtDay <= this._dtEnd; dtDay = dtDay.AddDays(1.0))
                     {
-                        XmlElement element5 = document.CreateElement("Day");
-                        element.AppendChild(element5);
+                        XmlElement elmDay = document.CreateElement("Day");
+                        element.AppendChild(elmDay);
                         node = document.CreateElement("D");
                         if (ePeriod == ePeriod_t.Year)
                         {
-                            text = document.CreateTextNode((time3.Day.ToString().Length < 2) ? ("0" + time3.Day.ToString()) : time3.Day.ToString());
+                            text = document.CreateTextNode((dtDay.Day.ToString().Length < 2) ? ("0" + dtDay.Day.ToString()) : dtDay.Day.ToString());
                         }
                         else
                         {
-                            text = document.CreateTextNode(time3.ToShortDateString());
+                            text = document.CreateTextNode(dtDay.ToShortDateString());
                         }
                         node.AppendChild(text);
-                        element5.AppendChild(node);
+                        elmDay.AppendChild(node);
                         node = document.CreateElement("WD");
-                        text = document.CreateTextNode(CMisc.sDayOfWeek(Convert.ToInt32(time3.DayOfWeek), this._Token.eLang));
+                        text = document.CreateTextNode(CMisc.sDayOfWeek(Convert.ToInt32(dtDay.DayOfWeek), this._Token.eLang));
                         node.AppendChild(text);
-                        element5.AppendChild(node);
-                        if (((num == 1) && ((time3.DayOfWeek == DayOfWeek.Thursday) || (time3.DayOfWeek == DayOfWeek.Friday))) || ((num == 2) && ((time3.DayOfWeek == DayOfWeek.Saturday) || (time3.DayOfWeek == DayOfWeek.Friday))))
+                        elmDay.AppendChild(node);
+                        if (((iFirstDayOfWeek == 1) && ((dtDay.DayOfWeek == DayOfWeek.Thursday) || (dtDay.DayOfWeek == DayOfWeek.Friday))) || ((iFirstDayOfWeek == 2) && ((dtDay.DayOfWeek == DayOfWeek.Saturday) || (dtDay.DayOfWeek == DayOfWeek.Friday))))
                         {
                             node = document.CreateElement("WD");
                             text = document.CreateTextNode("1");
                             node.AppendChild(text);
-                            element5.AppendChild(node);
+                            elmDay.AppendChild(node);
                         }
-                        str = this._mdb.HolidayName(this._Token.bHeadOffice, this._Token.iParentItemId, time3);
-                        if ((str != null) && (str.Length > 0))
+                        sHoliday = this._mdb.HolidayName(this._Token.bHeadOffice, this._Token.iParentItemId, dtDay);
+                        if ((sHoliday != null) && (sHoliday.Length > 0))
                         {
                             node = document.CreateElement("bHoliday");
                             text = document.CreateTextNode("1");
                             node.AppendChild(text);
-                            element5.AppendChild(node);
+                            elmDay.AppendChild(node);
                             node = document.CreateElement("sHoliday");
-                            text = document.CreateTextNode(str);
+                            text = document.CreateTextNode(sHoliday);
                             node.AppendChild(text);
-                            element5.AppendChild(node);
+                            elmDay.AppendChild(node);
                         }
-                        if (time3.ToShortDateString() == DateTime.Now.ToShortDateString())
+                        if (dtDay.ToShortDateString() == DateTime.Now.ToShortDateString())
                         {
                             node = document.CreateElement("bToday");
                             text = document.CreateTextNode("1");
                             node.AppendChild(text);
-                            element5.AppendChild(node);
+                            elmDay.AppendChild(node);
                         }
-                        for (int k = 0; (time3 == this._dtStart) && (k < this._dsDepartments.Tables[0].Rows.Count); k++)
+                        for (int k = 0; (dtDay == this._dtStart) && (k < this._dsDepartments.Tables[0].Rows.Count); k++)
                         {
-                            element2 = document.CreateElement("Department");
-                            element.AppendChild(element2);
+                            elmDepartment = document.CreateElement("Department");
+                            element.AppendChild(elmDepartment);
                             node = document.CreateElement("iDeptId");
                             text = document.CreateTextNode(this._dsDepartments.Tables[0].Rows[k]["iDeptId"].ToString());
                             node.AppendChild(text);
-                            element2.AppendChild(node);
+                            elmDepartment.AppendChild(node);
                             node = document.CreateElement("sDesc");
                             text = document.CreateTextNode(this._dsDepartments.Tables[0].Rows[k]["sDesc"].ToString());
                             node.AppendChild(text);
-                            element2.AppendChild(node);
+                            elmDepartment.AppendChild(node);
                         }
                     }
                 }
-                string str2 = "";
+                string sDayRemark = "";
                 if (this._ePeriod == ePeriod_t.Day)
                 {
-                    string str3 = "select sRemark from tblRemarks where iItemId = @iItemId and iRefType = " + 5.ToString() + " and iRefId = @idt";
+                    string sql = "select sRemark from tblRemarks where iItemId = @iItemId and iRefType = " + 5.ToString() + " and iRefId = @idt";
                     short iItemId = this._Token.bHeadOffice ? this._Token.iParentItemId : this._Token.iItemId;
-                    str3 = str3.Replace("@iItemId", iItemId.ToString());
-                    str3 = str3.Replace("@idt", EZMisc.CMisc.ToInt32(this._dtDate).ToString());
-                    str2 = this._mdb.ExecuteScaler(str3);
-                    if (str2 == null)
+                    sql = sql.Replace("@iItemId", iItemId.ToString());
+                    sql = sql.Replace("@idt", EZMisc.CMisc.ToInt32(this._dtDate).ToString());
+                    sDayRemark = this._mdb.ExecuteScaler(sql);
+                    if (sDayRemark == null)
                     {
-                        str2 = "";
+                        sDayRemark = "";
                     }
                     node = document.CreateElement("iLen_sDayRemark");
-                    text = document.CreateTextNode(str2.Length.ToString());
+                    text = document.CreateTextNode(sDayRemark.Length.ToString());
                     node.AppendChild(text);
                     element.AppendChild(node);
-                    string str4 = "";
-                    str2 = str2.Replace("\n", "~");
-                    string[] strArray = str2.Split(new char[] { Convert.ToChar("~") });
-                    for (int m = 0; m < strArray.Length; m++)
+                    string sDayRemarkTitle = "";
+                    sDayRemark = sDayRemark.Replace("\n", "~");
+                    string[] sDayRemarkLines = sDayRemark.Split(new char[] { Convert.ToChar("~") });
+                    for (int m = 0; m < sDayRemarkLines.Length; m++)
                     {
-                        XmlElement element6 = document.CreateElement("DayRemark");
-                        element.AppendChild(element6);
+                        XmlElement elmDayRemark = document.CreateElement("DayRemark");
+                        element.AppendChild(elmDayRemark);
                         node = document.CreateElement("Line");
-                        text = document.CreateTextNode(strArray[m]);
+                        text = document.CreateTextNode(sDayRemarkLines[m]);
                         node.AppendChild(text);
-                        element6.AppendChild(node);
+                        elmDayRemark.AppendChild(node);
                         if (m > 0)
                         {
-                            str4 = str4 + "\n";
+                            sDayRemarkTitle = sDayRemarkTitle + "\n";
                         }
-                        str4 = str4 + strArray[m];
+                        sDayRemarkTitle = sDayRemarkTitle + sDayRemarkLines[m];
                     }
                     node = document.CreateElement("sDayRemark_Title");
-                    text = document.CreateTextNode(str4);
+                    text = document.CreateTextNode(sDayRemarkTitle);
                     node.AppendChild(text);
                     element.AppendChild(node);
                 }
@@ -1778,41 +1778,41 @@ namespace MidaLia
                     node.AppendChild(text);
                     element2.AppendChild(node);
                 }
-                string str = "";
+                string sDayRemark = "";
                 if (this._ePeriod == ePeriod_t.Day)
                 {
-                    string str2 = "select sRemark from tblRemarks where iItemId = @iItemId and iRefType = " + 5.ToString() + " and iRefId = @idt";
+                    string sql = "select sRemark from tblRemarks where iItemId = @iItemId and iRefType = " + 5.ToString() + " and iRefId = @idt";
                     short iItemId = this._Token.bHeadOffice ? this._Token.iParentItemId : this._Token.iItemId;
-                    str2 = str2.Replace("@iItemId", iItemId.ToString());
-                    str2 = str2.Replace("@idt", EZMisc.CMisc.ToInt32(this._dtDate).ToString());
-                    str = this._mdb.ExecuteScaler(str2);
-                    if (str == null)
+                    sql = sql.Replace("@iItemId", iItemId.ToString());
+                    sql = sql.Replace("@idt", EZMisc.CMisc.ToInt32(this._dtDate).ToString());
+                    sDayRemark = this._mdb.ExecuteScaler(sql);
+                    if (sDayRemark == null)
                     {
-                        str = "";
+                        sDayRemark = "";
                     }
                     node = document.CreateElement("iLen_sDayRemark");
-                    text = document.CreateTextNode(str.Length.ToString());
+                    text = document.CreateTextNode(sDayRemark.Length.ToString());
                     node.AppendChild(text);
                     element.AppendChild(node);
-                    string str3 = "";
-                    str = str.Replace("\n", "~");
-                    string[] strArray = str.Split(new char[] { Convert.ToChar("~") });
-                    for (int k = 0; k < strArray.Length; k++)
+                    string sDayRemarkTitle = "";
+                    sDayRemark = sDayRemark.Replace("\n", "~");
+                    string[] sDayRemarkLines = sDayRemark.Split(new char[] { Convert.ToChar("~") });
+                    for (int k = 0; k < sDayRemarkLines.Length; k++)
                     {
-                        XmlElement element4 = document.CreateElement("DayRemark");
-                        element.AppendChild(element4);
+                        XmlElement elmDayRemark = document.CreateElement("DayRemark");
+                        element.AppendChild(elmDayRemark);
                         node = document.CreateElement("Line");
-                        text = document.CreateTextNode(strArray[k]);
+                        text = document.CreateTextNode(sDayRemarkLines[k]);
                         node.AppendChild(text);
-                        element4.AppendChild(node);
+                        elmDayRemark.AppendChild(node);
                         if (k > 0)
                         {
-                            str3 = str3 + "\n";
+                            sDayRemarkTitle = sDayRemarkTitle + "\n";
                         }
-                        str3 = str3 + strArray[k];
+                        sDayRemarkTitle = sDayRemarkTitle + sDayRemarkLines[k];
                     }
                     node = document.CreateElement("sDayRemark_Title");
-                    text = document.CreateTextNode(str3);
+                    text = document.CreateTextNode(sDayRemarkTitle);
                     node.AppendChild(text);
                     element.AppendChild(node);
                 }
@@ -1831,30 +1831,30 @@ namespace MidaLia
             time.SetDate(this._dtDate);
             time.SetFirstDayOfMonth();
             DateTime dtFirst = time.dtDate;
-            DateTime time3 = time.dtDate.AddMonths(1);
+            DateTime dtNextMonth = time.dtDate.AddMonths(1);
             string selectStatement = this._mdb.SQLQuery("ActivityMgr");
-            string[] strArray = selectStatement.Split(new char[] { Convert.ToChar("~") });
-            selectStatement = strArray[0x10];
+            string[] sSQLQueries = selectStatement.Split(new char[] { Convert.ToChar("~") });
+            selectStatement = sSQLQueries[0x10];
             selectStatement = selectStatement.Replace("@bHeadOffice", this._Token.bHeadOffice ? "1" : "0");
             short iItemId = this._Token.iItemId;
             selectStatement = selectStatement.Replace("@iItemId", iItemId.ToString());
             selectStatement = selectStatement.Replace("@dtStart", dtFirst.ToString("yyyy-MM-dd"));
-            selectStatement = selectStatement.Replace("@dtEnd", time3.AddDays(0.0).ToString("yyyy-MM-dd"));
+            selectStatement = selectStatement.Replace("@dtEnd", dtNextMonth.AddDays(0.0).ToString("yyyy-MM-dd"));
             selectStatement = selectStatement.Replace("@iDeptId", iDeptId.ToString());
             DataView defaultView = this._mdb.ds(selectStatement).Tables[0].DefaultView;
             TimeSpan span = dtFirst.AddMonths(1) - dtFirst.AddMonths(0);
-            int num2 = span.Days;
-            bool flag = true;
-            int num9 = 1;
+            int iDaysInMonth = span.Days;
+            bool bIsEven = true;
+            int iFirstDayOfWeek = 1;
             try
             {
-                num9 = Convert.ToInt32(this._mdb.GetParam(this._Token.iParentItemId, "FirstDayOfWeek"));
+                iFirstDayOfWeek = Convert.ToInt32(this._mdb.GetParam(this._Token.iParentItemId, "FirstDayOfWeek"));
             }
             catch
             {
-                num9 = 1;
+                iFirstDayOfWeek = 1;
             }
-            if (num9 == 1)
+            if (iFirstDayOfWeek == 1)
             {
                 time.SetSunday();
             }
@@ -1863,67 +1863,67 @@ namespace MidaLia
                 time.SetMonday();
             }
             dtFirst = time.dtDate;
-            Array array = Array.CreateInstance(typeof(int), num2);
-            Array array2 = Array.CreateInstance(typeof(ArrayList), num2);
-            Array array3 = Array.CreateInstance(typeof(int), num2);
-            Array array4 = Array.CreateInstance(typeof(int), num2);
-            Array array5 = Array.CreateInstance(typeof(ArrayList), num2);
-            Array array6 = Array.CreateInstance(typeof(int), num2);
-            Array array7 = Array.CreateInstance(typeof(int), num2);
-            Array array8 = Array.CreateInstance(typeof(ArrayList), num2);
-            Array array9 = Array.CreateInstance(typeof(int), num2);
-            for (int i = 0; i < array.Length; i++)
+            Array arrOrdersCount = Array.CreateInstance(typeof(int), iDaysInMonth);
+            Array arrOrderKeys = Array.CreateInstance(typeof(ArrayList), iDaysInMonth);
+            Array arrPersons = Array.CreateInstance(typeof(int), iDaysInMonth);
+            Array arrOrdersCount_WL = Array.CreateInstance(typeof(int), iDaysInMonth);
+            Array arrOrderKeys_WL = Array.CreateInstance(typeof(ArrayList), iDaysInMonth);
+            Array arrPersons_WL = Array.CreateInstance(typeof(int), iDaysInMonth);
+            Array arrOrdersCount_Q = Array.CreateInstance(typeof(int), iDaysInMonth);
+            Array arrOrderKeys_Q = Array.CreateInstance(typeof(ArrayList), iDaysInMonth);
+            Array arrPersons_Q = Array.CreateInstance(typeof(int), iDaysInMonth);
+            for (int i = 0; i < arrOrdersCount.Length; i++)
             {
-                array.SetValue(0, i);
-                array3.SetValue(0, i);
-                array2.SetValue(new ArrayList(), i);
-                array8.SetValue(new ArrayList(), i);
-                array5.SetValue(new ArrayList(), i);
+                arrOrdersCount.SetValue(0, i);
+                arrPersons.SetValue(0, i);
+                arrOrderKeys.SetValue(new ArrayList(), i);
+                arrOrderKeys_Q.SetValue(new ArrayList(), i);
+                arrOrderKeys_WL.SetValue(new ArrayList(), i);
             }
             defaultView.Sort = "dtStart";
             for (int j = 0; j < defaultView.Count; j++)
             {
-                DataRowView view8 = defaultView[j];
-                int num21 = Convert.ToInt32(view8["iItemId"]);
-                int num10 = Convert.ToInt32(view8["iOrderId"]);
-                int num11 = Convert.ToInt32(view8["iQty"]);
-                DateTime value = Convert.ToDateTime(view8["dtStart"]);
-                value = Convert.ToDateTime(value.ToShortDateString());
-                int num12 = value.Day - 1;
-                ArrayList list = (ArrayList) array2.GetValue(num12);
-                if (list.IndexOf(num21.ToString() + ";" + num10.ToString()) == -1)
+                DataRowView drv = defaultView[j];
+                int iOrderItemId = Convert.ToInt32(drv["iItemId"]);
+                int iOrderId = Convert.ToInt32(drv["iOrderId"]);
+                int iQty = Convert.ToInt32(drv["iQty"]);
+                DateTime dtStart = Convert.ToDateTime(drv["dtStart"]);
+                dtStart = Convert.ToDateTime(dtStart.ToShortDateString());
+                int iDayIndex = dtStart.Day - 1;
+                ArrayList lstOrderKeys = (ArrayList) arrOrderKeys.GetValue(iDayIndex);
+                if (lstOrderKeys.IndexOf(iOrderItemId.ToString() + ";" + iOrderId.ToString()) == -1)
                 {
-                    list.Add(num21.ToString() + ";" + num10.ToString());
-                    array.SetValue(Convert.ToInt32(array.GetValue(num12)) + 1, num12);
-                    array3.SetValue(Convert.ToInt32(array3.GetValue(num12)) + num11, num12);
+                    lstOrderKeys.Add(iOrderItemId.ToString() + ";" + iOrderId.ToString());
+                    arrOrdersCount.SetValue(Convert.ToInt32(arrOrdersCount.GetValue(iDayIndex)) + 1, iDayIndex);
+                    arrPersons.SetValue(Convert.ToInt32(arrPersons.GetValue(iDayIndex)) + iQty, iDayIndex);
                 }
             }
             try
             {
-                selectStatement = strArray[0x11];
+                selectStatement = sSQLQueries[0x11];
                 selectStatement = selectStatement.Replace("@bHeadOffice", this._Token.bHeadOffice ? "1" : "0");
                 iItemId = this._Token.iItemId;
                 selectStatement = selectStatement.Replace("@iItemId", iItemId.ToString());
-                selectStatement = selectStatement.Replace("@dtStart", time3.AddMonths(-1).ToString("yyyy-MM-dd"));
-                selectStatement = selectStatement.Replace("@dtEnd", time3.AddDays(0.0).ToString("yyyy-MM-dd"));
+                selectStatement = selectStatement.Replace("@dtStart", dtNextMonth.AddMonths(-1).ToString("yyyy-MM-dd"));
+                selectStatement = selectStatement.Replace("@dtEnd", dtNextMonth.AddDays(0.0).ToString("yyyy-MM-dd"));
                 selectStatement = selectStatement.Replace("@iDeptId", iDeptId.ToString());
                 defaultView = this._mdb.ds(selectStatement).Tables[0].DefaultView;
                 defaultView.Sort = "iQty desc";
                 for (int k = 0; k < defaultView.Count; k++)
                 {
-                    DataRowView view6 = defaultView[k];
-                    int num22 = Convert.ToInt32(view6["iItemId"]);
-                    int num18 = Convert.ToInt32(view6["iOrderId"]);
-                    int num16 = Convert.ToInt32(view6["iQty"]);
-                    DateTime time2 = Convert.ToDateTime(view6["dtStart"]);
-                    time2 = Convert.ToDateTime(time2.ToShortDateString());
-                    int num17 = time2.Day - 1;
-                    ArrayList list2 = (ArrayList) array2.GetValue(num17);
-                    if (list2.IndexOf(num22.ToString() + ";" + num18.ToString()) == -1)
+                    DataRowView drv = defaultView[k];
+                    int iOrderItemId = Convert.ToInt32(drv["iItemId"]);
+                    int iOrderId = Convert.ToInt32(drv["iOrderId"]);
+                    int iQty = Convert.ToInt32(drv["iQty"]);
+                    DateTime dtStart = Convert.ToDateTime(drv["dtStart"]);
+                    dtStart = Convert.ToDateTime(dtStart.ToShortDateString());
+                    int iDayIndex = dtStart.Day - 1;
+                    ArrayList lstOrderKeys = (ArrayList) arrOrderKeys.GetValue(iDayIndex);
+                    if (lstOrderKeys.IndexOf(iOrderItemId.ToString() + ";" + iOrderId.ToString()) == -1)
                     {
-                        list2.Add(num22.ToString() + ";" + num18.ToString());
-                        array.SetValue(Convert.ToInt32(array.GetValue(num17)) + 1, num17);
-                        array3.SetValue(Convert.ToInt32(array3.GetValue(num17)) + num16, num17);
+                        lstOrderKeys.Add(iOrderItemId.ToString() + ";" + iOrderId.ToString());
+                        arrOrdersCount.SetValue(Convert.ToInt32(arrOrdersCount.GetValue(iDayIndex)) + 1, iDayIndex);
+                        arrPersons.SetValue(Convert.ToInt32(arrPersons.GetValue(iDayIndex)) + iQty, iDayIndex);
                     }
                 }
             }
@@ -1932,43 +1932,43 @@ namespace MidaLia
             }
             try
             {
-                selectStatement = strArray[0x12];
+                selectStatement = sSQLQueries[0x12];
                 selectStatement = selectStatement.Replace("@bHeadOffice", this._Token.bHeadOffice ? "1" : "0");
                 iItemId = this._Token.iItemId;
                 selectStatement = selectStatement.Replace("@iItemId", iItemId.ToString());
-                selectStatement = selectStatement.Replace("@dtStart", time3.AddMonths(-1).ToString("yyyy-MM-dd"));
-                selectStatement = selectStatement.Replace("@dtEnd", time3.AddDays(0.0).ToString("yyyy-MM-dd"));
+                selectStatement = selectStatement.Replace("@dtStart", dtNextMonth.AddMonths(-1).ToString("yyyy-MM-dd"));
+                selectStatement = selectStatement.Replace("@dtEnd", dtNextMonth.AddDays(0.0).ToString("yyyy-MM-dd"));
                 selectStatement = selectStatement.Replace("@iDeptId", iDeptId.ToString());
                 defaultView = this._mdb.ds(selectStatement).Tables[0].DefaultView;
                 defaultView.Sort = "iQty desc";
                 for (int m = 0; m < defaultView.Count; m++)
                 {
-                    DataRowView view7 = defaultView[m];
-                    short num13 = Convert.ToInt16(view7["iLineType"]);
-                    int num25 = Convert.ToInt32(view7["iItemId"]);
-                    int num23 = Convert.ToInt32(view7["iOrderId"]);
-                    int num19 = Convert.ToInt32(view7["iQty"]);
-                    DateTime time6 = Convert.ToDateTime(view7["dtStart"]);
-                    time6 = Convert.ToDateTime(time6.ToShortDateString());
-                    int num20 = time6.Day - 1;
-                    if (num13 == 1)
+                    DataRowView drv = defaultView[m];
+                    short iLineType = Convert.ToInt16(drv["iLineType"]);
+                    int iOrderItemId = Convert.ToInt32(drv["iItemId"]);
+                    int iOrderId = Convert.ToInt32(drv["iOrderId"]);
+                    int iQty = Convert.ToInt32(drv["iQty"]);
+                    DateTime dtStart = Convert.ToDateTime(drv["dtStart"]);
+                    dtStart = Convert.ToDateTime(dtStart.ToShortDateString());
+                    int iDayIndex = dtStart.Day - 1;
+                    if (iLineType == 1)
                     {
-                        ArrayList list3 = (ArrayList) array8.GetValue(num20);
-                        if (list3.IndexOf(num25.ToString() + ";" + num23.ToString()) == -1)
+                        ArrayList lstOrderKeys = (ArrayList) arrOrderKeys_Q.GetValue(iDayIndex);
+                        if (lstOrderKeys.IndexOf(iOrderItemId.ToString() + ";" + iOrderId.ToString()) == -1)
                         {
-                            list3.Add(num25.ToString() + ";" + num23.ToString());
-                            array7.SetValue(Convert.ToInt32(array7.GetValue(num20)) + 1, num20);
-                            array9.SetValue(Convert.ToInt32(array9.GetValue(num20)) + num19, num20);
+                            lstOrderKeys.Add(iOrderItemId.ToString() + ";" + iOrderId.ToString());
+                            arrOrdersCount_Q.SetValue(Convert.ToInt32(arrOrdersCount_Q.GetValue(iDayIndex)) + 1, iDayIndex);
+                            arrPersons_Q.SetValue(Convert.ToInt32(arrPersons_Q.GetValue(iDayIndex)) + iQty, iDayIndex);
                         }
                     }
                     else
                     {
-                        ArrayList list4 = (ArrayList) array5.GetValue(num20);
-                        if (list4.IndexOf(num25.ToString() + ";" + num23.ToString()) == -1)
+                        ArrayList lstOrderKeys = (ArrayList) arrOrderKeys_WL.GetValue(iDayIndex);
+                        if (lstOrderKeys.IndexOf(iOrderItemId.ToString() + ";" + iOrderId.ToString()) == -1)
                         {
-                            list4.Add(num25.ToString() + ";" + num23.ToString());
-                            array4.SetValue(Convert.ToInt32(array4.GetValue(num20)) + 1, num20);
-                            array6.SetValue(Convert.ToInt32(array6.GetValue(num20)) + num19, num20);
+                            lstOrderKeys.Add(iOrderItemId.ToString() + ";" + iOrderId.ToString());
+                            arrOrdersCount_WL.SetValue(Convert.ToInt32(arrOrdersCount_WL.GetValue(iDayIndex)) + 1, iDayIndex);
+                            arrPersons_WL.SetValue(Convert.ToInt32(arrPersons_WL.GetValue(iDayIndex)) + iQty, iDayIndex);
                         }
                     }
                 }
@@ -1985,53 +1985,53 @@ namespace MidaLia
             XmlText text = document.CreateTextNode(Convert.ToInt32(ePeriod_t.Month).ToString());
             node.AppendChild(text);
             element.AppendChild(node);
-            XmlElement element2 = document.CreateElement("Week");
-            element.AppendChild(element2);
-            int num7 = 0;
-            DateTime time7 = dtFirst;
-            while (time7.AddMonths(1).Month != time3.Month)
+            XmlElement elmWeek = document.CreateElement("Week");
+            element.AppendChild(elmWeek);
+            int iDaysCount = 0;
+            DateTime dtDay = dtFirst;
+            while (dtDay.AddMonths(1).Month != dtNextMonth.Month)
             {
-                XmlElement element3 = document.CreateElement("Day");
-                element2.AppendChild(element3);
+                XmlElement elmDay = document.CreateElement("Day");
+                elmWeek.AppendChild(elmDay);
                 node = document.CreateElement("dtDate");
-                text = document.CreateTextNode(time7.ToShortDateString());
+                text = document.CreateTextNode(dtDay.ToShortDateString());
                 node.AppendChild(text);
-                element3.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("bThisMonth");
                 text = document.CreateTextNode("0");
                 node.AppendChild(text);
-                element3.AppendChild(node);
-                num7++;
+                elmDay.AppendChild(node);
+                iDaysCount++;
                 dtFirst = dtFirst.AddDays(1.0);
-                time7 = time7.AddDays(1.0);
+                dtDay = dtDay.AddDays(1.0);
             }
-            for (int n = 0; n < array.Length; n++)
+            for (int n = 0; n < arrOrdersCount.Length; n++)
             {
-                int num24;
-                if (num7 > 0)
+                int iDayInWeek;
+                if (iDaysCount > 0)
                 {
-                    Math.DivRem(num7, 7, out num24);
-                    if (num24 == 0)
+                    Math.DivRem(iDaysCount, 7, out iDayInWeek);
+                    if (iDayInWeek == 0)
                     {
-                        element2 = document.CreateElement("Week");
-                        element.AppendChild(element2);
-                        flag = !flag;
+                        elmWeek = document.CreateElement("Week");
+                        element.AppendChild(elmWeek);
+                        bIsEven = !bIsEven;
                     }
                 }
-                XmlElement element4 = document.CreateElement("Day");
-                element2.AppendChild(element4);
+                XmlElement elmDay = document.CreateElement("Day");
+                elmWeek.AppendChild(elmDay);
                 node = document.CreateElement("dtDate");
                 text = document.CreateTextNode(dtFirst.AddDays((double) n).ToShortDateString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("bIsEven");
-                text = document.CreateTextNode(flag ? "1" : "0");
+                text = document.CreateTextNode(bIsEven ? "1" : "0");
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("iDay");
                 text = document.CreateTextNode(dtFirst.AddDays((double) n).Day.ToString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("wd");
                 text = document.CreateTextNode(dtFirst.AddDays((double) n).DayOfWeek.ToString());
                 node.AppendChild(text);
@@ -2039,36 +2039,36 @@ namespace MidaLia
                 node = document.CreateElement("bThisMonth");
                 text = document.CreateTextNode("1");
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("iOrdersCount");
-                text = document.CreateTextNode(array.GetValue(n).ToString());
+                text = document.CreateTextNode(arrOrdersCount.GetValue(n).ToString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("iPersons");
-                text = document.CreateTextNode(array3.GetValue(n).ToString());
+                text = document.CreateTextNode(arrPersons.GetValue(n).ToString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("bIsToday");
                 text = document.CreateTextNode((dtFirst.AddDays((double) n).ToShortDateString() == DateTime.Now.ToShortDateString()) ? "1" : "0");
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("iOrdersCount_Q");
-                text = document.CreateTextNode(array7.GetValue(n).ToString());
+                text = document.CreateTextNode(arrOrdersCount_Q.GetValue(n).ToString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("iPersons_Q");
-                text = document.CreateTextNode(array9.GetValue(n).ToString());
+                text = document.CreateTextNode(arrPersons_Q.GetValue(n).ToString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("iOrdersCount_WL");
-                text = document.CreateTextNode(array4.GetValue(n).ToString());
+                text = document.CreateTextNode(arrOrdersCount_WL.GetValue(n).ToString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
+                elmDay.AppendChild(node);
                 node = document.CreateElement("iPersons_WL");
-                text = document.CreateTextNode(array6.GetValue(n).ToString());
+                text = document.CreateTextNode(arrPersons_WL.GetValue(n).ToString());
                 node.AppendChild(text);
-                element4.AppendChild(node);
-                num7++;
+                elmDay.AppendChild(node);
+                iDaysCount++;
             }
             return document.OuterXml;
         }
@@ -2080,11 +2080,11 @@ namespace MidaLia
                 if (this._dsActivitiesList == null)
                 {
                     string selectStatement;
-                    string str2 = "select iItemId, 0 as iSubItemId, 0 as iRoomId, iActivityId, sDesc, iQty, iSort, iDeptId, 0 as iType";
-                    str2 = (str2 + " from ActivitiesTypes where iQty > 0" + " and ((@iDeptId = -1) OR (@iDeptId > -1 and iDeptId = @iDeptId))") + " and (@bHeadOffice = 1 OR (@bHeadOffice = 0 and (iItemId = @iItemId or iItemId = @iParentItemId)))" + " and bActive = 1";
+                    string sSQLActivitiesTypes = "select iItemId, 0 as iSubItemId, 0 as iRoomId, iActivityId, sDesc, iQty, iSort, iDeptId, 0 as iType";
+                    sSQLActivitiesTypes = (sSQLActivitiesTypes + " from ActivitiesTypes where iQty > 0" + " and ((@iDeptId = -1) OR (@iDeptId > -1 and iDeptId = @iDeptId))") + " and (@bHeadOffice = 1 OR (@bHeadOffice = 0 and (iItemId = @iItemId or iItemId = @iParentItemId)))" + " and bActive = 1";
                     selectStatement = this._mdb.SQLQuery("ActivityMgr");
                     selectStatement = selectStatement.Split(new char[] { '~' })[11];
-                    selectStatement = str2 + " UNION " + selectStatement;
+                    selectStatement = sSQLActivitiesTypes + " UNION " + selectStatement;
                     selectStatement = selectStatement.Replace("@bHeadOffice", this._Token.bHeadOfficeStation ? "1" : "0");
                     selectStatement = selectStatement.Replace("@iItemId", this._Token.iItemId.ToString());
                     selectStatement = selectStatement.Replace("@dtStart", this._dtDate.ToString("yyyy-MM-dd"));
