@@ -1,4 +1,4 @@
-// BaseDon: the maker's library that CalendarRooms.5.cs imports; nothing of it is called, so only its namespace is declared.
+// BaseDon: the maker's library that CalendarRooms.CellSecondDiv.cs imports; nothing of it is called, so only its namespace is declared.
 namespace BaseDon
 {
 }

@@ -133,7 +133,7 @@ namespace MidaLia.Tests
                 db.mdb.SetParam(0, "InvoiceBusinessName", "Hotel Dan Ltd");
                 db.mdb.SetParam(0, "InvoiceSelfAddress", "1 Sea Road");
                 db.Exec("INSERT INTO Currencies (iItemId, iCurrencyId, sShortDesc, sCurrencySymbol) VALUES (0, 1, 'USD', '$')");
-                // as the main window reads them (Form1.2)
+                // as the main window reads them (Form1_Shown)
                 db.Token.dsCurrency = db.mdb.ds("select iCurrencyId, sShortDesc, sCurrencySymbol from Currencies where iItemId = 0");
                 CCashRegHistory_sValue1Int1String oPaidOut = new CCashRegHistory_sValue1Int1String();
                 oPaidOut.sData = "0^150~1^20.5";

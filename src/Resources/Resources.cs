@@ -1,4 +1,4 @@
-// MidaLia.Resources: imported by CalendarRooms.6.cs; nothing of it is called, so only its namespace is declared.
+// MidaLia.Resources: imported by CalendarRooms.ButtonClicks.cs; nothing of it is called, so only its namespace is declared.
 namespace MidaLia.Resources
 {
 }
