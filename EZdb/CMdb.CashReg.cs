@@ -3,7 +3,7 @@ using EZCommon;
 
 namespace EZdb
 {
-    // The members that the cash register's slips, the coupons and the import call (issue 8)
+    // The members that the cash register's slips, the coupons and the import call
     public partial class CMdb
     {
         /// <summary>The name of the property (Items.sName); "" where there is none.</summary>

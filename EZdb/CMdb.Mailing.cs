@@ -3,7 +3,7 @@ using EZCommon;
 
 namespace EZdb
 {
-    /// <summary>The clients, the greetings and the mails (issue 12).</summary>
+    /// <summary>The clients, the greetings and the mails.</summary>
     public partial class CMdb
     {
         /// <summary>The property's name in that language: the property keeps one name (Items.sName).</summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The activities' and workers' boards' links (issue 22): a client's activities of all time from the activities board's lines not booked
+    /// The activities' and workers' boards' links: a client's activities of all time from the activities board's lines not booked
     /// yet (RptClientActivitiesHistory), the attendants' report from the workers board (RptServiceWorkers), each computed for its row.
     /// </summary>
     public class ActivityLinksTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The boards that the main window opens (issue 11), each opened by Form1 behind the licence check on the bookings of BoardsTests: each
+    /// The boards that the main window opens, each opened by Form1 behind the licence check on the bookings of BoardsTests: each
     /// shows its board's XML through its XSL sheet (sHtml, as Mono's WebBrowser shows nothing) or its grid, and routes its page's clicks.
     /// Compiled with the main window (-p:MainWindow=true).
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// Issue 10: the rooms board of the main window. The board's HTML is what CRoomCalendar computes, through the page's
+    /// The rooms board of the main window. The board's HTML is what CRoomCalendar computes, through the page's
     /// sheet (CalendarRooms_2.xsl); its page's drop calls CalendarRooms.OnDragDrop (window.external).
     /// </summary>
     public class CalendarTests

@@ -9,7 +9,7 @@ using static MidaLia.Tests.ReservationTests;
 
 namespace MidaLia.Tests
 {
-    /// <summary>The cash register's restart of the invoices' numbering, and an order's extras' tickets (issue 22), from their screens.</summary>
+    /// <summary>The cash register's restart of the invoices' numbering, and an order's extras' tickets, from their screens.</summary>
     public class CashRegTicketsTests
     {
         private static void Reset(Form frm, int iLimit)

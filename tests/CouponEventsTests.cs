@@ -11,8 +11,8 @@ using static MidaLia.Tests.ReservationTests;
 
 namespace MidaLia.Tests
 {
-    /// <summary>The coupons' names on the program's bus (issue 22): the coupon lines report's links and a sold coupon changed on the sale screen;
-    /// the coupons' menus of a hotel, the coupon found by its number and the sale from the coupons report (issue 28).</summary>
+    /// <summary>The coupons' names on the program's bus: the coupon lines report's links and a sold coupon changed on the sale screen;
+    /// the coupons' menus of a hotel, the coupon found by its number and the sale from the coupons report.</summary>
     public class CouponEventsTests
     {
         [Fact]

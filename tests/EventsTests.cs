@@ -12,7 +12,7 @@ using static MidaLia.Tests.ReservationTests;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The names that Form1Ext handles (issue 22), raised from the screens where a user does what they name, with the main window
+    /// The names that Form1Ext handles, raised from the screens where a user does what they name, with the main window
     /// behind the licence check listening on the program's bus.
     /// </summary>
     public class EventsTests

@@ -10,7 +10,7 @@ using static MidaLia.Tests.ReservationTests;
 
 namespace MidaLia.Tests
 {
-    /// <summary>The invoice screen at check-out, and (with the main window) the invoice books, marketing and inquiries screens (issue 18).</summary>
+    /// <summary>The invoice screen at check-out, and (with the main window) the invoice books, marketing and inquiries screens.</summary>
     public class InvoiceScreensTests
     {
         private static DataRow One(DataTable tbl)

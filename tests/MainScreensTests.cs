@@ -9,7 +9,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The main window's reservations, reception and restaurant screens (issue 18), each opened by Form1.bt_Click behind the licence check on
+    /// The main window's reservations, reception and restaurant screens, each opened by Form1.bt_Click behind the licence check on
     /// the hotel of ReservationTests: each shows its rows in its grids and hands its line to the main window's own paths.
     /// </summary>
     public class MainScreensTests

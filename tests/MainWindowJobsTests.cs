@@ -15,7 +15,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The jobs of the main window's menus (issue 13): the export to Excel, the tax authority's open format, the start-up settings,
+    /// The jobs of the main window's menus: the export to Excel, the tax authority's open format, the start-up settings,
     /// the replication agent and the version maintenance, each through the program's own classes on a database that the test fills.
     /// Compiled with the main window (-p:MainWindow=true), whose CSettings and Form1 they need.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// Issue 9: the start (CSettings on a fresh database, the sign-in that the service stand-in refuses) and the real
+    /// The start (CSettings on a fresh database, the sign-in that the service stand-in refuses) and the real
     /// main window (Form1) under Xvfb, opened behind the licence check.
     /// </summary>
     public class MainWindowTests

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MidaLia.Tests
 {
-    /// <summary>Issue 20: the program's messages (Msgs of Blank.sql, in English where the user's language has none) and the progress box of the first start.</summary>
+    /// <summary>The program's messages (Msgs of Blank.sql, in English where the user's language has none) and the progress box of the first start.</summary>
     public class MessagesTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// Issue 9: the settings and list screens of the main window's menus (COpenForms.OpenFrm), behind the licence check:
+    /// The settings and list screens of the main window's menus (COpenForms.OpenFrm), behind the licence check:
     /// a CSettings on a fresh database, a user who cancels each dialog as it shows and closes each window it leaves open.
     /// </summary>
     public class OpenFormsTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The reports that the main window's menus and events hand to COpenRpts.OpenRpt (issue 17), behind the licence check: each opens the
+    /// The reports that the main window's menus and events hand to COpenRpts.OpenRpt, behind the licence check: each opens the
     /// report screen with the rows that its method computes, through its XSL sheet (sHtml). Compiled with the main window.
     /// </summary>
     public class OpenRptsTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The parts of the named queries (Queries/) that the main window reads (issue 21): the client search of the Actions menu
+    /// The parts of the named queries (Queries/) that the main window reads: the client search of the Actions menu
     /// (ClientList_Like [0]) and the clerks of the invoices report's filter (Misc [23]), each through Form1 behind the licence check.
     /// </summary>
     public class QueriesTests

@@ -11,7 +11,7 @@ using static MidaLia.Tests.ReservationTests;
 
 namespace MidaLia.Tests
 {
-    /// <summary>A report sent by mail to the addresses of its screen (issue 22: SendMailRetVal, LogMailSend), on the main window behind the licence check.</summary>
+    /// <summary>A report sent by mail to the addresses of its screen (SendMailRetVal, LogMailSend), on the main window behind the licence check.</summary>
     public class ReportMailTests
     {
         /// <summary>The text of the message that fnClick brings up, once taken.</summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The reports screen and the statistics screen of the main window (issue 17), opened by Form1 behind the licence check on the
+    /// The reports screen and the statistics screen of the main window, opened by Form1 behind the licence check on the
     /// reservation tests' hotel: Dana's order of 2 nights (10-11/3/2026) in room 101 at 600; the reports show what is computed from it.
     /// </summary>
     public class ReportScreensTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The screens of issue 19 that do more than a list, each opened from the main window's menus behind the licence check:
+    /// The settings screens that do more than a list, each opened from the main window's menus behind the licence check:
     /// the merge of two clients, a series of coupons made and sold, a file imported, the stock kept in, out and counted.
     /// Compiled with the main window (-p:MainWindow=true).
     /// </summary>

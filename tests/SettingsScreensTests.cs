@@ -13,7 +13,7 @@ using Xunit;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// Issue 19: the list and parameters screens of the settings menus (BCTblGridForm, BCParamsForm), opened over the main window behind
+    /// The list and parameters screens of the settings menus (BCTblGridForm, BCParamsForm), opened over the main window behind
     /// the licence check as its menus open them: each shows its rows, and what is saved there is what the program's own code reads.
     /// </summary>
     public class SettingsScreensTests

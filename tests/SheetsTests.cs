@@ -11,7 +11,7 @@ using static MidaLia.Tests.ReservationTests;
 namespace MidaLia.Tests
 {
     /// <summary>
-    /// The XSL sheets of the print and report screens that Form1Ext's events open (issues 17, 18, 22), behind the licence check: each screen's
+    /// The XSL sheets of the print and report screens that Form1Ext's events open, behind the licence check: each screen's
     /// sHtml holds what its event computed, and ErrLog.txt names no sheet. Compiled with the main window.
     /// </summary>
     public class SheetsTests
