@@ -287,10 +287,10 @@ namespace MidaLia
                                 int idx = oClient.sFullName.IndexOf(" ");
                                 if (idx > -1)
                                 {
-                                    string str1 = oClient.sFullName.Substring(0, idx);
-                                    string str2 = oClient.sFullName.Substring(idx + 1);
-                                    oClient.sFullName = str2.Replace("@", " ");
-                                    oClient.sHashClientId = str1;
+                                    string sHashClientId = oClient.sFullName.Substring(0, idx);
+                                    string sFullName = oClient.sFullName.Substring(idx + 1);
+                                    oClient.sFullName = sFullName.Replace("@", " ");
+                                    oClient.sHashClientId = sHashClientId;
                                 }
 
                             }

@@ -137,19 +137,19 @@ namespace MidaLia
 
                     Point PP = Cursor.Position;
 
-                    DlgTouchScreen_SelectItemFromList FFG = new DlgTouchScreen_SelectItemFromList(_Token, _mdb, PP.X - 5, PP.Y - 5);
-                    FFG.sCaption = _Token.Dictionary.Translate("select", _Token.eLang) + " " + _Token.Dictionary.Translate("SubItems", _Token.eLang);
-                    FFG.Lst = aSS;
-                    FFG.bMultiLineSelection = false;
-                    FFG.bIsTouchScreen = false;
-                    FFG.ShowDialog();
-                    if (FFG.DialogResult == DialogResult.OK)
+                    DlgTouchScreen_SelectItemFromList dlgSubItems = new DlgTouchScreen_SelectItemFromList(_Token, _mdb, PP.X - 5, PP.Y - 5);
+                    dlgSubItems.sCaption = _Token.Dictionary.Translate("select", _Token.eLang) + " " + _Token.Dictionary.Translate("SubItems", _Token.eLang);
+                    dlgSubItems.Lst = aSS;
+                    dlgSubItems.bMultiLineSelection = false;
+                    dlgSubItems.bIsTouchScreen = false;
+                    dlgSubItems.ShowDialog();
+                    if (dlgSubItems.DialogResult == DialogResult.OK)
                     {
-                        for (int i = 0; i < FFG.aRetVal.Length; i++)
+                        for (int i = 0; i < dlgSubItems.aRetVal.Length; i++)
                         {
                             if (i == 0)
                                 txt += ";";
-                            txt = ((CListItemPlusDefValue)FFG.aRetVal.GetValue(i)).sKey;
+                            txt = ((CListItemPlusDefValue)dlgSubItems.aRetVal.GetValue(i)).sKey;
                         }
                         sVal = txt;
                         ddlSubItemId = webBrowser1.Document.GetElementById("ddlSubItemId");

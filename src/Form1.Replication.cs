@@ -668,8 +668,8 @@ namespace MidaLia
                                         {
                                             iValue = 0;
                                         }
-                                        CWebService stip = new CWebService( _Settings.Token );
-                                        int iCheckValue = stip.iClientsCount( _Settings.Token.iParentItemId );
+                                        CWebService ws = new CWebService( _Settings.Token );
+                                        int iCheckValue = ws.iClientsCount( _Settings.Token.iParentItemId );
                                         if( iValue <= iCheckValue )
                                         {
                                             _mdb.SetParam( "TransferOffLineToOnLine", _Settings.Token.iItemId.ToString() );

@@ -943,11 +943,11 @@ namespace MidaLia
                             break;
                         }
 
-                        CWebService zWebC = null;
-                        if (_Token.eAppMode == AppMode.eTablet_Local) zWebC = new CWebService(_Token);
+                        CWebService oWebService_RptZReset = null;
+                        if (_Token.eAppMode == AppMode.eTablet_Local) oWebService_RptZReset = new CWebService(_Token);
 
 
-                        zInvoices.ResetBy(zWebC, iResetLimit_RptZReset);
+                        zInvoices.ResetBy(oWebService_RptZReset, iResetLimit_RptZReset);
 
                         if (_Token.eAppMode != AppMode.eTablet_Local) break;
                         CDoRepl.ReplOnDiferentThread(_Token);
@@ -1186,8 +1186,8 @@ namespace MidaLia
 
                     if (_Token.eAppMode == AppMode.eTablet_Local)
                     {
-                        CWebService zWebC0 = new CWebService(_Token);
-                        zWebC0.SetExtraBonPrinted(iItemId_Ser, iLineId_Ser);
+                        CWebService oWebService_Bon = new CWebService(_Token);
+                        oWebService_Bon.SetExtraBonPrinted(iItemId_Ser, iLineId_Ser);
                     }
                     sDesc0 = "update Adds set bBonPrinted = 1, dtRepl = '{2}' where iItemId = {0} and iLineId = {1}";
                     sDesc0 = string.Format(sDesc0, iItemId_Ser, iLineId_Ser, DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
@@ -1226,8 +1226,8 @@ namespace MidaLia
                     }
                     if (_Token.eAppMode == AppMode.eTablet_Local)
                     {
-                        CWebService zWebC0 = new CWebService(_Token);
-                        zWebC0.SetExtraBonPrinted(iItemId, iLineId);
+                        CWebService oWebService_Ticket = new CWebService(_Token);
+                        oWebService_Ticket.SetExtraBonPrinted(iItemId, iLineId);
                     }
                     sDesc0 = "update Adds set bBonPrinted = 1, dtRepl = '{2}' where iItemId = {0} and iLineId = {1}";
                     sDesc0 = string.Format(sDesc0, iItemId, iLineId, DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
@@ -1248,14 +1248,14 @@ namespace MidaLia
                     try { iClientId_Mrk = Convert.ToInt32(asParam[3]); }
                     catch { }
 
-                    CItem zItem3 = _Token.GetItem(iItemId_Mrk);
-                    if (zItem3 == null)
+                    CItem oItem_Mrk = _Token.GetItem(iItemId_Mrk);
+                    if (oItem_Mrk == null)
                     {
-                        zItem3 = _mdb.GetItem(iItemId_Mrk);
+                        oItem_Mrk = _mdb.GetItem(iItemId_Mrk);
                     }
 
 
-                    EZResMgr.Forms.Marketing frmMrk = new EZResMgr.Forms.Marketing(_Token, _mdb, zItem3.iParentItemId);
+                    EZResMgr.Forms.Marketing frmMrk = new EZResMgr.Forms.Marketing(_Token, _mdb, oItem_Mrk.iParentItemId);
                     frmMrk.iClientId = iClientId_Mrk > 0 ? iClientId_Mrk : iOrderId_Mrk;
                     frmMrk.ShowDialog();
                     break;
@@ -1878,25 +1878,25 @@ namespace MidaLia
                     try { dtEnd = Convert.ToDateTime(asParam[asParam.Length - 1]); }
                     catch { dtEnd = Convert.ToDateTime("2101-01-01"); }
 
-                    string sTempData7 = "RptOrders";
-                    string sTempData8 = (_mdb.Translate("RptOrders", _Token.eLang)) + " - " + _mdb.Translate("ByDtStart", _Token.eLang);
-                    eOrderLineType_t eLType7 = eOrderLineType_t.eUnknown;
+                    string sRptName_MoreOrders = "RptOrders";
+                    string sRptTitle_MoreOrders = (_mdb.Translate("RptOrders", _Token.eLang)) + " - " + _mdb.Translate("ByDtStart", _Token.eLang);
+                    eOrderLineType_t eLineType_MoreOrders = eOrderLineType_t.eUnknown;
 
                     if (iStatus == 90 || iStatus == 91)
                     {
-                        eLType7 = eOrderLineType_t.eReservation;
+                        eLineType_MoreOrders = eOrderLineType_t.eReservation;
                     }
                     else
                     {
-                        eLType7 = (eOrderLineType_t)iStatus;
+                        eLineType_MoreOrders = (eOrderLineType_t)iStatus;
                     }
 
 
-                    DataSet zOrdersDS = _mdb.dsOrdersRpt(_Token.bHeadOffice, _Token.iItemId, _Token.iItemBranchId, sTempData7, sTempData8, (int)eDateType_t.eByStart, dtStart, dtEnd, 0, 0, 0, RptOrders_ByWhat_e.ByOrder, eLType7, "", "");
+                    DataSet dsOrders_MoreOrders = _mdb.dsOrdersRpt(_Token.bHeadOffice, _Token.iItemId, _Token.iItemBranchId, sRptName_MoreOrders, sRptTitle_MoreOrders, (int)eDateType_t.eByStart, dtStart, dtEnd, 0, 0, 0, RptOrders_ByWhat_e.ByOrder, eLineType_MoreOrders, "", "");
 
                     frmSimpleHtml htmSimpleRptOrders = new frmSimpleHtml(_Token);
-                    htmSimpleRptOrders.sTitle = _mdb.Translate(sTempData7, _Token.eLang);
-                    htmSimpleRptOrders.sXslPath = XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, sTempData7 + ".xsl");
+                    htmSimpleRptOrders.sTitle = _mdb.Translate(sRptName_MoreOrders, _Token.eLang);
+                    htmSimpleRptOrders.sXslPath = XslFactory.XmlXslPath(_Token, _mdb, _Token.eLang, sRptName_MoreOrders + ".xsl");
 
                     CXmlRpt_RptOrders myReport = new CXmlRpt_RptOrders();
                     myReport.iItemId = _Token.iItemId;
@@ -1905,7 +1905,7 @@ namespace MidaLia
                     myReport.dtEnd = dtEnd;
                     myReport.mdb = _mdb;
 
-                    htmSimpleRptOrders.dsData = zOrdersDS;
+                    htmSimpleRptOrders.dsData = dsOrders_MoreOrders;
                     htmSimpleRptOrders.XmlRptFactory = myReport;
 
                     htmSimpleRptOrders.bUseFilter3 = true;
