@@ -123,7 +123,7 @@ namespace MidaLia.Tests
                         frmLogin.DialogResult = DialogResult.OK;
                     });
                     Assert.Equal(1, oSettings.iCurrUserId);
-                    Assert.Equal((eUserPermission_t)3, oSettings.Token.eUserPermission);
+                    Assert.Equal(eUserPermission_t.Manager, oSettings.Token.eUserPermission);
 
                     // a holiday (on the boards) and a price are among the rows that the replication sends
                     Edit(frmMain, "holidaysEventsToolStripMenuItem", (frm, dt) => AddAndSave(frm, "sDesc", "Sukkot 19", "dtStart", DateTime.Today, "dtEnd", DateTime.Today.AddDays(7)));
