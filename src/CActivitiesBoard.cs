@@ -214,7 +214,7 @@ namespace MidaLia
         private bool FillDataStruct_SchedActv(short iDeptId, ePeriod_t ePeriod, bool Force)
         {
             string selectStatement;
-            bool isRoom = true;
+            bool bOk = true;
             try
             {
                 DataView defaultView;
@@ -225,7 +225,7 @@ namespace MidaLia
                     {
                         this._InMemoryList = new CActivitiesBoard_InMemoryList(this._Token, this._mdb);
                     }
-                    isRoom = this._InMemoryList.FillByCash(this._dtDate);
+                    bOk = this._InMemoryList.FillByCash(this._dtDate);
                     if (ePeriod == ePeriod_t.Day)
                     {
                         defaultView = this._InMemoryList.dv(this._Token.bHeadOffice, this._Token.iItemId, this._dtDate, this._dtDate.AddDays(1.0), iDeptId, 0);
@@ -588,16 +588,16 @@ namespace MidaLia
                 }
                 catch (Exception exception2)
                 {
-                    isRoom = false;
+                    bOk = false;
                     CLogger.LogErr("CActvBoard.FillDataStruct_SchedActv.2", exception2);
                 }
             }
             catch (Exception exception)
             {
-                isRoom = false;
+                bOk = false;
                 CLogger.LogErr("CActvBoard.FillDataStruct_SchedActv", exception);
             }
-            return isRoom;
+            return bOk;
         }
 
         public string sXml(short iDeptId, bool bShowGrid, int iGridLineHeight, bool bClrByAttendant, int a_iWalkInCustomer, eActvBoardDisplay_t eActvBoardDisplay, bool Force)
