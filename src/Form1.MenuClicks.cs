@@ -630,6 +630,13 @@ namespace MidaLia
 						{
 							CUsersLine ul = new CUsersLine();
 							ul.iUserId = _Settings.iCurrUserId;
+							// the user's own row goes on as it is: only its password changes
+							System.Data.DataRow drUser = _mdb.ds("select * from Users where iItemId = " + _Settings.Token.iRealParentItemId.ToString() + " AND iUserId = " + ul.iUserId.ToString()).Tables[0].Rows[0];
+							ul.sFullName = drUser["sFullName"].ToString();
+							ul.sUserName = drUser["sUserName"].ToString();
+							ul.ePermission = (eUserPermission_t)Convert.ToInt32(drUser["iPermission"]);
+							ul.bActive = Convert.ToBoolean(drUser["bActive"]);
+							ul.iBranchItemId = Convert.ToInt16(drUser["iBranchItemId"]);
 
 							if (_Settings.eAppMode == AppMode.REPL)
 							{
