@@ -44,40 +44,44 @@ namespace MidaLia
                             for (int n = 0; bRetVal && n < ds1.Tables[0].Rows.Count; n++)
                             {
                                 iItemId = Convert.ToInt16(ds1.Tables[0].Rows[n]["iItemId"]);
-                                if (iItemId == 222)
+                                if (iItemId == 222 && _mdb.GetParam("bInvoiceKeysOf8547Moved") != true.ToString())
                                 {
                                     sSQL = "update InvoiceHeader set iInvoiceId = iInvoiceId + 85 where iItemId = 8547 and iInvoiceInternalKey > 11784 and iInvoiceType = 2";
                                     bRetVal = _mdb.ExecuteSQL(sSQL);
 
                                     sSQL = "update InvoiceHeader set iInvoiceInternalKey = iInvoiceInternalKey + 1085 where iItemId = 8547 and iInvoiceInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
 
                                     sSQL = "update InvoiceHeader set iInvoiceInternalKey = iInvoiceInternalKey - 1000 where iItemId = 8547 and iInvoiceInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
 
                                     sSQL = "update InvoiceLines set iInvoiceInternalKey = iInvoiceInternalKey + 1085 where iItemId = 8547 and iInvoiceInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
 
                                     sSQL = "update InvoiceLines set iInvoiceInternalKey = iInvoiceInternalKey - 1000 where iItemId = 8547 and iInvoiceInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
 
                                     sSQL = "update InvoiceTender set iInvoiceInternalKey = iInvoiceInternalKey + 1085 where iItemId = 8547 and iInvoiceInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
                                     sSQL = "update InvoiceTender set iInvoiceInternalKey = iInvoiceInternalKey - 1000 where iItemId = 8547 and iInvoiceInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
 
                                     sSQL = "update InvoiceJoin set iBaseInvInternalKey = iBaseInvInternalKey + 1085 where iItemId = 8547 and iBaseInvInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
                                     sSQL = "update InvoiceJoin set iBaseInvInternalKey = iBaseInvInternalKey - 1000 where iItemId = 8547 and iBaseInvInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
                                     sSQL = "update InvoiceJoin set iInvInternalKey = iInvInternalKey + 1085 where iItemId = 8547 and iInvInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
                                     sSQL = "update InvoiceJoin set iInvInternalKey = iInvInternalKey - 1000 where iItemId = 8547 and iInvInternalKey > 11784";
-                                    bRetVal = _mdb.ExecuteSQL(sSQL);
+                                    bRetVal = _mdb.ExecuteSQL(sSQL) && bRetVal;
+                                    // the keys move once: a later run finds them moved
+                                    if (bRetVal)
+                                        _mdb.SetParam("bInvoiceKeysOf8547Moved", true.ToString());
                                 }
 
 
-                                bRetVal = TransferOffLineToOnLine_Invoices(_Token, ws, _mdb, iItemId, dtStart, dtEnd);
+                                if (bRetVal)
+                                    bRetVal = TransferOffLineToOnLine_Invoices(_Token, ws, _mdb, iItemId, dtStart, dtEnd);
 
                                 if (bRetVal)
                                     bRetVal = TransferOffLineToOnLine_InvoiceJoin(_Token, ws, _mdb, iItemId, dtStart, dtEnd);

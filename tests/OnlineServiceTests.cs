@@ -98,6 +98,13 @@ namespace MidaLia.Tests
                 Assert.Equal("Room 4, 3 nights", dbB.mdb.ExecuteScaler("SELECT sDesc FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB + " AND iIndex = 0"));
                 Assert.Equal(2, dbB.mdb.ExecuteIntScalar("SELECT count(*) FROM InvoiceLines WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
                 Assert.Equal("702", dbB.mdb.ExecuteScaler("SELECT cAmount FROM InvoiceTender WHERE iItemId = 78 AND iInvoiceInternalKey = " + sKeyB));
+
+                // where item 222 is there, the keys of item 8547's invoices move once, not again at each run
+                dbA.Exec("INSERT INTO Items (iItemId, iParentItemId, sName) VALUES (222, 222, 'Lake Inn')");
+                dbA.Exec("INSERT INTO InvoiceHeader (iItemId, iInvoiceInternalKey, iInvoiceId, iInvoiceType) VALUES (8547, 11785, 500, 2)");
+                Assert.True(ReplByLocal(dbA));
+                Assert.True(ReplByLocal(dbA));
+                Assert.Equal(11870, dbA.mdb.ExecuteIntScalar("SELECT iInvoiceInternalKey FROM InvoiceHeader WHERE iItemId = 8547"));
             }
         }
 
