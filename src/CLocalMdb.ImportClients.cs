@@ -148,7 +148,7 @@ namespace MidaLia
                                         dvStatus.RowFilter = "sDesc='" + status.Replace("'", "''") + "'";
                                         if (dvStatus.Count == 0 && status.Length > 0)
                                         {
-                                            oWebSvc.InsUpdClientStatusType(_Token.iParentItemId, 0, status);
+                                            int iNewStatusId = oWebSvc.InsUpdClientStatusType(_Token.iParentItemId, 0, status);
                                             EZdb.CDoRepl.ReplOneTbl_OnDiferentThread(_Token, "ClientStatusTypes", DateTime.Now.AddMinutes(-10));
 
 
@@ -158,6 +158,9 @@ namespace MidaLia
                                             dsStatus = _mdb.ds(str);
                                             dvStatus = dsStatus.Tables[0].DefaultView;
                                             dvStatus.RowFilter = "sDesc='" + status.Replace("'", "''") + "'";
+                                            // the replication may not have brought it yet: the number that the service gave it
+                                            if (dvStatus.Count == 0 && iNewStatusId > 0)
+                                                dsStatus.Tables[0].Rows.Add(iNewStatusId, status);
                                         }
 
                                         if (dvStatus.Count > 0)
@@ -1139,6 +1142,12 @@ namespace MidaLia
 
                                 if (oClient.sFullName.Length > 0)
                                 {
+                                    // the name as it is stored, so that the checks below find a client imported before
+                                    if (sCompany != null && sCompany.Length > 0)
+                                    {
+                                        oClient.sFullName = sCompany + " - " + oClient.sFullName;
+                                    }
+
                                     bool exist = false;
                                     string select;
                                     int id =0;
@@ -1265,13 +1274,6 @@ namespace MidaLia
                                                 oClient.sTitle = "";
                                             }
 
-
-
-
-                                            if (sCompany != null && sCompany.Length > 0)
-                                            {
-                                                oClient.sFullName = sCompany + " - " + oClient.sFullName;
-                                            }
 
                                             
 
