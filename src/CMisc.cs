@@ -109,7 +109,7 @@ namespace MidaLia
                 ssMajor = sArr[0];
                 while (ssMajor.Length < 3)
                 {
-                    ssMajor = ssMajor + "0";
+                    ssMajor = "0" + ssMajor;
                 }
                 ssMinor = sArr[1];
                 while (ssMinor.Length < 2)
