@@ -1505,6 +1505,7 @@ namespace MidaLia.MyClasses
                     // try to use cashed data!!!!!!
                     if (((_Token.CashRipo[_iItemId] as EZdb.CItemCashRepo).DeptsList) == null)
                     {
+                        (_Token.CashRipo[_iItemId] as EZdb.CItemCashRepo).DeptsList = new CDeptsList(_Token);
                         (_Token.CashRipo[_iItemId] as EZdb.CItemCashRepo).DeptsList.LoadFromDB(_iItemId, _Token.GetItem(_iItemId).iParentItemId, _mdb, _Token.eLang);
                     }
 
