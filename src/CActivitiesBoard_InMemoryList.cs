@@ -601,6 +601,7 @@ namespace MidaLia
                     if (line.bStatus && line.iAdds_LineStatus == 1 && line.iACT_Status == 1)
                         if (bHeadOffice || line.iItemId == iItemId)
                             if (iDeptId < 0 || (iDeptId > 0 && line.iDeptId == iDeptId))
+                                if (iWorkerId <= 0 || line.iWorkerId == iWorkerId)
                                 if (line.dtStart >= dtStart && line.dtEnd <= dtEnd)
                                 {
                                     dr = dt.NewRow();                                    
