@@ -14,6 +14,13 @@ namespace EZInvoice
         public static DataSet dsRptRevenueByInv(CInfoToken _Token, CMdb _mdb, bool bHeadOffice, short iInvoiceItemId, string sRptName, DateTime dtStart, DateTime dtEnd,
             eIncludeCouponsAndMimushim_t eInclude, bool bWithOrderInfo, short iResItemId, int iExtraId)
         {
+            return dsRptRevenueByInv(_Token, _mdb, bHeadOffice, iInvoiceItemId, sRptName, dtStart, dtEnd, eInclude, bWithOrderInfo, iResItemId, iExtraId, false);
+        }
+
+        /// <summary>The same, of the paid invoices only where bOnlyPaid (those that have tender lines).</summary>
+        private static DataSet dsRptRevenueByInv(CInfoToken _Token, CMdb _mdb, bool bHeadOffice, short iInvoiceItemId, string sRptName, DateTime dtStart, DateTime dtEnd,
+            eIncludeCouponsAndMimushim_t eInclude, bool bWithOrderInfo, short iResItemId, int iExtraId, bool bOnlyPaid)
+        {
             string sSQL = "SELECT IH.iItemId, IH.iInvoiceInternalKey, IH.iInvoiceId, isnull(IH.iInvoiceType, 0) AS iInvoiceType, IH.dtDate, isnull(IH.iOrderId, 0) AS iOrderId, " +
                 "isnull(IH.bCashReg, 0) AS bCashReg, isnull(IL.iResItemId, isnull(IH.iResItemId, " + iResItemId.ToString() + ")) AS iResItemId, " +
                 "isnull(IL.iRefType, 1) AS iRefType, isnull(IL.iItemInternalKey, 0) AS iItemInternalKey, isnull(IL.iQty, 1) AS iQty, IL.cPrice AS cExtras, " +
@@ -28,6 +35,8 @@ namespace EZInvoice
                 sSQL += " AND isnull(IH.bCashReg, 0) = 1";
             if (iExtraId > 0)
                 sSQL += " AND isnull(IL.iRefType, 1) > 1 AND IL.iItemInternalKey = " + iExtraId.ToString();
+            if (bOnlyPaid)
+                sSQL += " AND EXISTS (SELECT 1 FROM InvoiceTender T WHERE T.iItemId = IH.iItemId AND T.iInvoiceInternalKey = IH.iInvoiceInternalKey)";
             return _mdb.ds(sSQL + " ORDER BY IH.dtDate, IH.iInvoiceInternalKey");
         }
 
@@ -40,7 +49,7 @@ namespace EZInvoice
         public static DataSet dsRptRevenueByInv(CInfoToken _Token, CMdb _mdb, bool bHeadOffice, short iInvoiceItemId, string sRptName, DateTime dtStart, DateTime dtEnd,
             eIncludeCouponsAndMimushim_t eInclude, bool bOnlyPaid)
         {
-            return dsRptRevenueByInv(_Token, _mdb, bHeadOffice, iInvoiceItemId, sRptName, dtStart, dtEnd, eInclude, false, _Token.iItemId, 0);
+            return dsRptRevenueByInv(_Token, _mdb, bHeadOffice, iInvoiceItemId, sRptName, dtStart, dtEnd, eInclude, false, _Token.iItemId, 0, bOnlyPaid);
         }
     }
 }
