@@ -182,10 +182,11 @@ namespace EZInvoice
                 CMsg.Show(this, _Token, _mdb.Translate("Wrong amount", _Token.eLang), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return false;
             }
+            CInvoice oInvoice = null;
+            int iKey = 0;
             try
             {
                 CItem Item = _Token.GetItem(_iItemId) ?? _mdb.GetItem(_iItemId);
-                CInvoice oInvoice;
                 if (_Token.eAppMode == AppMode.Client)
                     oInvoice = new CInvoiceOnLine(_Token, _mdb) { Service = new CWebService(_Token) };
                 else
@@ -204,7 +205,7 @@ namespace EZInvoice
                 oInvoice.cAmount = _cTotal - oInvoice.cVat;
                 oInvoice.dtCreated = dt.Now();
                 DataSet ds = oInvoice.DBInsert(Item);
-                int iKey = Convert.ToInt32(ds.Tables[0].Rows[0]["iInvoiceInternalKey"]);
+                iKey = Convert.ToInt32(ds.Tables[0].Rows[0]["iInvoiceInternalKey"]);
                 short iIndex = 0;
                 bool bOk = eLoadingType != eFrmInvoice_LoadingType_t.eCashRegister || _mdb.ExecuteSQL("UPDATE InvoiceHeader SET bCashReg = 1, iCashRegistrNo = " +
                     EZMisc.CMisc.ToDecimal(_mdb.GetParam("iCashRegistrNo")).ToString("0") + " WHERE iItemId = " + oInvoice.iItemId.ToString() + " AND iInvoiceInternalKey = " + iKey.ToString());
@@ -221,6 +222,8 @@ namespace EZInvoice
                 if (iBaseKey > 0)
                     bOk = bOk && _mdb.ExecuteSQL("INSERT INTO InvoiceJoin (iItemId, iInvInternalKey, iBaseInvInternalKey, iLineStatus, iLineId, cInvAmount) SELECT " + oInvoice.iItemId.ToString() + ", " +
                         iKey.ToString() + ", " + iBaseKey.ToString() + ", 1, isnull(max(iLineId), 0) + 1, " + _cTotal.ToString(System.Globalization.CultureInfo.InvariantCulture) + " FROM InvoiceJoin");
+                if (!bOk)
+                    TakeBack(oInvoice, iKey);
                 foreach (COrderKey Key in lstOrderIds.Count > 0 ? lstOrderIds : new ArrayList { new COrderKey { iItemId = _iItemId, iOrderId = _iOrderId } })
                     if (Key.iOrderId > 0)
                         EZResMgr.CMisc.Upd_Paid_Marks(_mdb, oInvoice is CInvoiceOnLine ? ((CInvoiceOnLine)oInvoice).Service : null, oInvoice.iItemId, Key.iItemId, Key.iOrderId, EZBrain.eResPaidMark_WhatChanged_t.HasInvoices);
@@ -229,8 +232,17 @@ namespace EZInvoice
             catch (Exception ex)
             {
                 CLogger.LogErr("frmInvoice.Save", ex);
+                TakeBack(oInvoice, iKey);
                 return false;
             }
+        }
+
+        /// <summary>Takes back from the station's database a document whose lines or payment failed, so that saving again doesn't issue it twice.</summary>
+        private void TakeBack(CInvoice oInvoice, int iKey)
+        {
+            if (iKey > 0 && oInvoice is CInvoiceOffLine)
+                foreach (string sTable in new[] { "InvoiceHeader", "InvoiceLines", "InvoiceTender" })
+                    _mdb.ExecuteSQL("DELETE FROM " + sTable + " WHERE iItemId = " + oInvoice.iItemId.ToString() + " AND iInvoiceInternalKey = " + iKey.ToString());
         }
 
         public frmInvoice(bool bKeepInvoiceHdrBalCurrent, CInfoToken a_Token, CMdb a_mdb, short iItemId, int iOrderId, short iCallCntrItemId, int iClientId, decimal cCommission, eAttribution_t eAttribution)
