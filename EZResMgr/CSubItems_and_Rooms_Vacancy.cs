@@ -22,13 +22,14 @@ namespace EZResMgr
             _iItemId = a_iItemId;
         }
 
-        /// <summary>Fills the room types and rooms; a room is free where no active line (other than iExceptLineId) nor maintenance covers a night from dtStart to dtEnd.</summary>
+        /// <summary>Fills the room types and rooms; a room is free where no active line of eLineType (other than iExceptLineId) nor maintenance covers a night from dtStart to dtEnd.</summary>
         public bool Fill(eOrderLineType_t eLineType, int iSubItemId, DateTime dtStart, DateTime dtEnd, int iExceptLineId)
         {
             lstSubItems.Clear();
             string sFirst = dtStart.ToString("yyyy-MM-dd"), sLast = dtEnd.ToString("yyyy-MM-dd");
             DataSet ds = _mdb.ds("SELECT SI.iSubItemId, SI.sName, RN.iRoomId, RN.sRoomName, " +
-                "(SELECT count(*) FROM Reservations R WHERE R.iItemId = RN.iItemId AND R.iRoomId = RN.iRoomId AND R.iStatus = 1 AND R.iLineId <> " + iExceptLineId.ToString() +
+                "(SELECT count(*) FROM Reservations R WHERE R.iItemId = RN.iItemId AND R.iRoomId = RN.iRoomId AND R.iStatus = 1 AND R.iLineType = " + ((int)eLineType).ToString() +
+                " AND R.iLineStatus = 1 AND R.iLineId <> " + iExceptLineId.ToString() +
                 " AND R.dtStart <= '" + sLast + "' AND R.dtEnd >= '" + sFirst + "') + " +
                 "(SELECT count(*) FROM RoomMaintenance M WHERE M.iItemId = RN.iItemId AND M.iRoomId = RN.iRoomId AND M.dtStart <= '" + sLast + "' AND M.dtEnd >= '" + sFirst + "') AS iTaken " +
                 "FROM SubItems SI INNER JOIN tblSIRoomsNames RN ON RN.iItemId = SI.iItemId AND RN.iSubItemId = SI.iSubItemId " +

@@ -123,9 +123,9 @@ namespace MidaLia.Tests
                 db.Exec("INSERT INTO Clients (iItemId, sFullName, sTel1) VALUES (1, 'Dana Levi', '050-1'), (1, 'Avi Cohen', '050-2'), (1, 'Rina Stay', '050-3')");
                 db.Exec("INSERT INTO Orders (iItemId, iClientId, dtStart) VALUES (1, 1, '2026-03-05'), (1, 2, '2026-03-03'), (1, 3, '2026-03-04')");
                 // dtEnd is the last night: order 2 leaves on the 5th, order 3 stays on
-                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults) VALUES (1, 1, 10, 101, '2026-03-05', '2026-03-06', 2)");
-                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults) VALUES (1, 2, 10, 102, '2026-03-03', '2026-03-04', 1)");
-                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults) VALUES (1, 3, 10, 103, '2026-03-04', '2026-03-07', 1)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, iLineStatus) VALUES (1, 1, 10, 101, '2026-03-05', '2026-03-06', 2, 1)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, iLineStatus) VALUES (1, 2, 10, 102, '2026-03-03', '2026-03-04', 1, 1)");
+                db.Exec("INSERT INTO Reservations (iItemId, iOrderId, iSubItemId, iRoomId, dtStart, dtEnd, iAdults, iLineStatus) VALUES (1, 3, 10, 103, '2026-03-04', '2026-03-07', 1, 1)");
 
                 XmlDocument xml = new XmlDocument();
                 xml.LoadXml(CLocalMdb.xmlDailyReport(db.Token, db.mdb, false, 1, new DateTime(2026, 3, 5)));
@@ -134,6 +134,11 @@ namespace MidaLia.Tests
                 Assert.Equal(new[] { "Avi Cohen" }, Texts(xml, "/root/CheckOut/Table/sClientFullName"));
                 Assert.Equal(new[] { "Rina Stay" }, Texts(xml, "/root/OnStay/Table/sFullName"));
                 Assert.Equal(new[] { "Double - 102" }, Texts(xml, "/root/FreeRooms/FreeRoom/sRoomName"));
+
+                // a line that was taken out (iLineStatus 0) holds its room no more
+                db.Exec("UPDATE Reservations SET iLineStatus = 0 WHERE iRoomId = 101");
+                xml.LoadXml(CLocalMdb.xmlDailyReport(db.Token, db.mdb, false, 1, new DateTime(2026, 3, 5)));
+                Assert.Equal(new[] { "Double - 101", "Double - 102" }, Texts(xml, "/root/FreeRooms/FreeRoom/sRoomName"));
             }
         }
 
