@@ -52,7 +52,9 @@ namespace MidaLia
                 
                 if (iSeriesId == 0)
                 {
-                    if (sCouponSerialNoStart.Length > 0)
+                    Int64 iFirstNumber;
+                    // coupons numbered on from their first number: a series is made only from a number
+                    if (sCouponSerialNoStart.Length > 0 && (bRandomCouponNumbers || Int64.TryParse(sCouponSerialNoStart, out iFirstNumber)))
                     {
                         sSQLMax = "select max(iSeriesId) from CouponHeader where iItemId = @iItemId";
                         sSQLMax = sSQLMax.Replace("@iItemId", iItemId.ToString());
@@ -107,10 +109,10 @@ namespace MidaLia
                                 for (int i = 0; i < iQty; i++)
                                 {
                                     String sNewCouponNo = sCouponSerialNoStart;
-                                    Int32 iNewNumber = 0;
+                                    Int64 iNewNumber = 0;
 
                                     try{
-                                        iNewNumber = System.Convert.ToInt32(sNewCouponNo);
+                                        iNewNumber = System.Convert.ToInt64(sNewCouponNo);
                                         iNewNumber += i;
                                     }
                                     catch

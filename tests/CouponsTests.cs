@@ -89,6 +89,14 @@ namespace MidaLia.Tests
                 Assert.Equal(new object[] { (short)1, (short)1, (short)0 }, new[] { tbl.Rows[0][1], tbl.Rows[1][1], tbl.Rows[2][1] });
                 Assert.Equal(9, Convert.ToInt32(tbl.Rows[1][2]));
                 Assert.Equal(1, db.Count("CouponHeader"));
+
+                // a first number that is no number makes no series; one past the int range numbers on from itself
+                Func<string, CCouponHeaderLine> fnSeries = sStart => new CCouponHeaderLine { mdb = db.mdb, iCouponId = 4, sCouponSerialNoStart = sStart, iQty = 2, cValue = 100,
+                    dtValidStart = new DateTime(2026, 1, 1), dtValidEnd = new DateTime(2026, 12, 31) };
+                Assert.Equal(0, fnSeries("A100").InsUpd(1, 0, 0));
+                Assert.Equal(2, fnSeries("9000000001").InsUpd(1, 0, 0));
+                tbl = db.mdb.ds("SELECT sCouponNo FROM CouponLines WHERE iSeriesId = 2 ORDER BY iCouponInternalKey").Tables[0];
+                Assert.Equal(new[] { "9000000001", "9000000002" }, new[] { tbl.Rows[0][0], tbl.Rows[1][0] });
             }
         }
     }
