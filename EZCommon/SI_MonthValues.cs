@@ -13,5 +13,6 @@ namespace EZCommon
         public Array aMonthValues_Lina;
         public Array aMonthValues_Adds;
         public Array aiOOO;
+        public Array aiOverNights;
     }
 }

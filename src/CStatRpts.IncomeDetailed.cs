@@ -85,6 +85,7 @@ namespace MidaLia
                 structSI_MonthValues.aMonthValues_Lina = Array.CreateInstance(typeof(decimal), 12);
                 structSI_MonthValues.aMonthValues_Adds = Array.CreateInstance(typeof(decimal), 12);
                 structSI_MonthValues.aiOOO = Array.CreateInstance(typeof(short), 12);
+                structSI_MonthValues.aiOverNights = Array.CreateInstance(typeof(int), 12);
 
                 arlAllSubItems.Add(structSI_MonthValues);
             }
@@ -143,7 +144,8 @@ namespace MidaLia
 
                     // Total lina gadola
                     iOcuupation = Convert.ToInt32(ds.Tables[0].Rows[i]["iOverNights"]);
-                    aTotoal_iOverNights.SetValue(Convert.ToInt32(aTotoal_iOcuupation.GetValue(iMonth - 1)) + iOcuupation, iMonth - 1);
+                    structSI_MonthValues.aiOverNights.SetValue(iOcuupation, iMonth - 1);
+                    aTotoal_iOverNights.SetValue(Convert.ToInt32(aTotoal_iOverNights.GetValue(iMonth - 1)) + iOcuupation, iMonth - 1);
 
                     // Total OOO
                     iOcuupation = Convert.ToInt16(ds.Tables[0].Rows[i]["iOOO"]);
@@ -193,7 +195,7 @@ namespace MidaLia
                     sbXml.Append("<Table>");
                     sbXml.Append("<iMonth>" + (j + 1).ToString() + "</iMonth>");
                     sbXml.Append("<iOccupation>" + (structSI_MonthValues.aMonthValues_Lina.GetValue(j)).ToString() + "</iOccupation>");
-                    sbXml.Append("<iOverNights>" + (structSI_MonthValues.aMonthValues_Lina.GetValue(j)).ToString() + "</iOverNights>");
+                    sbXml.Append("<iOverNights>" + (structSI_MonthValues.aiOverNights.GetValue(j)).ToString() + "</iOverNights>");
                     sbXml.Append("<iMonthDays>" + (aMonthDays.GetValue(j)).ToString() + "</iMonthDays>");
                     sbXml.Append("<iOOO>" + structSI_MonthValues.aiOOO.GetValue(j).ToString() + "</iOOO>");
                     sbXml.Append("</Table>");
@@ -209,7 +211,7 @@ namespace MidaLia
                 sbXml.Append("<Table>");
                 sbXml.Append("<iMonth>" + (j + 1).ToString() + "</iMonth>");
                 sbXml.Append("<iOccupation>" + (aTotoal_iOcuupation.GetValue(j)).ToString() + "</iOccupation>");
-                sbXml.Append("<iOverNights>" + (aTotoal_iOcuupation.GetValue(j)).ToString() + "</iOverNights>");
+                sbXml.Append("<iOverNights>" + (aTotoal_iOverNights.GetValue(j)).ToString() + "</iOverNights>");
                 sbXml.Append("<iMonthDays>" + (aMonthDays.GetValue(j)).ToString() + "</iMonthDays>");
                 sbXml.Append("<iOOO>" + (aTotoal_iOOO.GetValue(j)).ToString() + "</iOOO>");
                 sbXml.Append("</Table>");

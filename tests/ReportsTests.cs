@@ -163,6 +163,10 @@ namespace MidaLia.Tests
                 // the suite's cancelled March line is not counted
                 Assert.Equal(0m, Value("SubItem[iSubItemId=2]", 3, "iOccupation"));
                 Assert.Equal(5m, Value("Total", 2, "iOccupation"));
+                // the guest-nights: 2 guests for 2 nights of January, then 2 for 1 night and 3 for 3 nights of February
+                Assert.Equal(4m, Value("SubItem[iSubItemId=1]", 1, "iOverNights"));
+                Assert.Equal(11m, Value("SubItem[iSubItemId=1]", 2, "iOverNights"));
+                Assert.Equal(13m, Value("Total", 2, "iOverNights"));
                 Assert.Contains("<td>4 (2)</td>", Html(db, "Occupancy.xsl", doc.OuterXml));
 
                 doc = Xml(CStatRpts.xmlOccupancyRptGroupBy(false, db.mdb, 1, CStatRpts.eGroupBy_t.eBySubItemId, "Occupancy",
