@@ -402,6 +402,16 @@ namespace MidaLia.Tests
                 Assert.Equal(-120m, Dec(room, "cExpense"));
                 Assert.Equal(580m, Dec(room, "cPropertyOwner"));
                 Assert.Single(doc.SelectNodes("/NewDataSet/PropOwner").Cast<XmlNode>());
+                // all the lines are in one currency, so the owner's total is shown in it
+                Assert.Equal(doc.SelectSingleNode("/NewDataSet/cTotal_0").InnerText, doc.SelectSingleNode("/NewDataSet/cTotal_ProperyOwner_1").InnerText);
+
+                // two extras of his room's line, of which he gets half: one that the client hasn't paid, and one that he has
+                db.Exec("INSERT INTO ItemExtrasPriceList (iItemId, iExtraId, cPropertyOwnerPercent) VALUES (1, 7, 50)");
+                db.Exec("INSERT INTO Adds (iItemId, iLineId, iOrderId, iReservationLineId, iExtraId, iQty, cPrice, iLineStatus, bPaid, dtValue) VALUES " +
+                    "(1, 1, 1, 1, 7, 2, 50, 1, 0, '2026-03-06'), (1, 2, 1, 1, 7, 1, 30, 1, 1, '2026-03-06')");
+                rpt = new MidaLia.MyClasses.CRptPropOwner_2(db.Token, false, db.mdb, 1);
+                Assert.True(rpt.Fill(new DateTime(2026, 3, 1), new DateTime(2026, 4, 1), 0));
+                Assert.Equal(new[] { false, true }, rpt.ds().Tables[0].Select("iLineType = 1", "cPaid_ByClient").Select(dr => (bool)dr["bPaidByClient"]).ToArray());
             }
         }
     }

@@ -821,6 +821,8 @@ namespace MidaLia.MyClasses
 
 
                         cLina = payment;
+                        // what the extra comes to, which the client's payments are to cover
+                        cLinaPaid_InvoiceAmount = RCLina_Extra.cLocalAmount;
 
                         Boolean bAlertOwner = cLina + 1 + cLina * Convert.ToDecimal(0.02) < cLinaPaid_InvoiceAmount;
 

@@ -261,6 +261,8 @@ namespace MidaLia.MyClasses
                     }
                 }
 
+                // the lines' currency, in which the owner's total is shown where all the lines have the same one
+                iCurrency = ( i == 0 || iCurrency == iCurrency_Temp ) ? iCurrency_Temp : ( short ) 999;
             }
 
             // UPDATE HEADER VALUES

@@ -191,6 +191,9 @@ namespace MidaLia.MyClasses
                 cSum_Owner += cOwner;
                 cSum_PropOwner += cPropOwner;
 
+                // the lines' currency, in which the owner's total is shown where all the lines have the same one
+                iCurrency = ( i == 0 || iCurrency == Convert.ToInt16 ( rr[ "iCurrency" ] ) ) ? Convert.ToInt16 ( rr[ "iCurrency" ] ) : ( short ) 999;
+
                 dict_OwnerTotal[ m_RoomKey ] = m_Totals;
 
                 // Building lookup table for property owner name
