@@ -1186,9 +1186,12 @@ namespace MidaLia.MyClasses
 
                         ds.Tables[0].Rows.Add(Newdr);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        // a line that can't be shown fails the report, with the reason
+                        CLogger.LogErr("CRptPropOwner_2.ds", ex);
                         ds = null;
+                        break;
                     }
                 }
             }

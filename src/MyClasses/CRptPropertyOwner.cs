@@ -559,9 +559,12 @@ namespace MidaLia.MyClasses
 
                         ds.Tables[0].Rows.Add(dr);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        // a line that can't be shown fails the report, with the reason
+                        CLogger.LogErr("CRptPropertyOwner.ds", ex);
                         ds = null;
+                        break;
                     }
                 }
             }
