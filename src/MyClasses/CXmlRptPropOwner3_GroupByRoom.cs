@@ -192,7 +192,8 @@ namespace MidaLia.MyClasses
                 cSum_PropOwner += cPropOwner;
 
                 // the lines' currency, in which the owner's total is shown where all the lines have the same one
-                iCurrency = ( i == 0 || iCurrency == Convert.ToInt16 ( rr[ "iCurrency" ] ) ) ? Convert.ToInt16 ( rr[ "iCurrency" ] ) : ( short ) 999;
+                short iLineCurrency = Convert.ToInt16 ( rr[ "iCurrency" ] );
+                iCurrency = ( i == 0 || iCurrency == iLineCurrency ) ? iLineCurrency : ( short ) 999;
 
                 dict_OwnerTotal[ m_RoomKey ] = m_Totals;
 
